@@ -1,0 +1,34 @@
+using UnityEngine;
+public class ArchiGetawayTrigger : MonoBehaviour
+{
+
+	void OnTriggerEnter(Collider other)
+	{
+		var wined = true;
+		if(other.gameObject.layer == LayerMask.NameToLayer("Architect"))
+		{
+			if(!GameController.RoundOver)
+			{
+				Debug.Log("Archi won by hitting the getaway guy.");
+			}
+			GameController.RPC_Win(Network.player, MultiplayerController.connectedPlayers[Network.player].isAI == wined);
+		}
+	}
+
+	public void OnArrivedAtArchi() // Archi hit the object
+	{
+		if(!GameController.RoundOver)
+		{
+			foreach(Player p in GameController.RunnerPlayers)
+			{
+				if(p.character)
+					p.character.livesCount++;
+			}
+			foreach(Player p in GameController.AIPlayers)
+			{
+				if(p.character) p.character.livesCount++;
+			}
+		}
+        StartCoroutine(ArchitectGameplay.me.DelayResetSpawnedGetaway());
+	}
+}

@@ -1,0 +1,10 @@
+/*
+ * Picks whether the camera looks to the front or the back.
+ */
+using UnityEngine;
+
+public enum CAMERA_DIRECTION
+{
+    FRONT,
+    BACK
+};

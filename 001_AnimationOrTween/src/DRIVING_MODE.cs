@@ -1,0 +1,10 @@
+/*
+ * Chooses between the tilt and kart driving styles.
+ */
+using UnityEngine;
+
+public enum DRIVING_MODE
+{
+    TILT,
+    KART
+};

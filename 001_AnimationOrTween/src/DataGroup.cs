@@ -1,0 +1,339 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System;
+
+[Serializable]
+public class DataGroup
+{
+    public string name;
+    public string type;
+    public string extension;
+    public DataList localList = new DataList();
+    public DataList globalList = new DataList();
+    public List<DataGroup> subGroups = new List<DataGroup>();
+    public List<JSONObject> dataQueue = new List<JSONObject>();
+    public List<LocalDataPointer> localPointers = new List<LocalDataPointer>();
+
+    [NonSerialized]
+    public int AI;
+    public int totalSynced = 0;
+    public int syncCount = 0;
+    public int syncFail = 0;
+    int groupSize = 15;
+    static Dictionary<string, int> hl;
+
+    public string pathSuffix
+    {
+        get
+        {
+            return "/" + type;
+        }
+    }
+
+    public System.Collections.IEnumerable Refresh(bool deep = false)
+    {
+        localList.owner = this;
+        foreach (System.Collections.IEnumerable i in LocalSetup())
+        {
+            yield return i;
+        }
+        foreach (System.Collections.IEnumerable i in RemoteSetup())
+        {
+            yield return i;
+        }
+        if (deep)
+            localList.save();
+    }
+
+    public System.Collections.IEnumerable LocalSetup()
+    {
+        foreach (string file in System.IO.Directory.GetFiles(DataManager.GetLocalPath(pathSuffix)))
+        {
+            yield return null;
+            string[] split = file.Split(new char[] { '/', '\\' });
+            string fname = split[split.Length - 1]; 
+            split = fname.Split(new char[] { '.'});
+            if (split.Length == 2)
+            {
+                try
+                {
+                    int i = Convert.ToInt32(split[0]);
+                    if (i > AI)
+                        AI = i;
+                }
+                catch
+                {
+                    
+                }
+            }
+        }
+
+        foreach (DataList l in DataList.DirectoryToList(pathSuffix, true, name + " Local", this))
+        {
+            if (l != null)
+                localList = l;
+            yield return null;
+        }
+    }
+
+    public System.Collections.IEnumerable RemoteSetup()
+    {
+        foreach (DataList l in DataList.DirectoryToList(pathSuffix, false, name, this))
+        {
+            if (l != null)
+                globalList = l;
+            yield return null;
+        }
+    }
+
+    public void GetCachedList()
+    {
+        if (localList != null)
+        {
+            localList = new DataList();
+            localList.name = name;
+        }
+        localList.owner = this;
+        localList.GetLocal();
+    }
+
+    public IEnumerable<bool> CheckFolders(string prefix = "")
+    {
+        foreach (bool i in DataManager.CheckFolder(DataManager.GetLocalPath(prefix + pathSuffix, false)))
+        {
+            if (!i)
+            {
+                Debug.Log("bah3");
+                yield return false;
+            }
+            yield return true;
+        }
+        foreach(bool i in DataManager.CheckFolder(DataManager.GetLocalPath(prefix + pathSuffix)))
+        {
+            if (!i)
+            {
+                Debug.Log("bah2");
+                yield return false;
+            }
+            yield return true;
+        }
+        foreach (DataGroup dg in subGroups)
+        {
+            foreach (bool i in dg.CheckFolders(prefix + pathSuffix))
+            {
+                if (!i)
+                {
+                    Debug.Log("bah1");
+                    yield return false;
+                    yield break;
+                }
+                yield return true;
+            }
+        }
+        yield return true;
+    }
+
+    public void SaveJSON(JSONObject data, string id = null)
+    {
+        if (type == "replay")
+            data.GetField("game_session_id", delegate(JSONObject o) {
+                localPointers.Add(new ReplayDataPointer
+                {
+                    parent = this, 
+                    id = id,
+                    gameSessionID = o.str
+                });
+            });
+        if (id == null)
+        {
+            data.AddField("localID", AI + 1);
+            SaveString(data.ToString());
+        }
+        else
+        {
+            SaveString(data.ToString(), id);
+        }
+    }
+
+    public void SaveString(string data, string id = null)
+    {
+        if (id == null)
+        {
+            DataManager.SaveString(DataManager.GetLocalPath(pathSuffix) + "/" + (++AI) + extension, data);
+        }
+        else
+        {
+            DataManager.SaveString(DataManager.GetLocalPath(pathSuffix, false) + "/" + id + extension, data);
+        }
+    }
+
+    internal System.Collections.IEnumerable SyncLocal()
+    {
+        syncCount = 0;
+        System.Text.StringBuilder request = new System.Text.StringBuilder();
+
+        foreach (DataObject obj in localList.list)
+        {
+            if(obj.localID > 0)
+            {
+                foreach(string str in obj.CreateRequest())
+                {
+                    if(str == null)
+                        yield return null;
+                    else
+                        request.Append(str);
+                }
+                totalSynced++;
+                if (syncCount++ > groupSize)
+                {
+                    syncCount = 0;
+                    foreach (System.Collections.IEnumerable e in SyncRequest(request.ToString()))
+                        yield return e;
+                    request.Length = 0;
+                }
+            }
+        }
+
+        foreach (DataObject obj in globalList.list)
+        {
+            foreach (System.Collections.IEnumerable e in obj.GetJSON(1))
+                yield return e;
+
+            if (obj.dataJSON != null)
+            {
+                if (obj.dataJSON["local_session_id"] || obj.dataJSON["local_game_session_id"])
+                {
+                    foreach(string str in obj.CreateRequest())
+                    {
+                        if(str == null)
+                            yield return null;
+                        else
+                            request.Append(str);
+                    }
+                    if (syncCount++ > groupSize)
+                    {
+                        syncCount = 0;
+                        foreach (System.Collections.IEnumerable e in SyncRequest(request.ToString()))
+                            yield return e;
+                        request.Length = 0;
+                    }
+                }
+            }
+        }
+
+        if (request.Length > 0)
+        {
+            foreach (System.Collections.IEnumerable e in SyncRequest(request.ToString()))
+                yield return e;
+        }
+    }
+
+    System.Collections.IEnumerable SyncRequest(string request)
+    {
+        string responseString = string.Empty;
+
+        if (DataManager.me)
+        {
+            foreach (System.Collections.IEnumerable e in DataManager.me.BlockingRequest(DataManager.me.ESURL + "/" + type + "/_bulk",
+            request,
+            delegate(string response)
+            {
+                responseString = response;
+            },
+            delegate(string error)
+            {
+                Debug.LogWarning("Error in syncLocal: " + error);
+            },
+            "POST"))
+                yield return e;
+            switch (type)
+            {
+                case "session":
+                    if (DataManager.sessionIDs != null)
+                    {
+                        JSONObject response = JSONObject.Create(responseString);
+                        response.GetField("items", delegate(JSONObject items)
+                        {
+                            foreach (JSONObject item in items.list)
+                            {
+                                item.GetField("create", delegate(JSONObject create)
+                                {
+                                    create.GetField("_id", delegate(JSONObject id)
+                                    {
+                                        DataManager.sessionIDs.Add(id.str);
+                                    });
+                                });
+                            }
+                        });
+                    }
+                    break;
+                case "game_session":
+                    if (DataManager.gameSessionIDs != null)
+                    {
+                        JSONObject response = JSONObject.Create(responseString);
+                        response.GetField("items", delegate(JSONObject items)
+                        {
+                            foreach (JSONObject item in items.list)
+                            {
+                                item.GetField("create", delegate(JSONObject create)
+                                {
+                                    create.GetField("_id", delegate(JSONObject id)
+                                    {
+                                        DataManager.gameSessionIDs.Add(id.str);
+                                    });
+                                });
+                            }
+                        });
+                    }
+                    break;
+                case "replay":
+                    List<string> ids = new List<string>();
+                    if (DataManager.gameSessionIDs != null)
+                    {
+                        JSONObject response = JSONObject.Create(responseString);
+                        response.GetField("items", delegate(JSONObject items)
+                        {
+                            foreach (JSONObject item in items.list)
+                            {
+                                item.GetField("create", delegate(JSONObject create)
+                                {
+                                    create.GetField("_id", delegate(JSONObject id)
+                                    {
+                                        ids.Add(id.str);
+                                    });
+                                });
+                            }
+                        });
+                    }
+                    int deletionCount = 0;
+                    foreach (System.Collections.IEnumerable e in 
+                        DataManager.me.MapIDs(ids, type,
+                                              delegate(JSONObject doc)
+                                              {
+                                                  if (doc["_id"] && doc["_source"] && doc["_source"]["localID"])
+                                                  {
+                                                      foreach (var obj in localList.list)
+                                                          if (obj.localID == (int)doc["_source"]["localID"].n)
+                                                          {
+                                                              if (System.IO.File.Exists(obj.GetPath()))
+                                                              {
+                                                                  System.IO.File.Delete(obj.GetPath());
+                                                                deletionCount++;
+                                                              }
+                                                              else
+                                                                  Debug.LogWarning("Tried to delete " + obj.GetPath() + " but it didn't exist");
+                                                              SaveString(obj.dataJSON.ToString(), doc["_id"].str);
+                                                              break;
+                                                          }
+                                                  }
+                                              })
+                        )
+                        yield return e;
+                    syncFail += ids.Count - deletionCount;
+                    break;
+            }
+        }
+        else
+            yield return null;
+    }
+}

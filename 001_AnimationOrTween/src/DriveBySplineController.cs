@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DriveBySplineController : SLoopController
+{
+    public override void LeaveSplineBack()
+    {
+        Destroy(gameObject);
+    }
+}

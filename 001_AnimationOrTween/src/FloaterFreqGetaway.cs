@@ -1,0 +1,12 @@
+public class FloaterFreqGetaway : Mode {
+    protected override void Awake() {
+        base.Awake();
+    }
+
+    protected override void CheckArchiGetaway() {
+        base.CheckArchiGetaway();
+        if(TunnelMode.ReachedMaxFloaters) {
+            ArchitectGameplay.SpawnGetaway();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class FreeflyMode :Mode
+{
+    public FreeflyMode()
+    {
+    }
+}

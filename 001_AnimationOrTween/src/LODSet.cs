@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LODSet : MonoBehaviour {
+
+	public float[] LODLevels;
+
+}

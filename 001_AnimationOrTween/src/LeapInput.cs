@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class LeapInput : DeviceInput {
+	public QuaternionAxis rotation = new QuaternionAxis(){name = "Rotation (any hand)"};
+}

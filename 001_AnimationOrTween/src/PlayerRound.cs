@@ -1,0 +1,30 @@
+/*
+ * Holds one player's share of a round: their network player, pickup records, victory flag and
+ * character.
+ */
+using UnityEngine;
+using System.Collections.Generic;
+
+public class PlayerRound
+{
+    public NetworkPlayer player;
+    public List<PickupRecord> pickupRecords = new List<PickupRecord>();
+    public bool victory;
+    public PLAYER_TYPE character;
+
+    /// <summary>
+    /// Counts records whose effect type matches, whatever their collected flag.
+    /// </summary>
+    public int NPickupsCollected(Pickup.EffectType effectType)
+    { 
+      int NPickupsCollected = 0;
+      foreach (PickupRecord pickupRecord in pickupRecords)
+      {
+         if (pickupRecord.effectType == effectType)
+         {
+            NPickupsCollected ++;
+         }                  
+      }
+      return NPickupsCollected;      
+    }
+}

@@ -1,0 +1,65 @@
+/*
+ * Points at one vertex for a prop: its order within its loop, and the loop's index at the motif's
+ * level shifted down by levelOffset, in the same form that PropData.AddLoop compares.
+ */
+using UnityEngine;
+
+[System.Serializable]
+public class PropVertRef
+{
+	public int loopIndex;
+	public int vertIndex;
+	public Vector3 origPosition;
+	
+	public PropVertRef(SVertex vert, Motif motif, int levelOffset = 0, bool useLong = false)
+	{
+		this.vertIndex = vert.loopOrder;
+
+		int go = -1;
+		for(int i=0; i<vert.loop.indices.Count; i++)
+		{
+			if(vert.loop.indices[i].motif == motif)
+			{
+				go = i;
+				break;
+			}
+		}
+
+		if(go < 0)
+		{
+			Debug.LogError("can't find motif in list");
+		}
+
+		// For example, a motif found at 3 with offset 1 gives 2; a missing motif leaves -1, which
+		// is clamped to 0.
+		go -= levelOffset;
+		if(go < 0)
+			go = 0;
+
+		if(go >= vert.loop.indices.Count)
+			go = vert.loop.indices.Count - 1;
+
+		if(useLong)
+		{
+			loopIndex = vert.loop.indices[go].longIndex;
+		}
+		else
+		{
+			loopIndex = vert.loop.indices[go].repeatIndex;
+		}
+
+		origPosition = vert.position;
+		
+	}
+
+	public JSONObject JSON()
+	{
+		JSONObject data = JSONObject.Create();
+
+		data.AddField("loopIndex", loopIndex);
+		data.AddField("vertIndex", vertIndex);
+		data.AddField("origPosition", JSONTemplates.FromVector3(origPosition));
+
+		return data;
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SLoopBehavior : MonoBehaviour {
+	[System.NonSerialized]
+	public bool listOpen;
+	public  SLoop sLoop;
+}

@@ -1,0 +1,15 @@
+/*
+ * Ends the SnakeJam round in success when an Architect-layer collider touches it.
+ */
+using UnityEngine;
+
+public class SnakeGetawayOrb : MonoBehaviour 
+{
+	void OnTriggerEnter(Collider other)
+	{
+		if (other.gameObject.layer == LayerMask.NameToLayer("Architect"))
+		{
+			SnakeJam.me.EndRound(Conclusion.Success);
+		}
+	}
+}

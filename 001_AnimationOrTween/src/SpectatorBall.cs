@@ -1,0 +1,61 @@
+/*
+ * Moves a free camera with WASD along the forward and right axes and with Q/E along the up axis,
+ * once per physics step, but only while a controller is assigned.
+ */
+using UnityEngine;
+
+public class SpectatorBall : TBBall
+{
+	float initSpeed;
+	public float speed = 1.0f;
+	public float shiftSpeed = 2.0f;
+	
+	// Use this for initialization
+	void Start ()
+	{
+		initSpeed = speed;
+	}
+	
+	// Update is called once per frame
+	void FixedUpdate ()
+	{
+		if(control)
+		{
+
+			if (Input.GetKey(KeyCode.W))
+			{
+				transform.Translate(transform.forward * speed);
+			}
+			if (Input.GetKey(KeyCode.S))
+			{
+				transform.Translate(transform.forward * -speed );
+			}
+			if (Input.GetKey(KeyCode.D))
+			{
+				transform.Translate(transform.right * speed);
+			}
+			if (Input.GetKey(KeyCode.A))
+			{
+				transform.Translate(transform.right * -speed);
+			}
+			if (Input.GetKey(KeyCode.Q))
+			{
+				transform.Translate(transform.up * speed);
+			}
+			if (Input.GetKey(KeyCode.E))
+			{
+				transform.Translate(transform.up * -speed);
+			}
+			// Shift affects the next step's movement, since it is checked after the translations;
+			// releasing it restores the speed captured in Start.
+			if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))
+			{
+				speed = shiftSpeed;
+			}
+			else if (speed != initSpeed)
+			{
+				speed = initSpeed;
+			}
+		}
+	}
+}

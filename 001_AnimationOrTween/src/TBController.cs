@@ -1,0 +1,52 @@
+using UnityEngine;
+
+public class TBController : MonoBehaviour {
+
+	public Vector3 rotationSpeed = new Vector3();
+	
+	public bool isRunner = false;
+	
+	public Quaternion rotation = Quaternion.identity;
+  
+	public Quaternion rotationAngle = Quaternion.identity;
+
+	public Vector2 mouseOffset = new Vector2();
+	
+	public bool isEnabled = true;
+  
+	public bool updateRotation = true;
+
+	public void OnSerializeNetworkView(BitStream stream, NetworkMessageInfo info)
+	{
+		Quaternion currentRotation = Quaternion.identity;
+		Vector3	   currentRotationSpeed = Vector3.zero;
+	
+		if (stream.isWriting)
+		{
+			//IF MINE THEN WRITE MY DATA
+			currentRotation = rotation;
+			currentRotationSpeed = rotationSpeed;
+		
+			stream.Serialize(ref currentRotation);
+			stream.Serialize(ref currentRotationSpeed);
+	 	}
+	 	else
+	 	{
+			stream.Serialize(ref currentRotation);
+			stream.Serialize(ref currentRotationSpeed);
+		
+			//IF NOT MINE THEN READ FROM NETWORK AND USE IT
+			rotation = currentRotation;
+			rotationSpeed = currentRotationSpeed;
+		}
+	}
+  
+	public static TBController Create()
+	{
+	  GameObject go = new GameObject();
+	  
+	  TBController TB = go.AddComponent<TBController>();
+	  
+	  return TB;
+	}  
+};

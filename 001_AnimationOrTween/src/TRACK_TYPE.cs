@@ -1,0 +1,12 @@
+/*
+ * Names the four track themes a race can use.
+ */
+using UnityEngine;
+
+public enum TRACK_TYPE
+{
+    OCTO,
+    CANDY,
+    WESTERN,
+    SPINE
+};

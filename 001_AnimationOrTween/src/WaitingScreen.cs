@@ -1,0 +1,44 @@
+using UnityEngine;
+using System.Collections;
+
+public class WaitingScreen : GUIScreen {
+
+	public static WaitingScreen me;
+
+	public override void Awake () {
+		me = this;
+		base.Awake ();
+	}
+
+	// Update is called once per frame
+	public void Update () {
+		if (GUIController.me.currentScreen == this) {
+            if (GameController.replayID != null)
+            {
+                Debug.Log("Replay from waiting");
+                // Do nothing, we are waiting for the replay to load assets
+            }
+            else if (!GameController.RoundStarted && MultiplayerController.EverybodyReady) {
+                if (Network.isServer)
+					GUIController.SwitchScreen(BeginScreen.me, true);
+			} else {
+				GUIController.SwitchScreen(HUDScreen.me, true);
+			}
+		}
+	}
+
+	public override IEnumerator TransitionIn() {
+		if (!GameController.hasSetup) {
+			GUIController.SwitchScreen(RoleSelectScreen.me, true);
+		}
+		return base.TransitionIn ();
+	}
+
+	public override IEnumerator TransitionOut() {
+		return base.TransitionOut();
+	}
+
+	public override void DoButtonUp (Button button, int buttonNum = 0, bool isTouch = false) {
+		base.DoButtonUp (button, buttonNum, isTouch);
+	}
+}

@@ -1,0 +1,11 @@
+/*
+ * Trigger component whose enter handler does nothing with what enters it.
+ */
+using UnityEngine;
+
+public class WinTrigger : MonoBehaviour 
+{
+	void OnTriggerEnter(Collider other)
+	{
+	}
+}
