@@ -1,0 +1,51 @@
+// The scenes, built in code with the values their objects' code expects (the engine's scene files are
+// not part of the source), and the blank placeholders for the art that Resources.Load asks for.
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+public static class Scenes
+{
+    public static void Register()
+    {
+        foreach (string path in new[] { "Materials/Floater-Obstacle mat", "Materials/Floater-Goal mat", "Materials/Ring-Armed mat" })
+            EngineHost.RegisterResource(path, () => new Material("") { name = path.Split('/').Last() });
+        foreach (string prefab in new[] { "RunnerDummy", "ArchitectDummy", "RunnerControls", "ArchitectControls", "PlayerIndicator",
+            "TurnaroundIndicator", "GetawayGalaxy", "Cockpit", "vrSkybox", "FakeCursor", "LoadingIndicator" })
+            EngineHost.RegisterResource("Prefabs/" + prefab, () => EngineHost.BuildPrefab(() => new GameObject(prefab)));
+        EngineHost.RegisterScene(LevelNames.mainMenu, MainMenu);
+    }
+
+    static void MainMenu()
+    {
+        AudioController();
+        new GameObject("StaticShit", typeof(StaticShit));
+    }
+
+    // The sound registry: one AudioSource a sound, each on its own child, with a blank clip.
+    static void AudioController()
+    {
+        var go = new GameObject("AudioController");
+        AudioContainer audio = go.AddComponent<AudioContainer>();
+        foreach (FieldInfo field in typeof(AudioContainer).GetFields().Where(f => f.FieldType == typeof(AudioSource)))
+        {
+            var child = new GameObject(field.Name);
+            child.transform.parent = go.transform;
+            AudioSource source = child.AddComponent<AudioSource>();
+            source.clip = AudioClip.Create(field.Name, 44100, 1, 44100, false, false);
+            source.loop = field.Name.EndsWith("Theme") || field.Name.EndsWith("Loop");
+            field.SetValue(audio, source);
+        }
+    }
+
+    public static string Describe()
+    {
+        var sb = new StringBuilder();
+        sb.AppendLine("scene: " + Application.loadedLevelName);
+        foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>())
+            if (text.renderer.enabled && text.text != "") sb.AppendLine("text: " + text.text.Replace("\n", " "));
+        foreach (string drawn in EngineHost.GuiShown) sb.AppendLine("gui: " + drawn);
+        return sb.ToString();
+    }
+}

@@ -1,0 +1,35 @@
+// The tests play the host's part as the start program does: a fresh data folder and world, the game's
+// scenes, and frames stepped by hand.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+    protected readonly string DataPath;
+
+    protected GameTest()
+    {
+        EngineHost.Reset();
+        DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(DataPath);
+        Application.persistentDataPath = DataPath;
+        Scenes.Register();
+    }
+
+    public virtual void Dispose()
+    {
+        EngineHost.Reset();
+        try { Directory.Delete(DataPath, true); } catch (IOException) { }
+    }
+
+    protected static void Frames(int n) { for (int i = 0; i < n; i++) EngineHost.Step(); }
+
+    protected static T Add<T>(string name = null) where T : Component
+    {
+        return new GameObject(name ?? typeof(T).Name).AddComponent<T>();
+    }
+}
