@@ -21,12 +21,12 @@ public class RandomNameGenerator
 
     public static string GenerateNameLong()
     {
-        string result = beginningSyl[Random.Range(0, beginningSyl.Length - 1)];
+        string result = beginningSyl[Random.Range(0, beginningSyl.Length)];
         for (float val = Random.value; val < .4f; val = Random.value)
         {
-            result += midSyl[Random.Range(0, midSyl.Length - 1)];
+            result += midSyl[Random.Range(0, midSyl.Length)];
         }
-        result += endSyl[Random.Range(0, endSyl.Length - 1)];
+        result += endSyl[Random.Range(0, endSyl.Length)];
         return result;
     }
 

@@ -32,4 +32,18 @@ public abstract class GameTest : IDisposable
     {
         return new GameObject(name ?? typeof(T).Name).AddComponent<T>();
     }
+
+    // A left click at a point as OnGUI sees it (origin top left): down one frame, up the next.
+    protected static void Click(float x, float guiY)
+    {
+        EngineHost.MoveMouse(new Vector3(x, Screen.height - guiY, 0f));
+        EngineHost.Press(KeyCode.Mouse0);
+        EngineHost.Release(KeyCode.Mouse0);
+        Frames(2);
+    }
+
+    protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.001f)
+    {
+        Assert.True(Vector3.Distance(expected, actual) <= tolerance, "expected " + expected + ", got " + actual);
+    }
 }

@@ -11,4 +11,19 @@ public class SharedTests : GameTest
         Assert.NotNull(StaticShit.loadingIndicator);
         Assert.NotNull(StaticShit.floaterGoalMaterial);
     }
+
+    [Fact]
+    public void ConsoleButtonOpensTheDebugWindowWhoseButtonsClearAndHideIt()
+    {
+        Add<ConsoleGUI>();
+        Click(15, 165);                 // "C" at the window's corner (0, 150)
+        ConsoleGUI.DebugLog("hello");
+        Frames(1);
+        Assert.Equal(new[] { "Debug Console", "[button] Clear", "[button] Hide Console", "hello" }, EngineHost.GuiShown);
+        Click(25, 195);                 // "Clear"
+        Assert.DoesNotContain("hello", EngineHost.GuiShown);
+        Click(100, 195);                // "Hide Console"
+        Frames(1);
+        Assert.Equal(new[] { "[button] C" }, EngineHost.GuiShown);
+    }
 }

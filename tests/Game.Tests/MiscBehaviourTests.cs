@@ -1,0 +1,95 @@
+using UnityEngine;
+using Xunit;
+
+public class MiscBehaviourTests : GameTest
+{
+    [Fact]
+    public void MuteButtonTogglesItsOwnAudioSource()
+    {
+        MuteMe mute = Add<MuteMe>();
+        AudioSource source = mute.gameObject.AddComponent<AudioSource>();
+        Click(100, 35);
+        Assert.True(source.mute);
+        Click(100, 35);
+        Assert.False(source.mute);
+    }
+
+    [Fact]
+    public void PulseLightShrinksFirstFlipsEachPeriodAndResetStartsAGrowingLeg()
+    {
+        PulseLight pulse = Add<PulseLight>(), reset = Add<PulseLight>();
+        foreach (PulseLight p in new[] { pulse, reset })
+        {
+            p.gameObject.AddComponent<Light>();
+            p.minSize = 1; p.maxSize = 3; p.period = 2;
+        }
+        reset.Reset();
+        Frames(25);     // a quarter of a leg: SmoothStep gives 0.15625 of the way
+        Assert.Equal(2.6875f, pulse.light.range, 0.05f);
+        Assert.Equal(1.3125f, reset.light.range, 0.05f);
+        Frames(100);    // a quarter into the next leg
+        Assert.Equal(1.3125f, pulse.light.range, 0.05f);
+        Assert.Equal(2.6875f, reset.light.range, 0.05f);
+    }
+
+    [Fact]
+    public void ConstraintsFaceAwayFromTheCameraCopyTransformsAndKeepTheOffset()
+    {
+        new GameObject("Main Camera").AddComponent<Camera>();
+        LookAtConstraint look = Add<LookAtConstraint>();
+        look.transform.position = new Vector3(3, 0, 4);
+
+        ParentConstraint push = Add<ParentConstraint>();
+        push.target = new GameObject("pushed").transform;
+        push.transform.position = new Vector3(7, 7, 7);
+        push.transform.rotation = Quaternion.Euler(0, 90, 0);
+
+        ParentConstraint follow = Add<ParentConstraint>();
+        follow.mayaFunctionality = follow.updatePosition = true;
+        follow.target = new GameObject("followed").transform;
+        follow.target.position = new Vector3(1, 2, 3);
+        follow.target.rotation = Quaternion.Euler(30, 0, 0);
+
+        TranslationConstraint keep = Add<TranslationConstraint>();
+        keep.target = new GameObject("anchor").transform;
+        keep.transform.position = new Vector3(0, 2, 0);
+        Frames(1);
+        keep.target.position = new Vector3(5, 0, 0);
+        Frames(1);
+
+        Near(new Vector3(0.6f, 0, 0.8f), look.transform.forward);
+        Assert.True(Quaternion.Angle(Quaternion.Euler(0, 90, 0), push.target.rotation) < 0.1f);
+        Near(Vector3.zero, push.target.position);   // position is not pushed by default
+        Near(new Vector3(1, 2, 3), follow.transform.position);
+        Assert.True(Quaternion.Angle(Quaternion.Euler(30, 0, 0), follow.transform.rotation) < 0.1f);
+        Near(new Vector3(5, 2, 0), keep.transform.position);
+    }
+
+    [Fact]
+    public void ConstantMoversMoveAndSpinEachPhysicsStep()
+    {
+        ConstantVelocity mover = Add<ConstantVelocity>();
+        mover.constantVelocity = new Vector3(0, 0, 10);
+        ConstantRotateAround spinner = Add<ConstantRotateAround>();
+        spinner.axis = Vector3.up;
+        spinner.angle = 90;
+        spinner.transform.rotation = Quaternion.Euler(90, 0, 0);
+        Translate stepper = Add<Translate>();
+        stepper.velocity = new Vector3(1, 0, 0);
+        Frames(50);     // one second, 50 physics steps
+        Near(new Vector3(0, 0, 10), mover.transform.position, 0.01f);
+        Quaternion spunInOwnSpace = Quaternion.Euler(90, 0, 0) * Quaternion.AngleAxis(90, Vector3.up);
+        Assert.True(Quaternion.Angle(spunInOwnSpace, spinner.transform.rotation) < 0.5f);
+        Near(new Vector3(50, 0, 0), stepper.transform.position, 0.01f);
+    }
+
+    [Fact]
+    public void UVScrollAddsSpeedToTheTextureOffsetEachPhysicsStep()
+    {
+        AnimateUVs uvs = Add<AnimateUVs>();
+        Renderer renderer = uvs.gameObject.AddComponent<MeshRenderer>();
+        uvs.speed = new Vector2(0.1f, 0.05f);
+        Frames(4);
+        Near(new Vector2(0.4f, 0.2f), renderer.material.mainTextureOffset);
+    }
+}
