@@ -74,7 +74,7 @@ public class ArchitectBall : TBBall {
 			}else if(control.updateRotation){
 				switch(GameController.gameMode){
 				case GAME_MODE.TUNNEL:
-					transform.parent.Rotate(Vector3.forward * Mathf.Clamp(-control.rotationSpeed.z, -TunnelMode.me.archiRotationMax, TunnelMode.me.archiRotationMax));
+					transform.parent.Rotate(Vector3.forward * Mathf.Clamp(-control.rotationSpeed.z, -TunnelJam.me.archiRotationMax, TunnelJam.me.archiRotationMax));
 					break;
 				case GAME_MODE.TUNNEL_JAM:
 					transform.parent.Rotate(Vector3.forward, TunnelJam.me.ArchiTurnAngle);

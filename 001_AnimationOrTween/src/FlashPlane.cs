@@ -43,6 +43,15 @@ public class FlashPlane : MonoBehaviour {
 	}
 	
 	public void DoFlashPlane(FLASH_TYPE flashType){
+		switch(flashType){
+		case FLASH_TYPE.GOOD: color = Color.green; break;
+		case FLASH_TYPE.BAD: color = Color.red; break;
+		case FLASH_TYPE.OUT_OF_AMMO: color = Color.grey; break;
+		case FLASH_TYPE.POWERUP: color = Color.yellow; break;
+		case FLASH_TYPE.SHIELD: color = Color.cyan; break;
+		}
+		this.fadingIn = true;
+		this.startTime = Time.time;
 	}
 	
 	//overloaded version of the above function, which checks for a player type

@@ -5,7 +5,7 @@ public class FloaterFreqGetaway : Mode {
 
     protected override void CheckArchiGetaway() {
         base.CheckArchiGetaway();
-        if(TunnelMode.ReachedMaxFloaters) {
+        if(TunnelJam.ReachedMaxFloaters) {
             ArchitectGameplay.SpawnGetaway();
         }
     }

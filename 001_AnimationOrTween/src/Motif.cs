@@ -457,7 +457,7 @@ public class Motif : MonoBehaviour
         }
     }
 
-    public void SetUpPaths(Dictionary<string, Motif> allMotifs, string path)
+    public void SetUpPaths(Dictionary<string, Motif> allMotifs, string path = "")
     {
         path = path + name + "/";
         this.path = path;

@@ -28,6 +28,7 @@ public class Paver : MonoBehaviour {
     public float dummyUV = 0.02f;
 
     public int startType = 0;
+    public static class START { public const int NONE = 0; }
 
     bool pave = false;
     bool doInit = false;

@@ -9,21 +9,6 @@
  */
 using UnityEngine;
 
-/// <summary>
-/// EXTERNALINPUT has no case of its own, so it falls to the default tilt and compass branch in
-/// FixedUpdate.
-/// </summary>
-public enum ControlScheme { 
-	EXTERNALINPUT,
-	MOUSE,
-	TOUCHSTICK,
-	KEYBOARD,
-	BOUNDSFLIP,
-	AIDRIVEN,
-	NETWORK,		// network controller is applied externally
-	CONTROLLER		// force gamepad controller mapping - applies to all modes
-};
-
 [ExecuteInEditMode]
 public class PlayerController : TBController {
 	

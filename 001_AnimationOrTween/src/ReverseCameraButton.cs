@@ -45,7 +45,7 @@ public class ReverseCameraButton : Button
 		reverseCamera.depth *= -1f;
 		
 		if(GameController.MyPlayer!= null && GameController.MyPlayer.archiBall) {
-			SphereHandle bal = GameController.MyPlayer.archiBall;
+			ArchitectBall bal = GameController.MyPlayer.archiBall;
 			bal.invertRelative = !bal.invertRelative;
 		}
 	}

@@ -44,7 +44,7 @@ public class STri : SComponent {
 		return new STri();
 	}
 
-	public void SetUp(SVertex a, SVertex b, SVertex c, bool forward, Material materialOVR = null)
+	public void SetUp(SVertex a, SVertex b, SVertex c, bool forward = false, Material materialOVR = null)
 	{
 		SetUp(a.renderVert, b.renderVert, c.renderVert, materialOVR);
 

@@ -236,12 +236,12 @@ public class SceneController : MonoBehaviour
 	{
 		JSONObject			json			= JSONObject.Create();
 		JSONObject			deps			= JSONObject.Create();
-		// Uses myRecorder, not myORecord, and skips objects with no recording.
+		// Skips objects with no recording.
 		foreach(SceneObject o in sceneObjects)
 		{
-			if(o == null || o.myRecorder == null || o.myRecorder.SaveRecording() == null){}else
+			if(o == null || o.myORecord == null || o.myORecord.SaveRecording() == null){}else
 			{
-				json.AddField(o.saveName, o.myRecorder.SaveRecording());
+				json.AddField(o.saveName, o.myORecord.SaveRecording());
 				if(o.sceneDependancies == false)
 				{
 				    deps.AddField(o.saveName, o.saveType);

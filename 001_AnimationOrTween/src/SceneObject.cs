@@ -8,7 +8,7 @@ public class SceneObject : MonoBehaviour {
 	public string saveType = "thing";
 	private bool hasSetup = false;
 	public bool sceneDependancies = false;
-	public TimeRecord myRecorder;
+	public OrientationRecorder myRecorder;
 	public bool lerpKeyframes = false;
 
 	public OrientationRecorder myORecord;

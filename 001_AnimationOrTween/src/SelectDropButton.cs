@@ -150,7 +150,7 @@ public class SelectDropButton : Button {
 			
 			#region update menu
 			int j = 0;
-			foreach (Drop d in GameController.AllTracksDropsData[(GameController.MainPaver as GamePaver).trackType][dropType]) 
+			foreach (Drop d in GameController.AllTracksDropsData[(GameController.MainPaver).trackType][dropType]) 
 			{
 				if (d != ArchitectGameplay.me.dropSelectedPerType[dropType]) {//dont add current drop to the list, its being used
 					

@@ -53,7 +53,7 @@ public class VRCockpitGUI : MonoBehaviour
 	}
 	void Update()
 	{
-		if(GameController.MyPlayer.type == Player.playerTypes.Runner)
+		if(GameController.MyPlayer.type == PLAYER_TYPE.RUNNER)
 		{
             if (runnerGUIGO)
             {
@@ -250,7 +250,7 @@ public class VRCockpitGUI : MonoBehaviour
 	public void Setup()
 	{
 		gameObject.SetActive(true);
-		if(GameController.MyPlayer.type == Player.playerTypes.Runner)
+		if(GameController.MyPlayer.type == PLAYER_TYPE.RUNNER)
 		{
             runnerGUIGO.SetActive(true);
             archiSnakeGUIGO.SetActive(false);

@@ -429,7 +429,7 @@ public class VRController : MonoBehaviour
 		ovrCamera.gameObject.GetComponent<OVRCameraController>().FollowOrientation = ovrCamera;
 	}
 
-	public void VRMouseOrbitSetup(Transform mouseOrbitTransform, bool snake)
+	public void VRMouseOrbitSetup(Transform mouseOrbitTransform, bool snake = false)
 	{
 		ovrCamera.parent = mouseOrbitTransform;
 		ovrCamera.localPosition = Vector3.zero;

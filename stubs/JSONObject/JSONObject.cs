@@ -104,6 +104,13 @@ public class JSONObject
         }
     }
 
+    // Empties the container, keeping its type.
+    public void Clear()
+    {
+        list.Clear();
+        keys.Clear();
+    }
+
     public bool HasField(string name) { return type == Type.OBJECT && keys.Contains(name); }
 
     public JSONObject GetField(string name)

@@ -119,7 +119,13 @@ namespace UnityEngine
             var later = new List<(KeyCode, bool)>();
             foreach (var (key, press) in pending)
             {
-                if (press) { if (held.Add(key)) down.Add(key); }
+                if (press)
+                {
+                    if (!held.Add(key)) continue;
+                    down.Add(key);
+                    // Unity puts backspace and return into the typed text too.
+                    if (key == KeyCode.Backspace || key == KeyCode.Return) typed += key == KeyCode.Backspace ? "\b" : "\n";
+                }
                 else if (down.Contains(key)) later.Add((key, false));
                 else if (held.Remove(key)) up.Add(key);
             }

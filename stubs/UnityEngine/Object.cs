@@ -82,7 +82,11 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type)
         {
-            return Loop.AllLiveObjects().Where(type.IsInstanceOfType).ToArray();
+            // An array of the asked type, as Unity gives (callers cast it with `as`).
+            Object[] found = Loop.AllLiveObjects().Where(type.IsInstanceOfType).ToArray();
+            var typed = (Object[])Array.CreateInstance(type, found.Length);
+            Array.Copy(found, typed, found.Length);
+            return typed;
         }
         public static T[] FindObjectsOfType<T>() where T : Object
         {

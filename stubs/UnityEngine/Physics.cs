@@ -15,6 +15,7 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
+        public Transform transform { get { return collider ? collider.transform : null; } }
     }
 
     public struct LayerMask

@@ -1,0 +1,8 @@
+/*
+ * Marks the architect's blocker spawn point; ArchitectParts keeps a link to it.
+ */
+using UnityEngine;
+
+public class BlockerSpawner : MonoBehaviour
+{
+}
