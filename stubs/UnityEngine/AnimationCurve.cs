@@ -11,23 +11,21 @@ namespace UnityEngine
         private float m_Value;
         private float m_InTangent;
         private float m_OutTangent;
-        private int m_TangentMode;
 
         public Keyframe(float time, float value)
         {
-            m_Time = time; m_Value = value; m_InTangent = 0f; m_OutTangent = 0f; m_TangentMode = 0;
+            m_Time = time; m_Value = value; m_InTangent = 0f; m_OutTangent = 0f;
         }
 
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
-            m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent; m_TangentMode = 0;
+            m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent;
         }
 
         public float time { get { return m_Time; } set { m_Time = value; } }
         public float value { get { return m_Value; } set { m_Value = value; } }
         public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
         public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
-        public int tangentMode { get { return m_TangentMode; } set { m_TangentMode = value; } }
     }
 
     public class AnimationCurve
@@ -40,8 +38,6 @@ namespace UnityEngine
             if (keys != null) m_Keys.AddRange(keys);
             Sort();
         }
-
-        public AnimationCurve() { }
 
         private void Sort()
         {
@@ -70,10 +66,6 @@ namespace UnityEngine
                 Sort();
             }
         }
-
-        public Keyframe this[int index] { get { return m_Keys[index]; } }
-
-        public int length { get { return m_Keys.Count; } }
 
         private static float Hermite(float t, float p0, float m0, float m1, float p1)
         {
@@ -145,20 +137,6 @@ namespace UnityEngine
             return Insert(key);
         }
 
-        // Adds a key with tangents taken from the current curve's slope at that time.
-        public int AddKey(float time, float value)
-        {
-            if (FindKeyAtTime(time, -1) >= 0) return -1;
-            float slope = 0f;
-            int n = m_Keys.Count;
-            if (n >= 2 && time > m_Keys[0].time && time < m_Keys[n - 1].time)
-            {
-                const float h = 1e-4f;
-                slope = (Evaluate(time + h) - Evaluate(time - h)) / (2f * h);
-            }
-            return Insert(new Keyframe(time, value, slope, slope));
-        }
-
         // Replaces the key at index; if another key already sits at key.time the old time is kept.
         // Returns the key's new index.
         public int MoveKey(int index, Keyframe key)
@@ -168,42 +146,6 @@ namespace UnityEngine
             if (FindKeyAtTime(key.time, index) >= 0) key.time = m_Keys[index].time;
             m_Keys.RemoveAt(index);
             return Insert(key);
-        }
-
-        public void RemoveKey(int index)
-        {
-            if (index < 0 || index >= m_Keys.Count)
-                throw new System.IndexOutOfRangeException("Index out of bounds.");
-            m_Keys.RemoveAt(index);
-        }
-
-        public void SmoothTangents(int index, float weight)
-        {
-            if (index < 0 || index >= m_Keys.Count) return;
-            Keyframe k = m_Keys[index];
-            float slope = 0f;
-            if (index > 0 && index < m_Keys.Count - 1)
-            {
-                Keyframe p = m_Keys[index - 1], nx = m_Keys[index + 1];
-                float dx1 = k.time - p.time, dx2 = nx.time - k.time;
-                float s1 = dx1 != 0f ? (k.value - p.value) / dx1 : 0f;
-                float s2 = dx2 != 0f ? (nx.value - k.value) / dx2 : 0f;
-                slope = (s1 + s2) * 0.5f;
-            }
-            k.inTangent = slope;
-            k.outTangent = slope;
-            m_Keys[index] = k;
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
     }
 }

@@ -52,26 +52,6 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                Vector3 d = onUnitSphere;
-                float rad = (float)System.Math.Pow(s_Rng.NextDouble(), 1.0 / 3.0);
-                return d * rad;
-            }
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double ang = s_Rng.NextDouble() * 2.0 * System.Math.PI;
-                double r = System.Math.Sqrt(s_Rng.NextDouble());
-                return new Vector2((float)(r * System.Math.Cos(ang)), (float)(r * System.Math.Sin(ang)));
-            }
-        }
-
         // Uniformly distributed unit quaternion (Shoemake).
         public static Quaternion rotation
         {
@@ -83,7 +63,5 @@ namespace UnityEngine
                                       (float)(b * System.Math.Sin(u3)), (float)(b * System.Math.Cos(u3)));
             }
         }
-
-        public static Quaternion rotationUniform { get { return rotation; } }
     }
 }
