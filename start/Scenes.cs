@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Text;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
     public static void Register()
     {
@@ -21,6 +21,7 @@ public static class Scenes
     {
         AudioController();
         new GameObject("StaticShit", typeof(StaticShit));
+        MenuGui();
     }
 
     // The sound registry: one AudioSource a sound, each on its own child, with a blank clip.
@@ -43,8 +44,24 @@ public static class Scenes
     {
         var sb = new StringBuilder();
         sb.AppendLine("scene: " + Application.loadedLevelName);
-        foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>())
-            if (text.renderer.enabled && text.text != "") sb.AppendLine("text: " + text.text.Replace("\n", " "));
+        if (GUIController.me)
+        {
+            GUIScreen current = GUIController.me.currentScreen;
+            sb.AppendLine("current screen: " + (current ? current.name : "none"));
+            foreach (GUIScreen screen in GUIController.me.GetComponentsInChildren<GUIScreen>())
+            {
+                sb.AppendLine("screen: " + screen.name);
+                foreach (TextMesh text in screen.GetComponentsInChildren<TextMesh>())
+                    if (text.renderer.enabled && text.text != "" && !text.GetComponent<Button>()) sb.AppendLine("  text: " + text.text.Replace("\n", " "));
+                foreach (Button b in screen.GetComponentsInChildren<Button>())
+                    sb.AppendLine("  button: " + b.name + (b.buttonNameString != b.name ? " (" + (b.buttonNameString ?? "") + ")" : "")
+                        + (b.buttonName == ButtonName.BACK || b.buttonName == ButtonName.EXIT ? " " + b.buttonName : "") + (b.GetComponent<TextMesh>() && b.GetComponent<TextMesh>().text != "" ? " \"" + b.GetComponent<TextMesh>().text + "\"" : "")
+                        + (b is ToggleButton t ? (t.state ? " [on]" : " [off]") : "") + (b is TextField f && f.Editing ? " [editing]" : ""));
+            }
+        }
+        else
+            foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>())
+                if (text.renderer.enabled && text.text != "") sb.AppendLine("text: " + text.text.Replace("\n", " "));
         foreach (string drawn in EngineHost.GuiShown) sb.AppendLine("gui: " + drawn);
         return sb.ToString();
     }

@@ -192,7 +192,7 @@ public class MM_MainScreen : GUIScreen {
                 GameController.gameMode = GAME_MODE.TUNNEL;
                 MM_SelectGameModeScreen.StartServer();
                 MultiplayerController.RPC_ClaimArchitect();
-                StartCoroutine(UDPConnection.StartGame(true));
+                GUIController.me.StartCoroutine(UDPConnection.StartGame(true));
                 break;
             
             case "replay":
