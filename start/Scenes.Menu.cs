@@ -21,6 +21,8 @@ public static partial class Scenes
         gui.allNineTileSets = new[] { NineTileSet("frame") };
         HudCamera(root, "PerspCam", false, LayerNames.PERSP_HUD_LAYER);
         HudCamera(root, "OrthoCam", true, LayerNames.ORTHO_HUD_LAYER);
+        gui.wrapTestText = Text(root.transform, "wrapTest", "", 0f, 0f);
+        gui.wrapTestText.renderer.enabled = false;
 
         var main = Screen<MM_MainScreen>(root, "MM_MainScreen", false);
         main.startScreen = true;

@@ -56,6 +56,7 @@ public class DialogOverlayScreen : GUIScreen
 
         if (Application.loadedLevelName == LevelNames.mainMenu)
         {
+            UDPConnection.OnUDPError -= HandleUDPError;
             UDPConnection.OnUDPError += HandleUDPError;
         }
 

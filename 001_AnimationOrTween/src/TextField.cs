@@ -66,6 +66,7 @@ public class TextField : Button
     public override void Awake()
     {
         base.Awake();
+        allTextFields = null;
         if(string.IsNullOrEmpty(Text))
             Text = defaultText;
     }

@@ -1,0 +1,228 @@
+// The "Main Menu" GUI as the start program builds it: clicks go the game's own way (GUIController ray casts
+// from the screen layer's camera onto each Button's collider).
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MenuTests : GameTest
+{
+    public MenuTests()
+    {
+        EngineHost.LoadScene("Main Menu");
+        Frames(3);
+    }
+
+    static void Click(string name) { Program.Run("click " + name); }
+    static void Run(params string[] commands) { foreach (string c in commands) Program.Run(c); }
+    static GUIScreen Current { get { return GUIController.me.currentScreen; } }
+    static T Find<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
+
+    [Fact]
+    public void BootShowsTheStartScreenWithTitleAndWiresInactiveScreens()
+    {
+        Assert.Same(MM_MainScreen.me, Current);
+        Assert.True(MM_TitleOverlayScreen.me.gameObject.activeSelf);
+        Assert.False(MM_SettingsScreen.me.gameObject.activeSelf);
+        Assert.Same(MM_LoginScreen.me, MM_LoginScreen.me.email.acceptor);
+        Assert.Equal(LayerNames.ORTHO_HUD_LAYER_NUM, DialogOverlayScreen.me.okButton.gameObject.layer);
+        Assert.Equal(new Vector3(0.32f, 0.32f, 1f), GUIController.me.allNineTileSets[0].cornerSizes[8]);
+        Assert.Null(GameObject.Find("back"));
+    }
+
+    [Fact]
+    public void ClickSwitchesScreensAndBackPopsHistory()
+    {
+        Click("settings");
+        Assert.Same(MM_SettingsScreen.me, Current);
+        Assert.False(MM_MainScreen.me.gameObject.activeSelf);
+        Assert.NotNull(GameObject.Find("back"));
+        Click("back");
+        Assert.Same(MM_MainScreen.me, Current);
+        Assert.False(MM_SettingsScreen.me.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void HotkeyPressesAndAHeldButtonIsLongHeld()
+    {
+        Button settings = Find<Button>("settings");
+        settings.hotkey = "p";
+        Run("key P");
+        Assert.Same(MM_SettingsScreen.me, Current);
+
+        Button ok = Find<Button>("settingsOk");
+        EngineHost.MoveMouse(GUIController.me.perspCam.WorldToScreenPoint(ok.collider.bounds.center));
+        EngineHost.Press(KeyCode.Mouse0);
+        Frames(10);
+        Assert.False(ok.wasLongHolding);
+        Frames(10);
+        Assert.True(ok.wasLongHolding);
+        EngineHost.Release(KeyCode.Mouse0);
+        Frames(1);
+    }
+
+    [Fact]
+    public void OtherMouseButtonsNeedAcceptMoreClicks()
+    {
+        Button settings = Find<Button>("settings");
+        EngineHost.MoveMouse(GUIController.me.orthoCam.WorldToScreenPoint(settings.collider.bounds.center));
+        Run("key Mouse1");
+        Assert.Same(MM_MainScreen.me, Current);
+        settings.acceptMoreClicks = true;
+        Run("key Mouse1");
+        Assert.Same(MM_SettingsScreen.me, Current);
+    }
+
+    [Fact]
+    public void ToggleFlipsStateAndTexture()
+    {
+        Click("login");
+        var remember = (TextureSwapToggle)MM_LoginScreen.me.remember;
+        Assert.Same(remember.offState, remember.renderer.material.mainTexture);
+        Click("remember");
+        Assert.True(remember.state);
+        Assert.Same(remember.onState, remember.renderer.material.mainTexture);
+        Click("remember");
+        Assert.False(remember.state);
+        Assert.Same(remember.offState, remember.renderer.material.mainTexture);
+    }
+
+    [Fact]
+    public void TextFieldTakesTypingBackspaceEnterAndTab()
+    {
+        Click("login");
+        TextField email = MM_LoginScreen.me.email, pass = MM_LoginScreen.me.pass;
+        Assert.Equal("email", email.GetComponent<TextMesh>().text);
+        Click("email");
+        Assert.True(email.Editing && TextField.CaptureInput);
+        Run("type ab", "key Backspace", "key Return");
+        Assert.Equal("a", email.Text);
+        Assert.False(email.Editing);
+        Run("key Tab");
+        Assert.True(pass.Editing);
+        Run("type pw");
+        Assert.Equal("**", pass.GetComponent<TextMesh>().text);
+        Run("key Backspace", "key Backspace", "key Return");
+        Assert.Equal("", pass.Text);
+        Click("email");
+        Run("key Backspace", "key Return");
+        Assert.Equal("email", email.GetComponent<TextMesh>().text); // emptied: the placeholder again
+    }
+
+    [Fact]
+    public void LoginKeepsRememberedEmailAndHashedPassword()
+    {
+        Click("login");
+        Run("click email", "type a@b.c", "key Return", "click password", "type pw", "key Return", "click remember", "click loginOk");
+        Assert.Equal("a@b.c", PlayerPrefs.GetString("email"));
+        Assert.Equal(Utility.MD5String("pw"), PlayerPrefs.GetString("pass"));
+        Assert.Equal(2, PlayerPrefs.GetInt("passLength"));
+        Assert.Equal("a@b.c", UserInfo.email);
+    }
+
+    [Fact]
+    public void SettingsChangePortAndNameThenReturn()
+    {
+        string port = UDPConnection.port;
+        Click("settings");
+        Run("click nextPort", "click nextPort", "click userName", "type bob", "key Return", "click settingsOk");
+        Assert.Equal((Convert.ToInt32(port) + 2).ToString(), UDPConnection.port);
+        Assert.Equal("bob", UserInfo.username);
+        Assert.Same(MM_MainScreen.me, Current);
+    }
+
+    [Fact]
+    public void GameTypePickAndTunnelStartAServerAndOpenTheLobby()
+    {
+        GUIController.SwitchScreen(MM_CreatePlayScreen.me);
+        Run("click createTrack", "click snake", "wait 2");
+        Assert.Same(MM_Lobby.me, Current);
+        Assert.Equal(1, MultiplayerController.maxConnections);
+        Assert.Equal(GAME_MODE.SNAKE_JAM, GameController.gameMode);
+        Run("click exitLobby", "click go", "wait 2");
+        Assert.Equal(GAME_MODE.TUNNEL, GameController.gameMode);
+        Assert.Same(MM_Lobby.me, Current);
+        Assert.True(GameController.hasSetup); // UDPConnection.StartGame ran though the main screen went inactive
+    }
+
+    [Fact]
+    public void DialogsQueueBlockTheScreenBelowAndRunTheirDelegate()
+    {
+        bool cleared = false;
+        DialogOverlayScreen.ShowDialog(new DialogMessage { title = "One", message = "first" });
+        DialogOverlayScreen.ShowDialog(new DialogMessage { title = "Two", message = "second", twoButton = true, okButtonDelegate = () => cleared = true });
+        Assert.Equal("One", DialogOverlayScreen.me.titleText.text);
+        Click("startGame");
+        Assert.Same(MM_MainScreen.me, Current);
+        Click("ok");
+        Assert.Equal("Two", DialogOverlayScreen.me.titleText.text);
+        Assert.Null(GameObject.Find("ok"));
+        Click("ok2");
+        Assert.True(cleared);
+        Assert.False(DialogOverlayScreen.me.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AUdpErrorShowsOneDialog()
+    {
+        Network.Disconnect();
+        // the event is static: drop the handlers of earlier tests' dialogs
+        typeof(UDPConnection).GetField("OnUDPError", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        EngineHost.LoadScene("Main Menu");
+        Frames(3);
+        DialogOverlayScreen.ShowDialog(new DialogMessage { message = "shown once" });
+        Click("ok");
+        UDPConnection.StartServer();
+        Assert.False(UDPConnection.StartServer());
+        Assert.Equal("Some sort of Multiplayer error!", DialogOverlayScreen.me.titleText.text);
+        Click("ok");
+        Assert.False(DialogOverlayScreen.me.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ExitQuits()
+    {
+        Assert.False(GlobalScreen.me.exitButton.activeSelf);
+        GlobalScreen.me.DoButtonUp(GlobalScreen.me.exitButton.GetComponent<Button>());
+        Frames(1);
+        Assert.True(EngineHost.QuitRequested);
+    }
+
+    [Fact]
+    public void CornerButtonsFollowAResize()
+    {
+        Camera cam = GUIController.me.orthoCam;
+        Vector3 before = cam.WorldToScreenPoint(Find<Button>("settings").collider.bounds.center);
+        Assert.InRange(before.x, Screen.width - 100, Screen.width);
+        Assert.InRange(before.y, Screen.height - 50, Screen.height);
+        Screen.SetResolution(800, 600, false);
+        try
+        {
+            Frames(1);
+            Vector3 after = cam.WorldToScreenPoint(Find<Button>("settings").collider.bounds.center);
+            Assert.InRange(after.x, 700, 800);
+            Assert.InRange(after.y, 550, 600);
+        }
+        finally { Screen.SetResolution(1280, 720, false); }
+    }
+
+    [Fact]
+    public void DecimalChopCutsToPlaces()
+    {
+        Assert.Equal("1.23", GUIController.DecimalChop("1.23456"));
+        Assert.Equal("1", GUIController.DecimalChop("1.9", 0));
+        Assert.Equal("12", GUIController.DecimalChop("12"));
+    }
+
+    [Fact]
+    public void WordWrapBreaksLongTextInANarrowBox()
+    {
+        TextMesh text = DialogOverlayScreen.me.dialogText;
+        var box = new GameObject("narrow").AddComponent<BoxCollider>();
+        box.size = new Vector3(2f, 4f, 0.1f);
+        Assert.Equal("", WordWrap.WrapText("a long line of words to wrap", text, box)); // nothing left over
+        Assert.Contains("\n", text.text);
+        Assert.Equal("a long line of words to wrap", text.text.Replace("\n", " ").Replace("  ", " ").Trim());
+    }
+}
