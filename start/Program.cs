@@ -1,5 +1,6 @@
-// The start program: the host's part. It sets the data folder, registers the scenes (built in code by
-// Scenes.cs), loads one and runs the frame loop headless, feeding commands read from standard input.
+// The start program: the host's part. It sets the data folder and the game's server address, registers
+// the scenes (built in code by Scenes.cs), loads one and runs the frame loop headless, feeding commands
+// read from standard input.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -17,6 +18,7 @@ public static class Program
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+            else if (args[i] == "--server" && i + 1 < args.Length) Scenes.ServerURL = args[++i];
             else scene = args[i];
         }
         Application.persistentDataPath = Path.GetFullPath(data);

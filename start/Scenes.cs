@@ -20,6 +20,7 @@ public static partial class Scenes
     static void MainMenu()
     {
         AudioController();
+        DataService();
         new GameObject("StaticShit", typeof(StaticShit));
         MenuGui();
     }

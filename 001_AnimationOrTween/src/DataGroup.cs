@@ -47,7 +47,7 @@ public class DataGroup
 
     public System.Collections.IEnumerable LocalSetup()
     {
-        foreach (string file in System.IO.Directory.GetFiles(DataManager.GetLocalPath(pathSuffix)))
+        foreach (string file in System.IO.Directory.GetFiles(DataManager.GetLocalPath(pathSuffix, true)))
         {
             yield return null;
             string[] split = file.Split(new char[] { '/', '\\' });
@@ -108,7 +108,7 @@ public class DataGroup
             }
             yield return true;
         }
-        foreach(bool i in DataManager.CheckFolder(DataManager.GetLocalPath(prefix + pathSuffix)))
+        foreach(bool i in DataManager.CheckFolder(DataManager.GetLocalPath(prefix + pathSuffix, true)))
         {
             if (!i)
             {
@@ -159,7 +159,7 @@ public class DataGroup
     {
         if (id == null)
         {
-            DataManager.SaveString(DataManager.GetLocalPath(pathSuffix) + "/" + (++AI) + extension, data);
+            DataManager.SaveString(DataManager.GetLocalPath(pathSuffix, true) + "/" + (++AI) + extension, data);
         }
         else
         {
@@ -196,7 +196,7 @@ public class DataGroup
 
         foreach (DataObject obj in globalList.list)
         {
-            foreach (System.Collections.IEnumerable e in obj.GetJSON(1))
+            foreach (System.Collections.IEnumerable e in obj.GetJSON())
                 yield return e;
 
             if (obj.dataJSON != null)

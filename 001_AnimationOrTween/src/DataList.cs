@@ -59,7 +59,7 @@ public class DataList
             if (split.Length > 0)
                 name = split[split.Length - 1];
         }
-        DataList result = new DataList();
+        DataList result = new DataList { name = name, owner = owner };
         foreach (string file in Directory.GetFiles(path))
         {
             if (DTLCounter++ > DTLPerFrame)

@@ -166,8 +166,9 @@ public class DataObject
    }
 
    /// <summary>
-   /// Yields null while the JSON loads at depth 1, then replaces local ids before any file is
-   /// deleted or saved.
+   /// Yields null while the whole JSON loads, then replaces local ids before any file is deleted
+   /// or saved. A record with a local id not yet mapped stays cached: it yields an empty line and
+   /// ends.
    /// </summary>
    public IEnumerable<string> CreateRequest()
    {
@@ -176,13 +177,14 @@ public class DataObject
          Debug.LogWarning("Can't get data, no owner");
          yield return string.Empty;
       }
-      foreach (IEnumerable e in GetJSON(1))
+      foreach (IEnumerable e in GetJSON())
       {
          yield return null;
       }
       if (!SwapIDs())
       {
          yield return string.Empty;
+         yield break;
       }
       // One-off record types have their local file deleted here. Track data and settings are
       // instead saved again under their server id through owner.SaveString.
@@ -208,9 +210,9 @@ public class DataObject
       }
 
       // The last value yielded is the finished line: the action built from type and id, followed
-      // by the data text, in DataManager.BULK_LINE_FORMAT.
+      // by the swapped data, in DataManager.BULK_LINE_FORMAT.
       JSONObject action = DataManager.CreateAction(owner.type, id);
-      yield return string.Format(DataManager.BULK_LINE_FORMAT, action, data);
+      yield return string.Format(DataManager.BULK_LINE_FORMAT, action, dataJSON);
    }
 
    /// <summary>

@@ -151,15 +151,6 @@ public class DataManager : MonoBehaviour
         Application.RegisterLogCallback(CaptureLog);
         StartCoroutine(CheckVersion());
 
-        if (enableSuiteConnection)
-        {
-            StartCoroutine(FirstInit());
-        }
-        else
-        {
-            DataManager.FinishInit = true;
-        }
-
         yield return null;
 
         foreach (IEnumerable e in SetUpLocal())
@@ -169,6 +160,15 @@ public class DataManager : MonoBehaviour
         {
             foreach (IEnumerable e in Refresh(true))
                 yield return e;
+        }
+
+        if (enableSuiteConnection)
+        {
+            StartCoroutine(FirstInit());
+        }
+        else
+        {
+            DataManager.FinishInit = true;
         }
         InitAnalytics();
 
@@ -637,8 +637,7 @@ public class DataManager : MonoBehaviour
             int readIdx = 0;
             using (StreamReader sr = new StreamReader(path))
             {
-                int overCount = 100;
-                while (sr.Peek() >= 0 && overCount-- > 0)
+                while (sr.Peek() >= 0)
                 {
                     if (readIdx + readSize > buffer.Length)
                     {
@@ -650,7 +649,7 @@ public class DataManager : MonoBehaviour
                     yield return null;
                 }
             }
-            yield return new String(buffer);
+            yield return new String(buffer, 0, readIdx);
         }
         else
             yield return fileNotFound;
@@ -841,7 +840,7 @@ public class DataManager : MonoBehaviour
         {
             hashedPassword = UserInfo.hashedPassword;
         }
-        if (!String.IsNullOrEmpty(UserInfo.hashedPassword))
+        if (!String.IsNullOrEmpty(UserInfo.id))
         {
             userID = UserInfo.id;
         }
@@ -1351,7 +1350,7 @@ public class DataManager : MonoBehaviour
         session.AddField("name", RandomNameGenerator.GenerateNameLong());
         session.AddField("type", gameType);
         session.AddField(deviceType, SystemInfo.deviceUniqueIdentifier);
-        session.AddField("level", SnakeLevel.curLevel.name);
+        session.AddField("level", SnakeLevel.curLevel ? SnakeLevel.curLevel.name : Application.loadedLevelName);
 
         JSONObject settings = JSONObject.Create();
         AddSessionIDs(settings, false);

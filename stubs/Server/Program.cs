@@ -6,6 +6,7 @@
 //   screenshots/  uploaded screenshots
 // Suite site: any path ending in /controllers/builds.php, login.php, users.php or screenshot.php.
 // Document queue: any other path, /{index}/..., with _bulk, _mget, _search, _update and get by id.
+// In-process (tests): StandInServer.Start(port, dataDir) ... Stop(); AddUser(dataDir, email, password).
 // Usage: Server [--port N] [--data DIR] [--build-hash H]
 //        Server [--data DIR] --add-user EMAIL PASSWORD
 //        Server [--data DIR] --add-build HASH VERSION MESSAGE
@@ -20,7 +21,7 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
-static class Program
+public static class StandInServer
 {
 	static string dataDir = "server-data";
 	static string buildHash;
@@ -29,6 +30,9 @@ static class Program
 	static readonly Dictionary<string, Dictionary<string, Doc>> docs = new Dictionary<string, Dictionary<string, Doc>>();
 
 	class Doc { public long ts; public JsonObject source; }
+
+	static HttpListener listener;
+	static System.Threading.Thread loop;
 
 	static int Main(string[] args)
 	{
@@ -41,20 +45,44 @@ static class Program
 				case "--data": dataDir = args[++i]; break;
 				case "--build-hash": buildHash = args[++i]; break;
 				case "--add-user":
-					Directory.CreateDirectory(dataDir);
-					List<JsonObject> users = ReadLines("users.jsonl");
-					long id = users.Select(u => (long)u["id"]).DefaultIfEmpty(0).Max() + 1;
-					Append("users.jsonl", new JsonObject { ["id"] = id, ["email"] = args[i + 1], ["hpass"] = MD5Hex(args[i + 2]) });
-					Console.WriteLine("user " + id + " added");
+					Console.WriteLine("user " + AddUser(dataDir, args[i + 1], args[i + 2]) + " added");
 					return 0;
 				case "--add-build":
-					Directory.CreateDirectory(dataDir);
-					Append("builds.jsonl", new JsonObject { ["hash"] = args[i + 1], ["version"] = args[i + 2], ["message"] = args[i + 3], ["timestamp"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
+					AddBuild(dataDir, args[i + 1], args[i + 2], args[i + 3]);
 					Console.WriteLine("build added");
 					return 0;
 				default: Console.Error.WriteLine("unknown argument " + args[i]); return 2;
 			}
 		}
+		Start(port, dataDir, buildHash);
+		Console.WriteLine("listening on http://127.0.0.1:" + port + "/, data in " + Path.GetFullPath(dataDir));
+		loop.Join();
+		return 0;
+	}
+
+	public static long AddUser(string data, string email, string password)
+	{
+		Directory.CreateDirectory(data);
+		dataDir = data;
+		List<JsonObject> users = ReadLines("users.jsonl");
+		long id = users.Select(u => (long)u["id"]).DefaultIfEmpty(0).Max() + 1;
+		Append("users.jsonl", new JsonObject { ["id"] = id, ["email"] = email, ["hpass"] = MD5Hex(password) });
+		return id;
+	}
+
+	public static void AddBuild(string data, string hash, string version, string message)
+	{
+		Directory.CreateDirectory(data);
+		dataDir = data;
+		Append("builds.jsonl", new JsonObject { ["hash"] = hash, ["version"] = version, ["message"] = message, ["timestamp"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
+	}
+
+	// Serves on 127.0.0.1:port from a background thread until Stop (tests run it in-process this way).
+	public static void Start(int port, string data, string newestBuildHash = null)
+	{
+		dataDir = data;
+		buildHash = newestBuildHash;
+		docs.Clear();
 		Directory.CreateDirectory(Path.Combine(dataDir, "docs"));
 		foreach (string file in Directory.GetFiles(Path.Combine(dataDir, "docs"), "*.json"))
 		{
@@ -64,13 +92,28 @@ static class Program
 			docs[Path.GetFileNameWithoutExtension(file)] = table;
 		}
 
-		HttpListener listener = new HttpListener();
+		listener = new HttpListener();
 		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 		listener.Start();
-		Console.WriteLine("listening on http://127.0.0.1:" + port + "/, data in " + Path.GetFullPath(dataDir));
+		HttpListener serving = listener;
+		loop = new System.Threading.Thread(() => Serve(serving)) { IsBackground = true };
+		loop.Start();
+	}
+
+	public static void Stop()
+	{
+		listener?.Close();
+		loop?.Join();
+		listener = null;
+	}
+
+	static void Serve(HttpListener listener)
+	{
 		while (true)
 		{
-			HttpListenerContext ctx = listener.GetContext();
+			HttpListenerContext ctx;
+			try { ctx = listener.GetContext(); }
+			catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException) { return; }
 			int status = 200;
 			string reply;
 			try
@@ -89,11 +132,15 @@ static class Program
 			}
 			Console.WriteLine(ctx.Request.HttpMethod + " " + ctx.Request.Url.PathAndQuery + " -> " + status);
 			byte[] bytes = Encoding.UTF8.GetBytes(reply);
-			ctx.Response.StatusCode = status;
-			ctx.Response.ContentType = reply.StartsWith("<") ? "text/html; charset=utf-8" : "application/json; charset=utf-8";
-			ctx.Response.ContentLength64 = bytes.Length;
-			ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-			ctx.Response.Close();
+			try
+			{
+				ctx.Response.StatusCode = status;
+				ctx.Response.ContentType = reply.StartsWith("<") ? "text/html; charset=utf-8" : "application/json; charset=utf-8";
+				ctx.Response.ContentLength64 = bytes.Length;
+				ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				ctx.Response.Close();
+			}
+			catch (Exception) { } // the listener closed or the client went away
 		}
 	}
 

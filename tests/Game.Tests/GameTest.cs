@@ -17,6 +17,7 @@ public abstract class GameTest : IDisposable
         DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataPath);
         Application.persistentDataPath = DataPath;
+        Scenes.ServerURL = "http://127.0.0.1:9"; // no server unless a test starts the stand-in
         Scenes.Register();
     }
 

@@ -15,7 +15,8 @@ public class StartTests : GameTest
         Console.SetOut(output);
         try { Program.Run("screen"); } finally { Console.SetOut(console); }
         Assert.Contains("scene: Main Menu", output.ToString());
-        Program.Run("quit");
+        Program.Run("quit"); // the data service holds the quit for a last sync
+        for (int i = 0; i < 300 && !EngineHost.QuitRequested; i++) { EngineHost.Step(); System.Threading.Thread.Sleep(1); }
         Assert.True(EngineHost.QuitRequested);
     }
 }

@@ -1,0 +1,292 @@
+// The data service against the server stand-in (stubs/Server) run in-process on a free loopback port: the
+// "Main Menu" scene boots DataManager as the start program does, frames are stepped until the HTTP work is done.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class DataServiceTests : GameTest
+{
+    readonly string server;
+    readonly int port;
+    static readonly string Hex = "5ebe2294ecd0e0f08eab7690d2a6ee69"; // MD5 of "secret"
+
+    public DataServiceTests()
+    {
+        server = DataPath + "-server";
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        Scenes.ServerURL = "http://127.0.0.1:" + port;
+        Scenes.GitHash = "headless";
+        StandInServer.AddUser(server, "a@b.c", "secret");
+        StandInServer.Start(port, server);
+        UserInfo.id = UserInfo.email = UserInfo.hashedPassword = UserInfo.username = null;
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        DataManager.inGame = false;
+    }
+
+    public override void Dispose()
+    {
+        StandInServer.Stop();
+        base.Dispose();
+        try { Directory.Delete(server, true); } catch (IOException) { }
+    }
+
+    static DataManager Data { get { return DataManager.me; } }
+
+    // Steps frames (each a few ms of wall time) until the condition holds; fails after the time limit.
+    static void Until(Func<bool> done, string what, int ms = 8000)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done())
+        {
+            Assert.True(clock.ElapsedMilliseconds < ms, "timed out waiting for " + what);
+            EngineHost.Step();
+            Thread.Sleep(1);
+        }
+    }
+
+    static DataManager Boot(bool online = true)
+    {
+        EngineHost.Reset();
+        Scenes.Register();
+        EngineHost.LoadScene("Main Menu");
+        if (online) Until(() => DataManager.FinishInit && Data && Data.sessionID != "", "a session id");
+        else Until(() => DataManager.FinishInit && Data && Data.localSessionID > 0, "a cached session");
+        return Data;
+    }
+
+    // The documents the stand-in keeps of a type, as {id: source}.
+    Dictionary<string, JsonObject> Docs(string type)
+    {
+        string file = Path.Combine(server, "docs", type + ".json");
+        if (!File.Exists(file)) return new Dictionary<string, JsonObject>();
+        return JsonNode.Parse(File.ReadAllText(file)).AsObject().ToDictionary(kv => kv.Key, kv => kv.Value["_source"].AsObject());
+    }
+
+    IEnumerable<JsonObject> Events(string sessionID)
+    {
+        return Docs("event").Values.Where(e => (string)e["session_id"] == sessionID).SelectMany(e => e["event"].AsArray().Select(x => x.AsObject()));
+    }
+
+    static string Local(string path) { return Path.Combine(Application.persistentDataPath, path); }
+
+    [Fact]
+    public void BootMakesTheFoldersAndRegistersDeviceSettingsAndSession()
+    {
+        DataManager data = Boot();
+        foreach (string type in new[] { "session", "frame", "replay", "lists" })
+            Assert.True(Directory.Exists(Local(type + "/local")), type + "/local");
+        Assert.Equal(10, data.groupDict.Count);
+
+        JsonObject session = Docs("session")[data.sessionID];
+        string anonymous = PlayerPrefs.GetString(PlayerPrefsKeys.userID);
+        Assert.Equal("2", anonymous); // the device's own user, after the stored one
+        Assert.Equal(anonymous, (string)session["userID"]);
+        Assert.Equal("headless", (string)session["hash"]);
+        JsonObject device = Docs("device")[SystemInfo.deviceUniqueIdentifier];
+        Assert.Equal(UserInfo.username, (string)device["username"]);
+        Assert.True(Docs("device_type").ContainsKey((string)device["type"]));
+        string settings = (string)session["settings"];
+        Assert.True(Docs("settings").ContainsKey(settings));
+        Assert.Contains(data.sessionID, File.ReadAllText(Local("settings/" + settings + ".json")));
+
+        // A second boot: the device is known, its name is read back, and no second device is made.
+        string name = UserInfo.username;
+        UserInfo.username = null;
+        data = Boot();
+        Assert.Equal(name, UserInfo.username);
+        Assert.Single(Docs("device"));
+        Assert.Equal(2, Docs("session").Count);
+    }
+
+    [Fact]
+    public void VersionCheckWantsAnUpdateOnlyWhenTheNewestBuildDiffers()
+    {
+        StandInServer.AddBuild(server, "newer", "1.2", "fixes");
+        Until(() => Boot().needUpdate, "the version check");
+        Scenes.GitHash = "newer";
+        DataManager data = Boot();
+        Frames(20);
+        Assert.False(data.needUpdate);
+    }
+
+    [Fact]
+    public void LoginRegistersANewSessionForTheUserAndAWrongPasswordKeepsTheDeviceUser()
+    {
+        DataManager data = Boot();
+        string first = data.sessionID;
+
+        data.Login("a@b.c", "0000");
+        Until(() => data.sessionID != "" && data.sessionID != first, "a session after the wrong login");
+        Assert.Equal("2", (string)Docs("session")[data.sessionID]["userID"]);
+
+        string second = data.sessionID;
+        data.Login("a@b.c", Hex);
+        Until(() => data.sessionID != "" && data.sessionID != second, "a session after the login");
+        Assert.Equal("1", (string)Docs("session")[data.sessionID]["userID"]);
+        Assert.Equal("1", PlayerPrefs.GetString(PlayerPrefsKeys.userID));
+    }
+
+    [Fact]
+    public void SyncSendsFramesWarningsErrorsAndEventsOnce()
+    {
+        DataManager data = Boot();
+        Debug.LogWarning("careful");
+        Debug.LogError("broken \"x\"");
+        data.LogEvent("StartGame");
+        data.LogEvent("Pick", new Dictionary<string, string> { { "what", "apple" } });
+        data.gameObject.SendMessage("OnApplicationPause", true);
+        Until(() => Events(data.sessionID).Any(e => (string)e["id"] == "pause"), "the events");
+
+        List<JsonObject> events = Events(data.sessionID).ToList();
+        Assert.Equal(new[] { "StartGame", "Pick", "pause" }, events.Select(e => (string)e["id"]));
+        Assert.Equal("apple", (string)events[1]["params"]["what"]);
+        string errors = string.Join(",", Docs("error").Values.Where(e => (string)e["session_id"] == data.sessionID).Select(e => (string)e["error"]));
+        Assert.Matches("^Warning [0-9.]+\r\ncareful\r\n", errors);
+        Assert.Matches(",Error [0-9.]+\r\nbroken \"x\"\r\n", errors);
+        JsonObject[] frames = Docs("frame").Values.Where(f => (string)f["session_id"] == data.sessionID).ToArray();
+        Assert.NotEmpty(frames);
+        Assert.All(new[] { "order", "counts", "times", "rends", "tris", "verts" }, k => Assert.NotNull(frames[0][k]));
+        Assert.Empty(Directory.GetFiles(Local("frame/local")));
+    }
+
+    [Fact]
+    public void QuitIsHeldForALastSyncWithAQuitEvent()
+    {
+        DataManager data = Boot();
+        EngineHost.Quit();
+        Assert.False(EngineHost.QuitRequested);
+        Until(() => EngineHost.QuitRequested, "the quit");
+        Assert.Contains(Events(data.sessionID), e => (string)e["id"] == "quit");
+    }
+
+    [Fact]
+    public void NoConnectionSkipsRequestsUntilTheRecheckFindsOne()
+    {
+        DataManager data = Boot();
+        Application.internetReachability = NetworkReachability.NotReachable;
+        data.SetNoConnection();
+        Assert.False(data.HasConnection);
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Frames(16 * 50);
+        Assert.True(data.HasConnection);
+    }
+
+    [Fact]
+    public void GameSessionStartsWithItsSettingsAndEndsWithTheHighScoreAndIsReplayedById()
+    {
+        DataManager data = Boot();
+        GameController.replayID = "none";
+        new GameObject("Level 2").AddComponent<SnakeLevel>();
+        data.InitGameSession("SNAKE_JAM");
+        Until(() => DataManager.inGame, "the game session");
+        string id = data.gameSessionID;
+        JsonObject session = Docs("game_session")[id];
+        Assert.Equal(("SNAKE_JAM", "Level 2", data.sessionID), ((string)session["type"], (string)session["level"], (string)session["session_id"]));
+        Assert.True(Docs("game_settings").ContainsKey((string)session["game_settings"]));
+
+        GameController.CurrentRound = new RoundRecord();
+        data.EndGameSession(JSONObject.Create(h => h.AddField("score", 12)));
+        Until(() => !DataManager.inGame, "the end of the game session");
+        Assert.Equal(id, DataManager.LastReplayID);
+        Assert.Contains(Docs("high_score").Values, h => (int)h["score"] == 12 && (string)h["game_session_id"] == id);
+        Assert.NotNull(Docs("game_session")[id]["length"]);
+
+        data.LoadReplayById(id);
+        Until(() => GameController.replayID == id, "the replay");
+        Assert.Equal(("SNAKE_JAM", "Level 2"), (GameController.gameMode.ToString(), SnakeJam.nextLevelToLoad));
+        GameController.replayID = null;
+    }
+
+    [Fact]
+    public void OutsideASnakeLevelTheGameSessionNamesTheScene()
+    {
+        DataManager data = Boot();
+        data.InitGameSession("TUNNEL");
+        Until(() => DataManager.inGame, "the game session");
+        Assert.Equal("Main Menu", (string)Docs("game_session")[data.gameSessionID]["level"]);
+    }
+
+    [Fact]
+    public void OfflineTheSessionAndRecordsAreCachedAndUploadedWithServerIdsOnTheNextBoot()
+    {
+        StandInServer.Stop();
+        PlayerPrefs.SetString(PlayerPrefsKeys.userID, "7");
+        DataManager data = Boot(false);
+        data.Login("a@b.c", Hex);
+        data.LogEvent("offline");
+        data.InitGameSession("TUNNEL");
+        Until(() => DataManager.inGame, "the cached game session");
+        GameController.CurrentRound = new RoundRecord();
+        data.EndGameSession(JSONObject.Create(h => h.AddField("score", 3)));
+        Until(() => !DataManager.inGame, "the cached high score");
+        Assert.Contains("\"userID\":\"7\"", File.ReadAllText(Local("session/local/1.json")));
+        Assert.True(File.Exists(Local("game_session/local/1.json")));
+        Assert.True(File.Exists(Local("high_score/local/1.json")));
+        Assert.NotEmpty(Directory.GetFiles(Local("event/local")));
+        // a record of a session that is not cached any more stays behind
+        File.WriteAllText(Local("frame/local/99.json"), "{\"local_session_id\":99,\"order\":0,\"localID\":99}");
+
+        StandInServer.Start(port, server);
+        data = Boot();
+        Until(() => Docs("high_score").Count > 0, "the upload");
+        string game = Docs("game_session").Keys.Single();
+        string session = (string)Docs("game_session")[game]["session_id"];
+        Assert.Equal("7", (string)Docs("session")[session]["userID"]);
+        JsonObject high = Docs("high_score").Values.Single();
+        Assert.Equal((game, session), ((string)high["game_session_id"], (string)high["session_id"]));
+        Assert.Contains(Events(session), e => (string)e["id"] == "offline");
+        Assert.DoesNotContain(Docs("frame").Values, f => f["local_session_id"] != null);
+        Assert.False(File.Exists(Local("session/local/1.json")));
+        Assert.True(File.Exists(Local("frame/local/99.json")));
+    }
+
+    [Fact]
+    public void RecordsAreNumberedNeverOverwrittenAndListed()
+    {
+        DataManager data = Boot();
+        DataGroup frames = data.groupDict["frame"];
+        frames.SaveJSON(JSONObject.Create("{\"a\":1}"));
+        frames.SaveJSON(JSONObject.Create("{\"a\":2}"));
+        Assert.Equal("{\"a\":1,\"localID\":1}", File.ReadAllText(Local("frame/local/1.json")));
+        Assert.Equal("{\"a\":2,\"localID\":2}", File.ReadAllText(Local("frame/local/2.json")));
+        DataManager.SaveString(Local("frame/local/1.json"), "other");
+        Assert.Equal("{\"a\":1,\"localID\":1}", DataManager.ReadString(Local("frame/local/1.json")));
+
+        File.Delete(Local("lists/frame Local.list")); // lists are saved once, as records are
+        data = Boot();
+        JSONObject list = JSONObject.Create(File.ReadAllText(Local("lists/frame Local.list")));
+        Assert.Equal("frame Local", list["name"].str);
+        Assert.Equal(new[] { 1, 2 }, list["list"].list.Select(o => (int)o["localID"].n).OrderBy(n => n));
+        Assert.Equal(2, data.groupDict["frame"].AI);
+    }
+
+    [Fact]
+    public void LongAndMultibyteRecordsAreReadWhole()
+    {
+        string text = "{\"name\":\"" + new string('é', 500000) + "\"}";
+        File.WriteAllText(Local("big.json"), text);
+        Assert.Equal(text, DataManager.ReadStringAsync(Local("big.json")).Last());
+    }
+
+    [Fact]
+    public void ClearLocalDataEmptiesTheFolderAndRemakesTheFolders()
+    {
+        DataManager data = Boot();
+        data.groupDict["event"].SaveJSON(JSONObject.Create("{\"a\":1}"));
+        data.StartCoroutine(DataManager.ClearLocalData());
+        Until(() => Directory.Exists(Local("replay/local")) && !File.Exists(Local("event/local/1.json")), "the folders");
+        Assert.False(File.Exists(Local("playerprefs.txt")));
+    }
+}
