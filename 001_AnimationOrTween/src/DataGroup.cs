@@ -13,6 +13,8 @@ public class DataGroup
     public List<DataGroup> subGroups = new List<DataGroup>();
     public List<JSONObject> dataQueue = new List<JSONObject>();
     public List<LocalDataPointer> localPointers = new List<LocalDataPointer>();
+    [NonSerialized]
+    public List<DataObject> uploaded = new List<DataObject>();
 
     [NonSerialized]
     public int AI;
@@ -246,6 +248,10 @@ public class DataGroup
             },
             "POST"))
                 yield return e;
+            foreach (DataObject obj in uploaded)
+                if (responseString != string.Empty && System.IO.File.Exists(obj.GetPath()))
+                    System.IO.File.Delete(obj.GetPath());
+            uploaded.Clear();
             switch (type)
             {
                 case "session":

@@ -186,8 +186,9 @@ public class DataObject
          yield return string.Empty;
          yield break;
       }
-      // One-off record types have their local file deleted here. Track data and settings are
-      // instead saved again under their server id through owner.SaveString.
+      // One-off record types have their local file deleted once the upload is answered
+      // (DataGroup.SyncRequest). Track data and settings are instead saved again under their
+      // server id through owner.SaveString.
       switch(owner.type)
       {
          case "session":
@@ -195,10 +196,7 @@ public class DataObject
          case "game_session":
          case "event":
          case "error":
-            if (File.Exists(GetPath()))
-            {
-               File.Delete(GetPath());
-            }
+            owner.uploaded.Add(this);
             break;
          case "trackdata":
          case "settings":

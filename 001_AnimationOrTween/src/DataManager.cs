@@ -330,6 +330,8 @@ public class DataManager : MonoBehaviour
         if (!HasConnection)
         {
             Debug.LogWarning("No connection");
+            if (fail != null)
+                fail("No connection");
             return;
         }
         StartCoroutine(RequestCoroutine(URL, request, response, fail, mode));
@@ -1068,7 +1070,8 @@ public class DataManager : MonoBehaviour
         SaveJSON(settingsType, settings, settingsID);
 
         FinishInit = true;
-        StartCoroutine(Sync());
+        StopCoroutine("Sync");
+        StartCoroutine("Sync");
     }
 
     bool SaveJSON(string group, JSONObject data, String id = null)

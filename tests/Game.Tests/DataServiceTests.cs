@@ -136,6 +136,13 @@ public class DataServiceTests : GameTest
         Until(() => data.sessionID != "" && data.sessionID != second, "a session after the login");
         Assert.Equal("1", (string)Docs("session")[data.sessionID]["userID"]);
         Assert.Equal("1", PlayerPrefs.GetString(PlayerPrefsKeys.userID));
+
+        // one sync loop goes on, every 5 s of game time
+        float start = Time.time;
+        Func<int> syncs = () => Docs("frame").Values.Count(f => (string)f["session_id"] == data.sessionID);
+        Until(() => Time.time - start > 10.5f && syncs() >= 3, "three syncs");
+        Frames(20);
+        Assert.Equal(3, syncs());
     }
 
     [Fact]
@@ -178,6 +185,9 @@ public class DataServiceTests : GameTest
         Application.internetReachability = NetworkReachability.NotReachable;
         data.SetNoConnection();
         Assert.False(data.HasConnection);
+        string failure = null;
+        data.DoRequest(Scenes.ServerURL + "/production/device/x", null, r => failure = "answered", r => failure = r, "GET");
+        Assert.Equal("No connection", failure);
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Frames(16 * 50);
         Assert.True(data.HasConnection);
@@ -250,6 +260,17 @@ public class DataServiceTests : GameTest
         Assert.DoesNotContain(Docs("frame").Values, f => f["local_session_id"] != null);
         Assert.False(File.Exists(Local("session/local/1.json")));
         Assert.True(File.Exists(Local("frame/local/99.json")));
+    }
+
+    [Fact]
+    public void CachedRecordsOutliveABootThatFindsNoServer()
+    {
+        StandInServer.Stop();
+        Boot(false);
+        Boot(false);
+        Frames(100);
+        Assert.True(File.Exists(Local("session/local/1.json")));
+        Assert.True(File.Exists(Local("session/local/2.json")));
     }
 
     [Fact]
