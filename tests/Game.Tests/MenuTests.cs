@@ -126,9 +126,10 @@ public class MenuTests : GameTest
     {
         string port = UDPConnection.port;
         Click("settings");
+        string name = MM_SettingsScreen.me.userName.Text; // the device's name, shown to be edited
         Run("click nextPort", "click nextPort", "click userName", "type bob", "key Return", "click settingsOk");
         Assert.Equal((Convert.ToInt32(port) + 2).ToString(), UDPConnection.port);
-        Assert.Equal("bob", UserInfo.username);
+        Assert.Equal(name + "bob", UserInfo.username);
         Assert.Same(MM_MainScreen.me, Current);
     }
 
@@ -185,7 +186,7 @@ public class MenuTests : GameTest
     {
         Assert.False(GlobalScreen.me.exitButton.activeSelf);
         GlobalScreen.me.DoButtonUp(GlobalScreen.me.exitButton.GetComponent<Button>());
-        Frames(1);
+        for (int i = 0; i < 300 && !EngineHost.QuitRequested; i++) Frames(1); // the data service's last sync first
         Assert.True(EngineHost.QuitRequested);
     }
 
