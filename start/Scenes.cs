@@ -15,6 +15,7 @@ public static partial class Scenes
             "TurnaroundIndicator", "GetawayGalaxy", "Cockpit", "vrSkybox", "FakeCursor", "LoadingIndicator" })
             EngineHost.RegisterResource("Prefabs/" + prefab, () => EngineHost.BuildPrefab(() => new GameObject(prefab)));
         EngineHost.RegisterScene(LevelNames.mainMenu, MainMenu);
+        EngineHost.RegisterScene(LevelNames.gameLevel, GameLevel);
     }
 
     static void MainMenu()

@@ -296,7 +296,7 @@ public class HUDScreen : GUIScreen {
 		case ButtonName.REVERSECAMERA:
                 if (DeveloperOptions.me.LOG)
                     Debug.Log("REVERSE!");
-                rearView.GetComponent<ReverseCameraButton>().ReverseCameras();
+                rearView.GetComponent<ReverseCameraButton>().OnButton();
 			break;
 		case ButtonName.RUNNERSPEEDUP:
 			GameController.MyPlayer.runnerBall.runner.UseSpeed();

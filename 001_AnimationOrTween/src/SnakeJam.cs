@@ -1265,6 +1265,8 @@ public class SnakeJam : GameMode
 	
 	public static void UpdateMouseSensitivity()
 	{
+		if (mouseBridge == null)
+			return;
 		mouseBridge.axis.sensitivity = new Vector2(
 			PlayerController.mouseSensitivity,
 			PlayerController.mouseSensitivity

@@ -55,7 +55,7 @@ public class VRSettingsScreen : GUIScreen
             }
         }
 
-		if (ipd != null && !ipd.sliderButton.held) 
+		if (ipd != null && ipd.sliderButton.held) 
 		{
 			SetCameraSettings();
 		}

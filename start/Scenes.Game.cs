@@ -1,0 +1,266 @@
+// The game level "TedBrush": the round's GameController with its cameras, the sound registry, the shared
+// resources and developer switches, the VR rig, and the in-game GUI root: waiting, role choice, begin,
+// HUD (with its countdown boards and rear view), pause menu, settings (with the NGUI widgets), VR
+// settings, loading screen and the dialog overlay.
+using System.Linq;
+using UnityEngine;
+
+public static partial class Scenes
+{
+    static void GameLevel()
+    {
+        AudioController();
+        new GameObject("StaticShit", typeof(StaticShit));
+        new GameObject("DeveloperOptions", typeof(DeveloperOptions));
+        if (!MultiplayerController.me)
+        {
+            var mp = new GameObject("MultiplayerController");
+            mp.AddComponent<NetworkView>();
+            mp.AddComponent<MultiplayerController>();
+        }
+
+        Camera front = new GameObject("Main Camera").AddComponent<Camera>();
+        front.tag = "MainCamera";
+        front.depth = 0.5f;
+        front.fieldOfView = 60f;
+        Camera reverse = new GameObject("Reverse Camera").AddComponent<Camera>();
+        reverse.depth = -0.5f;
+        reverse.fieldOfView = 60f;
+
+        var vr = new GameObject("VRController").AddComponent<VRController>();
+        vr.ovrCamera = Child(vr.transform, "OVRCameraController", 0f, 0f).transform;
+        vr.ovrCamera.gameObject.AddComponent<OVRCameraController>();
+
+        var gameGo = new GameObject("GameController");
+        gameGo.transform.position = Vector3.zero;
+        var game = gameGo.AddComponent<GameController>();
+        game.frontCamera = front;
+        game.reverseCamera = reverse;
+        game.gracePeriod = 3f;
+
+        GameGui(game);
+    }
+
+    static void GameGui(GameController game)
+    {
+        var root = new GameObject("GUI");
+        var gui = root.AddComponent<GUIController>();
+        gui.allNineTileSets = new[] { NineTileSet("frame") };
+        HudCamera(root, "PerspCam", false, LayerNames.PERSP_HUD_LAYER);
+        HudCamera(root, "OrthoCam", true, LayerNames.ORTHO_HUD_LAYER);
+        gui.wrapTestText = Text(root.transform, "wrapTest", "", 0f, 0f);
+        gui.wrapTestText.renderer.enabled = false;
+
+        var waiting = Screen<WaitingScreen>(root, "WaitingScreen", false);
+        waiting.startScreen = true;
+        Text(waiting.transform, "waitingText", "Waiting for players", 0f, 0f);
+
+        var roles = Screen<RoleSelectScreen>(root, "RoleSelectScreen", false);
+        Button(roles, "architect", "Architect", -1.5f, 0f).buttonName = ButtonName.ARCHITECT;
+        Button(roles, "runner", "Runner", 1.5f, 0f).buttonName = ButtonName.RUNNER;
+
+        var begin = Screen<BeginScreen>(root, "BeginScreen", false);
+        begin.menuButton = Pause(begin, "beginPause");
+        begin.goButton = Button(begin, "begin", "Begin", 0f, 0f).gameObject;
+        begin.goButton.GetComponent<Button>().buttonName = ButtonName.BEGIN;
+        begin.readyContainer = Child(begin.transform, "readyContainer", 0f, -1f);
+        Child(Button(begin, "ready", "Ready", 0f, 0f), ButtonName.READY, begin.readyContainer);
+        begin.readyMessageText = Text(begin.readyContainer.transform, "readyMessage", "", 0f, -1f);
+        begin.readyContainer.SetActive(false);
+        begin.waitingForReady = Text(begin.transform, "waitingForReady", "Waiting for the others", 0f, -1f).gameObject;
+        begin.waitingForReady.SetActive(false);
+
+        Hud(root, game);
+        PauseMenu(root);
+        Settings(root);
+        VRSettings(root);
+
+        var loading = Screen<LoadingScreen>(root, "LoadingScreen", true);
+        Text(loading.transform, "loadingText", "Loading...", 0f, 0f);
+
+        GameDialog(root);
+
+        foreach (GUIScreen screen in root.GetComponentsInChildren<GUIScreen>(true))
+            screen.buttons = screen.GetComponentsInChildren<Button>(true).Where(b => !(b is TextField)).ToArray();
+    }
+
+    static Button Pause(GUIScreen screen, string name)
+    {
+        Button pause = Button(screen, name, "Pause", 0f, 0f, "pause");
+        pause.buttonName = ButtonName.PAUSE;
+        Corner(pause, POSITION_X.RIGHT, -0.2f);
+        return pause;
+    }
+
+    // The HUD: pause and rear-view buttons, the position bar, the tunnel and snake HUD parts (hidden until
+    // the role's TransitionIn), the getaway timers and the countdown boards (3, 2, 1, GO).
+    static void Hud(GameObject root, GameController game)
+    {
+        var hud = Screen<HUDScreen>(root, "HUDScreen", false);
+        Pause(hud, "pause");
+        hud.genericBillboard = EngineHost.BuildPrefab(() => GameObject.CreatePrimitive(PrimitiveType.Quad));
+        hud.genericText = Text(hud.transform, "genericText", "", 0f, 3f);
+
+        hud.rearView = Button(hud, "rearView", "Rear view", -6f, 3.5f, "reverseCamera", typeof(ReverseCameraButton)).gameObject;
+        var rear = hud.rearView.GetComponent<ReverseCameraButton>();
+        rear.buttonName = ButtonName.REVERSECAMERA;
+        rear.mainCamera = game.frontCamera;
+        rear.reverseCamera = game.reverseCamera;
+        game.reverseCamButton = rear;
+        game.rearviewGO = hud.rearView;
+        hud.centerButton = Button(hud, "center", "Center", 0f, 0f);
+        hud.centerButton.buttonName = ButtonName.CENTER;
+        hud.invertButton = Button(hud, "invert", "Invert", 0f, 0f);
+        hud.invertButton.buttonName = ButtonName.INVERT;
+
+        GameObject bar = Child(hud.transform, "positionBar", 0f, -4f);
+        bar.AddComponent<BoxCollider>().size = new Vector3(10f, 0.3f, 0.1f);
+        hud.positionBar = bar.AddComponent<SlideBar>();
+        hud.positionBar.numberOfSections = 0;
+        hud.positionBar.screen = hud;
+        bar.SetActive(false);
+
+        hud.tunnelArchiVars = new HUDScreenTunnelArchiVars { archiGUI = Hidden(hud, "archiGUI") };
+        hud.archiDropsGUI = Child(hud.tunnelArchiVars.archiGUI.transform, "archiDrops", 0f, 0f).transform;
+        hud.trackSelectionGUI = Child(hud.tunnelArchiVars.archiGUI.transform, "trackSelection", 0f, 0f).transform;
+        hud.dropButtons = new SelectDropButton[0];
+        hud.runnerGUI = Hidden(hud, "runnerGUI");
+        hud.tunnelRunnerVars = new HUDScreenTunnelRunnerVars
+        {
+            runnerGUI = hud.runnerGUI,
+            letterS = Child(hud.runnerGUI.transform, "letterS", 0f, 0f),
+            letterW = Child(hud.runnerGUI.transform, "letterW", 0f, 0f),
+            fallenAndCantGetUp = Hidden(hud, "fallenAndCantGetUp"),
+            coinText = Text(hud.runnerGUI.transform, "coins", "0", -4f, 3f),
+            shieldText = Text(hud.runnerGUI.transform, "shields", "0", -3f, 3f),
+            coinsTillShieldText = Text(hud.runnerGUI.transform, "coinsTillShield", "0", -2f, 3f),
+        };
+        hud.snakeVars = new HUDScreenSnakeVars { snakeGUI = Hidden(hud, "snakeGUI"), ratchetedEmulatedJoystick = Hidden(hud, "emulatedJoystick") };
+        foreach (string text in new[] { "speedText", "targetSpeedText", "timeText", "nApplesText", "nShieldsText" })
+            typeof(HUDScreenSnakeVars).GetField(text).SetValue(hud.snakeVars, Text(hud.snakeVars.snakeGUI.transform, text, "", 0f, 0f));
+
+        hud.runnerGetawayTextContainer = Hidden(hud, "runnerGetaway");
+        hud.runnerGetawayTimerText = Text(hud.runnerGetawayTextContainer.transform, "runnerGetawayTimer", "", 0f, 0f);
+        hud.archiGetawayTextContainer = Hidden(hud, "archiGetaway");
+        hud.archiGetawayTimerText = Text(hud.archiGetawayTextContainer.transform, "archiGetawayTimer", "", 0f, 0f);
+
+        var countdown = hud.gameObject.AddComponent<Countdown>();
+        countdown.boards = new[] { "3", "2", "1", "GO" }.Select(n =>
+        {
+            TextMesh board = Text(hud.transform, "board " + n, n, 0f, 1f);
+            board.gameObject.SetActive(false);
+            return board.transform;
+        }).ToArray();
+    }
+
+    // A button moved under a part of its screen that is shown or hidden as a whole.
+    static void Child(Button button, ButtonName buttonName, GameObject part)
+    {
+        button.buttonName = buttonName;
+        button.transform.parent = part.transform;
+    }
+
+    static GameObject Hidden(GUIScreen screen, string name)
+    {
+        GameObject go = Child(screen.transform, name, 0f, 0f);
+        go.SetActive(false);
+        return go;
+    }
+
+    static void PauseMenu(GameObject root)
+    {
+        var menu = Screen<GameMenuScreen>(root, "GameMenuScreen", true);
+        Text(menu.transform, "pausedTitle", "Paused", 0f, 3f);
+        Button(menu, "resume", "Back to game", 0f, 2f).buttonName = ButtonName.BACK;
+        Button mute = Button(menu, "mute", "Mute", 0f, 1f);
+        mute.buttonName = ButtonName.MUTE;
+        menu.muteText = mute.buttonText;
+        Button settings = Button(menu, "settings", "Settings", 0f, 0f);
+        settings.buttonName = ButtonName.SETTINGS;
+        menu.settingsText = settings.buttonText;
+        menu.singlePlayerScreen = Child(menu.transform, "singlePlayer", 0f, 0f);
+        Child(Button(menu, "restart", "Restart", 0f, -1f), ButtonName.RESTART, menu.singlePlayerScreen);
+        menu.multiPlayerScreen = Child(menu.transform, "multiPlayer", 0f, 0f);
+        Child(Button(menu, "multiPause", "Pause", 0f, -1f), ButtonName.PAUSE, menu.multiPlayerScreen);
+        Button(menu, "exitGame", "Exit", 0f, -2f).buttonName = ButtonName.EXIT;
+    }
+
+    // The in-game settings: invert roll, VR settings and the NGUI widgets (mouse sensitivity slider, invert Y
+    // and emulated joystick toggles) calling the screen back on change.
+    static void Settings(GameObject root)
+    {
+        var settings = Screen<SettingsScreen>(root, "SettingsScreen", true);
+        Text(settings.transform, "settingsTitle", "Settings", 0f, 3f);
+        settings.controllerSettings = new ControllerSettings
+        {
+            invertOptionsContainer = Child(settings.transform, "invertOptions", 0f, 0f),
+            invertRollText = Button(settings, "invertRoll", "Invert roll: On", 0f, 1f).buttonText
+        };
+        settings.VRModeButton = Button(settings, "VRMode", "VR Mode: False", -2.5f, -1f);
+        Button(settings, "VRSettings", "VR Settings", 2.5f, -1f);
+        Button(settings, "settingsBack", "Back", 0f, -2.5f).buttonName = ButtonName.BACK;
+
+        settings.nguiUIRoot = new GameObject("UI Root");
+        settings.nguiUIRoot.SetActive(false);
+        settings.mouseSensitivitySlider = NguiWidget<UISlider>(settings.nguiUIRoot, "mouseSensitivity");
+        settings.mouseSensitivitySlider.onChange.Add(new EventDelegate(settings, "SetMouseSensitivity"));
+        settings.invertYToggle = NguiWidget<UIToggle>(settings.nguiUIRoot, "invertY");
+        settings.invertYToggle.onChange.Add(new EventDelegate(settings, "SetInvertY"));
+        settings.showMouseAsJoystickToggle = NguiWidget<UIToggle>(settings.nguiUIRoot, "showMouseAsJoystick");
+        settings.showMouseAsJoystickToggle.onChange.Add(new EventDelegate(settings, "SetShowMouseAsJoystick"));
+    }
+
+    static T NguiWidget<T>(GameObject uiRoot, string name) where T : Component
+    {
+        return Child(uiRoot.transform, name, 0f, 0f).AddComponent<T>();
+    }
+
+    // VR settings: GUI depth (5..20) and IPD (0.05..0.08 m) sliders, save, restore and back.
+    static void VRSettings(GameObject root)
+    {
+        var vr = Screen<VRSettingsScreen>(root, "VRSettingsScreen", true);
+        Text(vr.transform, "vrTitle", "VR Settings", 0f, 3f);
+        vr.guiDepth = Slider(vr, "guiDepth", 1.5f, 5f, 20f);
+        vr.ipd = Slider(vr, "ipd", 0f, 0.05f, 0.08f);
+        Button(vr, "save", "Save", -2.5f, -2f);
+        Button(vr, "restore", "Restore", 0f, -2f);
+        Button(vr, "vrBack", "Back", 2.5f, -2f).buttonName = ButtonName.BACK;
+    }
+
+    static SlideBar Slider(GUIScreen screen, string name, float y, float min, float max)
+    {
+        GameObject bar = Child(screen.transform, name, 0f, y);
+        bar.AddComponent<BoxCollider>().size = new Vector3(6f, 0.2f, 0.1f);
+        var slide = bar.AddComponent<SlideBar>();
+        slide.numberOfSections = 0;
+        slide.minValue = min;
+        slide.maxValue = max;
+        slide.screen = screen;
+        slide.sliderGO = Label(Child(bar.transform, name + "Knob", 0f, 0f), "|");
+        slide.sliderButton = slide.sliderGO.AddComponent<SliderButton>();
+        slide.sliderButton.slider = slide;
+        slide.sliderGO.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.6f, 0.1f);
+        slide.sliderButton.buttonNameString = name + "Knob";
+        return slide;
+    }
+
+    static void GameDialog(GameObject root)
+    {
+        var dialog = Screen<DialogOverlayScreen>(root, "DialogOverlayScreen", true);
+        dialog.transform.position = new Vector3(0f, 0f, 9f);
+        dialog.titleText = Text(dialog.transform, "dialogTitle", "Notice", 0f, 2f);
+        dialog.dialogText = Text(dialog.transform, "dialogText", "", 0f, 1f);
+        GameObject box = Child(dialog.transform, "dialogBox", 0f, 0f);
+        box.transform.localPosition = new Vector3(0f, 0f, 0.5f);
+        box.tag = LayerNames.GUI_BLOCKER_TAG;
+        box.AddComponent<BoxCollider>().size = new Vector3(10f, 6f, 0.1f);
+        dialog.bounds = box.collider;
+        dialog.midSection = Child(dialog.transform, "midSection", 0f, 0f).transform;
+        dialog.bottomSection = Child(dialog.transform, "bottomSection", 0f, -2f).transform;
+        dialog.okButton = Button(dialog, "ok", "OK", 0f, -2f);
+        dialog.ok2Button = Button(dialog, "ok2", "OK", -1.5f, -2f, "ok");
+        dialog.cancel2Button = Button(dialog, "cancel", "Cancel", 1.5f, -2f);
+        dialog.ok2Button.gameObject.SetActive(false);
+        dialog.cancel2Button.gameObject.SetActive(false);
+    }
+}
