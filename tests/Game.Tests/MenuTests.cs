@@ -143,8 +143,9 @@ public class MenuTests : GameTest
         Assert.Equal(GAME_MODE.SNAKE_JAM, GameController.gameMode);
         Run("click exitLobby", "click go", "wait 2");
         Assert.Equal(GAME_MODE.TUNNEL, GameController.gameMode);
-        Assert.Same(MM_Lobby.me, Current);
         Assert.True(GameController.hasSetup); // UDPConnection.StartGame ran though the main screen went inactive
+        Assert.Equal(LevelNames.gameLevel, Application.loadedLevelName);
+        Assert.Same(BeginScreen.me, Current);
     }
 
     [Fact]

@@ -1,0 +1,215 @@
+// The "TedBrush" level as the start program builds it, started on its own: the architect is picked on the
+// role screen and the round begun with Return; then the pause menu, settings, VR settings, dialogs and the
+// rear view, clicked the game's own way.
+using UnityEngine;
+using Xunit;
+
+public class InGameMenuTests : GameTest
+{
+    public InGameMenuTests()
+    {
+        GameController.hasSetup = false;
+        EngineHost.LoadScene("TedBrush");
+        Frames(3);
+        Run("click architect");
+    }
+
+    public override void Dispose()
+    {
+        Time.timeScale = 1f;
+        UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+        base.Dispose();
+    }
+
+    static void Run(params string[] commands) { foreach (string c in commands) Program.Run(c); }
+    static GUIScreen Current { get { return GUIController.me.currentScreen; } }
+
+    static void StartRound()
+    {
+        Run("key Return");
+        Frames(10);
+        Assert.True(GameController.RoundOn);
+        Assert.Same(HUDScreen.me, Current);
+    }
+
+    [Fact]
+    public void EscapePausesTheRoundAndEscapeAgainGoesBack()
+    {
+        StartRound();
+        Screen.showCursor = false;
+        Run("key Escape");
+        Assert.Same(GameMenuScreen.me, Current);
+        Assert.Same(HUDScreen.me, GameMenuScreen.preMenuScreen);
+        Assert.True(Screen.showCursor);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(GameMenuScreen.me.singlePlayerScreen.activeSelf);
+        Assert.False(GameMenuScreen.me.multiPlayerScreen.activeSelf);
+
+        Run("key Escape");
+        Assert.Same(HUDScreen.me, Current);
+        Assert.False(GameController.GamePaused);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(Screen.showCursor);
+    }
+
+    [Fact]
+    public void PauseMenuMutesAsksBeforeExitAndRestartsTheLevel()
+    {
+        StartRound();
+        Run("click pause");
+        Assert.Same(GameMenuScreen.me, Current);
+        bool muted = AudioContainer.Muted;
+        Run("click mute");
+        Assert.Equal(!muted, AudioContainer.Muted);
+        Assert.Equal(muted ? "Mute" : "Unmute", GameMenuScreen.me.muteText.text);
+
+        Run("click exitGame");
+        Assert.True(DialogOverlayScreen.me.gameObject.activeSelf);
+        Assert.Equal(DialogMessages.confirmResetGame.title, DialogOverlayScreen.me.titleText.text);
+        Run("click cancel");
+        Assert.False(DialogOverlayScreen.me.gameObject.activeSelf);
+        Assert.Equal(0f, Time.timeScale);
+
+        GameMenuScreen before = GameMenuScreen.me;
+        Run("click restart", "wait 3");
+        Assert.NotSame(before, GameMenuScreen.me);
+        Assert.Equal(LevelNames.gameLevel, Application.loadedLevelName);
+        Assert.Same(BeginScreen.me, Current);
+        Assert.False(GameController.RoundStarted);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void SettingsFlipInvertRollAndUnpauseOnLeaving()
+    {
+        StartRound();
+        Run("key Escape", "click settings");
+        Assert.Same(SettingsScreen.me, Current);
+        Assert.True(SettingsScreen.me.nguiUIRoot.activeSelf);
+        bool invert = PlayerController.invertRoll;
+        Run("click invertRoll");
+        Assert.Equal(!invert, PlayerController.invertRoll);
+        Assert.Equal(invert ? 0 : 1, PlayerPrefs.GetInt("InvertRoll"));
+        Assert.Equal("Invert roll: " + (invert ? "Off" : "On"), SettingsScreen.me.controllerSettings.invertRollText.text);
+
+        SettingsScreen.me.mouseSensitivitySlider.value = 0.5f;
+        Assert.Equal(4f, PlayerController.mouseSensitivity);
+        Run("click settingsBack");
+        Assert.Same(GameMenuScreen.me, Current);
+        Assert.False(SettingsScreen.me.nguiUIRoot.activeSelf);
+        Assert.False(GameController.GamePaused);
+        Assert.Equal(4f, PlayerPrefs.GetFloat("MouseSensitivity"));
+    }
+
+    [Fact]
+    public void VRSettingsDragTheGuiDepthAndSaveAndRestorePrefs()
+    {
+        Run("click beginPause", "click settings", "click VRSettings");
+        Assert.Same(VRSettingsScreen.me, Current);
+        SlideBar depth = VRSettingsScreen.me.guiDepth;
+        Assert.Equal(VRController.me.VRCameraDepth, depth.GetAbstractValue(), 3);
+
+        // Drag the knob to the bar's right end: the depth follows while held.
+        Camera cam = GUIController.me.orthoCam;
+        Vector3 knob = cam.WorldToScreenPoint(depth.sliderButton.collider.bounds.center);
+        EngineHost.MoveMouse(knob);
+        EngineHost.Press(KeyCode.Mouse0);
+        Frames(2);
+        EngineHost.MoveMouse(cam.WorldToScreenPoint(depth.transform.TransformPoint(depth.maxPosition)) + Vector3.right * 50f);
+        Frames(2);
+        Assert.Equal(20f, VRController.me.VRCameraDepth, 3);
+        EngineHost.Release(KeyCode.Mouse0);
+        Frames(2);
+        Assert.False(depth.sliderButton.held);
+
+        VRSettingsScreen.me.ipd.SetSliderAbstractValue(0.07f);
+        Run("click save");
+        Assert.Equal(20f, PlayerPrefs.GetFloat("VRguiDepth"), 3);
+        Assert.Equal(0.07f, PlayerPrefs.GetFloat("VRipd"), 3);
+        float ipd = 0f;
+        VRController.me.ovrCamera.GetComponent<OVRCameraController>().GetIPD(ref ipd);
+        Assert.Equal(0.07f, ipd, 3);
+
+        depth.SetSliderAbstractValue(5f);
+        VRSettingsScreen.me.ipd.SetSliderAbstractValue(0.05f);
+        Run("click restore");
+        Assert.Equal(20f, depth.GetAbstractValue(), 3);
+        Assert.Equal(0.07f, VRSettingsScreen.me.ipd.GetAbstractValue(), 3);
+    }
+
+    [Fact]
+    public void ADialogInASinglePlayerRoundPausesUntilOk()
+    {
+        StartRound();
+        DialogOverlayScreen.ShowDialog(new DialogMessage { title = "Note", message = "Hello" });
+        Frames(1);
+        Assert.True(GameController.GamePaused);
+        Assert.Equal("Hello", DialogOverlayScreen.me.dialogText.text);
+        Run("key Escape");
+        Assert.Same(HUDScreen.me, Current);
+        Run("click ok");
+        Assert.False(DialogOverlayScreen.me.gameObject.activeSelf);
+        Assert.False(GameController.GamePaused);
+    }
+
+    [Fact]
+    public void RearViewSwapsTheCamerasOnceAClick()
+    {
+        StartRound();
+        Run("click rearView");
+        Assert.Equal(CAMERA_DIRECTION.BACK, ArchitectGameplay.activeCameraDirection);
+        Assert.True(GameController.me.reverseCamera.depth > GameController.me.frontCamera.depth);
+        Run("click rearView");
+        Assert.Equal(CAMERA_DIRECTION.FRONT, ArchitectGameplay.activeCameraDirection);
+        Assert.True(GameController.me.frontCamera.depth > GameController.me.reverseCamera.depth);
+    }
+
+    [Fact]
+    public void LoadingScreenShowsAndLoadsTheLevel()
+    {
+        LoadingScreen.LoadLevel(LevelNames.mainMenu);
+        Assert.Same(LoadingScreen.me, Current);
+        Assert.True(LoadingScreen.me.gameObject.activeSelf);
+        Frames(1);
+        Assert.Equal(LevelNames.mainMenu, Application.loadedLevelName);
+        Assert.Same(MM_MainScreen.me, Current);
+
+        LoadingScreen.LoadLevel(LevelNames.gameLevel);
+        Frames(1);
+        Assert.Equal(LevelNames.mainMenu, Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void PauseBeforeTheRoundKeepsTimeRunningAndLeavesTheBeginScreen()
+    {
+        Run("click beginPause");
+        Assert.Same(GameMenuScreen.me, Current);
+        Assert.Same(BeginScreen.me, GameMenuScreen.preMenuScreen);
+        Assert.Equal(1f, Time.timeScale);
+        Run("click resume");
+        Assert.Same(BeginScreen.me, Current);
+    }
+
+    [Fact]
+    public void SettingsLeftOutsideASnakeRoundStillSaveTheSensitivity()
+    {
+        Run("click beginPause", "click settings");
+        SettingsScreen.me.mouseSensitivitySlider.value = 1f;
+        Run("click settingsBack");
+        Assert.Same(GameMenuScreen.me, Current);
+        Assert.Equal(7f, PlayerPrefs.GetFloat("MouseSensitivity"));
+    }
+
+    [Fact]
+    public void TheIpdFollowsItsKnobOnlyWhileDragged()
+    {
+        Run("click beginPause", "click settings", "click VRSettings");
+        var ovr = VRController.me.ovrCamera.GetComponent<OVRCameraController>();
+        ovr.SetIPD(0.06f);
+        VRSettingsScreen.me.ipd.SetSliderAbstractValue(0.075f);
+        Frames(3);
+        float ipd = 0f;
+        ovr.GetIPD(ref ipd);
+        Assert.Equal(0.06f, ipd, 4);
+    }
+}
