@@ -23,39 +23,30 @@ namespace CodeProject
     }
 }
 
-// Stand-in for the Flurry analytics agent: records each call in Calls, sends nothing.
+// Stand-in for the Flurry analytics agent: sends nothing.
 public class FlurryAgent
 {
     public static readonly FlurryAgent Instance = new FlurryAgent();
-    public static readonly List<string> Calls = new List<string>();
 
-    public void onStartSession(string apiKey) { Calls.Add("onStartSession " + apiKey); }
-    public void setReportLocation(bool report) { Calls.Add("setReportLocation " + report); }
-    public void logEvent(string eventId) { Calls.Add("logEvent " + eventId); }
-
-    public void logEvent(string eventId, Dictionary<string, string> parameters)
-    {
-        List<string> pairs = new List<string>();
-        foreach (KeyValuePair<string, string> kv in parameters) pairs.Add(kv.Key + "=" + kv.Value);
-        Calls.Add("logEvent " + eventId + " " + string.Join(",", pairs));
-    }
+    public void onStartSession(string apiKey) { }
+    public void setReportLocation(bool report) { }
+    public void logEvent(string eventId) { }
+    public void logEvent(string eventId, Dictionary<string, string> parameters) { }
 }
 
-// Stand-in for the GameAnalytics SDK (GA.API.Design / GA.API.Quality): records events in Events, sends nothing.
+// Stand-in for the GameAnalytics SDK (GA.API.Design / GA.API.Quality): sends nothing.
 public static class GA
 {
-    public static readonly List<string> Events = new List<string>();
-
     public static class API
     {
         public static class Design
         {
-            public static void NewEvent(string eventName) { Events.Add("design " + eventName); }
+            public static void NewEvent(string eventName) { }
         }
 
         public static class Quality
         {
-            public static void NewEvent(string eventName, string message) { Events.Add("quality " + eventName + " " + message); }
+            public static void NewEvent(string eventName, string message) { }
         }
     }
 }

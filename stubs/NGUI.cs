@@ -7,19 +7,14 @@ using UnityEngine;
 
 public class EventDelegate
 {
-    public delegate void Callback();
-
     public MonoBehaviour target;
     public string methodName;
-    Callback callback;
 
-    public EventDelegate(Callback call) { callback = call; }
     public EventDelegate(MonoBehaviour target, string methodName) { this.target = target; this.methodName = methodName; }
 
     public void Execute()
     {
-        if (callback != null) callback();
-        else if (target) target.SendMessage(methodName, SendMessageOptions.DontRequireReceiver);
+        if (target) target.SendMessage(methodName, SendMessageOptions.DontRequireReceiver);
     }
 
     public static void Execute(List<EventDelegate> list)

@@ -1,17 +1,13 @@
 // Stand-in for the Oculus Rift (OVR) Unity integration: OVRDevice and OVRCameraController.
-// There is no headset: orientation resets are counted, and the camera rig only keeps the values
+// There is no headset: orientation resets do nothing, and the camera rig only keeps the IPD
 // it is given. The rig's eye cameras are plain Camera children named with "Left" / "Right", made
 // by whoever builds the rig (the start program's prefab).
 using UnityEngine;
 
 public static class OVRDevice
 {
-	// How often the head orientation was reset (for a run to check).
-	public static int ResetOrientationCount { get; private set; }
-
 	public static void ResetOrientation()
 	{
-		ResetOrientationCount++;
 	}
 }
 
@@ -19,13 +15,11 @@ public class OVRCameraController : MonoBehaviour
 {
 	// Inter-pupillary distance in metres (the rig's usual default).
 	float ipd = 0.064f;
-	Transform followOrientation;
 
 	// The transform whose orientation the eye cameras follow.
 	public Transform FollowOrientation
 	{
-		get { return followOrientation; }
-		set { followOrientation = value; }
+		set { }
 	}
 
 	public void SetIPD(float value)

@@ -1,6 +1,5 @@
 // Stand-in for the Sixense (Razer Hydra) motion-controller plugin: SixenseInput and SixensePlugin.
-// No controller is attached: GetController answers null for every hand until the start program or a
-// test plugs one in with SixenseInput.PlugIn, then sets its pose and buttons by hand.
+// No controller is attached: GetController answers null for every hand.
 // The hand and button enums (SixenseHands, SixenseButtons) belong to the game, so they are taken
 // here as System.Enum and read by their numbers (hand index; buttons are bit flags).
 using System;
@@ -13,7 +12,7 @@ public class SixenseInput : MonoBehaviour
 		public Quaternion Rotation = Quaternion.identity;
 		public Vector3 Position = Vector3.zero;
 
-		// Buttons held now, as set by the start program or a test (bit flags of SixenseButtons).
+		// Buttons held now (bit flags of SixenseButtons).
 		public int Buttons;
 
 		internal int polledButtons, previousButtons;
@@ -26,12 +25,6 @@ public class SixenseInput : MonoBehaviour
 			polledFrame = Time.frameCount;
 			previousButtons = polledButtons;
 			polledButtons = Buttons;
-		}
-
-		public void SetButton(Enum button, bool down)
-		{
-			int bit = Convert.ToInt32(button);
-			Buttons = down ? (Buttons | bit) : (Buttons & ~bit);
 		}
 
 		public bool GetButton(Enum button)
@@ -64,20 +57,6 @@ public class SixenseInput : MonoBehaviour
 		return i >= 0 && i < controllers.Length ? controllers[i] : null;
 	}
 
-	// For the start program and tests: attaches a controller to a hand (or returns the one there).
-	public static Controller PlugIn(Enum hand)
-	{
-		int i = Convert.ToInt32(hand);
-		if (controllers[i] == null) controllers[i] = new Controller();
-		return controllers[i];
-	}
-
-	// For the start program and tests: takes the controller of that hand away again.
-	public static void Unplug(Enum hand)
-	{
-		controllers[Convert.ToInt32(hand)] = null;
-	}
-
 	// The plugin polls the base station every frame.
 	void Update()
 	{
@@ -88,12 +67,9 @@ public class SixenseInput : MonoBehaviour
 
 public static class SixensePlugin
 {
-	public static bool Initialized { get; private set; }
-
 	// Opens the driver; with no base station there is nothing more to do. 0 is success.
 	public static int sixenseInit()
 	{
-		Initialized = true;
 		return 0;
 	}
 }

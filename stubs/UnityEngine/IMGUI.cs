@@ -21,7 +21,7 @@ namespace UnityEngine
         public TextAnchor alignment;
         public bool wordWrap;
         GUIStyleState normalState = new GUIStyleState();
-        public GUIStyleState normal { get { return normalState; } set { normalState = value; } }
+        public GUIStyleState normal { get { return normalState; } }
 
         // A style named by a string is looked up in the current skin, as in Unity.
         public static implicit operator GUIStyle(string str) { return GUI.skin.Lookup(str); }
@@ -66,7 +66,7 @@ namespace UnityEngine
         static GUI() { BeginOnGUI(); }
 
         public static GUISkin skin { get { return currentSkin ? currentSkin : defaultSkin; } set { currentSkin = value; } }
-        public static int depth { get; set; }
+        public static int depth { set { } }
         public static bool changed { get; set; }
 
         // Called by the frame loop once a frame, before the OnGUI calls.

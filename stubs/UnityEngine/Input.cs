@@ -13,22 +13,18 @@ namespace UnityEngine
     public struct Touch
     {
         public int fingerId;
-        public Vector2 position, deltaPosition;
-        public float deltaTime;
-        public int tapCount;
+        public Vector2 position;
         public TouchPhase phase;
     }
     public class Gyroscope
     {
         public bool enabled;
-        public Vector3 rotationRate, rotationRateUnbiased, gravity, userAcceleration;
-        public Quaternion attitude = Quaternion.identity;
+        public Vector3 rotationRate;
     }
     public class Compass
     {
         public bool enabled;
         public Vector3 rawVector;
-        public float magneticHeading, trueHeading;
     }
 
     public static class Input
@@ -68,7 +64,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         public static bool GetButton(string name) { return buttons.TryGetValue(name, out KeyCode k) && GetKey(k); }
         public static bool GetButtonDown(string name) { return buttons.TryGetValue(name, out KeyCode k) && GetKeyDown(k); }
-        public static bool GetButtonUp(string name) { return buttons.TryGetValue(name, out KeyCode k) && GetKeyUp(k); }
 
         public static float GetAxisRaw(string name) { return GetAxis(name); }
         public static float GetAxis(string name)
@@ -135,7 +130,7 @@ namespace UnityEngine
         internal static void EndFrame() { down.Clear(); up.Clear(); }
     }
 
-    public struct Resolution { public int width, height, refreshRate; }
+    public struct Resolution { public int width, height; }
 
     public static class Screen
     {
@@ -144,13 +139,13 @@ namespace UnityEngine
         public static int height { get { return screenHeight; } }
         public static bool showCursor { get; set; } = true;
         public static bool fullScreen { get; set; }
-        public static int sleepTimeout { get; set; }
+        public static int sleepTimeout { set { } }
         public static Resolution[] GetResolution
         {
             get
             {
                 return new[] { (800, 600), (1024, 768), (1280, 720), (1366, 768), (1920, 1080) }
-                    .Select(r => new Resolution { width = r.Item1, height = r.Item2, refreshRate = 60 }).ToArray();
+                    .Select(r => new Resolution { width = r.Item1, height = r.Item2 }).ToArray();
             }
         }
         public static void SetResolution(int width, int height, bool full)

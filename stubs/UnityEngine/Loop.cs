@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop: scene objects, the order of messages in a frame, coroutines,
-// Invoke, deferred Destroy and level loading. EngineHost is the public face the start program drives.
+// deferred Destroy and level loading. EngineHost is the public face the start program drives.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,12 +15,9 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation = true;
     }
 
     // What the start program (the host's part) calls: scenes, resources, and one frame at a time.
@@ -64,7 +61,6 @@ namespace UnityEngine
         static readonly List<GameObject> gameObjects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<(Object target, float time)> delayedDestroys = new List<(Object, float)>();
-        static readonly List<Invocation> invokes = new List<Invocation>();
         static readonly List<MonoBehaviour> awakeLater = new List<MonoBehaviour>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
         internal static bool buildingPrefab, loadingScene, quit, quitAsked, quitCancelled;
@@ -73,12 +69,9 @@ namespace UnityEngine
         static AsyncOperation pendingOperation;
         static float fixedAccumulator;
 
-        class Invocation { public MonoBehaviour target; public string method; public float time, repeat; }
-
         internal static void Clear()
         {
             delayedDestroys.Clear();
-            invokes.Clear();
             destroyQueue.Clear();
             pendingLevel = null;
             quit = quitAsked = false;
@@ -184,14 +177,12 @@ namespace UnityEngine
                 Time.inFixedStep = true;
                 ForEach("FixedUpdate");
                 Time.inFixedStep = false;
-                StepCoroutines(c => c.waitingOn is WaitForFixedUpdate);
                 Physics.Step(Time.fixedDeltaTime);
             }
             Camera.ProcessMouseEvents();
             RunStarts();
             ForEach("Update");
-            RunInvokes();
-            StepCoroutines(c => !(c.waitingOn is WaitForEndOfFrame) && !(c.waitingOn is WaitForFixedUpdate));
+            StepCoroutines(c => !(c.waitingOn is WaitForEndOfFrame));
             ForEach("LateUpdate");
             Camera.RenderAll();
             StepCoroutines(c => c.waitingOn is WaitForEndOfFrame);
@@ -288,30 +279,6 @@ namespace UnityEngine
             if (co.waitingOn is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
         }
 
-        // ---- Invoke ----
-        internal static void Invoke(MonoBehaviour target, string method, float time, float repeat)
-        {
-            invokes.Add(new Invocation { target = target, method = method, time = Time.time + time, repeat = repeat });
-        }
-        internal static void CancelInvoke(MonoBehaviour target, string method)
-        {
-            invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invokes.Any(i => i.target == (object)target && i.method == method);
-        }
-        static void RunInvokes()
-        {
-            foreach (Invocation i in invokes.ToArray())
-            {
-                if (i.target.destroyed) { invokes.Remove(i); continue; }
-                if (i.time > Time.time || !i.target.gameObject.activeInHierarchy) continue;
-                if (i.repeat > 0f) i.time += i.repeat; else invokes.Remove(i);
-                if (!Messages.Send(i.target, i.method)) Debug.LogError("Trying to Invoke method: " + i.target.GetType().Name + "." + i.method + " couldn't be called.");
-            }
-        }
-
         // ---- levels ----
         internal static AsyncOperation RequestLoad(string name, bool additive)
         {
@@ -339,7 +306,6 @@ namespace UnityEngine
                 foreach (GameObject go in LiveGameObjects().Where(g => g.transform.parent == null && !g.dontDestroyOnLoad))
                     go.DestroyNow();
                 Application.loadedLevelName = name;
-                Application.loadedLevel = index;
             }
             loadingScene = true;
             try { scenes[index].build(); }

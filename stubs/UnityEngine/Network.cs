@@ -33,7 +33,6 @@ namespace UnityEngine
         internal static NetworkViewID Allocate() { return new NetworkViewID(++lastId, Network.player); }
 
         public static NetworkViewID unassigned { get { return default(NetworkViewID); } }
-        public bool isMine { get { return id != 0 && viewOwner == Network.player; } }
         public NetworkPlayer owner { get { return viewOwner; } }
 
         public static bool operator ==(NetworkViewID a, NetworkViewID b) { return a.id == b.id; }
@@ -46,12 +45,8 @@ namespace UnityEngine
     public struct NetworkMessageInfo
     {
         readonly NetworkPlayer from;
-        readonly NetworkView view;
-        readonly double time;
-        internal NetworkMessageInfo(NetworkPlayer sender, NetworkView view, double timestamp) { from = sender; this.view = view; time = timestamp; }
+        internal NetworkMessageInfo(NetworkPlayer sender) { from = sender; }
         public NetworkPlayer sender { get { return from; } }
-        public NetworkView networkView { get { return view; } }
-        public double timestamp { get { return time; } }
     }
 
     public class BitStream
@@ -59,10 +54,8 @@ namespace UnityEngine
         readonly List<object> values = new List<object>();
         readonly bool writing;
         int read;
-        internal BitStream(bool writing) { this.writing = writing; }
 
         public bool isWriting { get { return writing; } }
-        public bool isReading { get { return !writing; } }
         public void Serialize(ref Vector3 value) { Value(ref value); }
         public void Serialize(ref Quaternion value) { Value(ref value); }
         void Value<T>(ref T value)
@@ -76,10 +69,8 @@ namespace UnityEngine
     {
         // Every view gets its id when made, like the scene ids Unity gives; Network.Instantiate gives new ones.
         public NetworkViewID viewID = NetworkViewID.Allocate();
-        public Component observed;
 
         public NetworkPlayer owner { get { return viewID.owner; } }
-        public bool isMine { get { return viewID.isMine; } }
 
         public static NetworkView Find(NetworkViewID viewID)
         {
@@ -113,7 +104,7 @@ namespace UnityEngine
                     found = true;
                     object[] callArgs = args;
                     if (m.GetParameters().Length == args.Length + 1)
-                        callArgs = args.Append(new NetworkMessageInfo(Network.player, this, Time.time)).ToArray();
+                        callArgs = args.Append(new NetworkMessageInfo(Network.player)).ToArray();
                     try { m.Invoke(mb, callArgs); }
                     catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
                     catch (ArgumentException e) { Debug.LogError("RPC " + name + " got arguments of the wrong types: " + e.Message); }
@@ -170,17 +161,12 @@ namespace UnityEngine
             GameObject go = clone as GameObject ?? (clone as Component)?.gameObject;
             if (!go) return clone;
             foreach (NetworkView v in go.GetComponentsInChildren<NetworkView>(true)) v.viewID = NetworkViewID.Allocate();
-            var info = new NetworkMessageInfo(player, go.GetComponent<NetworkView>(), Time.time);
+            var info = new NetworkMessageInfo(player);
             foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
                 if (!mb.destroyed) Messages.Send(mb, "OnNetworkInstantiate", info);
             return clone;
         }
 
         public static void Destroy(GameObject gameObject) { Object.Destroy(gameObject); }
-        public static void Destroy(NetworkViewID viewID)
-        {
-            NetworkView view = NetworkView.Find(viewID);
-            if (view) Object.Destroy(view.gameObject);
-        }
     }
 }

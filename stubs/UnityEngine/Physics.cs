@@ -123,10 +123,10 @@ namespace UnityEngine
     // Tested as its enclosing box.
     public class CapsuleCollider : Collider
     {
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public int direction { get; set; } = 1;
-        public Vector3 center { get; set; }
+        public float radius { get; } = 0.5f;
+        public float height { get; } = 2f;
+        public int direction { get; } = 1;
+        public Vector3 center { get; }
         internal override Bounds LocalBox()
         {
             float d = 2f * radius, h = Mathf.Max(height, d);
@@ -153,9 +153,9 @@ namespace UnityEngine
         public Vector3 velocity { get; set; }
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
-        public bool freezeRotation { get; set; }
-        public float mass { get; set; } = 1f;
-        public float drag { get; set; }
+        public bool freezeRotation { set { } }
+        public float mass { get; } = 1f;
+        public float drag { get; }
 
         public Rigidbody() { created.Add(this); }
 
@@ -196,7 +196,7 @@ namespace UnityEngine
     {
         const int DefaultRaycastLayers = ~(1 << 2);
 
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        public static Vector3 gravity { get; } = new Vector3(0f, -9.81f, 0f);
 
         // Slab test of a ray against a box; the entry distance, axis and the face normal's sign along it.
         internal static bool Slab(Vector3 o, Vector3 d, Vector3 min, Vector3 max, out float enter, out int axis, out float sign)

@@ -124,14 +124,13 @@ namespace UnityEngine
                 sharedMesh = instance;
                 return instance;
             }
-            set { sharedMesh = value; }
         }
     }
 
     public struct BoneWeight
     {
-        public int boneIndex0 { get; set; }
-        public float weight0 { get; set; }
+        public int boneIndex0 { set { } }
+        public float weight0 { set { } }
     }
 
     public sealed class Mesh : Object
@@ -141,8 +140,6 @@ namespace UnityEngine
         Vector3[] normalArray = new Vector3[0];
         Vector4[] tangentArray = new Vector4[0];
         Vector2[] uvArray = new Vector2[0];
-        Matrix4x4[] bindposeArray = new Matrix4x4[0];
-        BoneWeight[] boneWeightArray = new BoneWeight[0];
         List<int[]> subMeshes = new List<int[]> { new int[0] };
         Bounds meshBounds;
 
@@ -153,8 +150,8 @@ namespace UnityEngine
         public Vector3[] normals { get { return (Vector3[])normalArray.Clone(); } set { normalArray = (Vector3[])value.Clone(); } }
         public Vector4[] tangents { get { return (Vector4[])tangentArray.Clone(); } set { tangentArray = (Vector4[])value.Clone(); } }
         public Vector2[] uv { get { return (Vector2[])uvArray.Clone(); } set { uvArray = (Vector2[])value.Clone(); } }
-        public Matrix4x4[] bindposes { get { return (Matrix4x4[])bindposeArray.Clone(); } set { bindposeArray = (Matrix4x4[])value.Clone(); } }
-        public BoneWeight[] boneWeights { get { return (BoneWeight[])boneWeightArray.Clone(); } set { boneWeightArray = (BoneWeight[])value.Clone(); } }
+        public Matrix4x4[] bindposes { set { } }
+        public BoneWeight[] boneWeights { set { } }
         public int vertexCount { get { return vertexArray.Length; } }
         public Bounds bounds { get { return meshBounds; } }
 
@@ -170,7 +167,6 @@ namespace UnityEngine
         }
         public int subMeshCount
         {
-            get { return subMeshes.Count; }
             set
             {
                 var list = subMeshes.Take(value).ToList();
@@ -470,9 +466,9 @@ namespace UnityEngine
         public string text { get; set; } = "";
         public int fontSize { get; set; }
         public float characterSize { get; set; } = 1f;
-        public float lineSpacing { get; set; } = 1f;
-        public Color color { get; set; } = Color.white;
-        public TextAlignment alignment { get; set; } = TextAlignment.Left;
+        public float lineSpacing { get; } = 1f;
+        public Color color { set { } }
+        public TextAlignment alignment { set { } }
         public TextAnchor anchor { get; set; } = TextAnchor.UpperLeft;
 
         // Rough local box of the text: 0.06 per character and 0.1 per line for each unit of size, placed by anchor.
@@ -492,27 +488,19 @@ namespace UnityEngine
 
     public class GUIText : Behaviour
     {
-        public string text { get; set; } = "";
+        public string text { set { } }
     }
 
     public class LineRenderer : Renderer
     {
-        internal Vector3[] positions = new Vector3[2];
-        internal float startWidth = 1f, endWidth = 1f;
-
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-        public void SetVertexCount(int count)
-        {
-            var list = positions;
-            Array.Resize(ref list, count);
-            positions = list;
-        }
-        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+        public void SetWidth(float start, float end) { }
+        public void SetVertexCount(int count) { }
+        public void SetPosition(int index, Vector3 position) { }
     }
 
     public class Light : Behaviour
     {
         public float range { get; set; } = 10f;
-        public Color color { get; set; } = Color.white;
+        public Color color { set { } }
     }
 }

@@ -22,7 +22,7 @@ namespace UnityEngine
         static float scaledTime, frameDelta, fixedTime;
         public static float time { get { return inFixedStep ? fixedTime : scaledTime; } }
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime { get; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
         public static int frameCount { get; private set; }
@@ -41,17 +41,15 @@ namespace UnityEngine
         internal static LogCallback logCallback;
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "game-data");
         public static string loadedLevelName { get; internal set; } = "";
-        public static int loadedLevel { get; internal set; } = -1;
         public static bool isPlaying { get { return true; } }
         public static bool isEditor { get { return false; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static readonly List<string> openedURLs = new List<string>();
 
         public static void LoadLevel(string name) { Loop.RequestLoad(name, false); }
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Loop.RequestLoad(name, true); }
         public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; }
-        public static void OpenURL(string url) { openedURLs.Add(url); Console.WriteLine("OpenURL: " + url); }
+        public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
         public static void Quit() { Loop.quitAsked = true; }
         public static void CancelQuit() { Loop.quitCancelled = true; }
 
@@ -124,7 +122,6 @@ namespace UnityEngine
     {
         public static bool isDebugBuild { get { return true; } }
         public static void Log(object message) { Write(LogType.Log, message); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
         public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
         public static void LogError(object message) { Write(LogType.Error, message); }

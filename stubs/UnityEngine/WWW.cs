@@ -14,15 +14,12 @@ namespace UnityEngine
     public class WWW
     {
         static readonly HttpClient client = new HttpClient();
-        readonly string requestUrl;
         volatile bool done;
         string failure;
         byte[] body = new byte[0];
 
-        public WWW(string url) { requestUrl = url; Start(new HttpRequestMessage(HttpMethod.Get, url)); }
         public WWW(string url, WWWForm form)
         {
-            requestUrl = url;
             var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = new ByteArrayContent(form.data) };
             foreach (var h in form.headers)
                 if (!request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value)) request.Headers.TryAddWithoutValidation(h.Key, h.Value);
@@ -47,16 +44,12 @@ namespace UnityEngine
             });
         }
 
-        public string url { get { return requestUrl; } }
         public bool isDone { get { return done; } }
-        internal bool keepWaiting { get { return !done; } }
         // Unity 4 sets error for an HTTP status of 400 and above and still keeps the body.
         public string error { get { return done ? failure : null; } }
-        public byte[] bytes { get { return done ? body : new byte[0]; } }
         public string text { get { return done ? Encoding.UTF8.GetString(body) : ""; } }
 
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
-        public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
     }
 
     public class WWWForm
