@@ -128,6 +128,14 @@ namespace UnityEngine
             pending.AddRange(later);
         }
         internal static void EndFrame() { down.Clear(); up.Clear(); }
+        internal static void Clear()
+        {
+            EndFrame();
+            held.Clear();
+            pending.Clear();
+            axes.Clear();
+            typed = pendingTyped = "";
+        }
     }
 
     public struct Resolution { public int width, height; }

@@ -76,6 +76,8 @@ namespace UnityEngine
             pendingLevel = null;
             quit = quitAsked = false;
             Time.timeScale = 1f;
+            Input.Clear();
+            Network.server = false;
         }
 
         internal static void Register(GameObject go) { if (!go.isPrefab) gameObjects.Add(go); }

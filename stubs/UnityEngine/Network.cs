@@ -121,7 +121,7 @@ namespace UnityEngine
 
     public static class Network
     {
-        static bool server;
+        internal static bool server;
 
         public static NetworkPlayer player { get { return new NetworkPlayer(0); } }
         public static NetworkPlayer[] connections { get { return new NetworkPlayer[0]; } }

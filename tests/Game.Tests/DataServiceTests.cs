@@ -175,7 +175,7 @@ public class DataServiceTests : GameTest
         EngineHost.Quit();
         Assert.False(EngineHost.QuitRequested);
         Until(() => EngineHost.QuitRequested, "the quit");
-        Assert.Contains(Events(data.sessionID), e => (string)e["id"] == "quit");
+        Until(() => Events(data.sessionID).Any(e => (string)e["id"] == "quit"), "the quit event stored");
     }
 
     [Fact]

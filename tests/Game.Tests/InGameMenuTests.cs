@@ -9,6 +9,7 @@ public class InGameMenuTests : GameTest
     public InGameMenuTests()
     {
         GameController.hasSetup = false;
+        GameController.gameMode = GAME_MODE.UNSET; // as a fresh start has it; menu tests pick modes
         EngineHost.LoadScene("TedBrush");
         Frames(3);
         Run("click architect");

@@ -125,11 +125,11 @@ public class MenuTests : GameTest
     public void SettingsChangePortAndNameThenReturn()
     {
         string port = UDPConnection.port;
+        UserInfo.username = "ann"; // the device's name, shown to be edited
         Click("settings");
-        string name = MM_SettingsScreen.me.userName.Text; // the device's name, shown to be edited
         Run("click nextPort", "click nextPort", "click userName", "type bob", "key Return", "click settingsOk");
         Assert.Equal((Convert.ToInt32(port) + 2).ToString(), UDPConnection.port);
-        Assert.Equal(name + "bob", UserInfo.username);
+        Assert.Equal("annbob", UserInfo.username);
         Assert.Same(MM_MainScreen.me, Current);
     }
 
