@@ -40,6 +40,7 @@ public static partial class Scenes
         title.titleBox = Text(title.transform, "title", "Main Menu", 0f, 4.2f).gameObject.AddComponent<BoxCollider>();
         var menuGui = new GameObject("MainMenuGUI").AddComponent<MainMenuGUI>();
         menuGui.settingsButton = Corner(Button(title, "settings", "Settings", 0f, 0f), POSITION_X.RIGHT, -0.2f);
+        menuGui.settingsButton.AddComponent<RotateOnRender>(); // the gear, spun while the data service syncs
         menuGui.loginButton = Corner(Button(title, "login", "Login", 0f, 0f), POSITION_X.RIGHT, -2.4f);
         menuGui.backButton = Corner(Button(title, "back", "Back", 0f, 0f), POSITION_X.LEFT, 0.2f);
 

@@ -115,10 +115,14 @@ public class DataServiceTests : GameTest
     {
         StandInServer.AddBuild(server, "newer", "1.2", "fixes");
         Until(() => Boot().needUpdate, "the version check");
+        Assert.Equal(DialogMessages.newVersion.title, DialogOverlayScreen.me.titleText.text);
+        Program.Run("click ok2"); // Download
+        Assert.Equal(Scenes.ServerURL + "/gimbalcop/controllers/users.php?action=goto_download&platform=linux&id=newer", Application.openedURLs.Last());
         Scenes.GitHash = "newer";
         DataManager data = Boot();
         Frames(20);
         Assert.False(data.needUpdate);
+        Assert.False(DialogOverlayScreen.me.gameObject.activeSelf);
     }
 
     [Fact]
@@ -166,6 +170,29 @@ public class DataServiceTests : GameTest
         Assert.NotEmpty(frames);
         Assert.All(new[] { "order", "counts", "times", "rends", "tris", "verts" }, k => Assert.NotNull(frames[0][k]));
         Assert.Empty(Directory.GetFiles(Local("frame/local")));
+    }
+
+    [Fact]
+    public void TheSettingsGearSpinsWhileASyncIsUnderway()
+    {
+        Boot();
+        RotateOnRender gear = MainMenuGUI.me.settingsButton.GetComponent<RotateOnRender>();
+        Until(() => gear.rotate, "a sync");
+        Until(() => !gear.rotate, "the end of the sync");
+        Assert.NotEqual(Quaternion.identity, gear.transform.rotation);
+    }
+
+    [Fact]
+    public void ReplaysListTheDevicesGameSessionsFromTheServer()
+    {
+        DataManager data = Boot();
+        data.InitGameSession("TUNNEL");
+        Until(() => DataManager.inGame, "the game session");
+        Program.Run("click replay");
+        Assert.Same(SelectRecordingScreen.me, GUIController.me.currentScreen);
+        Until(() => GameObject.Find("recording 0"), "the list");
+        Assert.Matches(" Main Menu 0.00 sec$", GameObject.Find("recording 0").GetComponent<TextMesh>().text);
+        Assert.Null(GameObject.Find("recording 1"));
     }
 
     [Fact]

@@ -183,6 +183,131 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void TitleOverlaySwapsSettingsAndLoginForBack()
+    {
+        Click("login");
+        Assert.Same(MM_LoginScreen.me, Current);
+        Assert.False(MainMenuGUI.me.settingsButton.activeSelf || MainMenuGUI.me.loginButton.activeSelf);
+        Click("back");
+        Assert.Same(MM_MainScreen.me, Current);
+        Assert.True(MainMenuGUI.me.settingsButton.activeSelf && MainMenuGUI.me.loginButton.activeSelf);
+        Assert.False(MainMenuGUI.me.backButton.activeSelf);
+    }
+
+    [Fact]
+    public void ReturnStartsTheSnakeGameAsArchitectWithALoadingDialog()
+    {
+        Network.Disconnect(); // an earlier test's server
+        EngineHost.Press(KeyCode.Return);
+        Frames(1);
+        EngineHost.Release(KeyCode.Return);
+        var events = (System.Collections.IList)typeof(DataManager).GetField("events", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(DataManager.me);
+        Assert.Contains(events.Cast<SuiteEvent>(), e => e.id == "StartGame");
+        Assert.Equal(GAME_MODE.SNAKE_JAM, GameController.gameMode);
+        Assert.True(Network.isServer && SnakeJam.shouldReset);
+        Assert.Equal(PLAYER_TYPE.ARCHITECT, MultiplayerController.MyPlayer.type);
+        Assert.Equal(DialogMessages.loading.title, DialogOverlayScreen.me.titleText.text);
+        Frames(3);
+        Assert.Equal(LevelNames.gameLevel, Application.loadedLevelName);
+        UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+        Mode.RemoveAllModes(); // the snake mode's handlers of the static round events, and its turned camera
+        ArchitectGameplay.activeCameraDirection = CAMERA_DIRECTION.FRONT;
+    }
+
+    [Fact]
+    public void FoundServersShowJoinWithArrowsByPositionInANineTileFrame()
+    {
+        UDPConnection.serverList["10.0.0.1"] = new ServerData("10.0.0.1", "ann");
+        UDPConnection.serverList["10.0.0.2"] = new ServerData("10.0.0.2", "bob");
+        MM_MainScreen.me.OnServerListChanged(new ServerEventArgs(SERVER_EVENT.FOUND, "bob"));
+        Frames(2);
+        GameObject join = MM_MainScreen.me.joinServerButton;
+        Assert.Equal("Join ann", join.GetComponent<TextMesh>().text);
+        Assert.True(join.activeSelf && MM_MainScreen.me.nextServerButton.activeSelf);
+        Assert.False(MM_MainScreen.me.prevServerButton.activeSelf);
+        Assert.Equal(9, join.transform.Cast<Transform>().Count(t => t.name.StartsWith("frame ")));
+        Click("nextServer");
+        Assert.Equal("Join bob", join.GetComponent<TextMesh>().text);
+        Assert.Equal("10.0.0.2", join.GetComponent<Button>().args);
+        Assert.True(MM_MainScreen.me.prevServerButton.activeSelf);
+        Assert.False(MM_MainScreen.me.nextServerButton.activeSelf);
+        Assert.Equal(9, join.transform.Cast<Transform>().Count(t => t.name.StartsWith("frame ")));
+        Click("joinServer"); // no remote peers here: the connection fails and the menu stays
+        Assert.Same(MM_MainScreen.me, Current);
+        UDPConnection.serverList.Clear();
+        UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT); // the try forgot the players: no server without its host
+    }
+
+    [Fact]
+    public void ReplayOpensTheRecordingsAndFeedbackOpensTheFeedbackPage()
+    {
+        Click("giveFeedback");
+        Assert.Equal("http://www.feedback-site.example/feedback/", Application.openedURLs.Last());
+        Click("replay");
+        Assert.Same(SelectRecordingScreen.me, Current);
+    }
+
+    [Fact]
+    public void NineTileFitsNinePlanesToItsCollider()
+    {
+        var go = new GameObject("framed");
+        go.AddComponent<BoxCollider>().size = new Vector3(4f, 2f, 0.1f);
+        go.AddComponent<NineTile>().Do9Tile();
+        Transform[] tiles = go.transform.Cast<Transform>().ToArray();
+        Assert.Equal(9, tiles.Length);
+        Near(new Vector3(0.32f, 0.32f, 1f), tiles[0].localScale); // corners: 8 px x 0.04
+        Near(new Vector3(3.36f, 0.32f, 1f), tiles[1].localScale);
+        Near(new Vector3(3.36f, 1.36f, 1f), tiles[4].localScale);
+        Near(new Vector3(-2f, 1f, 0f), tiles[0].position);
+        Near(new Vector3(1.68f, -0.68f, 0f), tiles[8].position); // its far corner at (2, -1)
+    }
+
+    [Fact]
+    public void GUIBarShowsSectionsUpToThePercentAndAFillBarScalesItsFirst()
+    {
+        var go = new GameObject("bar");
+        go.AddComponent<BoxCollider>().size = new Vector3(4f, 1f, 0.1f);
+        GUIBar bar = go.AddComponent<GUIBar>();
+        bar.numberOfSections = 4;
+        bar.Setup();
+        bar.SetDisplay(0.5f);
+        Assert.Equal(new[] { true, true, false, false }, bar.fillSections.Cast<GameObject>().Select(g => g.renderer.enabled));
+        bar.SetDisplay(1f);
+        Assert.All(bar.fillSections.Cast<GameObject>(), g => Assert.True(g.renderer.enabled));
+        FillBar fill = new GameObject("fill").AddComponent<FillBar>();
+        fill.gameObject.AddComponent<BoxCollider>();
+        fill.guiFillBar = bar;
+        fill.barPercent = 0.25f;
+        Frames(1);
+        Near(new Vector3(1f, 1f, 1f), ((GameObject)bar.fillSections[0]).transform.localScale);
+        Near(new Vector3(-1.5f, 0f, 0f), ((GameObject)bar.fillSections[0]).transform.localPosition);
+    }
+
+    [Fact]
+    public void LoginNextVisitPrefillsAndReusesTheHashAndRememberOffForgetsIt()
+    {
+        Click("login");
+        Click("loginOk"); // nothing typed: harmless
+        Assert.Same(MM_MainScreen.me, Current);
+        PlayerPrefs.SetInt("remember", 1);
+        PlayerPrefs.SetString("email", "a@b.c");
+        PlayerPrefs.SetString("pass", "5ebe2294ecd0e0f08eab7690d2a6ee69");
+        PlayerPrefs.SetInt("passLength", 6);
+        EngineHost.LoadScene("Main Menu");
+        Frames(3);
+        Click("login");
+        Assert.True(MM_LoginScreen.me.remember.state);
+        Assert.Equal("a@b.c", MM_LoginScreen.me.email.Text);
+        Assert.Equal("******", MM_LoginScreen.me.pass.GetComponent<TextMesh>().text);
+        Click("loginOk");
+        Assert.Equal("5ebe2294ecd0e0f08eab7690d2a6ee69", UserInfo.hashedPassword);
+        Click("login");
+        Click("remember");
+        Click("loginOk");
+        Assert.False(PlayerPrefs.HasKey("email") || PlayerPrefs.HasKey("pass"));
+    }
+
+    [Fact]
     public void ExitQuits()
     {
         Assert.False(GlobalScreen.me.exitButton.activeSelf);
