@@ -49,7 +49,8 @@ namespace UnityEngine
         public static void LoadLevel(string name) { Loop.RequestLoad(name, false); }
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Loop.RequestLoad(name, true); }
         public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; }
-        public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
+        public static readonly List<string> openedURLs = new List<string>();
+        public static void OpenURL(string url) { openedURLs.Add(url); Console.WriteLine("OpenURL: " + url); }
         public static void Quit() { Loop.quitAsked = true; }
         public static void CancelQuit() { Loop.quitCancelled = true; }
 
