@@ -103,7 +103,7 @@ public static class StandInServer
 	public static void Stop()
 	{
 		listener?.Close();
-		loop?.Join();
+		loop?.Join(5000); // a request cut off mid-read must not hold the caller
 		listener = null;
 	}
 
