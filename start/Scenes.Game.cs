@@ -78,7 +78,7 @@ public static partial class Scenes
         var loading = Screen<LoadingScreen>(root, "LoadingScreen", true);
         Text(loading.transform, "loadingText", "Loading...", 0f, 0f);
 
-        GameDialog(root);
+        DialogScreen(root);
 
         foreach (GUIScreen screen in root.GetComponentsInChildren<GUIScreen>(true))
             screen.buttons = screen.GetComponentsInChildren<Button>(true).Where(b => !(b is TextField)).ToArray();
@@ -244,7 +244,8 @@ public static partial class Scenes
         return slide;
     }
 
-    static void GameDialog(GameObject root)
+    // The modal dialog, over every screen; its box blocks clicks to the screen below.
+    static void DialogScreen(GameObject root)
     {
         var dialog = Screen<DialogOverlayScreen>(root, "DialogOverlayScreen", true);
         dialog.transform.position = new Vector3(0f, 0f, 9f);

@@ -82,22 +82,7 @@ public static partial class Scenes
         replays.list.cellPrefab = EngineHost.BuildPrefab(() => Label(new GameObject("recording"), "")).AddComponent<Button>();
         Button(replays, "replaysBack", "Back", 0f, -3f).buttonName = ButtonName.BACK;
 
-        var dialog = Screen<DialogOverlayScreen>(root, "DialogOverlayScreen", true);
-        dialog.transform.position = new Vector3(0f, 0f, 9f);
-        dialog.titleText = Text(dialog.transform, "dialogTitle", "Notice", 0f, 2f);
-        dialog.dialogText = Text(dialog.transform, "dialogText", "", 0f, 1f);
-        GameObject box = Child(dialog.transform, "dialogBox", 0f, 0f);
-        box.transform.localPosition = new Vector3(0f, 0f, 0.5f);
-        box.tag = LayerNames.GUI_BLOCKER_TAG;
-        box.AddComponent<BoxCollider>().size = new Vector3(10f, 6f, 0.1f);
-        dialog.bounds = box.collider;
-        dialog.midSection = Child(dialog.transform, "midSection", 0f, 0f).transform;
-        dialog.bottomSection = Child(dialog.transform, "bottomSection", 0f, -2f).transform;
-        dialog.okButton = Button(dialog, "ok", "OK", 0f, -2f);
-        dialog.ok2Button = Button(dialog, "ok2", "OK", -1.5f, -2f, "ok");
-        dialog.cancel2Button = Button(dialog, "cancel", "Cancel", 1.5f, -2f);
-        dialog.ok2Button.gameObject.SetActive(false);
-        dialog.cancel2Button.gameObject.SetActive(false);
+        DialogScreen(root);
 
         var global = Screen<GlobalScreen>(root, "GlobalScreen", true);
         Button exit = Button(global, "exit", "Exit", -7.5f, -4.3f);
