@@ -12,12 +12,7 @@ public static partial class Scenes
         AudioController();
         new GameObject("StaticShit", typeof(StaticShit));
         new GameObject("DeveloperOptions", typeof(DeveloperOptions));
-        if (!MultiplayerController.me)
-        {
-            var mp = new GameObject("MultiplayerController");
-            mp.AddComponent<NetworkView>();
-            mp.AddComponent<MultiplayerController>();
-        }
+        KeptMultiplayerController();
 
         Camera front = new GameObject("Main Camera").AddComponent<Camera>();
         front.tag = "MainCamera";
@@ -43,13 +38,7 @@ public static partial class Scenes
 
     static void GameGui(GameController game)
     {
-        var root = new GameObject("GUI");
-        var gui = root.AddComponent<GUIController>();
-        gui.allNineTileSets = new[] { NineTileSet("frame") };
-        HudCamera(root, "PerspCam", false, LayerNames.PERSP_HUD_LAYER);
-        HudCamera(root, "OrthoCam", true, LayerNames.ORTHO_HUD_LAYER);
-        gui.wrapTestText = Text(root.transform, "wrapTest", "", 0f, 0f);
-        gui.wrapTestText.renderer.enabled = false;
+        GameObject root = GuiRoot();
 
         var waiting = Screen<WaitingScreen>(root, "WaitingScreen", false);
         waiting.startScreen = true;

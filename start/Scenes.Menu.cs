@@ -8,7 +8,8 @@ public static partial class Scenes
 {
     static readonly Vector3 buttonSize = new Vector3(2f, 0.6f, 0.1f);
 
-    static void MenuGui()
+    // The multiplayer state is kept across loads: made by the first scene that needs it.
+    static void KeptMultiplayerController()
     {
         if (!MultiplayerController.me)
         {
@@ -16,6 +17,11 @@ public static partial class Scenes
             mp.AddComponent<NetworkView>();
             mp.AddComponent<MultiplayerController>();
         }
+    }
+
+    // The GUI root: GUIController with its nine-tile set, the HUD cameras and the word-wrap test text.
+    static GameObject GuiRoot()
+    {
         var root = new GameObject("GUI");
         var gui = root.AddComponent<GUIController>();
         gui.allNineTileSets = new[] { NineTileSet("frame") };
@@ -23,6 +29,13 @@ public static partial class Scenes
         HudCamera(root, "OrthoCam", true, LayerNames.ORTHO_HUD_LAYER);
         gui.wrapTestText = Text(root.transform, "wrapTest", "", 0f, 0f);
         gui.wrapTestText.renderer.enabled = false;
+        return root;
+    }
+
+    static void MenuGui()
+    {
+        KeptMultiplayerController();
+        GameObject root = GuiRoot();
 
         var main = Screen<MM_MainScreen>(root, "MM_MainScreen", false);
         main.startScreen = true;

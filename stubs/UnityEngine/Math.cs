@@ -266,7 +266,6 @@ namespace UnityEngine
         public override string ToString() { return ToString("F1"); }
         public string ToString(string format)
         {
-            CultureInfo c = CultureInfo.InvariantCulture;
             return "(" + UnityMathFormat.F(x, format) + ", " + UnityMathFormat.F(y, format) + ", " + UnityMathFormat.F(z, format) + ")";
         }
     }
@@ -297,7 +296,6 @@ namespace UnityEngine
         public override string ToString() { return ToString("F1"); }
         public string ToString(string format)
         {
-            CultureInfo c = CultureInfo.InvariantCulture;
             return "(" + UnityMathFormat.F(x, format) + ", " + UnityMathFormat.F(y, format) + ", " + UnityMathFormat.F(z, format) + ", " + UnityMathFormat.F(w, format) + ")";
         }
     }
@@ -601,7 +599,6 @@ namespace UnityEngine
         public override string ToString() { return ToString("F1"); }
         public string ToString(string format)
         {
-            CultureInfo c = CultureInfo.InvariantCulture;
             return "(" + UnityMathFormat.F(x, format) + ", " + UnityMathFormat.F(y, format) + ", " + UnityMathFormat.F(z, format) + ", " + UnityMathFormat.F(w, format) + ")";
         }
     }
@@ -812,7 +809,6 @@ namespace UnityEngine
         public override string ToString() { return ToString("F5"); }
         public string ToString(string format)
         {
-            CultureInfo c = CultureInfo.InvariantCulture;
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             for (int r = 0; r < 4; r++)
             {
@@ -958,7 +954,6 @@ namespace UnityEngine
         public override string ToString() { return ToString("F2"); }
         public string ToString(string format)
         {
-            CultureInfo c = CultureInfo.InvariantCulture;
             return "(x:" + UnityMathFormat.F(x, format) + ", y:" + UnityMathFormat.F(y, format) + ", width:" + UnityMathFormat.F(width, format) + ", height:" + UnityMathFormat.F(height, format) + ")";
         }
     }
@@ -1001,7 +996,6 @@ namespace UnityEngine
         public override string ToString() { return ToString("F3"); }
         public string ToString(string format)
         {
-            CultureInfo c = CultureInfo.InvariantCulture;
             return "RGBA(" + UnityMathFormat.F(r, format) + ", " + UnityMathFormat.F(g, format) + ", " + UnityMathFormat.F(b, format) + ", " + UnityMathFormat.F(a, format) + ")";
         }
     }
