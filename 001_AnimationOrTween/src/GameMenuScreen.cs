@@ -115,13 +115,13 @@ public class GameMenuScreen : GUIScreen
 				{
 					GameController.RPC_Pause();
 					multiplayerPause = true;
-					button.guiText.text = "UnPause";
+					button.buttonText.text = "UnPause";
 				}
 				else
 				{
 					GameController.RPC_UnPause();
 					multiplayerPause = false;
-					button.guiText.text = "Pause";
+					button.buttonText.text = "Pause";
 				}
 				base.DoButtonUp (button, buttonNum, isTouch);
 			}

@@ -77,7 +77,7 @@ namespace UnityEngine
             quit = quitAsked = false;
             Time.timeScale = 1f;
             Input.Clear();
-            Network.server = false;
+            Network.Close();
         }
 
         internal static void Register(GameObject go) { if (!go.isPrefab) gameObjects.Add(go); }

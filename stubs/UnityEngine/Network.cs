@@ -1,9 +1,13 @@
 // Stand-in for the Unity engine's legacy networking (Network, NetworkView, NetworkViewID, NetworkPlayer,
 // NetworkMessageInfo, BitStream and their enums), so the game builds and runs headless on .NET. Only the local
 // peer exists: it is the server (player 0), RPCs meant for it run right away, and no remote peer is reached.
+// A server holds its UDP listen port (shared only with sockets that allow reuse, like the game's host
+// listener), so a port that something else holds fails as in the engine.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 
 namespace UnityEngine
@@ -122,6 +126,7 @@ namespace UnityEngine
     public static class Network
     {
         internal static bool server;
+        static Socket socket;
 
         public static NetworkPlayer player { get { return new NetworkPlayer(0); } }
         public static NetworkPlayer[] connections { get { return new NetworkPlayer[0]; } }
@@ -133,6 +138,15 @@ namespace UnityEngine
             if (server)
             {
                 Debug.LogError("Failed to initialize network interface. Is the listen port already in use?");
+                return NetworkConnectionError.CreateSocketOrThreadFailure;
+            }
+            socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            try { socket.Bind(new IPEndPoint(IPAddress.Any, listenPort)); }
+            catch (SocketException e)
+            {
+                Close();
+                Debug.LogError("Failed to initialize network interface. Is the listen port already in use? " + e.Message);
                 return NetworkConnectionError.CreateSocketOrThreadFailure;
             }
             server = true;
@@ -149,9 +163,16 @@ namespace UnityEngine
         public static void Disconnect()
         {
             if (!server) return;
-            server = false;
+            Close();
             foreach (MonoBehaviour mb in Object.FindObjectsOfType<MonoBehaviour>())
                 Messages.Send(mb, "OnDisconnectedFromServer", NetworkDisconnection.Disconnected);
+        }
+
+        internal static void Close()
+        {
+            server = false;
+            socket?.Dispose();
+            socket = null;
         }
 
         // Object.Instantiate, new view ids owned by this peer, then OnNetworkInstantiate on the copy's scripts.

@@ -54,6 +54,23 @@ public class InGameMenuTests : GameTest
     }
 
     [Fact]
+    public void WithASecondPeerThePauseButtonPausesAndUnpausesEveryone()
+    {
+        StartRound();
+        MultiplayerController.RPC_AddPlayer(default(NetworkPlayer)); // a peer that joined
+        Run("key Escape");
+        Assert.True(GameMenuScreen.me.multiPlayerScreen.activeSelf);
+        Assert.False(GameController.GamePaused);
+        TextMesh label = GameObject.Find("multiPause").GetComponent<TextMesh>();
+        Run("click multiPause");
+        Assert.True(GameController.GamePaused);
+        Assert.Equal("UnPause", label.text);
+        Run("click multiPause");
+        Assert.False(GameController.GamePaused);
+        Assert.Equal("Pause", label.text);
+    }
+
+    [Fact]
     public void PauseMenuMutesAsksBeforeExitAndRestartsTheLevel()
     {
         StartRound();

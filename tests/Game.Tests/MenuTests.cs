@@ -166,7 +166,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void AUdpErrorShowsOneDialog()
+    public void AHeldPortShowsTheUdpErrorOnceThenPortLocked()
     {
         Network.Disconnect();
         // the event is static: drop the handlers of earlier tests' dialogs
@@ -175,9 +175,17 @@ public class MenuTests : GameTest
         Frames(3);
         DialogOverlayScreen.ShowDialog(new DialogMessage { message = "shown once" });
         Click("ok");
-        UDPConnection.StartServer();
-        Assert.False(UDPConnection.StartServer());
+        string port = UDPConnection.port;
+        using (var holder = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0)))
+        {
+            UDPConnection.port = ((System.Net.IPEndPoint)holder.Client.LocalEndPoint).Port.ToString();
+            Click("startGame");
+        }
+        UDPConnection.port = port;
+        Assert.False(Network.isServer);
         Assert.Equal("Some sort of Multiplayer error!", DialogOverlayScreen.me.titleText.text);
+        Click("ok");
+        Assert.Equal(DialogMessages.portLocked.title, DialogOverlayScreen.me.titleText.text);
         Click("ok");
         Assert.False(DialogOverlayScreen.me.gameObject.activeSelf);
     }
