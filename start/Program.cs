@@ -82,9 +82,19 @@ public static class Program
                 break;
             case "wait": Frames(int.Parse(arg)); break;
             case "screen": Console.Write(Scenes.Describe()); break;
+            case "show": Show(arg); break;
             case "quit": EngineHost.Quit(); break;
             default: Console.WriteLine("unknown command: " + command); break;
         }
+    }
+
+    // Switches the GUI to the named screen, as an editor's start-screen mark would open it.
+    static void Show(string name)
+    {
+        GUIScreen screen = GUIController.me ? GUIController.me.GetComponentsInChildren<GUIScreen>(true).FirstOrDefault(s => s.name == name) : null;
+        if (screen) GUIController.SwitchScreen(screen);
+        else Console.WriteLine("no screen named " + name);
+        Frames(2);
     }
 
     static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }

@@ -95,6 +95,7 @@ public static partial class Scenes
         replays.list.cellPrefab = EngineHost.BuildPrefab(() => Label(new GameObject("recording"), "")).AddComponent<Button>();
         Button(replays, "replaysBack", "Back", 0f, -3f).buttonName = ButtonName.BACK;
 
+        CharacterScreens(root);
         DialogScreen(root);
 
         var global = Screen<GlobalScreen>(root, "GlobalScreen", true);
@@ -128,6 +129,52 @@ public static partial class Scenes
         lobby.runnerButtonSelected = Tile("runnerSelected");
         lobby.runnerButtonUnselected = Tile("runnerUnselected");
         lobby.goingTex = Tile("going");
+    }
+
+    // The character screens: a grid of models, and the chosen model with its colour slots, the swatches that
+    // tint the chosen slot and a slider that turns it. Nothing in the menus opens them (they open each other):
+    // the start program's `show` does, as marking one the start screen would.
+    static void CharacterScreens(GameObject root)
+    {
+        var models = Screen<CharacterModelSelectScreen>(root, "CharacterModelSelectScreen", false);
+        models.modelListView = Grid(models, "models", "model", 0);
+        models.characterModels = new[] { "Pilot", "Robot" }.Select(n => EngineHost.BuildPrefab(() =>
+        {
+            GameObject model = GameObject.CreatePrimitive(PrimitiveType.Capsule);
+            model.name = n;
+            return model;
+        })).ToArray();
+        Button(models, "colorScreen", "Colours", 0f, -2.5f);
+
+        var colours = Screen<CharacterCustomizationScreen>(root, "CharacterCustomizationScreen", false);
+        colours.colourSwatches = new[] { Color.red, Color.green, Color.cyan, Color.yellow };
+        colours.colourListItems = new[] { "red", "green", "cyan", "yellow" };
+        colours.selectedColourListItems = new[] { "body", "trim", "visor" };
+        colours.colourSwatchGrid = Grid(colours, "swatches", "swatch", 0);
+        colours.selectedColourGrid = Grid(colours, "slots", "slot", 3);
+        colours.selectedColourGrid.transform.localPosition = new Vector3(-3f, 0.5f, 0f);
+        GameObject backDrop = Child(colours.transform, "modelBackDrop", 3f, 0.5f);
+        colours.selectedModelBackDrop = backDrop.AddComponent<BoxCollider>();
+        colours.selectedModelRotSlider = Slider(colours, "modelTurn", -1.5f, 0f, 360f);
+        Button(colours, "modelSelect", "Models", 0f, -2.5f);
+    }
+
+    // A grid under the screen with a cell prefab: a button with its label and a quad billboard.
+    static GridView Grid(GUIScreen screen, string name, string cellName, int items)
+    {
+        var grid = Child(screen.transform, name, -1.5f, 2f).AddComponent<GridView>();
+        grid.numItemsTotal = items;
+        grid.cellPrefab = EngineHost.BuildPrefab(() =>
+        {
+            GameObject cell = Label(new GameObject(cellName), "");
+            GameObject billboard = GameObject.CreatePrimitive(PrimitiveType.Quad);
+            billboard.transform.parent = cell.transform;
+            billboard.transform.localPosition = new Vector3(0f, 0f, 0.1f);
+            return cell;
+        }).AddComponent<Button>();
+        grid.cellPrefab.buttonBillboard = grid.cellPrefab.transform.GetChild(0).gameObject;
+        grid.cellPrefab.GetComponent<BoxCollider>().size = new Vector3(0.9f, 0.9f, 0.1f);
+        return grid;
     }
 
     static void HudCamera(GameObject root, string name, bool orthographic, string layer)

@@ -1,7 +1,8 @@
 /*
  * A grid of cell Buttons made from cellPrefab under this object, filled row by row, columns
  * wide. The owner fills each cell (CellForGrid) for indices below numItemsTotal until it returns
- * false; touching a cell tells the owner (OnToucheCell).
+ * false; touching a cell tells the owner (OnToucheCell). The owner finds a cell's parts only
+ * once they are active, so a grid reset while hidden is built in its first frame shown.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -25,6 +26,8 @@ public class GridView : MonoBehaviour, ActionAcceptor
 
 	int builtItemsTotal = -1;
 
+	bool buildWhenShown;
+
 	/// <summary>
 	/// Throws the cells away and asks the owner for them again.
 	/// </summary>
@@ -38,7 +41,8 @@ public class GridView : MonoBehaviour, ActionAcceptor
 		cells.Clear();
 		builtItemsTotal = numItemsTotal;
 
-		if (owner == null)
+		buildWhenShown = !gameObject.activeInHierarchy;
+		if (owner == null || buildWhenShown)
 			return;
 		if (cellPrefab == null)
 		{
@@ -66,6 +70,12 @@ public class GridView : MonoBehaviour, ActionAcceptor
 			}
 			cells.Add(cell);
 		}
+	}
+
+	void Update()
+	{
+		if (buildWhenShown)
+			Reset();
 	}
 
 	/// <summary>

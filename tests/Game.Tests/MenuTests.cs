@@ -191,6 +191,22 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void CharacterScreensPickAModelTintTheChosenSlotAndTurnTheModel()
+    {
+        Run("show CharacterModelSelectScreen", "click model 1", "click colorScreen");
+        Assert.Equal("Robot", CharacterModelSelectScreen.me.selectedModel.name);
+        Assert.Same(CharacterCustomizationScreen.me, Current);
+        Run("click slot 1", "click swatch 2");
+        Assert.Equal(Color.cyan, CharacterCustomizationScreen.me.selectedColours[1]);
+        Assert.Equal(Color.cyan, Find<Button>("slot 1").buttonBillboard.renderer.material.color);
+        CharacterCustomizationScreen.me.selectedModelRotSlider.SetSliderAbstractValue(90f);
+        Frames(1);
+        Assert.Equal(90f, GameObject.Find("Robot(Clone)").transform.eulerAngles.y, 2);
+        Run("click modelSelect");
+        Assert.Same(CharacterModelSelectScreen.me, Current);
+    }
+
+    [Fact]
     public void TitleOverlaySwapsSettingsAndLoginForBack()
     {
         Click("login");
