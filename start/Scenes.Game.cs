@@ -18,22 +18,22 @@ public static partial class Scenes
         front.tag = "MainCamera";
         front.depth = 0.5f;
         front.fieldOfView = 60f;
+        front.gameObject.AddComponent<AudioListener>();
         Camera reverse = new GameObject("Reverse Camera").AddComponent<Camera>();
         reverse.depth = -0.5f;
         reverse.fieldOfView = 60f;
 
-        var vr = new GameObject("VRController").AddComponent<VRController>();
-        vr.ovrCamera = Child(vr.transform, "OVRCameraController", 0f, 0f).transform;
-        vr.ovrCamera.gameObject.AddComponent<OVRCameraController>();
 
         var gameGo = new GameObject("GameController");
         gameGo.transform.position = Vector3.zero;
         var game = gameGo.AddComponent<GameController>();
+        game.prefabExists = true;
         game.frontCamera = front;
         game.reverseCamera = reverse;
         game.gracePeriod = 3f;
 
         GameGui(game);
+        VRRig(); // after the GUI root, whose eye cameras it sets when VR mode is on
     }
 
     static void GameGui(GameController game)

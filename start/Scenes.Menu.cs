@@ -49,7 +49,7 @@ public static partial class Scenes
         main.nextServerButton = Button(main, "nextServer", ">", 3f, -2.5f, "next").gameObject;
         foreach (GameObject server in new[] { main.joinServerButton, main.prevServerButton, main.nextServerButton }) server.SetActive(false);
 
-        var title = Screen<MM_TitleOverlayScreen>(root, "MM_TitleOverlayScreen", true);
+        var title = Screen<MM_TitleOverlayScreen>(root, "MM_TitleOverlayScreen", false);
         title.titleBox = Text(title.transform, "title", "Main Menu", 0f, 4.2f).gameObject.AddComponent<BoxCollider>();
         var menuGui = new GameObject("MainMenuGUI").AddComponent<MainMenuGUI>();
         menuGui.settingsButton = Corner(Button(title, "settings", "Settings", 0f, 0f), POSITION_X.RIGHT, -0.2f);

@@ -12,8 +12,9 @@ public static partial class Scenes
         foreach (string path in new[] { "Materials/Floater-Obstacle mat", "Materials/Floater-Goal mat", "Materials/Ring-Armed mat" })
             EngineHost.RegisterResource(path, () => new Material("") { name = path.Split('/').Last() });
         foreach (string prefab in new[] { "RunnerDummy", "ArchitectDummy", "RunnerControls", "ArchitectControls", "PlayerIndicator",
-            "TurnaroundIndicator", "GetawayGalaxy", "Cockpit", "vrSkybox", "FakeCursor", "LoadingIndicator" })
+            "TurnaroundIndicator", "GetawayGalaxy", "Cockpit", "vrSkybox", "LoadingIndicator" })
             EngineHost.RegisterResource("Prefabs/" + prefab, () => EngineHost.BuildPrefab(() => new GameObject(prefab)));
+        EngineHost.RegisterResource("Prefabs/FakeCursor", () => EngineHost.BuildPrefab(() => GameObject.CreatePrimitive(PrimitiveType.Quad)));
         EngineHost.RegisterScene(LevelNames.mainMenu, MainMenu);
         EngineHost.RegisterScene(LevelNames.gameLevel, GameLevel);
     }
@@ -23,7 +24,29 @@ public static partial class Scenes
         AudioController();
         DataService();
         new GameObject("StaticShit", typeof(StaticShit));
+        new GameObject("GameController").AddComponent<GameController>(); // prefabExists off: the menu's VR toggle
         MenuGui();
+        VRRig();
+    }
+
+    // The VR rig: VRController with the headset camera (off until VR mode) and its two eye cameras, one a
+    // screen half each.
+    static VRController VRRig()
+    {
+        var vr = new GameObject("VRController").AddComponent<VRController>();
+        vr.ovrCamera = new GameObject("OVRCameraController").transform;
+        vr.ovrCamera.gameObject.AddComponent<OVRCameraController>();
+        foreach (string eye in new[] { "CameraLeft", "CameraRight" })
+        {
+            Camera cam = new GameObject(eye).AddComponent<Camera>();
+            cam.transform.parent = vr.ovrCamera;
+            bool left = eye == "CameraLeft";
+            cam.transform.localPosition = new Vector3(left ? -0.032f : 0.032f, 0f, 0f);
+            cam.rect = new Rect(left ? 0f : 0.5f, 0f, 0.5f, 1f);
+            cam.depth = 3f;
+        }
+        vr.ovrCamera.gameObject.SetActive(false);
+        return vr;
     }
 
     // The sound registry: one AudioSource a sound, each on its own child, with a blank clip.

@@ -66,7 +66,7 @@ public class MenuTests : GameTest
     public void OtherMouseButtonsNeedAcceptMoreClicks()
     {
         Button settings = Find<Button>("settings");
-        EngineHost.MoveMouse(GUIController.me.orthoCam.WorldToScreenPoint(settings.collider.bounds.center));
+        EngineHost.MoveMouse(GUIController.me.perspCam.WorldToScreenPoint(settings.collider.bounds.center));
         Run("key Mouse1");
         Assert.Same(MM_MainScreen.me, Current);
         settings.acceptMoreClicks = true;
@@ -207,6 +207,29 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void InVRModeAClickGoesThroughTheEyeCameraOfItsScreenHalf()
+    {
+        Run("click settings", "click VRMode");
+        Assert.True(VRController.VRMode);
+        Assert.False(GUIController.me.perspCam.gameObject.activeSelf);
+        Camera right = GUIController.me.VRRightEye;
+        Vector3 ok = right.WorldToScreenPoint(Find<Button>("settingsOk").collider.bounds.center);
+        Assert.True(ok.x > Screen.width / 2);
+        EngineHost.MoveMouse(ok);
+        Frames(1);
+        EngineHost.Press(KeyCode.Mouse0);
+        Frames(1);
+        EngineHost.Release(KeyCode.Mouse0);
+        Frames(1);
+        Assert.Same(MM_MainScreen.me, Current);
+
+        Run("click settings", "click VRMode");
+        Assert.False(VRController.VRMode);
+        Assert.True(GUIController.me.perspCam.gameObject.activeSelf);
+        Assert.False(VRController.me.ovrCamera.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void TitleOverlaySwapsSettingsAndLoginForBack()
     {
         Click("login");
@@ -343,7 +366,7 @@ public class MenuTests : GameTest
     [Fact]
     public void CornerButtonsFollowAResize()
     {
-        Camera cam = GUIController.me.orthoCam;
+        Camera cam = GUIController.me.perspCam;
         Vector3 before = cam.WorldToScreenPoint(Find<Button>("settings").collider.bounds.center);
         Assert.InRange(before.x, Screen.width - 100, Screen.width);
         Assert.InRange(before.y, Screen.height - 50, Screen.height);
