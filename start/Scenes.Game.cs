@@ -36,6 +36,23 @@ public static partial class Scenes
         VRRig(); // after the GUI root, whose eye cameras it sets when VR mode is on
     }
 
+    // The architect's object: ArchitectParts on the root (its terrain collider and name label), the ball's parent
+    // that turns and moves, and the ball with the architect's rules and its trigger.
+    static GameObject ArchitectDummy()
+    {
+        var root = new GameObject("ArchitectDummy");
+        root.AddComponent<NetworkView>();
+        var parts = root.AddComponent<ArchitectParts>();
+        parts.playerName = Text(root.transform, "playerName", "", 0f, 2f);
+        parts.terrainCollider = Child(root.transform, "terrainCollider", 0f, 0f).AddComponent<SphereCollider>();
+        GameObject ball = Child(Child(root.transform, "architectParent", 0f, 0f).transform, "architect", 0f, 0f);
+        ball.name = "architectBall";
+        ball.AddComponent<SphereCollider>().isTrigger = true;
+        parts.architect = ball.AddComponent<ArchitectBall>();
+        ball.AddComponent<ArchitectGameplay>();
+        return root;
+    }
+
     static void GameGui(GameController game)
     {
         GameObject root = GuiRoot();
@@ -97,6 +114,11 @@ public static partial class Scenes
         rear.reverseCamera = game.reverseCamera;
         game.reverseCamButton = rear;
         game.rearviewGO = hud.rearView;
+        // A tap anywhere else on the HUD: the runner jumps, the architect drops.
+        GameObject tap = Child(hud.transform, "fullscreen", 0f, 0f);
+        tap.transform.localPosition = new Vector3(0f, 0f, 1f);
+        tap.AddComponent<BoxCollider>().size = new Vector3(30f, 20f, 0.1f);
+        tap.AddComponent<FullscreenButton>().buttonNameString = "fullscreen";
         hud.centerButton = Button(hud, "center", "Center", 0f, 0f);
         hud.centerButton.buttonName = ButtonName.CENTER;
         hud.invertButton = Button(hud, "invert", "Invert", 0f, 0f);

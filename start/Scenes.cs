@@ -1,5 +1,6 @@
 // The scenes, built in code with the values their objects' code expects (the engine's scene files are
 // not part of the source), and the blank placeholders for the art that Resources.Load asks for.
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -11,10 +12,23 @@ public static partial class Scenes
     {
         foreach (string path in new[] { "Materials/Floater-Obstacle mat", "Materials/Floater-Goal mat", "Materials/Ring-Armed mat" })
             EngineHost.RegisterResource(path, () => new Material("") { name = path.Split('/').Last() });
-        foreach (string prefab in new[] { "RunnerDummy", "ArchitectDummy", "RunnerControls", "ArchitectControls", "PlayerIndicator",
+        foreach (string prefab in new[] { "RunnerDummy", "RunnerControls", "ArchitectControls", "PlayerIndicator",
             "TurnaroundIndicator", "GetawayGalaxy", "Cockpit", "vrSkybox", "LoadingIndicator" })
             EngineHost.RegisterResource("Prefabs/" + prefab, () => EngineHost.BuildPrefab(() => new GameObject(prefab)));
+        EngineHost.RegisterResource("Prefabs/ArchitectDummy", () => EngineHost.BuildPrefab(ArchitectDummy));
         EngineHost.RegisterResource("Prefabs/FakeCursor", () => EngineHost.BuildPrefab(() => GameObject.CreatePrimitive(PrimitiveType.Quad)));
+        // The drops' art: a blank cube a drop of the catalogue, in its track's folder (by catalogue key).
+        string[] dropFolders = { "Octo", "Lava", "Western", "Spine", "Candy" };
+        var catalogue = new Dictionary<int, Dictionary<DROP_TYPE, List<Drop>>>();
+        new AllTracksDropsDataSetup(catalogue);
+        foreach (KeyValuePair<int, Dictionary<DROP_TYPE, List<Drop>>> track in catalogue)
+            foreach (string drop in track.Value.Values.SelectMany(list => list).Select(d => d.name))
+                EngineHost.RegisterResource("Drops/" + dropFolders[track.Key] + "/Prefabs/" + drop, () => EngineHost.BuildPrefab(() =>
+                {
+                    GameObject cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
+                    cube.name = drop;
+                    return cube;
+                }));
         EngineHost.RegisterScene(LevelNames.mainMenu, MainMenu);
         EngineHost.RegisterScene(LevelNames.gameLevel, GameLevel);
     }

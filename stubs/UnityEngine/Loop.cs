@@ -33,6 +33,8 @@ namespace UnityEngine
         {
             foreach (GameObject go in Loop.LiveGameObjects().Where(g => g.transform.parent == null)) go.DestroyNow();
             Loop.Clear();
+            Resources.loaded.Clear();
+            Resources.registry.Clear();
         }
         public static void RegisterResource(string path, Func<Object> create) { Resources.registry[path] = create; }
         // Builds objects that stay out of the scene (prefabs): they get no messages until instantiated.

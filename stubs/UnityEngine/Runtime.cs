@@ -142,7 +142,7 @@ namespace UnityEngine
     public static class Resources
     {
         internal static readonly Dictionary<string, Func<Object>> registry = new Dictionary<string, Func<Object>>();
-        static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+        internal static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
         public static Object Load(string path)
         {
             if (loaded.TryGetValue(path, out Object o) && o) return o;

@@ -71,6 +71,37 @@ public class InGameMenuTests : GameTest
     }
 
     [Fact]
+    public void LookingBackATapHoldsADropOnTheTrackUnderThePointerAndReleaseLetsItGo()
+    {
+        StartRound();
+        Frames(150); // mana for a sticker
+        Run("click rearView");
+        Assert.Equal(CAMERA_DIRECTION.BACK, ArchitectGameplay.activeCameraDirection);
+        Assert.True(GameController.MyPlayer.archiBall.invertRelative);
+        Camera rear = GameController.me.reverseCamera;
+        GameObject track = GameObject.CreatePrimitive(PrimitiveType.Cube); // the track behind
+        track.layer = LayerNames.TERRAIN_LAYER_NUM;
+        track.transform.position = rear.transform.position + rear.transform.forward * 50f;
+        track.transform.localScale = new Vector3(500f, 500f, 1f);
+        track.transform.rotation = rear.transform.rotation;
+        float mana = ArchitectGameplay.me.dropMana[DROP_TYPE.STICKER];
+
+        Vector3 pointer = new Vector3(800f, 450f, 0f);
+        EngineHost.MoveMouse(pointer);
+        EngineHost.Press(KeyCode.Mouse0);
+        Frames(2);
+        GameObject held = GameObject.Find("Sticker1-Coral(Clone)");
+        Assert.False(held.collider.enabled);
+        RaycastHit hit;
+        Assert.True(Physics.Raycast(rear.ScreenPointToRay(pointer), out hit, Mathf.Infinity, LayerNames.TERRAIN_LAYER_MASK));
+        Near(hit.point, held.transform.position, 0.1f);
+        EngineHost.Release(KeyCode.Mouse0);
+        Frames(2);
+        Assert.True(held.collider.enabled);
+        Assert.Equal(mana - 1f, ArchitectGameplay.me.dropMana[DROP_TYPE.STICKER], 1);
+    }
+
+    [Fact]
     public void PauseMenuMutesAsksBeforeExitAndRestartsTheLevel()
     {
         StartRound();
