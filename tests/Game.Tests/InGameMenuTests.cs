@@ -102,6 +102,21 @@ public class InGameMenuTests : GameTest
     }
 
     [Fact]
+    public void VRModeInARoundPutsTheHeadsetOnTheArchitectAndOffBringsTheFrontCameraBack()
+    {
+        StartRound();
+        Run("click pause", "click settings", "click VRMode");
+        Assert.True(VRController.VRMode);
+        Camera front = GameController.me.frontCamera;
+        Assert.False(front.gameObject.activeSelf);
+        Assert.Same(GameController.MyPlayer.dummy.transform, VRController.me.ovrCamera.parent);
+        Run("click VRMode"); // through an eye camera
+        Assert.False(VRController.VRMode);
+        Assert.True(front.gameObject.activeSelf);
+        Assert.Same(GameController.MyPlayer.archiBall.transform, front.transform.parent);
+    }
+
+    [Fact]
     public void PauseMenuMutesAsksBeforeExitAndRestartsTheLevel()
     {
         StartRound();
