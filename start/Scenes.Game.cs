@@ -19,6 +19,8 @@ public static partial class Scenes
         front.depth = 0.5f;
         front.fieldOfView = 60f;
         front.gameObject.AddComponent<AudioListener>();
+        front.gameObject.AddComponent<Bloom>(); // boost effects
+        front.gameObject.AddComponent<CameraMotionBlur>();
         Camera reverse = new GameObject("Reverse Camera").AddComponent<Camera>();
         reverse.depth = -0.5f;
         reverse.fieldOfView = 60f;
@@ -50,6 +52,22 @@ public static partial class Scenes
         ball.AddComponent<SphereCollider>().isTrigger = true;
         parts.architect = ball.AddComponent<ArchitectBall>();
         ball.AddComponent<ArchitectGameplay>();
+        return root;
+    }
+
+    // The runner's object: RunnerParts on the root (its name label), the ball that rides the track and the
+    // character that runs and jumps on it.
+    static GameObject RunnerDummy()
+    {
+        var root = new GameObject("RunnerDummy");
+        root.AddComponent<NetworkView>();
+        var parts = root.AddComponent<RunnerParts>();
+        parts.playerName = Text(root.transform, "playerName", "", 0f, 2f);
+        GameObject ball = Child(root.transform, "runnerBall", 0f, 0f);
+        parts.sc = ball.AddComponent<SLoopController>();
+        parts.runner = ball.AddComponent<RunnerBall>();
+        var character = Child(root.transform, "runnerCharacter", 0f, 0f).AddComponent<TBChar>();
+        character.ball = parts.runner;
         return root;
     }
 
@@ -106,6 +124,7 @@ public static partial class Scenes
         Pause(hud, "pause");
         hud.genericBillboard = EngineHost.BuildPrefab(() => GameObject.CreatePrimitive(PrimitiveType.Quad));
         hud.genericText = Text(hud.transform, "genericText", "", 0f, 3f);
+        hud.speedBarMax = 10f; // saved speed-up a bar
 
         hud.rearView = Button(hud, "rearView", "Rear view", -6f, 3.5f, "reverseCamera", typeof(ReverseCameraButton)).gameObject;
         var rear = hud.rearView.GetComponent<ReverseCameraButton>();
@@ -150,6 +169,19 @@ public static partial class Scenes
         foreach (string text in new[] { "speedText", "targetSpeedText", "timeText", "nApplesText", "nShieldsText" })
             typeof(HUDScreenSnakeVars).GetField(text).SetValue(hud.snakeVars, Text(hud.snakeVars.snakeGUI.transform, text, "", 0f, 0f));
 
+        // The runner's speed-up gauge, speed dials (one a digit) and the covers over lost lives.
+        hud.speedUpOMeterGO = Child(hud.runnerGUI.transform, "speedUpOMeter", 5f, -3f);
+        hud.dial1GO = Child(hud.runnerGUI.transform, "dial1", 4f, -3.5f);
+        hud.dial2GO = Child(hud.runnerGUI.transform, "dial2", 4.5f, -3.5f);
+        hud.dial3GO = Child(hud.runnerGUI.transform, "dial3", 5f, -3.5f);
+        hud.lifeCovers = Enumerable.Range(1, 3).Select(i =>
+        {
+            GameObject cover = GameObject.CreatePrimitive(PrimitiveType.Quad);
+            cover.name = "lifeCover" + i;
+            cover.transform.parent = hud.runnerGUI.transform;
+            cover.transform.localPosition = new Vector3(-6f + i * 0.5f, -3.5f, 0f);
+            return cover;
+        }).ToArray();
         hud.runnerGetawayTextContainer = Hidden(hud, "runnerGetaway");
         hud.runnerGetawayTimerText = Text(hud.runnerGetawayTextContainer.transform, "runnerGetawayTimer", "", 0f, 0f);
         hud.archiGetawayTextContainer = Hidden(hud, "archiGetaway");

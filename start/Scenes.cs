@@ -12,10 +12,11 @@ public static partial class Scenes
     {
         foreach (string path in new[] { "Materials/Floater-Obstacle mat", "Materials/Floater-Goal mat", "Materials/Ring-Armed mat" })
             EngineHost.RegisterResource(path, () => new Material("") { name = path.Split('/').Last() });
-        foreach (string prefab in new[] { "RunnerDummy", "RunnerControls", "ArchitectControls", "PlayerIndicator",
+        foreach (string prefab in new[] { "RunnerControls", "ArchitectControls", "PlayerIndicator",
             "TurnaroundIndicator", "GetawayGalaxy", "Cockpit", "vrSkybox", "LoadingIndicator" })
             EngineHost.RegisterResource("Prefabs/" + prefab, () => EngineHost.BuildPrefab(() => new GameObject(prefab)));
         EngineHost.RegisterResource("Prefabs/ArchitectDummy", () => EngineHost.BuildPrefab(ArchitectDummy));
+        EngineHost.RegisterResource("Prefabs/RunnerDummy", () => EngineHost.BuildPrefab(RunnerDummy));
         EngineHost.RegisterResource("Prefabs/FakeCursor", () => EngineHost.BuildPrefab(() => GameObject.CreatePrimitive(PrimitiveType.Quad)));
         // The drops' art: a blank cube a drop of the catalogue, in its track's folder (by catalogue key).
         string[] dropFolders = { "Octo", "Lava", "Western", "Spine", "Candy" };

@@ -490,6 +490,8 @@ public class GameController : MonoBehaviour
 	{
 		AllTracksDropsData = new Dictionary<int, Dictionary<DROP_TYPE, List<Drop>>>();
 		new AllTracksDropsDataSetup(AllTracksDropsData);
+		// The coming round's record: the players' scripts read it from now on; StartGame begins a new one.
+		CurrentRound = new RoundRecord();
 
 		SpawnPlayer(MyPlayer);
 		AddGameMode();

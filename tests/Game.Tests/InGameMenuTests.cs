@@ -117,6 +117,31 @@ public class InGameMenuTests : GameTest
     }
 
     [Fact]
+    public void ARunnerOnTheTrackJumpsOnATap()
+    {
+        GameController.hasSetup = false;
+        EngineHost.LoadScene("TedBrush");
+        Frames(3);
+        Run("click runner");
+        StartRound();
+        TBChar runner = GameController.MyPlayer.character;
+        GameObject track = GameObject.CreatePrimitive(PrimitiveType.Cube); // the track under the runner
+        track.layer = LayerNames.TERRAIN_LAYER_NUM;
+        track.transform.position = runner.transform.position + Vector3.down * 1.4f;
+        track.transform.localScale = new Vector3(20f, 1f, 20f);
+        Frames(200);
+        Assert.True(runner.onGround);
+
+        EngineHost.MoveMouse(new Vector3(800f, 450f, 0f));
+        EngineHost.Press(KeyCode.Mouse0);
+        Frames(1);
+        EngineHost.Release(KeyCode.Mouse0);
+        Assert.False(runner.onGround);
+        Assert.True(runner.falling);
+        Assert.True(AudioContainer.Jump.isPlaying);
+    }
+
+    [Fact]
     public void PauseMenuMutesAsksBeforeExitAndRestartsTheLevel()
     {
         StartRound();
