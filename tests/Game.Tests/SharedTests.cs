@@ -26,4 +26,22 @@ public class SharedTests : GameTest
         Frames(1);
         Assert.Equal(new[] { "[button] C" }, EngineHost.GuiShown);
     }
+
+    [Fact]
+    public void ArenaBoundsToggleHidesTheArenaAtStartAndShowsItOnAClick()
+    {
+        ArenaVolume arena = Add<ArenaVolume>("arena");
+        GameObject go = new GameObject("arenaBounds");
+        go.AddComponent<MeshRenderer>();
+        var toggle = go.AddComponent<ArenaVolumeToggle>();
+        Frames(1);
+        Assert.False(arena.gameObject.activeSelf);
+        Assert.Equal(ButtonName.ARENABOUNDSTOGGLE, toggle.buttonName);
+        toggle.OnButtonDown();
+        Assert.True(arena.gameObject.activeSelf);
+        Assert.Equal(Color.green, go.renderer.material.color);
+        toggle.OnButtonDown();
+        Assert.False(arena.gameObject.activeSelf);
+        Assert.Equal(Color.red, go.renderer.material.color);
+    }
 }
