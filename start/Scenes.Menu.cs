@@ -96,6 +96,7 @@ public static partial class Scenes
         Button(replays, "replaysBack", "Back", 0f, -3f).buttonName = ButtonName.BACK;
 
         CharacterScreens(root);
+        VRSettings(root);
         DialogScreen(root);
 
         var global = Screen<GlobalScreen>(root, "GlobalScreen", true);

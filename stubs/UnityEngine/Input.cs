@@ -156,11 +156,14 @@ namespace UnityEngine
                     .Select(r => new Resolution { width = r.Item1, height = r.Item2 }).ToArray();
             }
         }
-        public static void SetResolution(int width, int height, bool full)
+        // As in the engine, the switch happens when the current frame ends.
+        static (int width, int height, bool full)? pendingResolution;
+        public static void SetResolution(int width, int height, bool full) { pendingResolution = (width, height, full); }
+        internal static void ApplyResolution()
         {
-            screenWidth = width;
-            screenHeight = height;
-            fullScreen = full;
+            if (pendingResolution == null) return;
+            (screenWidth, screenHeight, fullScreen) = pendingResolution.Value;
+            pendingResolution = null;
         }
     }
 }

@@ -80,6 +80,8 @@ namespace UnityEngine
             Time.timeScale = 1f;
             Input.Clear();
             Network.Close();
+            Screen.SetResolution(1280, 720, false);
+            Screen.ApplyResolution();
         }
 
         internal static void Register(GameObject go) { if (!go.isPrefab) gameObjects.Add(go); }
@@ -199,6 +201,7 @@ namespace UnityEngine
 
         internal static void EndOfFrame()
         {
+            Screen.ApplyResolution();
             foreach (var d in delayedDestroys.Where(d => d.time <= Time.time).ToArray())
             {
                 delayedDestroys.Remove(d);

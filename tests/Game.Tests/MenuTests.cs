@@ -131,6 +131,19 @@ public class MenuTests : GameTest
         Assert.Equal((Convert.ToInt32(port) + 2).ToString(), UDPConnection.port);
         Assert.Equal("annbob", UserInfo.username);
         Assert.Same(MM_MainScreen.me, Current);
+
+        // The fullscreen label shows the state the switch at the frame's end gives.
+        Run("click settings", "click fullscreen");
+        Assert.True(Screen.fullScreen);
+        Assert.Equal(1920, Screen.width);
+        Assert.Equal("Fullscreen", MM_SettingsScreen.me.fullscreen.text);
+        Run("click fullscreen");
+        Assert.False(Screen.fullScreen);
+        Assert.Equal("Windowed", MM_SettingsScreen.me.fullscreen.text);
+        Run("click VRSettings");
+        Assert.Same(VRSettingsScreen.me, Current);
+        Run("click vrBack");
+        Assert.Same(MM_SettingsScreen.me, Current);
     }
 
     [Fact]
@@ -373,7 +386,7 @@ public class MenuTests : GameTest
         Screen.SetResolution(800, 600, false);
         try
         {
-            Frames(1);
+            Frames(2);
             Vector3 after = cam.WorldToScreenPoint(Find<Button>("settings").collider.bounds.center);
             Assert.InRange(after.x, 700, 800);
             Assert.InRange(after.y, 550, 600);
