@@ -275,6 +275,9 @@ public class GameController : MonoBehaviour
 	{
 		me = this;
 		ClearRound();
+		// A game set up in the menus has its player at once: the VR rig, waking after, puts the headset on it.
+		if (hasSetup && MyPlayer != null)
+			SpawnPlayer(MyPlayer);
 	}
 
 	void Start()
@@ -493,7 +496,8 @@ public class GameController : MonoBehaviour
 		// The coming round's record: the players' scripts read it from now on; StartGame begins a new one.
 		CurrentRound = new RoundRecord();
 
-		SpawnPlayer(MyPlayer);
+		if (!MyPlayer.dummy)
+			SpawnPlayer(MyPlayer);
 		AddGameMode();
 
 		hasSetup = true;

@@ -243,6 +243,22 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void VRModeKeptIntoTheGameLevelWearsTheHeadsetOnThePlayerFromTheStart()
+    {
+        Network.Disconnect(); // an earlier test's server
+        Run("click settings", "click VRMode", "click settingsOk", "click go", "wait 3");
+        Assert.Equal(LevelNames.gameLevel, Application.loadedLevelName);
+        Assert.Same(GameController.MyPlayer.dummy.transform, VRController.me.ovrCamera.parent);
+        Assert.False(GameController.me.frontCamera.gameObject.activeSelf);
+        Run("click begin", "wait 2");
+        Assert.Same(HUDScreen.me, Current);
+        Run("hold LeftControl", "key O", "release LeftControl");
+        Assert.False(VRController.VRMode);
+        Assert.True(GameController.me.frontCamera.gameObject.activeSelf);
+        UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+    }
+
+    [Fact]
     public void TitleOverlaySwapsSettingsAndLoginForBack()
     {
         Click("login");
