@@ -138,10 +138,6 @@ public static partial class Scenes
         tap.transform.localPosition = new Vector3(0f, 0f, 1f);
         tap.AddComponent<BoxCollider>().size = new Vector3(30f, 20f, 0.1f);
         tap.AddComponent<FullscreenButton>().buttonNameString = "fullscreen";
-        hud.centerButton = Button(hud, "center", "Center", 0f, 0f);
-        hud.centerButton.buttonName = ButtonName.CENTER;
-        hud.invertButton = Button(hud, "invert", "Invert", 0f, 0f);
-        hud.invertButton.buttonName = ButtonName.INVERT;
 
         GameObject bar = Child(hud.transform, "positionBar", 0f, -4f);
         bar.AddComponent<BoxCollider>().size = new Vector3(10f, 0.3f, 0.1f);
@@ -151,6 +147,11 @@ public static partial class Scenes
         bar.SetActive(false);
 
         hud.tunnelArchiVars = new HUDScreenTunnelArchiVars { archiGUI = Hidden(hud, "archiGUI") };
+        // The architect's phone-control buttons, placed by the HUD when the tunnel architect's part shows.
+        hud.centerButton = Button(hud, "center", "Center", 0f, 0f);
+        Child(hud.centerButton, ButtonName.CENTER, hud.tunnelArchiVars.archiGUI);
+        hud.invertButton = Button(hud, "invert", "Invert", 0f, 0f);
+        Child(hud.invertButton, ButtonName.INVERT, hud.tunnelArchiVars.archiGUI);
         hud.archiDropsGUI = Child(hud.tunnelArchiVars.archiGUI.transform, "archiDrops", 0f, 0f).transform;
         hud.trackSelectionGUI = Child(hud.tunnelArchiVars.archiGUI.transform, "trackSelection", 0f, 0f).transform;
         hud.dropButtons = new SelectDropButton[0];
