@@ -60,6 +60,7 @@ public class TextField : Button
                 Text = defaultText;
 
             editing = value;
+            CaptureInput = value;
         }
     }
 

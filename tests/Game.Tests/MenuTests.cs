@@ -98,9 +98,9 @@ public class MenuTests : GameTest
         Assert.True(email.Editing && TextField.CaptureInput);
         Run("type ab", "key Backspace", "key Return");
         Assert.Equal("a", email.Text);
-        Assert.False(email.Editing);
+        Assert.False(email.Editing || TextField.CaptureInput); // keys are the game's again (Ctrl+O)
         Run("key Tab");
-        Assert.True(pass.Editing);
+        Assert.True(pass.Editing && TextField.CaptureInput);
         Run("type pw");
         Assert.Equal("**", pass.GetComponent<TextMesh>().text);
         Run("key Backspace", "key Backspace", "key Return");
