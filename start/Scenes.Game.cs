@@ -26,15 +26,30 @@ public static partial class Scenes
         reverse.fieldOfView = 60f;
 
 
+        // The GameController wakes after the GUI and the game mode's parts, which its set-up uses, and
+        // before the parts that use the set-up game (the snake's world map screen, the VR rig).
         var gameGo = new GameObject("GameController");
-        gameGo.transform.position = Vector3.zero;
+        gameGo.SetActive(false);
         var game = gameGo.AddComponent<GameController>();
         game.prefabExists = true;
         game.frontCamera = front;
         game.reverseCamera = reverse;
         game.gracePeriod = 3f;
 
-        GameGui(game);
+        GameObject gui = GameGui(game);
+        bool snake = GameController.gameMode == GAME_MODE.SNAKE_JAM;
+        WorldMapScreen map = snake ? SnakeParts(gui) : null;
+        if (!snake)
+        {
+            GameObject hidden = new GameObject("worldMapDisplay");
+            hidden.SetActive(false);
+            WorldMap world = WorldMapParts(hidden.transform);
+            world.continueButton = world.switchLevelButton = world.bgBlocker;
+            world.gameObject.SetActive(true);
+        }
+        ListButtons(gui);
+        gameGo.SetActive(true);
+        if (snake) map.gameObject.SetActive(true);
         VRRig(); // after the GUI root, whose eye cameras it sets when VR mode is on
     }
 
@@ -47,11 +62,12 @@ public static partial class Scenes
         var parts = root.AddComponent<ArchitectParts>();
         parts.playerName = Text(root.transform, "playerName", "", 0f, 2f);
         parts.terrainCollider = Child(root.transform, "terrainCollider", 0f, 0f).AddComponent<SphereCollider>();
-        GameObject ball = Child(Child(root.transform, "architectParent", 0f, 0f).transform, "architect", 0f, 0f);
-        ball.name = "architectBall";
+        parts.paver = Child(root.transform, "Builder", 0f, 0f).AddComponent<Paver>(); // lays the track behind
+        GameObject ball = Child(Child(root.transform, "architectParent", 0f, 0f).transform, "architectBall", 0f, 0f);
         ball.AddComponent<SphereCollider>().isTrigger = true;
         parts.architect = ball.AddComponent<ArchitectBall>();
-        ball.AddComponent<ArchitectGameplay>();
+        ball.AddComponent<PickupSpawner>();
+        ball.AddComponent<ArchitectGameplay>().coinSpawner = Child(ball.transform, "coinSpawner", 0f, 0f).AddComponent<PickupSpawner>();
         return root;
     }
 
@@ -71,7 +87,7 @@ public static partial class Scenes
         return root;
     }
 
-    static void GameGui(GameController game)
+    static GameObject GameGui(GameController game)
     {
         GameObject root = GuiRoot();
 
@@ -104,8 +120,7 @@ public static partial class Scenes
 
         DialogScreen(root);
 
-        foreach (GUIScreen screen in root.GetComponentsInChildren<GUIScreen>(true))
-            screen.buttons = screen.GetComponentsInChildren<Button>(true).Where(b => !(b is TextField)).ToArray();
+        return root;
     }
 
     static Button Pause(GUIScreen screen, string name)
@@ -127,6 +142,7 @@ public static partial class Scenes
         hud.speedBarMax = 10f; // saved speed-up a bar
 
         hud.rearView = Button(hud, "rearView", "Rear view", -6f, 3.5f, "reverseCamera", typeof(ReverseCameraButton)).gameObject;
+        hud.rearView.AddComponent<NineTile>(); // its frame
         var rear = hud.rearView.GetComponent<ReverseCameraButton>();
         rear.buttonName = ButtonName.REVERSECAMERA;
         rear.mainCamera = game.frontCamera;

@@ -24,7 +24,7 @@ public static partial class Scenes
     {
         var root = new GameObject("GUI");
         var gui = root.AddComponent<GUIController>();
-        gui.allNineTileSets = new[] { NineTileSet("frame") };
+        gui.allNineTileSets = new[] { NineTileSet("frame"), NineTileSet("tooltip") };
         HudCamera(root, "PerspCam", false, LayerNames.PERSP_HUD_LAYER);
         HudCamera(root, "OrthoCam", true, LayerNames.ORTHO_HUD_LAYER);
         gui.wrapTestText = Text(root.transform, "wrapTest", "", 0f, 0f);
@@ -104,6 +104,12 @@ public static partial class Scenes
         exit.buttonName = ButtonName.EXIT;
         global.exitButton = exit.gameObject;
 
+        ListButtons(root);
+    }
+
+    // Each screen's buttons (text fields apart), as the inspector lists them.
+    static void ListButtons(GameObject root)
+    {
         foreach (GUIScreen screen in root.GetComponentsInChildren<GUIScreen>(true))
             screen.buttons = screen.GetComponentsInChildren<Button>(true).Where(b => !(b is TextField)).ToArray();
     }

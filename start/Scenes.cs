@@ -32,6 +32,7 @@ public static partial class Scenes
                 }));
         EngineHost.RegisterScene(LevelNames.mainMenu, MainMenu);
         EngineHost.RegisterScene(LevelNames.gameLevel, GameLevel);
+        SnakeLevelChain();
     }
 
     static void MainMenu()

@@ -271,17 +271,12 @@ public class GameController : MonoBehaviour
 
 	#region Unity Methods
 
+	// A game set up in the menus is set up as the level wakes: the parts waking after it (the VR rig, the
+	// world map screen) find the player and the game mode ready.
 	void Awake()
 	{
 		me = this;
 		ClearRound();
-		// A game set up in the menus has its player at once: the VR rig, waking after, puts the headset on it.
-		if (hasSetup && MyPlayer != null)
-			SpawnPlayer(MyPlayer);
-	}
-
-	void Start()
-	{
 		if (frontCamera)
 			origCamFov = frontCamera.fieldOfView;
 
@@ -496,8 +491,7 @@ public class GameController : MonoBehaviour
 		// The coming round's record: the players' scripts read it from now on; StartGame begins a new one.
 		CurrentRound = new RoundRecord();
 
-		if (!MyPlayer.dummy)
-			SpawnPlayer(MyPlayer);
+		SpawnPlayer(MyPlayer);
 		AddGameMode();
 
 		hasSetup = true;

@@ -155,9 +155,10 @@ namespace UnityEngine
 
         static bool Runs(MonoBehaviour mb) { return !mb.destroyed && mb.isEnabled && mb.gameObject.activeInHierarchy; }
 
+        // As in the engine, a script enabled during a pass gets that message from the next frame on.
         static void ForEach(string message)
         {
-            foreach (MonoBehaviour mb in behaviours.ToArray())
+            foreach (MonoBehaviour mb in behaviours.Where(Runs).ToArray())
                 if (Runs(mb) && mb.started && Messages.Find(mb.GetType(), message, 0) != null) Messages.Send(mb, message);
         }
         static void RunStarts()

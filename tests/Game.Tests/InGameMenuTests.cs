@@ -166,6 +166,10 @@ public class InGameMenuTests : GameTest
         Assert.Same(BeginScreen.me, Current);
         Assert.False(GameController.RoundStarted);
         Assert.Equal(1f, Time.timeScale);
+
+        Run("click beginPause", "click exitGame", "click ok2", "wait 3"); // reset and leave
+        Assert.Equal(LevelNames.mainMenu, Application.loadedLevelName);
+        Assert.Same(WorldMap.me.firstLevel, SnakeJam.curLevelData);
     }
 
     [Fact]

@@ -23,4 +23,41 @@ public class SnakeTests : GameTest
         Frames(2);
         Assert.False(arrow.renderer.enabled);
     }
+
+    public override void Dispose()
+    {
+        Mode.RemoveAllModes(); // the snake mode's handlers of the static round events, and its turned camera
+        ArchitectGameplay.activeCameraDirection = CAMERA_DIRECTION.FRONT;
+        UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+        base.Dispose();
+    }
+
+    static void Run(params string[] commands) { foreach (string c in commands) Program.Run(c); }
+    static GUIScreen Current { get { return GUIController.me.currentScreen; } }
+
+    [Fact]
+    public void TheWorldMapOpensFromTheBeginScreenAndThePauseMenuAndGoesBackToEach()
+    {
+        EngineHost.LoadScene("Main Menu");
+        Run("wait 3", "click startGame", "wait 5");
+        Assert.Same(BeginScreen.me, Current); // the first level skips the map
+        Assert.Equal("Snake Level 1", SnakeLevel.curLevel ? SnakeJam.curLevelName : null);
+
+        Run("click beginToMap");
+        Assert.Same(WorldMapScreen.me, Current);
+        Assert.True(WorldMap.me.bgBlocker.activeSelf);
+        Assert.Equal("Snake Level 1", WorldMap.selectedLevel.levelName);
+        Assert.True(WorldMap.me.continueButton.activeSelf);
+        Run("click continue");
+        Assert.Same(BeginScreen.me, Current);
+
+        Run("click begin", "wait 10", "key Escape", "click exitToMap");
+        Assert.Same(WorldMapScreen.me, Current);
+        Assert.True(WorldMapScreen.me.backToMenuButton.activeSelf);
+        Assert.False(WorldMapScreen.me.quitGameButton.activeSelf);
+        Run("click mapBack");
+        Assert.Same(HUDScreen.me, Current);
+        Assert.False(GameController.GamePaused);
+        Assert.Equal(1f, Time.timeScale);
+    }
 }
