@@ -15,7 +15,8 @@ public static partial class Scenes
         for (int i = 0; i < names.Length; i++)
         {
             bool last = i == names.Length - 1;
-            EngineHost.RegisterScene(names[i], () => SnakeLevelScene(last));
+            string tip = i == 0 ? "getBarrels" : "getHalfTheBarrels";
+            EngineHost.RegisterScene(names[i], () => SnakeLevelScene(last, tip));
         }
         if (snakeLevels != null)
             return;
@@ -32,10 +33,18 @@ public static partial class Scenes
         }
     }
 
-    // A level: its apples (named as the mode's apple prefab) and the getaway orb.
-    static void SnakeLevelScene(bool last)
+    // A level: its apples (named as the mode's apple prefab), the getaway orb and its tutorial pop-up, a second
+    // after the round starts, once.
+    static void SnakeLevelScene(bool last, string tip)
     {
         var level = new GameObject("SnakeLevel").AddComponent<SnakeLevel>();
+        GameObject tutorial = Child(level.transform, "tutorial", 0f, 0f);
+        tutorial.SetActive(false); // the scene's values come before Awake
+        DisplayDialog dialog = tutorial.AddComponent<DisplayDialog>();
+        dialog.dialogName = tip;
+        dialog.displayOnStart = dialog.onlyShowOnce = true;
+        dialog.delay = 1f;
+        tutorial.SetActive(true);
         level.knots = new SnakeKnot[0];
         level.isLastLevel = last;
         level.applesRoot = Child(level.transform, "apples", 0f, 0f).transform;

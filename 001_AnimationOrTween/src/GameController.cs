@@ -478,6 +478,7 @@ public class GameController : MonoBehaviour
 		MainPaver = null;
 		AIPlayers.Clear();
 		AIRunners.Clear();
+		modes.Clear(); // the modes were the level's objects
 	}
 
 	/// <summary>

@@ -305,28 +305,4 @@ public class InGameMenuTests : GameTest
         ovr.GetIPD(ref ipd);
         Assert.Equal(0.06f, ipd, 4);
     }
-
-    [Fact]
-    public void ATutorialPopUpShowsItsDelayAfterRoundStartOnlyOnce()
-    {
-        DisplayDialog.dialogsNotToBeShownAgain.Clear();
-        var go = new GameObject("tutorial");
-        go.SetActive(false); // the scene's values come before Awake
-        DisplayDialog tip = go.AddComponent<DisplayDialog>();
-        tip.dialogName = "getBarrels";
-        tip.displayOnStart = tip.onlyShowOnce = true;
-        tip.delay = 1f;
-        go.SetActive(true);
-        StartRound();
-        Assert.False(DialogOverlayScreen.me.gameObject.activeSelf);
-        Frames(45);
-        Assert.Equal(DialogMessages.getBarrels.title, DialogOverlayScreen.me.titleText.text);
-        var again = new GameObject("again");
-        again.SetActive(false);
-        again.AddComponent<DisplayDialog>().dialogName = "getBarrels";
-        again.GetComponent<DisplayDialog>().onlyShowOnce = true;
-        again.SetActive(true);
-        Frames(1);
-        Assert.Null(again.GetComponent<DisplayDialog>());
-    }
 }

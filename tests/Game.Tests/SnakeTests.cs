@@ -60,4 +60,25 @@ public class SnakeTests : GameTest
         Assert.False(GameController.GamePaused);
         Assert.Equal(1f, Time.timeScale);
     }
+
+    [Fact]
+    public void TheFirstLevelsTutorialPopsUpASecondAfterTheRoundStartsOnlyOnce()
+    {
+        DisplayDialog.dialogsNotToBeShownAgain.Clear();
+        EngineHost.LoadScene("Main Menu");
+        Run("wait 3", "click startGame", "wait 5", "click begin");
+        Assert.False(DialogOverlayScreen.me.gameObject.activeSelf);
+        Run("wait 60");
+        Assert.Equal(DialogMessages.getBarrels.title, DialogOverlayScreen.me.titleText.text);
+        Assert.True(GameController.GamePaused);
+        Run("click ok");
+        Assert.False(GameController.GamePaused);
+        var again = new GameObject("again"); // the same pop-up in a later level
+        again.SetActive(false);
+        again.AddComponent<DisplayDialog>().dialogName = "getBarrels";
+        again.GetComponent<DisplayDialog>().onlyShowOnce = true;
+        again.SetActive(true);
+        Frames(1);
+        Assert.Null(again.GetComponent<DisplayDialog>());
+    }
 }
