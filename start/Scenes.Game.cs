@@ -39,7 +39,7 @@ public static partial class Scenes
         GameObject gui = GameGui(game);
         bool snake = GameController.gameMode == GAME_MODE.SNAKE_JAM;
         WorldMapScreen map = snake ? SnakeParts(gui) : null;
-        if (!snake)
+        if (!snake) // the campaign's map without its screen: a hidden display, no buttons to show
         {
             GameObject hidden = new GameObject("worldMapDisplay");
             hidden.SetActive(false);
