@@ -191,14 +191,8 @@ public static partial class Scenes
         hud.dial1GO = Child(hud.runnerGUI.transform, "dial1", 4f, -3.5f);
         hud.dial2GO = Child(hud.runnerGUI.transform, "dial2", 4.5f, -3.5f);
         hud.dial3GO = Child(hud.runnerGUI.transform, "dial3", 5f, -3.5f);
-        hud.lifeCovers = Enumerable.Range(1, 3).Select(i =>
-        {
-            GameObject cover = GameObject.CreatePrimitive(PrimitiveType.Quad);
-            cover.name = "lifeCover" + i;
-            cover.transform.parent = hud.runnerGUI.transform;
-            cover.transform.localPosition = new Vector3(-6f + i * 0.5f, -3.5f, 0f);
-            return cover;
-        }).ToArray();
+        hud.lifeCovers = Enumerable.Range(1, 3)
+            .Select(i => Primitive(PrimitiveType.Quad, "lifeCover" + i, hud.runnerGUI.transform, new Vector3(-6f + i * 0.5f, -3.5f, 0f))).ToArray();
         hud.runnerGetawayTextContainer = Hidden(hud, "runnerGetaway");
         hud.runnerGetawayTimerText = Text(hud.runnerGetawayTextContainer.transform, "runnerGetawayTimer", "", 0f, 0f);
         hud.archiGetawayTextContainer = Hidden(hud, "archiGetaway");

@@ -145,12 +145,7 @@ public static partial class Scenes
     {
         var models = Screen<CharacterModelSelectScreen>(root, "CharacterModelSelectScreen", false);
         models.modelListView = Grid(models, "models", "model", 0);
-        models.characterModels = new[] { "Pilot", "Robot" }.Select(n => EngineHost.BuildPrefab(() =>
-        {
-            GameObject model = GameObject.CreatePrimitive(PrimitiveType.Capsule);
-            model.name = n;
-            return model;
-        })).ToArray();
+        models.characterModels = new[] { "Pilot", "Robot" }.Select(n => Prefab(PrimitiveType.Capsule, n)).ToArray();
         Button(models, "colorScreen", "Colours", 0f, -2.5f);
 
         var colours = Screen<CharacterCustomizationScreen>(root, "CharacterCustomizationScreen", false);
@@ -174,9 +169,7 @@ public static partial class Scenes
         grid.cellPrefab = EngineHost.BuildPrefab(() =>
         {
             GameObject cell = Label(new GameObject(cellName), "");
-            GameObject billboard = GameObject.CreatePrimitive(PrimitiveType.Quad);
-            billboard.transform.parent = cell.transform;
-            billboard.transform.localPosition = new Vector3(0f, 0f, 0.1f);
+            Primitive(PrimitiveType.Quad, "billboard", cell.transform, new Vector3(0f, 0f, 0.1f));
             return cell;
         }).AddComponent<Button>();
         grid.cellPrefab.buttonBillboard = grid.cellPrefab.transform.GetChild(0).gameObject;

@@ -49,17 +49,8 @@ public static partial class Scenes
         level.isLastLevel = last;
         level.applesRoot = Child(level.transform, "apples", 0f, 0f).transform;
         for (int i = 0; i < 2; i++)
-        {
-            GameObject apple = GameObject.CreatePrimitive(PrimitiveType.Sphere);
-            apple.name = "apple";
-            apple.layer = LayerNames.PICKUP_LAYER_NUM;
-            apple.transform.parent = level.applesRoot;
-            apple.transform.localPosition = new Vector3(0f, 0f, 60f * (i + 1));
-        }
-        level.getawayOrb = GameObject.CreatePrimitive(PrimitiveType.Sphere);
-        level.getawayOrb.name = "getawayOrb";
-        level.getawayOrb.transform.parent = level.transform;
-        level.getawayOrb.transform.localPosition = new Vector3(0f, 0f, 200f);
+            Primitive(PrimitiveType.Sphere, "apple", level.applesRoot, new Vector3(0f, 0f, 60f * (i + 1))).layer = LayerNames.PICKUP_LAYER_NUM;
+        level.getawayOrb = Primitive(PrimitiveType.Sphere, "getawayOrb", level.transform, new Vector3(0f, 0f, 200f));
     }
 
     static WorldMapScreen SnakeParts(GameObject gui)
@@ -89,24 +80,13 @@ public static partial class Scenes
             shiftDisplay = Text(begin.transform, "shiftDisplay", "Shift: look around", 0f, 2.5f).gameObject,
         };
         var row = Text(begin.snakeBeginScreen.knotsDisplay.transform, "levelRow", "", 0f, 0f).gameObject.AddComponent<SnakeLevelDisplayRow>();
-        row.bulletpointRenderer = GameObject.CreatePrimitive(PrimitiveType.Quad).GetComponent<MeshRenderer>();
-        row.bulletpointRenderer.transform.parent = row.transform;
+        row.bulletpointRenderer = Primitive(PrimitiveType.Quad, "bulletpoint", row.transform, Vector3.zero).GetComponent<MeshRenderer>();
         begin.snakeBeginScreen.levelRow = row;
         Button(begin, "beginToMap", "World map", 3f, -1f, "exitToMap");
         GameMenuScreen menu = gui.GetComponentsInChildren<GameMenuScreen>(true)[0];
         Button(menu, "exitToMap", "World map", 0f, -3f).transform.parent = menu.singlePlayerScreen.transform;
 
         return WorldMapScreenParts(gui);
-    }
-
-    static GameObject Prefab(PrimitiveType type, string name)
-    {
-        return EngineHost.BuildPrefab(() =>
-        {
-            GameObject go = GameObject.CreatePrimitive(type);
-            go.name = name;
-            return go;
-        });
     }
 
     // The world map: the campaign's progress over the level chain, in every game level (leaving a round
@@ -121,16 +101,13 @@ public static partial class Scenes
         map.mapDisplayRoot = Child(displayHolder, "mapDisplayRoot", 0f, 0f).transform;
         map.levelRepPrefab = EngineHost.BuildPrefab(() =>
         {
-            GameObject rep = GameObject.CreatePrimitive(PrimitiveType.Sphere);
-            rep.name = "levelRep";
+            GameObject rep = Primitive(PrimitiveType.Sphere, "levelRep", null, Vector3.zero);
             var wm = rep.AddComponent<WorldMapLevelRepresentation>();
             wm.nameText = Text(rep.transform, "levelRepName", "", 0f, -0.6f);
             wm.lockedDisplay = Label(Child(rep.transform, "locked", 0f, 0f), "locked");
             return rep;
         });
-        GameObject indicator = GameObject.CreatePrimitive(PrimitiveType.Quad);
-        indicator.name = "selectedLevelIndicator";
-        indicator.transform.parent = map.mapDisplayRoot;
+        GameObject indicator = Primitive(PrimitiveType.Quad, "selectedLevelIndicator", map.mapDisplayRoot, Vector3.zero);
         GameObject options = Child(displayHolder, "unlockedOptions", 0f, 0f);
         map.selectedLevelDisplayVars = new SelectedLevelDisplayVars
         {

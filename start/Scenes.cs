@@ -17,19 +17,14 @@ public static partial class Scenes
             EngineHost.RegisterResource("Prefabs/" + prefab, () => EngineHost.BuildPrefab(() => new GameObject(prefab)));
         EngineHost.RegisterResource("Prefabs/ArchitectDummy", () => EngineHost.BuildPrefab(ArchitectDummy));
         EngineHost.RegisterResource("Prefabs/RunnerDummy", () => EngineHost.BuildPrefab(RunnerDummy));
-        EngineHost.RegisterResource("Prefabs/FakeCursor", () => EngineHost.BuildPrefab(() => GameObject.CreatePrimitive(PrimitiveType.Quad)));
+        EngineHost.RegisterResource("Prefabs/FakeCursor", () => Prefab(PrimitiveType.Quad, "FakeCursor"));
         // The drops' art: a blank cube a drop of the catalogue, in its track's folder (by catalogue key).
         string[] dropFolders = { "Octo", "Lava", "Western", "Spine", "Candy" };
         var catalogue = new Dictionary<int, Dictionary<DROP_TYPE, List<Drop>>>();
         new AllTracksDropsDataSetup(catalogue);
         foreach (KeyValuePair<int, Dictionary<DROP_TYPE, List<Drop>>> track in catalogue)
             foreach (string drop in track.Value.Values.SelectMany(list => list).Select(d => d.name))
-                EngineHost.RegisterResource("Drops/" + dropFolders[track.Key] + "/Prefabs/" + drop, () => EngineHost.BuildPrefab(() =>
-                {
-                    GameObject cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
-                    cube.name = drop;
-                    return cube;
-                }));
+                EngineHost.RegisterResource("Drops/" + dropFolders[track.Key] + "/Prefabs/" + drop, () => Prefab(PrimitiveType.Cube, drop));
         EngineHost.RegisterScene(LevelNames.mainMenu, MainMenu);
         EngineHost.RegisterScene(LevelNames.gameLevel, GameLevel);
         SnakeLevelChain();
@@ -79,6 +74,22 @@ public static partial class Scenes
             source.loop = field.Name.EndsWith("Theme") || field.Name.EndsWith("Loop");
             field.SetValue(audio, source);
         }
+    }
+
+    // A primitive (mesh, renderer, collider) under a parent at a local position.
+    static GameObject Primitive(PrimitiveType type, string name, Transform parent, Vector3 localPosition)
+    {
+        GameObject go = GameObject.CreatePrimitive(type);
+        go.name = name;
+        go.transform.parent = parent;
+        go.transform.localPosition = localPosition;
+        return go;
+    }
+
+    // A named primitive kept out of the scene, as a prefab.
+    static GameObject Prefab(PrimitiveType type, string name)
+    {
+        return EngineHost.BuildPrefab(() => Primitive(type, name, null, Vector3.zero));
     }
 
     public static string Describe()
