@@ -29,9 +29,9 @@ public static class Program
         var commands = new BlockingCollection<string>();
         new Thread(() =>
         {
-            string line;
-            while ((line = Console.In.ReadLine()) != null) commands.Add(line);
-            commands.Add("quit");
+            string line, last = null;
+            while ((line = Console.In.ReadLine()) != null) commands.Add(last = line);
+            if (last?.Trim() != "quit") commands.Add("quit"); // a quit already asked finishes its own sync
         }) { IsBackground = true }.Start();
 
         var pace = Stopwatch.StartNew();
@@ -84,6 +84,9 @@ public static class Program
             case "screen": Console.Write(Scenes.Describe()); break;
             case "show": Show(arg); break;
             case "quit": EngineHost.Quit(); break;
+            case "background": EngineHost.ApplicationPause(true); Frames(2); break;
+            case "foreground": EngineHost.ApplicationPause(false); Frames(2); break;
+            case "network": Application.internetReachability = (NetworkReachability)Enum.Parse(typeof(NetworkReachability), arg, true); Frames(1); break;
             default: Console.WriteLine("unknown command: " + command); break;
         }
     }

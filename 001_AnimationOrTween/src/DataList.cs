@@ -34,7 +34,7 @@ public class DataList
     public void save()
     {
         string savePath = DataManager.GetLocalPath("/lists/" + name + ".list", false);
-        DataManager.SaveString(savePath, JSON().ToString());
+        File.WriteAllText(savePath, JSON().ToString());
     }
 
     public JSONObject JSON()

@@ -187,8 +187,8 @@ public class DataObject
          yield break;
       }
       // One-off record types have their local file deleted once the upload is answered
-      // (DataGroup.SyncRequest). Track data and settings are instead saved again under their
-      // server id through owner.SaveString.
+      // (DataGroup.SyncRequest). Track data and settings are instead saved again, with the
+      // server's ids in place of the local ones.
       switch(owner.type)
       {
          case "session":
@@ -201,7 +201,7 @@ public class DataObject
          case "trackdata":
          case "settings":
          case "game_settings":
-            owner.SaveString(data, id);
+            System.IO.File.WriteAllText(GetPath(), dataJSON.ToString()); // with the server's ids
             break;
          default:
             break;

@@ -301,6 +301,12 @@ public class DataManager : MonoBehaviour
         {
             foreach (IEnumerable _ in me.SetUpLocal())
                 yield return _;
+            foreach (DataGroup group in me.groups) // the counters start again with the emptied folders
+                group.AI = 0;
+            foreach (IEnumerable _ in me.Refresh(true))
+                yield return _;
+            if (String.IsNullOrEmpty(me.sessionID)) // the cached session went with them: cache it again
+                yield return me.StartCoroutine(me.FirstInit());
         }
         else
             doLocal = false;
@@ -323,6 +329,8 @@ public class DataManager : MonoBehaviour
     void OnLevelWasLoaded(int level)
     {
         Utility.ClearAllPools();
+        if (inGame) // a round left before its end (exit, restart): its game session ends with it
+            LeaveGameSession();
     }
 
     public void DoRequest(String URL, String request, Response response = null, Response fail = null, string mode = "POST")
@@ -779,6 +787,24 @@ public class DataManager : MonoBehaviour
                 Debug.Log("still fail");
             }
         }
+        if (String.IsNullOrEmpty(sessionID) && FinishInit)
+            StartCoroutine(Reconnect());
+    }
+
+    // Back after a start without the server: the cache goes up, and the session cached then is this run's.
+    IEnumerator Reconnect()
+    {
+        foreach (IEnumerable _ in Refresh(true))
+            yield return _;
+        yield return StartCoroutine(LocalSync());
+        string registered;
+        if (sessionIDMap != null && sessionIDMap.TryGetValue(localSessionID, out registered))
+        {
+            sessionID = registered;
+            StartCoroutine("Sync");
+        }
+        else
+            SetNoConnection();
     }
 
     public IEnumerable Refresh(bool deep = false)
@@ -967,7 +993,8 @@ public class DataManager : MonoBehaviour
                                                                               }, null);
                                                      if (UserInfo.username == "username")
                                                      {
-                                                         MM_SettingsScreen.UpdateUsername(RandomNameGenerator.GenerateNameLong());
+                                                         UserInfo.username = RandomNameGenerator.GenerateNameLong();
+                                                         MM_SettingsScreen.UpdateUsername(UserInfo.username);
                                                      }
                                                  }, null);
             }
@@ -1262,7 +1289,7 @@ public class DataManager : MonoBehaviour
 
         string replayID = null;
 
-        if (HasConnection && request.Length > 0 && !LimitedNetwork)
+        if (HasConnection && request.Length > 0 && !LimitedNetwork && !String.IsNullOrEmpty(sessionID))
         {
             HTTP.Request r = new HTTP.Request("POST", QueueURL + "/" + ESIndex + "/_bulk", new UTF8Encoding().GetBytes(request.ToString()));
             r.Send();
@@ -1395,7 +1422,7 @@ public class DataManager : MonoBehaviour
         JSONObject response = JSONObject.Create();
         response.AddField(errorType, "noresponse");
 
-        if (HasConnection)
+        if (HasConnection && !String.IsNullOrEmpty(sessionID))
         {
             if (!String.IsNullOrEmpty(request))
             {
@@ -1526,6 +1553,11 @@ public class DataManager : MonoBehaviour
             SaveJSON(highScoreType, highScoreData);
         }
 
+        LeaveGameSession();
+    }
+
+    void LeaveGameSession()
+    {
         LastReplayID = gameSessionID;
         gameSessionID = String.Empty;
         localGameSessionID = 0;

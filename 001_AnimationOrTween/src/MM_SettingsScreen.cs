@@ -148,7 +148,7 @@ public class MM_SettingsScreen : GUIScreen, IListDelegate {
                 msg = DialogMessages.confirmClearLocal;
                 msg.okButtonDelegate = delegate
                 {
-                    StartCoroutine(DataManager.ClearLocalData());
+                    DataManager.me.StartCoroutine(DataManager.ClearLocalData()); // goes on when this screen closes
                 };
                 DialogOverlayScreen.ShowDialog(msg);
                 break;

@@ -55,13 +55,18 @@ namespace UnityEngine
         public static void MoveMouse(Vector3 screenPoint) { Input.MoveMouse(screenPoint); }
         public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
         public static void Type(string text) { Input.Type(text); }
+        // The app going to the background (true) or coming back (false): OnApplicationPause to every script.
+        public static void ApplicationPause(bool paused)
+        {
+            foreach (MonoBehaviour mb in Loop.behaviours.ToArray()) if (!mb.destroyed) Messages.Send(mb, "OnApplicationPause", paused);
+        }
     }
 
     internal static class Loop
     {
         internal static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         static readonly List<GameObject> gameObjects = new List<GameObject>();
-        static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<(Object target, float time)> delayedDestroys = new List<(Object, float)>();
         static readonly List<MonoBehaviour> awakeLater = new List<MonoBehaviour>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
@@ -78,6 +83,7 @@ namespace UnityEngine
             pendingLevel = null;
             quit = quitAsked = false;
             Time.timeScale = 1f;
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Input.Clear();
             Network.Close();
             Screen.SetResolution(1280, 720, false);

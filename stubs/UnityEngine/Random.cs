@@ -1,11 +1,11 @@
 // Headless stand-in for UnityEngine.Random (Unity 4.x semantics), backed by System.Random.
-// The generator starts from a fixed seed (0) so headless runs are reproducible; set Random.seed to change it.
+// The generator starts from the time, as the engine's does; set Random.seed for a reproducible run.
 namespace UnityEngine
 {
     public static class Random
     {
-        private static int s_Seed = 0;
-        private static System.Random s_Rng = new System.Random(0);
+        private static int s_Seed = System.Environment.TickCount;
+        private static System.Random s_Rng = new System.Random(s_Seed);
 
         public static int seed
         {

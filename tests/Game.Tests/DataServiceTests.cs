@@ -312,8 +312,7 @@ public class DataServiceTests : GameTest
         DataManager.SaveString(Local("frame/local/1.json"), "other");
         Assert.Equal("{\"a\":1,\"localID\":1}", DataManager.ReadString(Local("frame/local/1.json")));
 
-        File.Delete(Local("lists/frame Local.list")); // lists are saved once, as records are
-        data = Boot();
+        data = Boot(); // the lists are saved anew at each boot
         JSONObject list = JSONObject.Create(File.ReadAllText(Local("lists/frame Local.list")));
         Assert.Equal("frame Local", list["name"].str);
         Assert.Equal(new[] { 1, 2 }, list["list"].list.Select(o => (int)o["localID"].n).OrderBy(n => n));
@@ -336,5 +335,67 @@ public class DataServiceTests : GameTest
         data.StartCoroutine(DataManager.ClearLocalData());
         Until(() => Directory.Exists(Local("replay/local")) && !File.Exists(Local("event/local/1.json")), "the folders");
         Assert.False(File.Exists(Local("playerprefs.txt")));
+    }
+
+    [Fact]
+    public void AServerBackMidRunTakesTheCachedSessionAndUploadsTheCacheBeforeNewRecords()
+    {
+        StandInServer.Stop();
+        DataManager data = Boot(false);
+        data.LogEvent("offline");
+        data.InitGameSession("TUNNEL"); // no session registered yet: the game session is cached too
+        Until(() => DataManager.inGame, "the cached game session");
+        StandInServer.Start(port, server);
+        Until(() => data.sessionID != "", "the recheck", 20000);
+        Assert.Equal(data.sessionID, Docs("session").Keys.Single());
+        string settings = Directory.GetFiles(Local("settings")).Single();
+        Assert.DoesNotContain("local_session_id", File.ReadAllText(settings));
+        data.LogEvent("online");
+        Until(() => Events(data.sessionID).Any(e => (string)e["id"] == "online"), "the next sync");
+        Assert.Equal(data.sessionID, (string)Docs("game_session").Values.Single()["session_id"]);
+        foreach (string type in new[] { "frame", "event", "game_session" })
+            Assert.DoesNotContain(Docs(type).Values, d => d["local_session_id"] != null);
+    }
+
+    [Fact]
+    public void AnOfflineClearFromTheSettingsRemakesEveryFolderAndCachesTheSessionAgain()
+    {
+        StandInServer.Stop();
+        DataManager data = Boot(false);
+        data.groupDict["event"].SaveJSON(JSONObject.Create("{\"a\":1}"));
+        foreach (string click in new[] { "settings", "clearlocal", "ok2", "settingsOk" }) Program.Run("click " + click);
+        Until(() => File.Exists(Local("session/local/1.json")), "the session cached again");
+        Assert.All(data.groups, g => Assert.True(Directory.Exists(Local(g.type + "/local")), g.type));
+        Assert.Equal((1, 0), (data.localSessionID, data.groupDict["event"].AI));
+    }
+
+    [Fact]
+    public void ADeviceNamedUsernameGetsAGeneratedNameThatTheSettingsShow()
+    {
+        Boot();
+        string device = Scenes.ServerURL + "/production/device/" + SystemInfo.deviceUniqueIdentifier;
+        using (var http = new System.Net.Http.HttpClient())
+            http.PostAsync(device + "/_update", new System.Net.Http.StringContent("{\"doc\":{\"username\":\"username\"}}")).Wait();
+        Boot();
+        Until(() => (string)Docs("device")[SystemInfo.deviceUniqueIdentifier]["username"] != "username", "the new name stored");
+        Assert.Equal((string)Docs("device")[SystemInfo.deviceUniqueIdentifier]["username"], UserInfo.username);
+        Program.Run("click settings");
+        Assert.Equal(UserInfo.username, MM_SettingsScreen.me.userName.Text);
+    }
+
+    [Fact]
+    public void LeavingTheLevelEndsTheGameSessionAndTheAppPauseIsLogged()
+    {
+        DataManager data = Boot();
+        data.InitGameSession("TUNNEL");
+        Until(() => DataManager.inGame, "the game session");
+        string id = data.gameSessionID;
+        Application.LoadLevel(LevelNames.mainMenu);
+        Frames(2);
+        Assert.Equal((false, id), (DataManager.inGame, DataManager.LastReplayID));
+        Program.Run("background");
+        Program.Run("foreground");
+        Until(() => Events(data.sessionID).Count(e => (string)e["id"] == "pause" || (string)e["id"] == "unpause") == 2, "the pause events");
+        Assert.DoesNotContain(Docs("event").Values, e => e["game_session_id"] != null && e.ToJsonString().Contains("pause"));
     }
 }
