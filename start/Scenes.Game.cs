@@ -13,6 +13,7 @@ public static partial class Scenes
         new GameObject("StaticShit", typeof(StaticShit));
         new GameObject("DeveloperOptions", typeof(DeveloperOptions));
         KeptMultiplayerController();
+        TrackDataObject();
 
         Camera front = new GameObject("Main Camera").AddComponent<Camera>();
         front.tag = "MainCamera";
@@ -62,8 +63,10 @@ public static partial class Scenes
         var parts = root.AddComponent<ArchitectParts>();
         parts.playerName = Text(root.transform, "playerName", "", 0f, 2f);
         parts.terrainCollider = Child(root.transform, "terrainCollider", 0f, 0f).AddComponent<SphereCollider>();
-        parts.paver = Child(root.transform, "Builder", 0f, 0f).AddComponent<Paver>(); // lays the track behind
-        GameObject ball = Child(Child(root.transform, "architectParent", 0f, 0f).transform, "architectBall", 0f, 0f);
+        GameObject parent = Child(root.transform, "architectParent", 0f, 0f);
+        parts.paver = Child(parent.transform, "Builder", 0f, 0f).AddComponent<Paver>(); // lays the track behind
+        parts.paver.PaveOnStart = true;
+        GameObject ball = Child(parent.transform, "architectBall", 0f, 0f);
         ball.AddComponent<SphereCollider>().isTrigger = true;
         parts.architect = ball.AddComponent<ArchitectBall>();
         ball.AddComponent<PickupSpawner>();

@@ -1,0 +1,85 @@
+// The track data of "TedBrush" (the game reads it only from this scene object, TrackData.Awake): one kernel, a
+// tube built in code (an apex vertex at the highest z, then rings at falling z, the UV seam at the top), one
+// LOD set, no transitions, and one track type a drop folder (the drops are keyed by the types' sorted order).
+// Blank placeholder materials.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static partial class Scenes
+{
+    public const string KernelPath = "Assets/Resources/Track/Kernel.fbx|Tube";
+    const int KernelSides = 8, KernelRings = 3;
+    const float KernelRadius = 10f, KernelGap = 4f;
+
+    static TrackData TrackDataObject()
+    {
+        var go = new GameObject("TrackData");
+        go.SetActive(false); // the scene's values come before Awake
+        var data = go.AddComponent<TrackData>();
+        data.version = "1";
+        Mesh tube = KernelMesh();
+        data.kernelSetup = new[] { new TBKernel { name = "Tube", geom = tube, geomPath = KernelPath, trackMaterial = new Material("") { name = "Track" } } };
+        Child(go.transform, "Transitions", 0f, 0f);
+        LODSet lods = Child(Child(go.transform, "LODSets", 0f, 0f).transform, "LODSet", 0f, 0f).AddComponent<LODSet>();
+        lods.LODLevels = new[] { 0f, 200f };
+        string[] types = { "0 Octo", "1 Lava", "2 Western", "3 Spine", "4 Candy" };
+        foreach (string name in types)
+        {
+            var type = Child(go.transform, name, 0f, 0f).AddComponent<TrackType>();
+            type.root = type.gameObject.AddComponent<Motif>();
+            type.root.lodSet = lods;
+            type.root.graphics = Enumerable.Range(0, lods.LODLevels.Length).Select(level => Section(tube, level)).ToList();
+            type.root.physics = new[] { Section(tube, 0) };
+        }
+        go.SetActive(true);
+        return data;
+    }
+
+    // A section over the kernel's rings before the last (whose gap to a next ring is 0).
+    static SectionInfo Section(Mesh kernel, int level)
+    {
+        return new SectionInfo
+        {
+            kernelMesh = kernel, kernelMeshPath = KernelPath, LODLevel = level,
+            loops = Enumerable.Range(1, KernelRings - 1).Select(ring => new LoopData { loopPointer = ring }).ToArray()
+        };
+    }
+
+    // The tube: the apex, then KernelRings rings of KernelSides sides (one vertex more, the seam's twin at u = 1),
+    // normals inward, tangents round the ring.
+    static Mesh KernelMesh()
+    {
+        var vertices = new List<Vector3> { new Vector3(0f, 0f, KernelGap) };
+        var normals = new List<Vector3> { Vector3.back };
+        var tangents = new List<Vector4> { new Vector4(1f, 0f, 0f, 1f) };
+        var uv = new List<Vector2> { new Vector2(0.5f, 1f) };
+        var triangles = new List<int>();
+        for (int ring = 0; ring < KernelRings; ring++)
+            for (int side = 0; side <= KernelSides; side++)
+            {
+                float angle = 2f * Mathf.PI * (side % KernelSides) / KernelSides;
+                vertices.Add(new Vector3(KernelRadius * Mathf.Sin(angle), KernelRadius * Mathf.Cos(angle), -ring * KernelGap));
+                normals.Add(new Vector3(-Mathf.Sin(angle), -Mathf.Cos(angle), 0f));
+                tangents.Add(new Vector4(Mathf.Cos(angle), -Mathf.Sin(angle), 0f, 1f));
+                uv.Add(new Vector2((float)side / KernelSides, -ring * KernelGap / 10f));
+                int a = vertices.Count - 1;
+                if (side == KernelSides)
+                    continue;
+                if (ring == 0)
+                    triangles.AddRange(new[] { 0, a, a + 1 });
+                if (ring + 1 < KernelRings)
+                {
+                    int c = a + KernelSides + 1;
+                    triangles.AddRange(new[] { a, c, a + 1, a + 1, c, c + 1 });
+                }
+            }
+        var mesh = new Mesh { name = "Tube" };
+        mesh.vertices = vertices.ToArray();
+        mesh.normals = normals.ToArray();
+        mesh.tangents = tangents.ToArray();
+        mesh.uv = uv.ToArray();
+        mesh.triangles = triangles.ToArray();
+        return mesh;
+    }
+}

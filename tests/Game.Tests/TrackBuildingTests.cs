@@ -1,0 +1,53 @@
+// The track jobs in "TedBrush" as the start program builds it: the architect picked on the role screen, the
+// round begun with Return; the architect's Builder paves as it flies.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class TrackBuildingTests : GameTest
+{
+    public TrackBuildingTests()
+    {
+        GameController.hasSetup = false;
+        GameController.gameMode = GAME_MODE.TUNNEL;
+        EngineHost.LoadScene("TedBrush");
+        Frames(3);
+        Program.Run("click architect");
+    }
+
+    public override void Dispose()
+    {
+        UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+        base.Dispose();
+    }
+
+    static void Begin(int frames)
+    {
+        Program.Run("key Return");
+        Frames(frames);
+    }
+
+    [Fact]
+    public void TheLevelsTrackDataHoldsFiveTypesInDropOrderOverTheTubeKernel()
+    {
+        TrackData data = TrackData.me;
+        Assert.Equal(new[] { "0 Octo", "1 Lava", "2 Western", "3 Spine", "4 Candy" }, data.types.Select(t => t.name));
+        TBKernel kernel = data.kernelSetup[0];
+        Assert.Equal(new[] { 1, 8, 8, 8 }, kernel.loops.Select(l => l.vertices.Count));
+        Assert.Equal(new[] { 4f, 4f, 4f, 0f }, kernel.sectionGaps);
+        Assert.True(kernel.loops[1].vertices[0].seamVert);
+        Assert.Equal("0 Octo/", data.types[0].root.path);
+    }
+
+    [Fact]
+    public void TheArchitectPavesTrackAsItFlies()
+    {
+        Begin(300);
+        Paver paver = GameController.MainPaver;
+        Assert.Same(ArchitectParts.me.paver, paver);
+        Assert.True(paver.coreSpline.length > 500f);
+        SRenderer[] pieces = GameObject.Find(Paver.pieceHolderName).GetComponentsInChildren<SRenderer>();
+        Assert.Contains(pieces, r => r.myCollider != null && r.gameObject.layer == LayerNames.TERRAIN_LAYER_NUM && r.currMesh.triangles.Length > 0);
+        Assert.Contains(pieces, r => r.myCollider == null && r.currMesh.triangles.Length > 0);
+    }
+}
