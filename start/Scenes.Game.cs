@@ -84,6 +84,7 @@ public static partial class Scenes
         parts.playerName = Text(root.transform, "playerName", "", 0f, 2f);
         GameObject ball = Child(root.transform, "runnerBall", 0f, 0f);
         parts.sc = ball.AddComponent<SLoopController>();
+        parts.sc.horizSpeed = 90f; // the speed the runner runs up to on the track
         parts.runner = ball.AddComponent<RunnerBall>();
         var character = Child(root.transform, "runnerCharacter", 0f, 0f).AddComponent<TBChar>();
         character.ball = parts.runner;

@@ -348,7 +348,7 @@ public class GameController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Puts the object on the spline at start, riding it at speed (negative: toward the paver) with a
+	/// Puts the object on the spline at start, riding it at speed (positive: toward the paver) with a
 	/// new controller of the named SLoopController type.
 	/// </summary>
 	public static SLoopController AttachObjectToSpline(Transform obj, float speed, SVertex start, string typeName)

@@ -32,6 +32,28 @@ public class RunnerBall : TBBall
 		lastLocalRotation = transform.localRotation;
 	}
 
+	// The runner rides the main paver's track from its begin, from now or when that paver starts.
+	void Start()
+	{
+		Paver.OnPaverInit += RideTrack;
+		RideTrack();
+	}
+
+	void OnDestroy()
+	{
+		Paver.OnPaverInit -= RideTrack;
+	}
+
+	void RideTrack()
+	{
+		Paver paver = GameController.MainPaver;
+		if (sc != null && paver != null && paver.coreSpline != null)
+		{
+			sc.groundNode = paver.coreSpline.begin;
+			sc.currentSpline = paver.coreSpline;
+		}
+	}
+
 	void FixedUpdate()
 	{
 		bool inBulletBill = runner != null && runner.curState == TBChar.RUNNER_STATE.BULLET_BILL;

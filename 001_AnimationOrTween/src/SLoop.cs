@@ -594,7 +594,7 @@ public class SLoop : SComponent
 		{
 			return groundNode.lengthSoFar + ((slooper.transform.position - groundNode.position).z);
 		} else {
-			return slooper.currentSpline.length - groundNode.lengthSoFar + ((slooper.transform.position - groundNode.position).z);
+			return slooper.currentSpline.length - groundNode.lengthSoFar - ((slooper.transform.position - groundNode.position).z);
 		}
 	}
 
@@ -629,7 +629,7 @@ public class SLoop : SComponent
 	public static void ClearPool()
 	{
 		pool = false;
-		releaseQueue.Clear();
+		lock (releaseQueue) releaseQueue.Clear();
 		pool = true;
 	}
 
@@ -665,7 +665,7 @@ public class SLoop : SComponent
 			transitionPrevious = false;
 			vertices.Clear();
 			ClearState();
-			releaseQueue.Enqueue(this);
+			lock (releaseQueue) releaseQueue.Enqueue(this);
 		}
 	}
 }

@@ -2,8 +2,9 @@
  * Rides an SLoop vertex chain (a paver's coreSpline) by Rigidbody velocity. groundNode is the
  * vertex at or behind the object on the chain, currentSpline the loop it belongs to; while
  * attached the controller is in currentSpline.followers. A positive horizSpeed moves toward the
- * chain's begin (the oldest track, where the runners are), a negative one toward its end (the
- * paver). Running off the end calls LeaveSplineFront, off the begin LeaveSplineBack.
+ * chain's end (the paver: runners chase the architect, AverageRunnerDist falls), a negative one
+ * toward its begin (the oldest track). Running off the begin calls LeaveSplineFront, off the end
+ * LeaveSplineBack.
  */
 using UnityEngine;
 
@@ -57,8 +58,8 @@ public class SLoopController : MonoBehaviour {
 		}
 
 		Vector3 pos = transform.position;
-		// Move groundNode to the vertex at or behind the object.
-		while(groundNode.next != null && Vector3.Dot(pos - groundNode.next.position, groundNode.next.position - groundNode.position) >= 0f)
+		// Move groundNode to the vertex at or behind the object (never onto a new end that has no length yet).
+		while(groundNode.next != null && Vector3.Dot(pos - groundNode.next.position, groundNode.next.position - groundNode.position) > 0f)
 			groundNode = groundNode.next;
 		while(groundNode.previous != null && Vector3.Dot(pos - groundNode.position, groundNode.position - groundNode.previous.position) < 0f)
 			groundNode = groundNode.previous;
@@ -77,19 +78,19 @@ public class SLoopController : MonoBehaviour {
 		Vector3 dir = segment.sqrMagnitude > 0f ? segment.normalized : Vector3.forward;
 		float along = Vector3.Dot(pos - from.position, dir);
 
-		if(horizSpeed < 0f && groundNode.next == null && along >= segment.magnitude){
-			detach();
-			LeaveSplineFront();
-			return;
-		}
-		if(horizSpeed > 0f && groundNode.previous == null && along <= 0f){
+		if(horizSpeed > 0f && groundNode.next == null && along >= segment.magnitude){
 			detach();
 			LeaveSplineBack();
+			return;
+		}
+		if(horizSpeed < 0f && groundNode.previous == null && along <= 0f){
+			detach();
+			LeaveSplineFront();
 			return;
 		}
 
 		// Along the chain at horizSpeed, pulled back onto the chain sideways.
 		Vector3 onChain = from.position + dir * along;
-		rigidbody.velocity = dir * -horizSpeed + (onChain - pos) / Time.fixedDeltaTime;
+		rigidbody.velocity = dir * horizSpeed + (onChain - pos) / Time.fixedDeltaTime;
 	}
 }

@@ -178,7 +178,7 @@ public class SRenderVert {
 		SRenderVert obj = null;
 		while(obj == null && releaseQueue.Count > 0)
 		{		
-			obj = releaseQueue.Dequeue();	
+			lock (releaseQueue) obj = releaseQueue.Dequeue();	
 		}
 		
 		if(obj != null)
@@ -242,7 +242,7 @@ public class SRenderVert {
 
 	public static void ClearPool(){
 		pool = false;
-		releaseQueue.Clear();
+		lock (releaseQueue) releaseQueue.Clear();
 		pool = true;
 	}
 	static bool pool = true;
@@ -261,7 +261,7 @@ public class SRenderVert {
 			uv = Vector3.zero;
 			boneWeight = new BoneWeight();
 			material = null;
-			releaseQueue.Enqueue(this);
+			lock (releaseQueue) releaseQueue.Enqueue(this);
 		}
 	}
 

@@ -33,7 +33,7 @@ public class STri : SComponent {
 		STri obj = null;
 		while (obj == null && releaseQueue.Count > 0)
 		{		
-			obj = releaseQueue.Dequeue();	
+			lock (releaseQueue) obj = releaseQueue.Dequeue();	
 		}
 
 		if (obj != null)
@@ -215,7 +215,7 @@ public class STri : SComponent {
 		
 	public static void ClearPool(){
 		pool = false;
-		releaseQueue.Clear();
+		lock (releaseQueue) releaseQueue.Clear();
 		pool = true;
 	}
 	static bool pool = true;
@@ -230,7 +230,7 @@ public class STri : SComponent {
 			verts[0] = null;
 			verts[1] = null;
 			verts[2] = null;
-			releaseQueue.Enqueue(this);
+			lock (releaseQueue) releaseQueue.Enqueue(this);
 		}
 	}
 }

@@ -142,7 +142,7 @@ public class SVertex : SComponent {
 		SVertex obj = null;
 		while(obj == null && releaseQueue.Count > 0)
 		{		
-			obj = releaseQueue.Dequeue();	
+			lock (releaseQueue) obj = releaseQueue.Dequeue();	
 		}
 		
 		if(obj != null)
@@ -444,7 +444,7 @@ public class SVertex : SComponent {
 
 	public static void ClearPool(){
 		pool = false;
-		releaseQueue.Clear();
+		lock (releaseQueue) releaseQueue.Clear();
 		pool = true;
 	}
 	static bool pool = true;
@@ -482,7 +482,7 @@ public class SVertex : SComponent {
 			renderVertList.Clear();
 			_renderVert = null;
 			ClearState();
-			releaseQueue.Enqueue(this);
+			lock (releaseQueue) releaseQueue.Enqueue(this);
 		}
 	}
 

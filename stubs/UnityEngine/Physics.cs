@@ -135,14 +135,55 @@ namespace UnityEngine
     }
 
     // Tested as the mesh's box.
+    // Its triangles (both faces): rays hit the nearest, a box touches one that crosses it.
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
         internal override Bounds LocalBox() { return sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.zero); }
+
+        IEnumerable<Vector3[]> Triangles()
+        {
+            Vector3[] v = sharedMesh.vertices;
+            int[] t = sharedMesh.triangles;
+            Matrix4x4 m = transform.localToWorldMatrix;
+            for (int i = 0; i + 2 < t.Length; i += 3)
+                yield return new[] { m.MultiplyPoint3x4(v[t[i]]), m.MultiplyPoint3x4(v[t[i + 1]]), m.MultiplyPoint3x4(v[t[i + 2]]) };
+        }
+
         internal override bool Hit(Vector3 origin, Vector3 direction, float maxDistance, out RaycastHit hit)
         {
             hit = default;
-            return sharedMesh != null && base.Hit(origin, direction, maxDistance, out hit);
+            if (sharedMesh == null) return false;
+            float best = maxDistance;
+            foreach (Vector3[] tri in Triangles())
+            {
+                Vector3 e1 = tri[1] - tri[0], e2 = tri[2] - tri[0], p = Vector3.Cross(direction, e2);
+                float det = Vector3.Dot(e1, p);
+                if (Mathf.Abs(det) < 1e-8f) continue;
+                Vector3 o = origin - tri[0], q = Vector3.Cross(o, e1);
+                float u = Vector3.Dot(o, p) / det, w = Vector3.Dot(direction, q) / det, d = Vector3.Dot(e2, q) / det;
+                if (u < 0f || w < 0f || u + w > 1f || d < 0f || d > best) continue;
+                best = d;
+                Vector3 n = Vector3.Cross(e1, e2).normalized;
+                hit = new RaycastHit { point = origin + direction * d, normal = Vector3.Dot(n, direction) > 0f ? -n : n, distance = d, collider = this };
+            }
+            return hit.collider != null;
+        }
+
+        // A triangle whose box meets the box and whose plane passes through it.
+        internal bool Touches(Bounds box)
+        {
+            if (sharedMesh == null || !bounds.Intersects(box)) return false;
+            foreach (Vector3[] tri in Triangles())
+            {
+                var triBox = new Bounds(tri[0], Vector3.zero);
+                triBox.Encapsulate(tri[1]);
+                triBox.Encapsulate(tri[2]);
+                if (!triBox.Intersects(box)) continue;
+                Vector3 n = Vector3.Cross(tri[1] - tri[0], tri[2] - tri[0]).normalized, e = box.extents;
+                if (Mathf.Abs(Vector3.Dot(n, box.center - tri[0])) <= e.x * Mathf.Abs(n.x) + e.y * Mathf.Abs(n.y) + e.z * Mathf.Abs(n.z)) return true;
+            }
+            return false;
         }
     }
 
@@ -266,6 +307,8 @@ namespace UnityEngine
 
         static bool Overlap(Collider a, Bounds boxA, Collider b, Bounds boxB)
         {
+            if (a is MeshCollider ma) return ma.Touches(boxB);
+            if (b is MeshCollider mb) return mb.Touches(boxA);
             if (a is SphereCollider sa) return Touches(b, boxB, sa.WorldCenter(), sa.WorldRadius());
             if (b is SphereCollider sb) return Touches(a, boxA, sb.WorldCenter(), sb.WorldRadius());
             return boxA.Intersects(boxB);

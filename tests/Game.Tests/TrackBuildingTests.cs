@@ -51,3 +51,25 @@ public class TrackBuildingTests : GameTest
         Assert.Contains(pieces, r => r.myCollider == null && r.currMesh.triangles.Length > 0);
     }
 }
+public class TrackRunnerTests : GameTest
+{
+    [Fact]
+    public void TheRunnerRidesTheArchitectsTrackAndLandsOnIt()
+    {
+        GameController.hasSetup = false;
+        GameController.gameMode = GAME_MODE.TUNNEL;
+        EngineHost.LoadScene("TedBrush");
+        Frames(3);
+        Program.Run("click runner");
+        Network.Instantiate(StaticShit.architectDummyPrefab, Vector3.zero, Quaternion.identity, 0); // the architect's peer
+        Program.Run("key Return");
+        Frames(400);
+        Paver paver = GameController.MainPaver;
+        SLoopController sc = GameController.MyPlayer.mySC;
+        Assert.Same(paver.coreSpline, sc.currentSpline);
+        Assert.True(sc.transform.position.z > 400f);
+        Assert.Equal(paver.transform.position.z - sc.transform.position.z, GameController.MyPlayer.AverageRunnerDist, 0);
+        Assert.True(GameController.MyPlayer.character.onGround);
+        UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+    }
+}
