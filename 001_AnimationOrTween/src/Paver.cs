@@ -404,14 +404,16 @@ public class Paver : MonoBehaviour {
 
                 //Destroy's it's objects and moved the removed vert forward one.
                 currVert = currVert.next;
+                coreSpline.vertices.Remove(currVert.previous);
                 currVert.previous.Destroy();
 
-                coreSpline.vertices.Remove(currVert);
                 coreSpline.begin = currVert;
             }
             else
                 break;
         }
+        foreach (SRenderer r in updateRenders)
+            r.UpdatePositions(true);
     }
 
     /// <summary>
@@ -505,7 +507,7 @@ public class Paver : MonoBehaviour {
 
                 //Stupid little function to call SetUpTransition on all the meshBuilders
                 for (int i = 0; i < builders.Count; i++) {
-                    builders[i].SetUpTransition((instructionPointer > -1 ? instructionList[instructionPointer].Motif.Sections[i] : null), newMotif.Sections[i], Vector3.Scale(newMotif.Scale, trackScale), i);
+                    builders[i].SetUpTransition((instructionPointer > -1 && i < instructionList[instructionPointer].Motif.Sections.Count ? instructionList[instructionPointer].Motif.Sections[i] : null), newMotif.Sections[i], Vector3.Scale(newMotif.Scale, trackScale), i);
                 }
             }
 

@@ -382,7 +382,7 @@ public class SRenderer : MonoBehaviour {
     /// </summary>
     private void AddRenderVert(SRenderVert vert) {
         int index = vert.GetMeshIndex(this);
-        if (index > 0) {
+        if (index >= 0) {
             return;
         }
         verts.Add(vert);
@@ -435,17 +435,17 @@ public class SRenderer : MonoBehaviour {
                 }
                 currMesh.subMeshCount = subMeshes.Count > 0 ? subMeshes.Count : 1;
             }
-        }
-        // Once empty, a non-spout renderer pushes its now-empty mesh and is queued for reuse by
-        // Create.
-        if (tris.Count == 0 && !spoutRenderer) {
-            UpdateMesh();
-            CalculateBounds();
-            splineGuess = null;
-            if (isCollider) {
-                freeColliders.Enqueue(this);
-            } else {
-                freeRenderers.Enqueue(this);
+            // Once empty, a non-spout renderer pushes its now-empty mesh and is queued for reuse by
+            // Create, once.
+            if (tris.Count == 0 && !spoutRenderer) {
+                UpdateMesh();
+                CalculateBounds();
+                splineGuess = null;
+                if (isCollider) {
+                    freeColliders.Enqueue(this);
+                } else {
+                    freeRenderers.Enqueue(this);
+                }
             }
         }
     }

@@ -50,7 +50,50 @@ public class TrackBuildingTests : GameTest
         Assert.Contains(pieces, r => r.myCollider != null && r.gameObject.layer == LayerNames.TERRAIN_LAYER_NUM && r.currMesh.triangles.Length > 0);
         Assert.Contains(pieces, r => r.myCollider == null && r.currMesh.triangles.Length > 0);
     }
+
+    static bool TrackAt(float z)
+    {
+        RaycastHit hit;
+        return Physics.Raycast(new Vector3(0f, 0f, z), Vector3.down, out hit, 20f, LayerNames.TERRAIN_LAYER_MASK);
+    }
+
+    [Fact]
+    public void ALongTrackIsTrimmedAtMaxLengthAndKeepsGrowing()
+    {
+        Program.Run("key Return");
+        Frames(2);
+        Paver paver = GameController.MainPaver;
+        paver.maxLength = 200f;
+        Frames(1000);
+        SLoop spline = paver.coreSpline;
+        Assert.Same(spline.begin, spline.vertices[0]);
+        Assert.InRange(spline.length - spline.begin.lengthSoFar, 190f, 210f);
+        Assert.False(paver.CatchUpLock);
+        Assert.True(TrackAt(paver.transform.position.z - 30f));
+        Assert.False(TrackAt(spline.begin.position.z - 30f));
+    }
+
+    [Fact]
+    public void ASwitchChangesTheTrackTypeAndItsLevelsOfDetail()
+    {
+        Begin(100);
+        Paver paver = GameController.MainPaver;
+        Motif lava = TrackData.me.types[1].root;
+        lava.lodSet = new GameObject("three").AddComponent<LODSet>();
+        lava.lodSet.LODLevels = new float[3];
+        lava.graphics.Add(new SectionInfo(lava.graphics[1]) { LODLevel = 2 });
+        foreach (int type in new[] { 1, 2 }) // to three levels of detail and back to two
+        {
+            ArchitectParts.RPC_SwitchTrack(type);
+            Frames(150);
+            Assert.Same(TrackData.me.types[type].root, paver.instructionList[paver.instructionPointer].Motif);
+            Assert.Equal(type == 1 ? 3 : 2, paver.builders.Count);
+            Assert.False(paver.CatchUpLock);
+            Assert.True(TrackAt(paver.transform.position.z - 30f));
+        }
+    }
 }
+
 public class TrackRunnerTests : GameTest
 {
     [Fact]
