@@ -70,6 +70,7 @@ public static partial class Scenes
         ball.AddComponent<SphereCollider>().isTrigger = true;
         parts.architect = ball.AddComponent<ArchitectBall>();
         ball.AddComponent<PickupSpawner>();
+        RingPath(ball);
         ball.AddComponent<ArchitectGameplay>().coinSpawner = Child(ball.transform, "coinSpawner", 0f, 0f).AddComponent<PickupSpawner>();
         return root;
     }

@@ -1,7 +1,8 @@
 // The track data of "TedBrush" (the game reads it only from this scene object, TrackData.Awake): one kernel, a
 // tube built in code (an apex vertex at the highest z, then rings at falling z, the UV seam at the top), one
 // LOD set, no transitions, and one track type a drop folder (the drops are keyed by the types' sorted order).
-// Blank placeholder materials.
+// Blank placeholder materials. And "Track Debug", the kernel's debug views: DrawMesh labels the tube's vertices
+// (arrow keys walk its cursor), the camera's CircleDrawer draws a half ring with GL (the stand-in draws nothing).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -34,6 +35,32 @@ public static partial class Scenes
         }
         go.SetActive(true);
         return data;
+    }
+
+    // The architect ball's ring paths (key K, or the floater populator's timer): the floater it stands on, and the
+    // ring pickup, a trigger the ball flies through.
+    static void RingPath(GameObject ball)
+    {
+        ball.GetComponent<ArchitectBall>().floater = Child(ball.transform, "floater", 0f, -1f).transform;
+        RingPathCreator creator = ball.AddComponent<RingPathCreator>();
+        creator.pickup = Prefab(PrimitiveType.Sphere, "Ring");
+        creator.pickup.transform.localScale = Vector3.one * 20f;
+        creator.pickup.collider.isTrigger = true;
+        creator.pickup.AddComponent<Ring>();
+    }
+
+    static void TrackDebug()
+    {
+        Camera cam = new GameObject("Main Camera").AddComponent<Camera>();
+        cam.transform.position = new Vector3(0f, 0f, 30f);
+        cam.transform.rotation = Quaternion.LookRotation(Vector3.back);
+        cam.gameObject.AddComponent<CircleDrawer>().sweep = 30;
+        var view = new GameObject("DrawMesh");
+        view.SetActive(false);
+        DrawMesh draw = view.AddComponent<DrawMesh>();
+        draw.kernel = new TBKernel { name = "Tube", geom = KernelMesh() };
+        draw.text = EngineHost.BuildPrefab(() => Label(new GameObject("label"), ""));
+        view.SetActive(true);
     }
 
     // A section over the kernel's rings before the last (whose gap to a next ring is 0).

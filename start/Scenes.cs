@@ -27,6 +27,7 @@ public static partial class Scenes
                 EngineHost.RegisterResource("Drops/" + dropFolders[track.Key] + "/Prefabs/" + drop, () => Prefab(PrimitiveType.Cube, drop));
         EngineHost.RegisterScene(LevelNames.mainMenu, MainMenu);
         EngineHost.RegisterScene(LevelNames.gameLevel, GameLevel);
+        EngineHost.RegisterScene("Track Debug", TrackDebug);
         SnakeLevelChain();
     }
 

@@ -1,6 +1,10 @@
 // The track jobs in "TedBrush" as the start program builds it: the architect picked on the role screen, the
 // round begun with Return; the architect's Builder paves as it flies.
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -92,6 +96,32 @@ public class TrackBuildingTests : GameTest
             Assert.True(TrackAt(paver.transform.position.z - 30f));
         }
     }
+
+    [Fact]
+    public void KeyKLaysARingPathAheadOfTheArchitect()
+    {
+        Begin(50);
+        Transform parent = ArchitectBall.me.transform.parent;
+        float z = parent.position.z;
+        Program.Run("key K");
+        Frames(1);
+        Assert.InRange(parent.position.z, z + 200f, z + 206f); // 200 ahead of its floater, a frame's flight on
+        RingPathContainer path = GameObject.Find("Pickup Container").GetComponentInChildren<RingPathContainer>();
+        Assert.Equal(5, path.nRingsTotal);
+        Frames(160); // 300 units on
+        Ring[] rings = path.GetComponentsInChildren<Ring>();
+        Assert.Equal(2, rings.Length + path.nRingsCollected);
+    }
+
+    [Fact]
+    public void TheDebugViewLabelsEveryKernelVertex()
+    {
+        EngineHost.LoadScene("Track Debug");
+        Frames(2);
+        TextMesh[] labels = GameObject.Find("DrawMesh").GetComponentsInChildren<TextMesh>();
+        Assert.Equal(1 + 3 * 9, labels.Length);
+        Assert.Equal(new Vector3(0f, 0f, 4f), labels.Single(l => l.text == "0").transform.position);
+    }
 }
 
 public class TrackRunnerTests : GameTest
@@ -114,5 +144,46 @@ public class TrackRunnerTests : GameTest
         Assert.Equal(paver.transform.position.z - sc.transform.position.z, GameController.MyPlayer.AverageRunnerDist, 0);
         Assert.True(GameController.MyPlayer.character.onGround);
         UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+    }
+}
+
+public class TrackSessionTests : GameTest
+{
+    [Fact]
+    public void TheGameSessionCarriesTheTrackJsonToTheServer()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        string server = DataPath + "-server";
+        Scenes.ServerURL = "http://127.0.0.1:" + port;
+        StandInServer.Start(port, server);
+        try
+        {
+            GameController.hasSetup = false;
+            GameController.gameMode = GAME_MODE.TUNNEL;
+            GameController.replayID = null;
+            DataManager.inGame = false;
+            Scenes.GitHash = "headless";
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            EngineHost.LoadScene("Main Menu");
+            string docs = Path.Combine(server, "docs");
+            for (int i = 0; i < 4000 && !(DataManager.FinishInit && DataManager.me.sessionID != ""); i++) { Frames(1); System.Threading.Thread.Sleep(1); }
+            Program.Run("click go");
+            Frames(30);
+            Program.Run("click begin");
+            for (int i = 0; i < 4000 && !File.Exists(Path.Combine(docs, "game_session.json")); i++) { Frames(1); System.Threading.Thread.Sleep(1); }
+            JsonObject session = JsonNode.Parse(File.ReadAllText(Path.Combine(docs, "game_session.json"))).AsObject().First().Value["_source"].AsObject();
+            JsonNode track = JsonNode.Parse(File.ReadAllText(Path.Combine(docs, "trackdata.json")))[(string)session["trackdata"]]["_source"];
+            Assert.Equal(TrackData.me.types.Select(t => t.name), track["types"].AsArray().Select(t => (string)t["name"]));
+            Assert.Equal(Scenes.KernelPath, (string)track["kernels"][0]["geom"]);
+        }
+        finally
+        {
+            UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+            StandInServer.Stop();
+            try { Directory.Delete(server, true); } catch (IOException) { }
+        }
     }
 }
