@@ -49,6 +49,17 @@ public static partial class Scenes
         creator.pickup.AddComponent<Ring>();
     }
 
+    // The `screen` line of the main paver's track: its type, the spline's span and the pieces drawn.
+    static string TrackLine()
+    {
+        Paver paver = GameController.MainPaver;
+        if (!paver || paver.coreSpline == null || !Paver.pieceholder)
+            return null;
+        SLoop spline = paver.coreSpline;
+        return "track: type " + paver.trackType + ", " + (int)spline.begin.lengthSoFar + " to " + (int)spline.length
+            + ", " + Paver.pieceholder.GetComponentsInChildren<SRenderer>().Length + " pieces";
+    }
+
     static void TrackDebug()
     {
         Camera cam = new GameObject("Main Camera").AddComponent<Camera>();

@@ -116,6 +116,7 @@ public static partial class Scenes
             foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>())
                 if (text.renderer.enabled && text.text != "") sb.AppendLine("text: " + text.text.Replace("\n", " "));
         foreach (string drawn in EngineHost.GuiShown) sb.AppendLine("gui: " + drawn);
+        if (TrackLine() != null) sb.AppendLine(TrackLine());
         return sb.ToString();
     }
 }

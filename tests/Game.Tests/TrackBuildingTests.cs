@@ -122,6 +122,22 @@ public class TrackBuildingTests : GameTest
         Assert.Equal(1 + 3 * 9, labels.Length);
         Assert.Equal(new Vector3(0f, 0f, 4f), labels.Single(l => l.text == "0").transform.position);
     }
+
+    // A positive speed rides toward the paver: faster than it, a drive-by leaves the end and destroys itself.
+    [Fact]
+    public void AFollowerFasterThanThePaverLeavesTheSplinesEnd()
+    {
+        Begin(100);
+        SLoop spline = GameController.MainPaver.coreSpline;
+        float z = spline.end.previous.position.z;
+        SLoopController fast = GameController.AttachObjectToSpline(new GameObject("fast").transform, 300f, spline.end.previous, "DriveBySplineController");
+        SLoopController slow = GameController.AttachObjectToSpline(new GameObject("slow").transform, 50f, spline.end.previous, "DriveBySplineController");
+        Frames(100);
+        Assert.True(fast == null);
+        Assert.Same(spline, slow.currentSpline);
+        Assert.InRange(slow.transform.position.z, z + 90f, z + 110f);
+        Assert.Contains(slow, spline.followers);
+    }
 }
 
 public class TrackRunnerTests : GameTest
