@@ -1,5 +1,6 @@
 // The track jobs in "TedBrush" as the start program builds it: the architect picked on the role screen, the
-// round begun with Return; the architect's Builder paves as it flies.
+// round begun with Return; the architect's Builder paves as it flies. Then a runner on an architect's track, and
+// the game session's track JSON on the server stand-in.
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -39,7 +40,7 @@ public class TrackBuildingTests : GameTest
         TBKernel kernel = data.kernelSetup[0];
         Assert.Equal(new[] { 1, 8, 8, 8 }, kernel.loops.Select(l => l.vertices.Count));
         Assert.Equal(new[] { 4f, 4f, 4f, 0f }, kernel.sectionGaps);
-        Assert.True(kernel.loops[1].vertices[0].seamVert);
+        Assert.All(kernel.loops.Skip(1), l => Assert.True(l.vertices[0].seamVert && l.vertices[1].localPosition.x > 0f)); // one way round
         Assert.Equal("0 Octo/", data.types[0].root.path);
     }
 
