@@ -13,6 +13,7 @@ public static partial class Scenes
         new GameObject("StaticShit", typeof(StaticShit));
         new GameObject("DeveloperOptions", typeof(DeveloperOptions));
         KeptMultiplayerController();
+        TrackDataObject();
 
         Camera front = new GameObject("Main Camera").AddComponent<Camera>();
         front.tag = "MainCamera";
@@ -62,11 +63,14 @@ public static partial class Scenes
         var parts = root.AddComponent<ArchitectParts>();
         parts.playerName = Text(root.transform, "playerName", "", 0f, 2f);
         parts.terrainCollider = Child(root.transform, "terrainCollider", 0f, 0f).AddComponent<SphereCollider>();
-        parts.paver = Child(root.transform, "Builder", 0f, 0f).AddComponent<Paver>(); // lays the track behind
-        GameObject ball = Child(Child(root.transform, "architectParent", 0f, 0f).transform, "architectBall", 0f, 0f);
+        GameObject parent = Child(root.transform, "architectParent", 0f, 0f);
+        parts.paver = Child(parent.transform, "Builder", 0f, 0f).AddComponent<Paver>(); // lays the track behind
+        parts.paver.PaveOnStart = true;
+        GameObject ball = Child(parent.transform, "architectBall", 0f, 0f);
         ball.AddComponent<SphereCollider>().isTrigger = true;
         parts.architect = ball.AddComponent<ArchitectBall>();
         ball.AddComponent<PickupSpawner>();
+        RingPath(ball);
         ball.AddComponent<ArchitectGameplay>().coinSpawner = Child(ball.transform, "coinSpawner", 0f, 0f).AddComponent<PickupSpawner>();
         return root;
     }
@@ -81,6 +85,7 @@ public static partial class Scenes
         parts.playerName = Text(root.transform, "playerName", "", 0f, 2f);
         GameObject ball = Child(root.transform, "runnerBall", 0f, 0f);
         parts.sc = ball.AddComponent<SLoopController>();
+        parts.sc.horizSpeed = 90f; // the speed the runner runs up to on the track
         parts.runner = ball.AddComponent<RunnerBall>();
         var character = Child(root.transform, "runnerCharacter", 0f, 0f).AddComponent<TBChar>();
         character.ball = parts.runner;

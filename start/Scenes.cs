@@ -27,6 +27,7 @@ public static partial class Scenes
                 EngineHost.RegisterResource("Drops/" + dropFolders[track.Key] + "/Prefabs/" + drop, () => Prefab(PrimitiveType.Cube, drop));
         EngineHost.RegisterScene(LevelNames.mainMenu, MainMenu);
         EngineHost.RegisterScene(LevelNames.gameLevel, GameLevel);
+        EngineHost.RegisterScene("Track Debug", TrackDebug);
         SnakeLevelChain();
     }
 
@@ -115,6 +116,7 @@ public static partial class Scenes
             foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>())
                 if (text.renderer.enabled && text.text != "") sb.AppendLine("text: " + text.text.Replace("\n", " "));
         foreach (string drawn in EngineHost.GuiShown) sb.AppendLine("gui: " + drawn);
+        if (TrackLine() != null) sb.AppendLine(TrackLine());
         return sb.ToString();
     }
 }

@@ -1,0 +1,206 @@
+// The track jobs in "TedBrush" as the start program builds it: the architect picked on the role screen, the
+// round begun with Return; the architect's Builder paves as it flies. Then a runner on an architect's track, and
+// the game session's track JSON on the server stand-in.
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+public class TrackBuildingTests : GameTest
+{
+    public TrackBuildingTests()
+    {
+        GameController.hasSetup = false;
+        GameController.gameMode = GAME_MODE.TUNNEL;
+        EngineHost.LoadScene("TedBrush");
+        Frames(3);
+        Program.Run("click architect");
+    }
+
+    public override void Dispose()
+    {
+        UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+        base.Dispose();
+    }
+
+    static void Begin(int frames)
+    {
+        Program.Run("key Return");
+        Frames(frames);
+    }
+
+    [Fact]
+    public void TheLevelsTrackDataHoldsFiveTypesInDropOrderOverTheTubeKernel()
+    {
+        TrackData data = TrackData.me;
+        Assert.Equal(new[] { "0 Octo", "1 Lava", "2 Western", "3 Spine", "4 Candy" }, data.types.Select(t => t.name));
+        TBKernel kernel = data.kernelSetup[0];
+        Assert.Equal(new[] { 1, 8, 8, 8 }, kernel.loops.Select(l => l.vertices.Count));
+        Assert.Equal(new[] { 4f, 4f, 4f, 0f }, kernel.sectionGaps);
+        Assert.All(kernel.loops.Skip(1), l => Assert.True(l.vertices[0].seamVert && l.vertices[1].localPosition.x > 0f)); // one way round
+        Assert.Equal("0 Octo/", data.types[0].root.path);
+    }
+
+    [Fact]
+    public void TheArchitectPavesTrackAsItFlies()
+    {
+        Begin(300);
+        Paver paver = GameController.MainPaver;
+        Assert.Same(ArchitectParts.me.paver, paver);
+        Assert.True(paver.coreSpline.length > 500f);
+        SRenderer[] pieces = GameObject.Find(Paver.pieceHolderName).GetComponentsInChildren<SRenderer>();
+        Assert.Contains(pieces, r => r.myCollider != null && r.gameObject.layer == LayerNames.TERRAIN_LAYER_NUM && r.currMesh.triangles.Length > 0);
+        Assert.Contains(pieces, r => r.myCollider == null && r.currMesh.triangles.Length > 0);
+    }
+
+    static bool TrackAt(float z)
+    {
+        RaycastHit hit;
+        return Physics.Raycast(new Vector3(0f, 0f, z), Vector3.down, out hit, 20f, LayerNames.TERRAIN_LAYER_MASK);
+    }
+
+    [Fact]
+    public void ALongTrackIsTrimmedAtMaxLengthAndKeepsGrowing()
+    {
+        Program.Run("key Return");
+        Frames(2);
+        Paver paver = GameController.MainPaver;
+        paver.maxLength = 200f;
+        Frames(1000);
+        SLoop spline = paver.coreSpline;
+        Assert.Same(spline.begin, spline.vertices[0]);
+        Assert.InRange(spline.length - spline.begin.lengthSoFar, 190f, 210f);
+        Assert.False(paver.CatchUpLock);
+        Assert.True(TrackAt(paver.transform.position.z - 30f));
+        Assert.False(TrackAt(spline.begin.position.z - 30f));
+    }
+
+    [Fact]
+    public void ASwitchChangesTheTrackTypeAndItsLevelsOfDetail()
+    {
+        Begin(100);
+        Paver paver = GameController.MainPaver;
+        Motif lava = TrackData.me.types[1].root;
+        lava.lodSet = new GameObject("three").AddComponent<LODSet>();
+        lava.lodSet.LODLevels = new float[3];
+        lava.graphics.Add(new SectionInfo(lava.graphics[1]) { LODLevel = 2 });
+        foreach (int type in new[] { 1, 2 }) // to three levels of detail and back to two
+        {
+            ArchitectParts.RPC_SwitchTrack(type);
+            Frames(150);
+            Assert.Same(TrackData.me.types[type].root, paver.instructionList[paver.instructionPointer].Motif);
+            Assert.Equal(type == 1 ? 3 : 2, paver.builders.Count);
+            Assert.False(paver.CatchUpLock);
+            Assert.True(TrackAt(paver.transform.position.z - 30f));
+        }
+    }
+
+    [Fact]
+    public void KeyKLaysARingPathAheadOfTheArchitect()
+    {
+        Begin(50);
+        Transform parent = ArchitectBall.me.transform.parent;
+        float z = parent.position.z;
+        Program.Run("key K");
+        Frames(1);
+        Assert.InRange(parent.position.z, z + 200f, z + 206f); // 200 ahead of its floater, a frame's flight on
+        RingPathContainer path = GameObject.Find("Pickup Container").GetComponentInChildren<RingPathContainer>();
+        Assert.Equal(5, path.nRingsTotal);
+        Frames(160); // 300 units on
+        Ring[] rings = path.GetComponentsInChildren<Ring>();
+        Assert.Equal(2, rings.Length + path.nRingsCollected);
+    }
+
+    [Fact]
+    public void TheDebugViewLabelsEveryKernelVertex()
+    {
+        EngineHost.LoadScene("Track Debug");
+        Frames(2);
+        TextMesh[] labels = GameObject.Find("DrawMesh").GetComponentsInChildren<TextMesh>();
+        Assert.Equal(1 + 3 * 9, labels.Length);
+        Assert.Equal(new Vector3(0f, 0f, 4f), labels.Single(l => l.text == "0").transform.position);
+    }
+
+    // A positive speed rides toward the paver: faster than it, a drive-by leaves the end and destroys itself.
+    [Fact]
+    public void AFollowerFasterThanThePaverLeavesTheSplinesEnd()
+    {
+        Begin(100);
+        SLoop spline = GameController.MainPaver.coreSpline;
+        float z = spline.end.previous.position.z;
+        SLoopController fast = GameController.AttachObjectToSpline(new GameObject("fast").transform, 300f, spline.end.previous, "DriveBySplineController");
+        SLoopController slow = GameController.AttachObjectToSpline(new GameObject("slow").transform, 50f, spline.end.previous, "DriveBySplineController");
+        Frames(100);
+        Assert.True(fast == null);
+        Assert.Same(spline, slow.currentSpline);
+        Assert.InRange(slow.transform.position.z, z + 90f, z + 110f);
+        Assert.Contains(slow, spline.followers);
+    }
+}
+
+public class TrackRunnerTests : GameTest
+{
+    [Fact]
+    public void TheRunnerRidesTheArchitectsTrackAndLandsOnIt()
+    {
+        GameController.hasSetup = false;
+        GameController.gameMode = GAME_MODE.TUNNEL;
+        EngineHost.LoadScene("TedBrush");
+        Frames(3);
+        Program.Run("click runner");
+        Network.Instantiate(StaticShit.architectDummyPrefab, Vector3.zero, Quaternion.identity, 0); // the architect's peer
+        Program.Run("key Return");
+        Frames(400);
+        Paver paver = GameController.MainPaver;
+        SLoopController sc = GameController.MyPlayer.mySC;
+        Assert.Same(paver.coreSpline, sc.currentSpline);
+        Assert.True(sc.transform.position.z > 400f);
+        Assert.Equal(paver.transform.position.z - sc.transform.position.z, GameController.MyPlayer.AverageRunnerDist, 0);
+        Assert.True(GameController.MyPlayer.character.onGround);
+        UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+    }
+}
+
+public class TrackSessionTests : GameTest
+{
+    [Fact]
+    public void TheGameSessionCarriesTheTrackJsonToTheServer()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        string server = DataPath + "-server";
+        Scenes.ServerURL = "http://127.0.0.1:" + port;
+        StandInServer.Start(port, server);
+        try
+        {
+            GameController.hasSetup = false;
+            GameController.gameMode = GAME_MODE.TUNNEL;
+            GameController.replayID = null;
+            DataManager.inGame = false;
+            Scenes.GitHash = "headless";
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            EngineHost.LoadScene("Main Menu");
+            string docs = Path.Combine(server, "docs");
+            for (int i = 0; i < 4000 && !(DataManager.FinishInit && DataManager.me.sessionID != ""); i++) { Frames(1); System.Threading.Thread.Sleep(1); }
+            Program.Run("click go");
+            Frames(30);
+            Program.Run("click begin");
+            for (int i = 0; i < 4000 && !File.Exists(Path.Combine(docs, "game_session.json")); i++) { Frames(1); System.Threading.Thread.Sleep(1); }
+            JsonObject session = JsonNode.Parse(File.ReadAllText(Path.Combine(docs, "game_session.json"))).AsObject().First().Value["_source"].AsObject();
+            JsonNode track = JsonNode.Parse(File.ReadAllText(Path.Combine(docs, "trackdata.json")))[(string)session["trackdata"]]["_source"];
+            Assert.Equal(TrackData.me.types.Select(t => t.name), track["types"].AsArray().Select(t => (string)t["name"]));
+            Assert.Equal(Scenes.KernelPath, (string)track["kernels"][0]["geom"]);
+        }
+        finally
+        {
+            UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+            StandInServer.Stop();
+            try { Directory.Delete(server, true); } catch (IOException) { }
+        }
+    }
+}
