@@ -181,7 +181,7 @@ public class TrackSessionTests : GameTest
             GameController.hasSetup = false;
             GameController.gameMode = GAME_MODE.TUNNEL;
             GameController.replayID = null;
-            DataManager.inGame = false;
+            DataManager.inGame = DataManager.FinishInit = false; // records go up once this boot's session is registered
             Scenes.GitHash = "headless";
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             EngineHost.LoadScene("Main Menu");
