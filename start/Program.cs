@@ -70,6 +70,7 @@ public static class Program
             case "hold": EngineHost.Press(Key(arg)); Frames(1); break;
             case "release": EngineHost.Release(Key(arg)); Frames(1); break;
             case "type": EngineHost.Type(arg); Frames(1); break;
+            case "phone": Scenes.Phone(arg); Frames(1); break;
             case "axis":
                 string[] parts = arg.Split(' ');
                 EngineHost.SetAxis(string.Join(" ", parts.Take(parts.Length - 1)), float.Parse(parts.Last(), System.Globalization.CultureInfo.InvariantCulture));

@@ -28,6 +28,7 @@ public static partial class Scenes
         EngineHost.RegisterScene(LevelNames.mainMenu, MainMenu);
         EngineHost.RegisterScene(LevelNames.gameLevel, GameLevel);
         SnakeLevelChain();
+        PhoneDemoScenes();
     }
 
     static void MainMenu()
@@ -114,6 +115,7 @@ public static partial class Scenes
         else
             foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>())
                 if (text.renderer.enabled && text.text != "") sb.AppendLine("text: " + text.text.Replace("\n", " "));
+        sb.Append(DescribePhoneDemo());
         foreach (string drawn in EngineHost.GuiShown) sb.AppendLine("gui: " + drawn);
         return sb.ToString();
     }

@@ -1,8 +1,11 @@
 // Stand-in for the Brass Monkey phone-controller SDK (namespaces BrassMonkey, BrassMonkey.Devices,
-// BrassMonkey.IO and the global BMConnection). Its controller server is not rebuilt and no phone ever
-// connects: there is no controller device and no event is raised.
+// BrassMonkey.IO and the global BMConnection). Its controller server is not rebuilt: the phones are
+// simulated ones that the start program (its `phone` commands) or a test connects, moves and disconnects
+// through BMConnection.Phone*; what the game pushes to a phone (layouts, control modes, vibration, calls)
+// is printed.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace BrassMonkey
@@ -68,12 +71,18 @@ namespace BrassMonkey
 		public bool useCustomDpadImages;
 		public float width;
 		public float height;
+
+		public override string ToString()
+		{
+			return (UpImage ? " image=" + UpImage.name : "") + (text != "" ? " text=\"" + text + "\"" : "") + (hidden ? " hidden" : "")
+				+ (deadZone != 0 || width != 0 ? " deadZone=" + deadZone + " customArt=" + useCustomDpadImages + " size=" + width + "x" + height : "");
+		}
 	}
 
 	// A phone's control layout; its display objects are made when first asked for.
 	public class BMControlLayout
 	{
-		readonly Dictionary<string, BMDisplayObject> objects = new Dictionary<string, BMDisplayObject>();
+		internal readonly Dictionary<string, BMDisplayObject> objects = new Dictionary<string, BMDisplayObject>();
 
 		public BMDisplayObject GetDisplayObject(string name)
 		{
@@ -92,7 +101,7 @@ namespace BrassMonkey
 	public class BMControlScheme
 	{
 		static BMControlScheme instance;
-		readonly Dictionary<BMDevice, BMControlLayout> layouts = new Dictionary<BMDevice, BMControlLayout>();
+		internal readonly Dictionary<BMDevice, BMControlLayout> layouts = new Dictionary<BMDevice, BMControlLayout>();
 
 		public static BMControlScheme Instance
 		{
@@ -104,6 +113,14 @@ namespace BrassMonkey
 		}
 
 		public event DeviceLayoutCreatedHandler OnDeviceLayoutCreated;
+
+		internal static void Reset() { instance = null; }
+
+		internal void Create(BMDevice device)
+		{
+			layouts[device] = new BMControlLayout();
+			OnDeviceLayoutCreated?.Invoke(device, layouts[device]);
+		}
 
 		public BMControlLayout GetLayoutForDevice(BMDevice device)
 		{
@@ -129,19 +146,22 @@ namespace BrassMonkey.IO
 
 	public class MessageChannel
 	{
-		// The phone whose message is being handled (no messages come here: null).
-		public static BrassMonkey.BMDevice CurrentDevice { get; }
+		// The phone whose message is being handled (null outside a message).
+		public static BrassMonkey.BMDevice CurrentDevice { get; internal set; }
 
 		public bool ThreadSafe { set { } }
 	}
 
 	public class MessageHandler
 	{
-		public object Client { set { } }
+		internal object client;
 
+		public object Client { set { client = value; } }
+
+		// Runs a script function on the phone: printed.
 		public void Call(BrassMonkey.BMDevice device, string method, object[] args)
 		{
-			if (BMConnection.getInstance().showLog) Debug.Log("[BrassMonkey] call on phone: " + method);
+			BMConnection.Push(device, "call " + method + "(" + string.Join(", ", args ?? new object[0]) + ")");
 		}
 	}
 }
@@ -190,7 +210,11 @@ namespace BrassMonkey.Devices
 		internal Vector3 gyro;
 		internal Quaternion orientation = Quaternion.identity;
 
-		public Vector3 acceleration { get; }
+		internal TouchDevice(string name) { this.name = name; }
+
+		public override string ToString() { return name; }
+
+		public Vector3 acceleration { get; internal set; }
 
 		// Rotation rate; zero until the game enables the gyroscope.
 		public Vector3 Gyro
@@ -221,6 +245,12 @@ namespace BrassMonkey.Devices
 		}
 
 		public event EventHandler<TouchChangedEventArgs> TouchChanged;
+
+		internal void Touch(TouchState[] report)
+		{
+			touches = report;
+			TouchChanged?.Invoke(this, new TouchChangedEventArgs { TouchSet = new TouchSet { Touches = report } });
+		}
 	}
 
 	public class PalmDevice : AbstractDevice
@@ -242,6 +272,8 @@ public class BMConnection
 	static BMConnection instance;
 
 	internal BrassMonkey.Devices.TouchDevice primary;
+	readonly List<BrassMonkey.Devices.TouchDevice> phones = new List<BrassMonkey.Devices.TouchDevice>();
+	object handler;
 
 	public static BMConnection getInstance()
 	{
@@ -255,7 +287,8 @@ public class BMConnection
 		get { return instance == null ? null : instance.primary; }
 	}
 
-	public object MessageHandler { set { } }
+	// Where phone messages go when the phone has no Client of its own.
+	public object MessageHandler { set { handler = value; } }
 
 	public bool DiscoveryEnabled { get; set; } = true;
 
@@ -274,48 +307,135 @@ public class BMConnection
 	{
 		if (device == null) return;
 		device.GyroEnabled = enable;
-		Log("gyro " + enable);
+		Push(device, "gyro " + enable);
 	}
 
 	public void EnableOrientation(BrassMonkey.BMDevice device, bool enable)
 	{
 		if (device == null) return;
 		device.OrientationEnabled = enable;
-		Log("orientation " + enable);
+		Push(device, "orientation " + enable);
 	}
 
 	// Sends the device's (edited) layout to the phone.
 	public void UpdateControlScheme(BrassMonkey.BMDevice device)
 	{
-		if (device == null) return;
-		Log("control scheme sent");
+		BrassMonkey.BMControlLayout layout = BrassMonkey.BMControlScheme.Instance.GetLayoutForDevice(device);
+		if (layout == null) return;
+		Push(device, "layout" + string.Concat(layout.objects.Select(o => " | " + o.Key + o.Value)));
 	}
 
 	public void SetControlMode(BrassMonkey.BMDevice device, BrassMonkey.ControlMode mode, string label)
 	{
 		if (device == null) return;
-		Log("control mode " + mode + " " + label);
+		Push(device, "control mode " + mode + (label != "" ? " \"" + label + "\"" : ""));
 	}
 
 	public void SetTouchInterval(BrassMonkey.BMDevice device, float interval)
 	{
 		if (device == null) return;
-		Log("touch interval " + interval);
+		Push(device, "touch interval " + interval);
 	}
 
 	public void SetHostVisible(bool visible)
 	{
-		Log("host visible " + visible);
+		Debug.Log("[BrassMonkey] host visible " + visible);
 	}
 
 	public void Vibrate(BrassMonkey.BMDevice device)
 	{
 		if (device == null) return;
-		Log("vibrate");
+		Push(device, "vibrate");
 	}
 
-	void Log(string message)
+	internal static void Push(BrassMonkey.BMDevice device, string what)
 	{
-		if (showLog) Debug.Log("[BrassMonkey] " + message);
+		Debug.Log("[phone " + ((BrassMonkey.Devices.TouchDevice)device).GetDeviceName() + "] " + what);
+	}
+
+	// ---- the simulated phones, driven by the start program's `phone` commands ----
+
+	// A new world (start program or test): no phones, no handlers.
+	internal static void Reset()
+	{
+		instance = null;
+		BrassMonkey.BMControlScheme.Reset();
+	}
+
+	public static BrassMonkey.Devices.TouchDevice Phone(string name)
+	{
+		return instance == null ? null : instance.phones.FirstOrDefault(p => p.GetDeviceName() == name);
+	}
+
+	// A phone joins: connected, primary if it is the first, its capabilities (gyro, orientation) and its layout.
+	public static void PhoneConnect(string name)
+	{
+		BMConnection c = getInstance();
+		var phone = new BrassMonkey.Devices.TouchDevice(name);
+		phone.capabilities.Add(BrassMonkey.BMCapability.GYRO);
+		phone.capabilities.Add(BrassMonkey.BMCapability.ORIENTATION);
+		c.phones.Add(phone);
+		Debug.Log("[BrassMonkey] " + name + " connected");
+		c.DeviceStateChange?.Invoke(null, phone, BrassMonkey.IO.ConnectionState.INITIALIZED, BrassMonkey.IO.ConnectionState.CONNECTED);
+		if (c.primary == null) PhoneStatus(name, BrassMonkey.BMStatusEvent.PRIMARY_SWAPPED);
+		c.CapabilitiesReceived?.Invoke(phone);
+		BrassMonkey.BMControlScheme.Instance.Create(phone);
+	}
+
+	public static void PhoneDisconnect(string name)
+	{
+		BrassMonkey.Devices.TouchDevice phone = Phone(name);
+		if (phone == null) return;
+		instance.phones.Remove(phone);
+		BrassMonkey.BMControlScheme.Instance.layouts.Remove(phone);
+		Debug.Log("[BrassMonkey] " + name + " disconnected");
+		instance.DeviceStateChange?.Invoke(null, phone, BrassMonkey.IO.ConnectionState.CONNECTED, BrassMonkey.IO.ConnectionState.DISCONNECTED);
+		if (instance.primary != phone) return;
+		instance.primary = null;
+		if (instance.phones.Count > 0) PhoneStatus(instance.phones[0].GetDeviceName(), BrassMonkey.BMStatusEvent.PRIMARY_SWAPPED);
+	}
+
+	// PAUSED / RESUMED from the phone's app; PRIMARY_SWAPPED makes this phone the primary one.
+	public static void PhoneStatus(string name, BrassMonkey.BMStatusEvent status)
+	{
+		BrassMonkey.Devices.TouchDevice phone = Phone(name);
+		if (phone == null) return;
+		if (status == BrassMonkey.BMStatusEvent.PRIMARY_SWAPPED) instance.primary = phone;
+		instance.BMStatusChange?.Invoke(status, phone);
+	}
+
+	// A control's message (`onJump("down")`): to the phone's Client if set, else to the MessageHandler, with
+	// MessageChannel.CurrentDevice the phone during the call.
+	public static void PhoneMessage(string name, string method, string state)
+	{
+		BrassMonkey.Devices.TouchDevice phone = Phone(name);
+		object target = phone == null ? null : phone.MessageHandler.client ?? instance.handler;
+		System.Reflection.MethodInfo m = target == null ? null : target.GetType().GetMethod(method);
+		if (instance != null && instance.showLog) Debug.Log("[BrassMonkey] " + name + ": " + method + "(" + state + ")");
+		if (m == null) { Debug.Log("[BrassMonkey] no handler for " + method); return; }
+		BrassMonkey.IO.MessageChannel.CurrentDevice = phone;
+		try { m.Invoke(target, new object[] { state }); }
+		catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
+		finally { BrassMonkey.IO.MessageChannel.CurrentDevice = null; }
+	}
+
+	// The phone's sensors and d-pad: accel, gyro (x y z), orientation (Euler degrees x y z), dpad (h v).
+	public static void PhoneSensor(string name, string sensor, float[] v)
+	{
+		BrassMonkey.Devices.TouchDevice phone = Phone(name);
+		if (phone == null) return;
+		switch (sensor)
+		{
+			case "accel": phone.acceleration = new Vector3(v[0], v[1], v[2]); break;
+			case "gyro": phone.gyro = new Vector3(v[0], v[1], v[2]); break;
+			case "orientation": phone.orientation = Quaternion.Euler(v[0], v[1], v[2]); break;
+			case "dpad": phone.DPad = new BrassMonkey.Devices.DPadState { horizontal = v[0], vertical = v[1] }; break;
+		}
+	}
+
+	public static void PhoneTouches(string name, BrassMonkey.Devices.TouchState[] touches)
+	{
+		BrassMonkey.Devices.TouchDevice phone = Phone(name);
+		if (phone != null) phone.Touch(touches);
 	}
 }

@@ -192,6 +192,7 @@ public class BMPaint : MonoBehaviour
         if (lineTouchInfo != null)
         {
             LineSegmentEnd(lineTouchInfo);
+            ActiveTouches.Remove(touchState.touchID);
         }
 	}
     #endregion
@@ -239,6 +240,7 @@ public class BMPaint : MonoBehaviour
 	
 	void LineSegmentEnd(LineTouchInfo lineTouchInfo)
 	{
+		lineTouchInfo.segments = 0;
 	}
 	
     void GetTouches()

@@ -65,7 +65,7 @@ public class CardGame : MonoBehaviour {
 	
 	public void onAccel(string state)
 	{
-		BrassMonkey.BMDevice device = BMConnection.ControllerDevice;
+		BrassMonkey.BMDevice device = MessageChannel.CurrentDevice;
 		BMControlLayout layout = BMControlScheme.Instance.GetLayoutForDevice(device);
 		BMDisplayObject jump = layout.GetDisplayObject("Jump");
 		

@@ -48,7 +48,7 @@ public class SmoothFollow : MonoBehaviour {
     // toward the heading.
     rot = UnityEngine.Vector3.Lerp(rot, dir, rotationDamping * UnityEngine.Time.deltaTime).normalized;
 
-    lastRot = dir;
+    lastRot = rot;
 
     float heightVertical = transform.position.y;
     

@@ -35,6 +35,7 @@ namespace UnityEngine
             Loop.Clear();
             Resources.loaded.Clear();
             Resources.registry.Clear();
+            BMConnection.Reset();
         }
         public static void RegisterResource(string path, Func<Object> create) { Resources.registry[path] = create; }
         // Builds objects that stay out of the scene (prefabs): they get no messages until instantiated.

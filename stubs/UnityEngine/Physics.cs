@@ -312,8 +312,20 @@ namespace UnityEngine
             (Collider, Collider, bool)[] ended = touching.Where(p => !now.Contains(p) && live.Contains(p.Item1) && live.Contains(p.Item2)).ToArray();
             (Collider, Collider, bool)[] began = now.Where(p => !touching.Contains(p)).ToArray();
             touching = now;
+            foreach (var p in now) if (!p.Item3) { Rest(p.Item1, p.Item2); Rest(p.Item2, p.Item1); }
             foreach (var p in ended) Tell(p.Item1, p.Item2, p.Item3 ? "OnTriggerExit" : "OnCollisionExit", p.Item3);
             foreach (var p in began) Tell(p.Item1, p.Item2, p.Item3 ? "OnTriggerEnter" : "OnCollisionEnter", p.Item3);
+        }
+
+        // A falling body comes to rest on a static collider it sinks into from above: it stays just touching its top.
+        static void Rest(Collider self, Collider ground)
+        {
+            Rigidbody body = self.attachedRigidbody;
+            if (body == null || body.isKinematic || !body.useGravity || ground.attachedRigidbody != null || body.velocity.y > 0f) return;
+            Bounds box = self.bounds, under = ground.bounds;
+            if (box.center.y < under.max.y) return;
+            body.transform.position += Vector3.up * (under.max.y - box.min.y - 0.001f);
+            body.velocity = new Vector3(body.velocity.x, 0f, body.velocity.z);
         }
 
         // Both sides hear of each other: the collider's object, and its body's object when that is another one.

@@ -493,9 +493,12 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
+        public int positionCount { get { return points.Length; } }
         public void SetWidth(float start, float end) { }
-        public void SetVertexCount(int count) { }
-        public void SetPosition(int index, Vector3 position) { }
+        Vector3[] points = new Vector3[2];
+        public void SetVertexCount(int count) { System.Array.Resize(ref points, count); }
+        public void SetPosition(int index, Vector3 position) { points[index] = position; }
+        public Vector3 GetPosition(int index) { return points[index]; }
     }
 
     public class Light : Behaviour
