@@ -82,7 +82,7 @@ public static partial class Scenes
         GameObject ball = Child(root.transform, "runnerBall", 0f, 0f);
         parts.sc = ball.AddComponent<SLoopController>();
         parts.runner = ball.AddComponent<RunnerBall>();
-        var character = Child(root.transform, "runnerCharacter", 0f, 0f).AddComponent<TBChar>();
+        var character = EngineSound(parts, Child(root.transform, "runnerCharacter", 0f, 0f).AddComponent<TBChar>());
         character.ball = parts.runner;
         return root;
     }

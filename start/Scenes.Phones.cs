@@ -1,5 +1,6 @@
 // The phone demo scenes (one a demo, named after its script) and the `phone` commands that drive the
-// BrassMonkey stand-in's simulated phones.
+// BrassMonkey stand-in's simulated phones; the small behaviours' parts: the runner's engine sound, the
+// player indicator.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -58,6 +59,20 @@ public static partial class Scenes
             sphere.AddComponent<SphereControl>().chaseCam = chase;
         }
         new GameObject("SphereManager").AddComponent<SphereManager>();
+    }
+
+    // The runner's engine sound: CarAudio two levels under the character, with its base and two pop sources.
+    static TBChar EngineSound(RunnerParts parts, TBChar character)
+    {
+        GameObject engine = Child(Child(character.transform, "car", 0f, 0f).transform, "engine", 0f, 0f);
+        parts.carAudio = engine.AddComponent<CarAudio>();
+        AudioSource[] sources = Enumerable.Range(0, 3).Select(i => engine.AddComponent<AudioSource>()).ToArray();
+        foreach (AudioSource source in sources) source.clip = AudioClip.Create("engine", 4410, 1, 44100, false, false);
+        parts.carAudio.baseSound = sources[0];
+        parts.carAudio.baseSound.loop = true;
+        parts.carAudio.popPart1 = sources[1];
+        parts.carAudio.popPart2 = sources[2];
+        return character;
     }
 
     // In a phone demo, `screen` also shows where its objects are and the strokes painted.

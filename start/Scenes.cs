@@ -61,9 +61,11 @@ public static partial class Scenes
         return vr;
     }
 
-    // The sound registry: one AudioSource a sound, each on its own child, with a blank clip.
+    // The sound registry: one AudioSource a sound, each on its own child, with a blank clip; built once, as
+    // it survives loads.
     static void AudioController()
     {
+        if (GameObject.Find("AudioController")) return;
         var go = new GameObject("AudioController");
         AudioContainer audio = go.AddComponent<AudioContainer>();
         foreach (FieldInfo field in typeof(AudioContainer).GetFields().Where(f => f.FieldType == typeof(AudioSource)))

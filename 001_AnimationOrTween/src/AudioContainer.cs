@@ -106,7 +106,7 @@ public class AudioContainer : MonoBehaviour {
 		if(fadeOut){
 			while(sound.volume > 0){
 				sound.volume -= 0.1f;
-				yield return new WaitForSeconds(delay);
+				yield return me.StartCoroutine(WaitRealtime(delay));
 			}
 		}else{
 			if(!sound.isPlaying){
@@ -115,8 +115,16 @@ public class AudioContainer : MonoBehaviour {
 			}
 			while(sound.volume < 1){
 				sound.volume += 0.1f;
-				yield return new WaitForSeconds(delay);
+				yield return me.StartCoroutine(WaitRealtime(delay));
 			}
+		}
+	}
+	
+	// Waits in real time, so a fade also runs while the game is paused (timeScale 0).
+	static IEnumerator WaitRealtime(float delay){
+		float until = Time.realtimeSinceStartup + delay;
+		while(Time.realtimeSinceStartup < until){
+			yield return null;
 		}
 	}
 	

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -91,5 +92,21 @@ public class MiscBehaviourTests : GameTest
         uvs.speed = new Vector2(0.1f, 0.05f);
         Frames(4);
         Near(new Vector2(0.4f, 0.2f), renderer.material.mainTextureOffset);
+    }
+
+    [Fact]
+    public void TheRunnersEngineRunsFromTheRoundsStartAndPops()
+    {
+        GameController.hasSetup = false;
+        EngineHost.LoadScene("TedBrush");
+        Frames(3);
+        Program.Run("click runner");
+        CarAudio engine = GameController.MyPlayer.runnerDummy.carAudio;
+        Assert.False(engine.baseSound.isPlaying);
+        Program.Run("key Return");
+        Frames(20);
+        Assert.True(engine.baseSound.isPlaying);
+        Assert.Equal(0.5f, engine.baseSound.pitch, 3); // standing: the slowest beat
+        Assert.Contains(true, Enumerable.Range(0, 15).Select(i => { Frames(1); return engine.popPart1.isPlaying; }));
     }
 }
