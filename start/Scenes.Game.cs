@@ -87,7 +87,7 @@ public static partial class Scenes
         parts.sc = ball.AddComponent<SLoopController>();
         parts.sc.horizSpeed = 90f; // the speed the runner runs up to on the track
         parts.runner = ball.AddComponent<RunnerBall>();
-        var character = Child(root.transform, "runnerCharacter", 0f, 0f).AddComponent<TBChar>();
+        var character = EngineSound(parts, Child(root.transform, "runnerCharacter", 0f, 0f).AddComponent<TBChar>());
         character.ball = parts.runner;
         return root;
     }

@@ -29,6 +29,7 @@ public static partial class Scenes
         EngineHost.RegisterScene(LevelNames.gameLevel, GameLevel);
         EngineHost.RegisterScene("Track Debug", TrackDebug);
         SnakeLevelChain();
+        PhoneDemoScenes();
     }
 
     static void MainMenu()
@@ -61,9 +62,11 @@ public static partial class Scenes
         return vr;
     }
 
-    // The sound registry: one AudioSource a sound, each on its own child, with a blank clip.
+    // The sound registry: one AudioSource a sound, each on its own child, with a blank clip; built once, as
+    // it survives loads.
     static void AudioController()
     {
+        if (GameObject.Find("AudioController")) return;
         var go = new GameObject("AudioController");
         AudioContainer audio = go.AddComponent<AudioContainer>();
         foreach (FieldInfo field in typeof(AudioContainer).GetFields().Where(f => f.FieldType == typeof(AudioSource)))
@@ -115,6 +118,7 @@ public static partial class Scenes
         else
             foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>())
                 if (text.renderer.enabled && text.text != "") sb.AppendLine("text: " + text.text.Replace("\n", " "));
+        sb.Append(DescribePhoneDemo());
         foreach (string drawn in EngineHost.GuiShown) sb.AppendLine("gui: " + drawn);
         if (TrackLine() != null) sb.AppendLine(TrackLine());
         return sb.ToString();
