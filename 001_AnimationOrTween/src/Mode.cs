@@ -37,6 +37,12 @@ public class Mode: MonoBehaviour
         BeginScreen.OnScreenInit += OnBeginScreenInit;
     }
 
+    // A mode is its level's: once gone it hears no more of the game's events.
+    void OnDestroy()
+    {
+        DeactivateMode();
+    }
+
     public void DeactivateMode()
     {
         GameController.OnSetupScene -= OnSetupScene;
