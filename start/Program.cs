@@ -1,6 +1,6 @@
 // The start program: the host's part. It sets the data folder and the game's server address, registers
-// the scenes (built in code by Scenes.cs), loads one and runs the frame loop headless, feeding commands
-// read from standard input.
+// the scenes (built in code by Scenes.cs), loads one (and a replay by its game session id, as a replay
+// link would) and runs the frame loop headless, feeding commands read from standard input.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -13,18 +13,24 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        string scene = "Main Menu";
+        string scene = LevelNames.loadingLevel, replay = null; // "Loading" loads "Main Menu"
         string data = Environment.GetEnvironmentVariable("GAME_DATA") ?? Path.Combine(Directory.GetCurrentDirectory(), "data");
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
             else if (args[i] == "--server" && i + 1 < args.Length) Scenes.ServerURL = args[++i];
+            else if (args[i] == "--replay" && i + 1 < args.Length) replay = args[++i];
             else scene = args[i];
         }
         Application.persistentDataPath = Path.GetFullPath(data);
         Directory.CreateDirectory(Application.persistentDataPath);
         Scenes.Register();
         EngineHost.LoadScene(scene);
+        if (replay != null) // as a replay link opens the game, once the data service has started
+        {
+            EngineHost.Step();
+            DataManager.me.LoadReplayById(replay);
+        }
 
         var commands = new BlockingCollection<string>();
         new Thread(() =>
@@ -84,6 +90,8 @@ public static class Program
             case "wait": Frames(int.Parse(arg)); break;
             case "screen": Console.Write(Scenes.Describe()); break;
             case "show": Show(arg); break;
+            case "hydra": case "spacenav": case "touch": case "accel": Scenes.Device(words[0], arg); Frames(1); break;
+            case "where": case "cockpit": Scenes.Device(words[0], arg); break;
             case "quit": EngineHost.Quit(); break;
             case "background": EngineHost.ApplicationPause(true); Frames(2); break;
             case "foreground": EngineHost.ApplicationPause(false); Frames(2); break;

@@ -12,6 +12,7 @@ public static partial class Scenes
         AudioController();
         new GameObject("StaticShit", typeof(StaticShit));
         new GameObject("DeveloperOptions", typeof(DeveloperOptions));
+        new GameObject("ConsoleGUI", typeof(ConsoleGUI)); // the "C" debug window
         KeptMultiplayerController();
         TrackDataObject();
 
@@ -36,8 +37,11 @@ public static partial class Scenes
         game.frontCamera = front;
         game.reverseCamera = reverse;
         game.gracePeriod = 3f;
+        CameraFollower(game);
 
         GameObject gui = GameGui(game);
+        ReplayParts(gui, front);
+        TunnelParts(game);
         bool snake = GameController.gameMode == GAME_MODE.SNAKE_JAM;
         WorldMapScreen map = snake ? SnakeParts(gui) : null;
         if (!snake) // the campaign's map without its screen: a hidden display, no buttons to show
@@ -50,8 +54,8 @@ public static partial class Scenes
         }
         ListButtons(gui);
         gameGo.SetActive(true);
+        VRRig(); // after the GUI root and the game, which it sets up when VR mode is on; before the map screen, which shows the cockpit
         if (snake) map.gameObject.SetActive(true);
-        VRRig(); // after the GUI root, whose eye cameras it sets when VR mode is on
     }
 
     // The architect's object: ArchitectParts on the root (its terrain collider and name label), the ball's parent
@@ -67,8 +71,16 @@ public static partial class Scenes
         parts.paver = Child(parent.transform, "Builder", 0f, 0f).AddComponent<Paver>(); // lays the track behind
         parts.paver.PaveOnStart = true;
         GameObject ball = Child(parent.transform, "architectBall", 0f, 0f);
+        Primitive(PrimitiveType.Cube, "Car", root.transform, Vector3.zero); // the body, hidden in VR's cockpit
         ball.AddComponent<SphereCollider>().isTrigger = true;
+        ball.AddComponent<Rigidbody>().isKinematic = true; // its trigger meets what it flies into
+        ball.layer = LayerMask.NameToLayer(LayerNames.ARCHITECT_LAYER);
+        parts.archiCollider = ball.transform;
         parts.architect = ball.AddComponent<ArchitectBall>();
+        parts.architect.parts = parts;
+        parts.architect.acceleration = parts.architect.deceleration = 1f; // up to the round's speed in a second
+        parts.architect.floaterPopulatorParent = Child(ball.transform, "floaterPopulator", 0f, 0f).transform;
+        FloaterPopulatorParts(parts.architect.floaterPopulatorParent);
         ball.AddComponent<PickupSpawner>();
         RingPath(ball);
         ball.AddComponent<ArchitectGameplay>().coinSpawner = Child(ball.transform, "coinSpawner", 0f, 0f).AddComponent<PickupSpawner>();
@@ -89,6 +101,10 @@ public static partial class Scenes
         parts.runner = ball.AddComponent<RunnerBall>();
         var character = EngineSound(parts, Child(root.transform, "runnerCharacter", 0f, 0f).AddComponent<TBChar>());
         character.ball = parts.runner;
+        GameObject model = Primitive(PrimitiveType.Capsule, "runnerModel", character.transform, Vector3.zero); // blinks when hit
+        Object.DestroyImmediate(model.collider);
+        character.render = (MeshRenderer)model.renderer;
+        Primitive(PrimitiveType.Cube, "Car", root.transform, Vector3.zero); // the body, hidden in VR's cockpit
         return root;
     }
 
@@ -124,6 +140,8 @@ public static partial class Scenes
         Text(loading.transform, "loadingText", "Loading...", 0f, 0f);
 
         DialogScreen(root);
+        FlashPlaneScreen(root);
+        WinScreen(root);
 
         return root;
     }
@@ -188,6 +206,8 @@ public static partial class Scenes
             coinsTillShieldText = Text(hud.runnerGUI.transform, "coinsTillShield", "0", -2f, 3f),
         };
         hud.snakeVars = new HUDScreenSnakeVars { snakeGUI = Hidden(hud, "snakeGUI"), ratchetedEmulatedJoystick = Hidden(hud, "emulatedJoystick") };
+        EmulatedJoystick(hud.snakeVars.ratchetedEmulatedJoystick);
+        TouchParts(hud);
         foreach (string text in new[] { "speedText", "targetSpeedText", "timeText", "nApplesText", "nShieldsText" })
             typeof(HUDScreenSnakeVars).GetField(text).SetValue(hud.snakeVars, Text(hud.snakeVars.snakeGUI.transform, text, "", 0f, 0f));
 

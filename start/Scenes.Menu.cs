@@ -93,6 +93,7 @@ public static partial class Scenes
         var replays = Screen<SelectRecordingScreen>(root, "SelectRecordingScreen", false);
         replays.list = Child(replays.transform, "recordings", 0f, 2f).AddComponent<ListView>();
         replays.list.cellPrefab = EngineHost.BuildPrefab(() => Label(new GameObject("recording"), "")).AddComponent<Button>();
+        Button(replays, "replay", "Replay", 6f, 2f); // beside the list, which grows downwards
         Button(replays, "replaysBack", "Back", 0f, -3f).buttonName = ButtonName.BACK;
 
         CharacterScreens(root);

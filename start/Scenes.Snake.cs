@@ -16,7 +16,8 @@ public static partial class Scenes
         {
             bool last = i == names.Length - 1;
             string tip = i == 0 ? "getBarrels" : "getHalfTheBarrels";
-            EngineHost.RegisterScene(names[i], () => SnakeLevelScene(last, tip));
+            string scene = names[i];
+            EngineHost.RegisterScene(scene, () => SnakeLevelScene(scene, last, tip));
         }
         if (snakeLevels != null)
             return;
@@ -28,35 +29,70 @@ public static partial class Scenes
             snakeLevels[i].levelName = levelName;
             snakeLevels[i].difficulty = (SnakeLevelData.LevelDifficulty)i;
             snakeLevels[i].nextLevelPerKnot = new SnakeLevelData[0];
+            snakeLevels[i].levelRepresentationPrefab = EngineHost.BuildPrefab(() =>
+            {
+                GameObject art = Primitive(PrimitiveType.Cube, "levelArt", null, Vector3.zero);
+                Object.DestroyImmediate(art.collider); // clicks go to the representation
+                return art;
+            });
+            snakeLevels[i].levelRepresentationPrefab.AddComponent<ConstantRotateAround>();
             if (i + 1 < names.Length)
                 snakeLevels[i].defaultNextLevel = snakeLevels[i + 1];
+            if (i + 1 < names.Length) // the knot's level
+                snakeLevels[i].nextLevelPerKnot = new[] { snakeLevels[i + 1] };
         }
     }
 
-    // A level: its apples (named as the mode's apple prefab), the getaway orb and its tutorial pop-up, a second
-    // after the round starts, once.
-    static void SnakeLevelScene(bool last, string tip)
+    // A level, named after its scene: its apples (named as the mode's apple prefab) on the architect's start line
+    // ((0,-123.6,-193.9) heading (0,0.537,0.843)), a knot through them on all but the last level, the getaway orb
+    // beyond them (hidden until a level is unlocked), its music (intro, then loop) and its tutorial pop-up, a
+    // second after the round starts, once.
+    static void SnakeLevelScene(string name, bool last, string tip)
     {
-        var level = new GameObject("SnakeLevel").AddComponent<SnakeLevel>();
-        GameObject tutorial = Child(level.transform, "tutorial", 0f, 0f);
-        tutorial.SetActive(false); // the scene's values come before Awake
-        DisplayDialog dialog = tutorial.AddComponent<DisplayDialog>();
+        var go = new GameObject(name);
+        go.SetActive(false); // the scene's values come before Awake
+        var level = go.AddComponent<SnakeLevel>();
+        DisplayDialog dialog = Child(level.transform, "tutorial", 0f, 0f).AddComponent<DisplayDialog>();
         dialog.dialogName = tip;
         dialog.displayOnStart = dialog.onlyShowOnce = true;
         dialog.delay = 1f;
-        tutorial.SetActive(true);
-        level.knots = new SnakeKnot[0];
         level.isLastLevel = last;
         level.applesRoot = Child(level.transform, "apples", 0f, 0f).transform;
-        for (int i = 0; i < 2; i++)
-            Primitive(PrimitiveType.Sphere, "apple", level.applesRoot, new Vector3(0f, 0f, 60f * (i + 1))).layer = LayerNames.PICKUP_LAYER_NUM;
-        level.getawayOrb = Primitive(PrimitiveType.Sphere, "getawayOrb", level.transform, new Vector3(0f, 0f, 200f));
+        Vector3 start = new Vector3(0f, -123.6f, -193.9f), heading = new Vector3(0f, 0.537f, 0.843f);
+        var apples = new Transform[2];
+        for (int i = 0; i < apples.Length; i++)
+        {
+            apples[i] = Primitive(PrimitiveType.Sphere, "apple", level.applesRoot, start + heading * (60f * (i + 1))).transform;
+            apples[i].localScale = Vector3.one * 4f;
+            apples[i].gameObject.layer = LayerNames.PICKUP_LAYER_NUM;
+        }
+        level.knots = last ? new SnakeKnot[0] : new[] { new SnakeKnot { appleOrder = apples } };
+        if (last) // an obstacle past the apples: steer round it or crash
+        {
+            GameObject rock = Primitive(PrimitiveType.Cube, "rock", level.transform, start + heading * 150f);
+            rock.layer = LayerNames.FLOATER_LAYER_NUM;
+            rock.transform.localScale = Vector3.one * 8f;
+        }
+        level.getawayOrb = Primitive(PrimitiveType.Sphere, "getawayOrb", level.transform, start + heading * 200f);
+        level.getawayOrb.transform.localScale = Vector3.one * 10f;
+        level.getawayOrb.collider.isTrigger = true;
+        level.getawayOrb.AddComponent<SnakeGetawayOrb>();
+        level.getawayOrb.SetActive(false);
+        level.musicIntro = Music(level.transform, "musicIntro");
+        level.musicLoop = Music(level.transform, "musicLoop");
+        go.SetActive(true);
+    }
+
+    static AudioSource Music(Transform level, string name)
+    {
+        AudioSource source = Child(level, name, 0f, 0f).AddComponent<AudioSource>();
+        source.clip = AudioClip.Create(name, 44100 * 4, 1, 44100, false, false);
+        return source;
     }
 
     static WorldMapScreen SnakeParts(GameObject gui)
     {
-        new GameObject("GamePadInput").AddComponent<GamePadInput>();
-        new GameObject("MouseInput").AddComponent<MouseInput>();
+        InputDevices();
 
         var go = new GameObject("SnakeJam");
         go.SetActive(false);
@@ -64,6 +100,15 @@ public static partial class Scenes
         var snake = go.AddComponent<SnakeJam>();
         snake.appleArrowPrefab = Prefab(PrimitiveType.Cube, "appleArrow");
         snake.appleArrowPrefab.AddComponent<PositionIndicator>();
+        snake.appleArrowPrefab.AddComponent<Blink>();
+        Camera pointerCam = new GameObject("Pointer cam").AddComponent<Camera>(); // the pointer's view only
+        pointerCam.cullingMask = LayerNames.PERSP_HUD_LAYER_MASK;
+        pointerCam.depth = 1f;
+        snake.blockDestroyedEventPrefab = Prefab(PrimitiveType.Quad, "blockDestroyed");
+        snake.blockDestroyedEventPrefab.AddComponent<LookAtConstraint>();
+        snake.knotCurveMatEasy = new Material("") { name = "knotCurveEasy", color = Color.green };
+        snake.knotCurveMatMedium = new Material("") { name = "knotCurveMedium", color = Color.yellow };
+        snake.knotCurveMatHard = new Material("") { name = "knotCurveHard", color = Color.red };
         snake.applePrefab = Prefab(PrimitiveType.Sphere, "apple");
         snake.hexagonKnotIndicatorPrefab = Prefab(PrimitiveType.Cylinder, "knotLights");
         snake.hexagonKnotIndicatorPrefab.AddComponent<KnotLights>();
@@ -78,15 +123,59 @@ public static partial class Scenes
             snakeInstructions = Hidden(begin, "snakeInstructions"),
             knotsDisplay = Child(begin.transform, "knotsDisplay", 0f, 2f),
             shiftDisplay = Text(begin.transform, "shiftDisplay", "Shift: look around", 0f, 2.5f).gameObject,
+            centerDot = Hidden(begin, "centerDot"),
+            bulletEasyMat = snake.knotCurveMatEasy, bulletMediumMat = snake.knotCurveMatMedium, bulletHardMat = snake.knotCurveMatHard,
         };
         var row = Text(begin.snakeBeginScreen.knotsDisplay.transform, "levelRow", "", 0f, 0f).gameObject.AddComponent<SnakeLevelDisplayRow>();
         row.bulletpointRenderer = Primitive(PrimitiveType.Quad, "bulletpoint", row.transform, Vector3.zero).GetComponent<MeshRenderer>();
+        row.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 0.5f, 0.1f);
+        row.clickedDot = Primitive(PrimitiveType.Quad, "clickedDot", row.transform, new Vector3(-0.5f, 0f, 0f));
+        row.clickedDot.SetActive(false);
         begin.snakeBeginScreen.levelRow = row;
         Button(begin, "beginToMap", "World map", 3f, -1f, "exitToMap");
         GameMenuScreen menu = gui.GetComponentsInChildren<GameMenuScreen>(true)[0];
         Button(menu, "exitToMap", "World map", 0f, -3f).transform.parent = menu.singlePlayerScreen.transform;
 
+        gui.GetComponentsInChildren<WaitingScreen>(true)[0].startScreen = false; // the map or the begin screen opens
+        PostGameParts(gui.GetComponentsInChildren<HUDScreen>(true)[0]);
         return WorldMapScreenParts(gui);
+    }
+
+    // The HUD's end of round: the score bar with again / view replay / continue (on a win short of the last
+    // level), and the share buttons.
+    static void PostGameParts(HUDScreen hud)
+    {
+        HUDScreenSnakeVars vars = hud.snakeVars;
+        vars.postGameGUI = Hidden(hud, "postGameGUI");
+        vars.shareButtons = Hidden(hud, "shareButtons");
+        Button(hud, "again", "Again", -3f, -2f).transform.parent = vars.postGameGUI.transform;
+        Button(hud, "viewReplay", "View replay", 0f, -2f).transform.parent = vars.postGameGUI.transform;
+        vars.continueButton = Button(hud, "nextLevel", "Continue", 3f, -2f, "continue").gameObject;
+        vars.continueButton.transform.parent = vars.postGameGUI.transform;
+        vars.continueButton.SetActive(false);
+        Button(hud, "share_facebook", "Share", -1.5f, -3f).transform.parent = vars.shareButtons.transform;
+        Button(hud, "share_g+", "Share+", 1.5f, -3f).transform.parent = vars.shareButtons.transform;
+    }
+
+    // The architect's floaters (SnakeJam leaves them on; the tunnel and classic snake turn them off): obstacles
+    // on the Floater layer and powerups (shield, x-ray) on the Pickup layer, grown in round it.
+    static void FloaterPopulatorParts(Transform parent)
+    {
+        parent.gameObject.AddComponent<SphereCollider>().radius = 150f;
+        parent.collider.enabled = false; // the volume it fills, read for its radius; no contact under the ball's body
+        FloaterPopulator populator = parent.gameObject.AddComponent<FloaterPopulator>();
+        GameObject obstacle = Prefab(PrimitiveType.Cube, "obstacle");
+        obstacle.layer = LayerNames.FLOATER_LAYER_NUM;
+        obstacle.AddComponent<Floater>().minGrowSize = obstacle.GetComponent<Floater>().maxGrowSize = 3f;
+        populator.obstacles.Add(obstacle);
+        foreach (System.Type power in new[] { typeof(ShieldPowerup), typeof(XrayPowerup) })
+        {
+            GameObject goal = Prefab(PrimitiveType.Sphere, power.Name);
+            goal.layer = LayerNames.PICKUP_LAYER_NUM;
+            goal.AddComponent(power);
+            goal.AddComponent<Floater>().type = Floater.Type.SPEEDUP;
+            populator.goals.Add(goal);
+        }
     }
 
     // The world map: the campaign's progress over the level chain, in every game level (leaving a round
@@ -117,7 +206,10 @@ public static partial class Scenes
             unlockedOptions = options,
             lockIcon = Label(Child(displayHolder, "lockIcon", 0f, -2f), "Locked"),
         };
-        map.selectedLevelDisplayVars.selectedLevelHalo.gameObject.AddComponent<PulseLight>();
+        PulseLight pulse = map.selectedLevelDisplayVars.selectedLevelHalo.gameObject.AddComponent<PulseLight>();
+        pulse.minSize = 1f;
+        pulse.maxSize = 2f;
+        pulse.period = 1.5f;
         map.selectedLevelDisplayVars.levelName.gameObject.AddComponent<BoxCollider>();
         map.selectedLevelDisplayVars.levelName.gameObject.AddComponent<NineTile>();
         map.traveledPathCurveVars = new TraveledPathCurveVars();

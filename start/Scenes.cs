@@ -12,11 +12,14 @@ public static partial class Scenes
     {
         foreach (string path in new[] { "Materials/Floater-Obstacle mat", "Materials/Floater-Goal mat", "Materials/Ring-Armed mat" })
             EngineHost.RegisterResource(path, () => new Material("") { name = path.Split('/').Last() });
-        foreach (string prefab in new[] { "RunnerControls", "ArchitectControls", "PlayerIndicator",
-            "TurnaroundIndicator", "GetawayGalaxy", "Cockpit", "vrSkybox", "LoadingIndicator" })
+        foreach (string prefab in new[] { "PlayerIndicator",
+            "TurnaroundIndicator", "GetawayGalaxy", "vrSkybox", "LoadingIndicator" })
             EngineHost.RegisterResource("Prefabs/" + prefab, () => EngineHost.BuildPrefab(() => new GameObject(prefab)));
-        EngineHost.RegisterResource("Prefabs/ArchitectDummy", () => EngineHost.BuildPrefab(ArchitectDummy));
-        EngineHost.RegisterResource("Prefabs/RunnerDummy", () => EngineHost.BuildPrefab(RunnerDummy));
+        RegisterTunnel();
+        EngineHost.RegisterResource("Prefabs/ArchitectDummy", () => EngineHost.BuildPrefab(() => Recorded(ArchitectDummy(), "architect")));
+        EngineHost.RegisterResource("Prefabs/RunnerDummy", () => EngineHost.BuildPrefab(() => Recorded(RunnerDummy(), "runner")));
+        EngineHost.RegisterResource("Prefabs/Cockpit", () => EngineHost.BuildPrefab(Cockpit));
+        MiscPrefabs(); // after the blank prefabs, which it replaces
         EngineHost.RegisterResource("Prefabs/FakeCursor", () => Prefab(PrimitiveType.Quad, "FakeCursor"));
         // The drops' art: a blank cube a drop of the catalogue, in its track's folder (by catalogue key).
         string[] dropFolders = { "Octo", "Lava", "Western", "Spine", "Candy" };
@@ -25,6 +28,7 @@ public static partial class Scenes
         foreach (KeyValuePair<int, Dictionary<DROP_TYPE, List<Drop>>> track in catalogue)
             foreach (string drop in track.Value.Values.SelectMany(list => list).Select(d => d.name))
                 EngineHost.RegisterResource("Drops/" + dropFolders[track.Key] + "/Prefabs/" + drop, () => Prefab(PrimitiveType.Cube, drop));
+        EngineHost.RegisterScene(LevelNames.loadingLevel, Loading);
         EngineHost.RegisterScene(LevelNames.mainMenu, MainMenu);
         EngineHost.RegisterScene(LevelNames.gameLevel, GameLevel);
         EngineHost.RegisterScene("Track Debug", TrackDebug);
@@ -44,9 +48,11 @@ public static partial class Scenes
 
     // The VR rig: VRController with the headset camera (off until VR mode) and its two eye cameras, one a
     // screen half each.
-    static VRController VRRig()
+    static VRController VRRig(System.Action<VRController> setUp = null)
     {
-        var vr = new GameObject("VRController").AddComponent<VRController>();
+        var go = new GameObject("VRController");
+        go.SetActive(setUp == null); // one set up wakes set up
+        var vr = go.AddComponent<VRController>();
         vr.ovrCamera = new GameObject("OVRCameraController").transform;
         vr.ovrCamera.gameObject.AddComponent<OVRCameraController>();
         foreach (string eye in new[] { "CameraLeft", "CameraRight" })
@@ -59,6 +65,7 @@ public static partial class Scenes
             cam.depth = 3f;
         }
         vr.ovrCamera.gameObject.SetActive(false);
+        if (setUp != null) { setUp(vr); go.SetActive(true); }
         return vr;
     }
 
@@ -119,6 +126,7 @@ public static partial class Scenes
             foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>())
                 if (text.renderer.enabled && text.text != "") sb.AppendLine("text: " + text.text.Replace("\n", " "));
         sb.Append(DescribePhoneDemo());
+        DescribeRows(sb);
         foreach (string drawn in EngineHost.GuiShown) sb.AppendLine("gui: " + drawn);
         if (TrackLine() != null) sb.AppendLine(TrackLine());
         return sb.ToString();

@@ -1,5 +1,5 @@
 // Stand-in for the Sixense (Razer Hydra) motion-controller plugin: SixenseInput and SixensePlugin.
-// No controller is attached: GetController answers null for every hand.
+// No controller is attached until one is plugged in (Plug): GetController answers null for an empty hand.
 // The hand and button enums (SixenseHands, SixenseButtons) belong to the game, so they are taken
 // here as System.Enum and read by their numbers (hand index; buttons are bit flags).
 using System;
@@ -55,6 +55,16 @@ public class SixenseInput : MonoBehaviour
 	{
 		int i = Convert.ToInt32(hand);
 		return i >= 0 && i < controllers.Length ? controllers[i] : null;
+	}
+
+	// Plugs a controller into that hand (the start program's `hydra` command, or a test) or unplugs it;
+	// answers the controller now held there.
+	public static Controller Plug(Enum hand, bool plugged)
+	{
+		int i = Convert.ToInt32(hand);
+		if (!plugged) controllers[i] = null;
+		else if (controllers[i] == null) controllers[i] = new Controller();
+		return controllers[i];
 	}
 
 	// The plugin polls the base station every frame.

@@ -11,7 +11,7 @@ public class ArchiGetawayTrigger : MonoBehaviour
 			{
 				Debug.Log("Archi won by hitting the getaway guy.");
 			}
-			GameController.RPC_Win(Network.player, MultiplayerController.connectedPlayers[Network.player].isAI == wined);
+			GameController.RPC_Win(GameController.TheArchitect.networkPlayer, GameController.TheArchitect.isAI == wined); // the architect's win
 		}
 	}
 

@@ -57,6 +57,7 @@ public class ArchitectGameplay : MonoBehaviour
 		me = this;
 		// A new architect is a new round: no getaway yet, cameras looking ahead.
 		hasSpawnedGetaway = false;
+		usingMana = true; // drops cost mana unless the round's mode says otherwise
 		activeCameraDirection = CAMERA_DIRECTION.FRONT;
 		if (pickupSpawner == null)
 			pickupSpawner = GetComponent<PickupSpawner>();

@@ -24,6 +24,7 @@ public class ArchitectParts : MonoBehaviour {
 				playerName.text = MultiplayerController.connectedPlayers[info.sender].name;
 		}
 		MultiplayerController.connectedPlayers[networkView.owner].archiDummy = this;
+		GameController.SetPlayerObject(MultiplayerController.connectedPlayers[networkView.owner], gameObject);
      }
 	
     public static void RPC_SwitchTrack(int track) {

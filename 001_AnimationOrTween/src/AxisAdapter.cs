@@ -89,13 +89,13 @@ public class AxisAdapterVector2 : AxisAdapter<Vector2> {
     }
 }
 
-// For mashing split float axes into a vector2
+// For mashing split float axes (euler angles, read from -180 to 180) into a vector2
 public class AxisAdapterFloatToVector2 : AxisAdapter<Vector2> {
     public DeviceInputAxis<float> x = null;
     public DeviceInputAxis<float> y = null;
 
 	public override bool Valid() {
-		if (x != null && !x.idle && y!=null && !y.idle) {
+		if ((x != null && !x.idle) || (y != null && !y.idle)) {
 			return true;
 		}
 		return false;
@@ -105,10 +105,10 @@ public class AxisAdapterFloatToVector2 : AxisAdapter<Vector2> {
         get {
             Vector2 outputVal = Vector2.zero;
             if (x != null) {
-                outputVal.x = x.val * sensitivity.x;
+                outputVal.x = Mathf.DeltaAngle(0, x.val) * sensitivity.x;
             }
             if (y != null) {
-                outputVal.y = y.val * sensitivity.y;
+                outputVal.y = Mathf.DeltaAngle(0, y.val) * sensitivity.y;
             }
             return outputVal;
         }

@@ -8,7 +8,7 @@ public class BurstGraphic : MonoBehaviour {
 	{
 		get 
 		{
-			return renderer.material.color.a > 0.5f;
+			return renderer.material.color.a <= 0.1f; // the burst has faded
 		}
 	}
 

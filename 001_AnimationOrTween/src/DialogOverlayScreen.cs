@@ -240,7 +240,7 @@ public class DialogOverlayScreen : GUIScreen
         dialogText.text = copy;
 
 
-        float height = titleText.renderer.bounds.extents.y + margin;
+        float height = dialogText.renderer.bounds.extents.y + margin;
 
         
         midSection.localScale = new Vector3(midSection.localScale.x,

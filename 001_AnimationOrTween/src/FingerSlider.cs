@@ -32,7 +32,7 @@ public class FingerSlider : MonoBehaviour {
 			{
 				Ray ray = screen.cam.ScreenPointToRay(t.position);
 				
-				if (Physics.Raycast (ray, out hit, 50f, screen.layerNum))
+				if (Physics.Raycast (ray, out hit, 50f, screen.LayerMask))
 				{
 					if (Input.touchCount == 1 && hit.collider.gameObject == gameObject) 
 					{

@@ -269,27 +269,17 @@ public class GUIController : MonoBehaviour {
 		
 		leftHit = new RaycastHit[0];
 		rightHit = new RaycastHit[0];
+		// both HUD layers: a dialog on the other layer than the current screen's is clicked and blocks
+		int mask = (int)LayerNames.PERSP_HUD_LAYER_MASK | (int)LayerNames.ORTHO_HUD_LAYER_MASK;
 		
 		if(position.x < Screen.width / 2){
-			if(this.currentScreen.LayerMask == (int)LayerNames.PERSP_HUD_LAYER_MASK){
-				Ray ray = VRLeftEye.ScreenPointToRay(position);
-				Debug.DrawRay(ray.origin, ray.direction*VRLeftEye.farClipPlane, Color.white, 3.0f);
-				leftHit = Physics.RaycastAll(ray, VRLeftEye.farClipPlane, (int)LayerNames.PERSP_HUD_LAYER_MASK);
-			} else {
-				Ray ray = VRLeftEye.ScreenPointToRay(position);
-				Debug.DrawRay(ray.origin, ray.direction*VRLeftEye.farClipPlane, Color.white, 3.0f);
-				leftHit = Physics.RaycastAll(ray, VRLeftEye.farClipPlane, (int)LayerNames.ORTHO_HUD_LAYER_MASK);
-			}
+			Ray ray = VRLeftEye.ScreenPointToRay(position);
+			Debug.DrawRay(ray.origin, ray.direction*VRLeftEye.farClipPlane, Color.white, 3.0f);
+			leftHit = Physics.RaycastAll(ray, VRLeftEye.farClipPlane, mask);
 		} else {
-			if(this.currentScreen.LayerMask == (int)LayerNames.PERSP_HUD_LAYER_MASK){
 			Ray ray = VRRightEye.ScreenPointToRay(position);
 			Debug.DrawRay(ray.origin, ray.direction*VRRightEye.farClipPlane, Color.white, 3.0f);
-			rightHit = Physics.RaycastAll(ray, VRRightEye.farClipPlane, (int)LayerNames.PERSP_HUD_LAYER_MASK);
-			} else {
-			Ray ray = VRRightEye.ScreenPointToRay(position);
-			Debug.DrawRay(ray.origin, ray.direction*VRRightEye.farClipPlane, Color.white, 3.0f);
-			rightHit = Physics.RaycastAll(ray, VRRightEye.farClipPlane, (int)LayerNames.ORTHO_HUD_LAYER_MASK);
-			}
+			rightHit = Physics.RaycastAll(ray, VRRightEye.farClipPlane, mask);
 		}
 		if(leftHit.Length > 0){
 			hits = leftHit;
@@ -319,6 +309,9 @@ public class GUIController : MonoBehaviour {
 			if(button){
 				touchedButtons[id].Add(button);
 				button.clickPosition = position;
+				if(!button.passThrough){
+					break;
+				}
 			}
 		}
 	}
@@ -332,13 +325,17 @@ public class GUIController : MonoBehaviour {
 			return;
 		}
         me.switching = true;
+		GUIScreen previous = me.currentScreen;
 		if(me.currentScreen){
 			if(useHistory)
 				backStack.Push(me.currentScreen);
 			me.StartCoroutine(me.currentScreen.TransitionOut());
 		}
 		me.StartCoroutine(screenToSwichTo.TransitionIn());
-		me.currentScreen = screenToSwichTo;
+		if(me.currentScreen == previous)
+			me.currentScreen = screenToSwichTo;
+		else // a switch made inside its TransitionIn stands
+			me.StartCoroutine(screenToSwichTo.TransitionOut());
 		me.switching = false;
 	}
 	

@@ -462,6 +462,11 @@ public class GameController : MonoBehaviour
 
 	#region Class Methods
 
+	void OnDestroy()
+	{
+		ClearRound(); // a level left by any way (restart, exit) takes its modes down
+	}
+
 	IEnumerator GracePeriod()
 	{
 		yield return new WaitForSeconds(gracePeriod);
@@ -478,7 +483,7 @@ public class GameController : MonoBehaviour
 		MainPaver = null;
 		AIPlayers.Clear();
 		AIRunners.Clear();
-		modes.Clear(); // the modes were the level's objects
+		Mode.RemoveAllModes(); // the modes were the level's objects: taken down with their handlers
 	}
 
 	/// <summary>
@@ -492,8 +497,15 @@ public class GameController : MonoBehaviour
 		// The coming round's record: the players' scripts read it from now on; StartGame begins a new one.
 		CurrentRound = new RoundRecord();
 
+		if (MultiplayerController.SinglePlayer && (gameMode == GAME_MODE.TUNNEL || gameMode == GAME_MODE.TUNNEL_JAM)) // a lone player's missing role is the AI's
+			AIPlayers.Add(new Player { name = MyPlayer.IsArchitect ? "AI Runner" : "AI Architect", isAI = true, isHost = true,
+				type = MyPlayer.IsArchitect ? PLAYER_TYPE.RUNNER : PLAYER_TYPE.ARCHITECT });
+		foreach (Player ai in AIPlayers)
+			SpawnPlayer(ai);
 		SpawnPlayer(MyPlayer);
 		AddGameMode();
+		if (AIRunners.Count > 0)
+			RunnerAgentController.SuperInit(AIRunners, MyPlayer);
 
 		hasSetup = true;
 		if (OnSetupScene != null)
@@ -504,31 +516,45 @@ public class GameController : MonoBehaviour
 	void SpawnPlayer(Player player)
 	{
 		GameObject dummyPrefab = player.IsArchitect ? StaticShit.architectDummyPrefab : StaticShit.runnerDummyPrefab;
-		GameObject controlsPrefab = player.IsArchitect ? StaticShit.archiControlPrefab : StaticShit.runnerControlPrefab;
+		GameObject controlsPrefab = player.isAI ? AIPrototype : player.IsArchitect ? StaticShit.archiControlPrefab : StaticShit.runnerControlPrefab;
 		if (dummyPrefab == null)
 		{
 			Debug.LogError("No " + player.type + " prefab loaded: is StaticShit in the scene?");
 			return;
 		}
 
-		player.dummy = Network.Instantiate(dummyPrefab, transform.position, Quaternion.identity, 0) as GameObject;
-		player.archiBall = player.dummy.GetComponentInChildren<ArchitectBall>();
-		player.character = player.dummy.GetComponentInChildren<TBChar>();
-		player.mySC = player.dummy.GetComponentInChildren<SLoopController>();
-		player.runnerBall = player.dummy.GetComponentInChildren<RunnerBall>();
-		if (player.runnerBall)
-			player.runnerBall.runner = player.character;
+		SetPlayerObject(player, Network.Instantiate(dummyPrefab, transform.position, Quaternion.identity, 0) as GameObject);
+		if (player.isAI && player.runnerBall)
+		{
+			player.runnerBall.aiDriven = true;
+			AIRunners[player.dummy.networkView.viewID] = player;
+		}
 
 		if (controlsPrefab != null)
 		{
 			GameObject controls = Instantiate(controlsPrefab) as GameObject;
 			player.controls = controls.GetComponentInChildren<TBController>();
-			playerController = player.controls as PlayerController;
+			if (!player.isAI)
+				playerController = player.controls as PlayerController;
 			if (player.archiBall && player.controls)
 				player.archiBall.control = player.controls;
 			if (player.runnerBall && player.controls)
 				player.runnerBall.control = player.controls;
 		}
+	}
+
+	/// <summary>
+	/// The player's object and its parts, here or on the other peers (OnNetworkInstantiate).
+	/// </summary>
+	public static void SetPlayerObject(Player player, GameObject dummy)
+	{
+		player.dummy = dummy;
+		player.archiBall = dummy.GetComponentInChildren<ArchitectBall>();
+		player.character = dummy.GetComponentInChildren<TBChar>();
+		player.mySC = dummy.GetComponentInChildren<SLoopController>();
+		player.runnerBall = dummy.GetComponentInChildren<RunnerBall>();
+		if (player.runnerBall)
+			player.runnerBall.runner = player.character;
 	}
 
 	// The object of the chosen game mode, from the scene or made here, joins the mode registry.
@@ -537,6 +563,10 @@ public class GameController : MonoBehaviour
 		System.Type modeType;
 		switch (gameMode)
 		{
+		case GAME_MODE.TUNNEL: // the tunnel's rules are TunnelJam's; its getaway comes for a runner left far behind
+			Mode.AddMode(new GameObject("DistanceGetaway").AddComponent<DistanceGetaway>());
+			modeType = typeof(TunnelJam);
+			break;
 		case GAME_MODE.TUNNEL_JAM:
 			modeType = typeof(TunnelJam);
 			break;

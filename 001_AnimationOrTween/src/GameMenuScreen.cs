@@ -162,7 +162,7 @@ public class GameMenuScreen : GUIScreen
 	
 	private void Update()
 	{
-		if (Input.GetKeyDown(KeyCode.Escape))
+		if (Input.GetKeyDown(KeyCode.Escape) && !DialogOverlayScreen.me.gameObject.activeSelf)
 			BackToGameButton();
 	}
 	

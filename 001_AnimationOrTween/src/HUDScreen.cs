@@ -592,9 +592,9 @@ public class HUDScreen : GUIScreen {
 
         string s = truespeed + string.Empty;
         if (s.Length > 2) {
-            float dialRotateAngleFirstD = dialDegreePerN * s[0] - dialOffset;
-            float dialRotateAngleSecondD = dialDegreePerN * s[1] - dialOffset;
-            float dialRotateAngleThirdD = dialDegreePerN * s[2] - dialOffset;
+            float dialRotateAngleFirstD = dialDegreePerN * (s[0] - '0') - dialOffset;
+            float dialRotateAngleSecondD = dialDegreePerN * (s[1] - '0') - dialOffset;
+            float dialRotateAngleThirdD = dialDegreePerN * (s[2] - '0') - dialOffset;
 
             dial1GO.transform.localEulerAngles = Vector3.left * dialRotateAngleFirstD;
             dial2GO.transform.localEulerAngles = Vector3.left * dialRotateAngleSecondD;
@@ -602,8 +602,8 @@ public class HUDScreen : GUIScreen {
         }
         else if (s.Length > 1) {
             float dialRotateAngleFirstD = dialDegreePerN * 8 - dialOffset;
-            float dialRotateAngleSecondD = dialDegreePerN * s[0] - dialOffset;
-            float dialRotateAngleThirdD = dialDegreePerN * s[1] - dialOffset;
+            float dialRotateAngleSecondD = dialDegreePerN * (s[0] - '0') - dialOffset;
+            float dialRotateAngleThirdD = dialDegreePerN * (s[1] - '0') - dialOffset;
 
             dial1GO.transform.localEulerAngles = Vector3.left * dialRotateAngleFirstD;
             dial2GO.transform.localEulerAngles = Vector3.left * dialRotateAngleSecondD;
@@ -612,7 +612,7 @@ public class HUDScreen : GUIScreen {
         else {
             float dialRotateAngleFirstD = dialDegreePerN * 8 - dialOffset;
             float dialRotateAngleSecondD = dialDegreePerN * 8 - dialOffset;
-            float dialRotateAngleThirdD = dialDegreePerN * s[0] - dialOffset;
+            float dialRotateAngleThirdD = dialDegreePerN * (s[0] - '0') - dialOffset;
 
             dial1GO.transform.localEulerAngles = Vector3.left * dialRotateAngleFirstD;
             dial2GO.transform.localEulerAngles = Vector3.left * dialRotateAngleSecondD;

@@ -75,7 +75,7 @@ public class MM_Lobby : GUIScreen {
         	CreatePlayerRow(args.player);
 
         //Switch around claims if necessary
-        if(MultiplayerController.MyPlayer.isHost)
+        if(MultiplayerController.MyPlayer != null && MultiplayerController.MyPlayer.isHost)
         {
             goButton.gameObject.SetActive(true);
 
@@ -136,7 +136,7 @@ public class MM_Lobby : GUIScreen {
 		// Update the GUI such that there is only one architect allowed at a time
 		if(MultiplayerController.architectPlayer != null)
 		{
-			if(! MultiplayerController.MyPlayer.IsArchitect)
+			if(MultiplayerController.MyPlayer == null || ! MultiplayerController.MyPlayer.IsArchitect)
 				me.SetButtonEnabled(me.archiButtonRend, false);
 			else
 				me.archiButtonRend.material.mainTexture = me.archiButtonSelected;

@@ -190,7 +190,8 @@ public class MM_MainScreen : GUIScreen {
 
             case "go":
                 GameController.gameMode = GAME_MODE.TUNNEL;
-                MM_SelectGameModeScreen.StartServer();
+                if (!MM_SelectGameModeScreen.StartServer())
+                    break;
                 MultiplayerController.RPC_ClaimArchitect();
                 GUIController.me.StartCoroutine(UDPConnection.StartGame(true));
                 break;

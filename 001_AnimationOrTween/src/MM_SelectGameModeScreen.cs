@@ -16,16 +16,18 @@ public class MM_SelectGameModeScreen : GUIScreen
 
     #region GUIScreenMethods
 
-    public static void StartServer()
+    public static bool StartServer()
     {
-        MainMenuGUI.netError |= !UDPConnection.StartServer();
+        MainMenuGUI.netError = !UDPConnection.StartServer();
 
         if (MainMenuGUI.netError)
         {
-            Debug.LogError("NetError! Actually handle this.");
+            DialogOverlayScreen.ShowDialog(DialogMessages.portLocked);
+            return false;
         }
 
         GUIController.SwitchScreen(MM_Lobby.me, true);
+        return true;
     }
 
     #endregion

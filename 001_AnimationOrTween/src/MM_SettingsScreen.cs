@@ -179,6 +179,9 @@ public class MM_SettingsScreen : GUIScreen, IListDelegate {
     void SetResolution(int width, int height, bool fullScreen)
     {
         Screen.SetResolution(width, height, fullScreen);
+        currentResolution = System.Array.FindIndex(resolutions, r => r.width == width && r.height == height);
+        if (resolution)
+            resolution.text = width + "x" + height;
         GUIController.RepositionAllPositionables();
     }
 
@@ -214,6 +217,9 @@ public class MM_SettingsScreen : GUIScreen, IListDelegate {
 
         if (fullscreen)
             fullscreen.text = Screen.fullScreen ? "Fullscreen" : "Windowed";
+
+        if (vrModeGUI.GetComponent<TextMesh>())
+            vrModeGUI.GetComponent<TextMesh>().text = "VR Mode: " + (VRController.VRMode ? "On" : "Off");
 
         if (userName)
         {

@@ -145,7 +145,7 @@ public class MouseOrbit : MonoBehaviour {
 		//old way, back when people had real cameras
 		else{
 			mouseOrbit = Camera.main.gameObject;
-			me = mouseOrbit.AddComponent<MouseOrbit>();
+			me = mouseOrbit.GetComponent<MouseOrbit>() ?? mouseOrbit.AddComponent<MouseOrbit>();
 			me.target = target;
 		}
 

@@ -137,6 +137,12 @@ public class MultiplayerController : MonoBehaviour
 			UDPConnection.StartClient();
 	}
 
+	void Update()
+	{
+		if (me == this)
+			UDPConnection.Poll();
+	}
+
 	void OnLevelWasLoaded(int level)
 	{
 		if (me != this)
@@ -279,6 +285,7 @@ public class MultiplayerController : MonoBehaviour
 	[RPC]
 	void LoadGameLevel()
 	{
+		GameController.hasSetup = true;
 		Application.LoadLevel(LevelNames.gameLevel);
 	}
 

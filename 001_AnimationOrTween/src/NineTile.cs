@@ -171,11 +171,10 @@ public class NineTile : MonoBehaviour {
 
     if (recreateCollider) {
       BoxCollider oldCollider = GetComponent<BoxCollider>();
+      gameObject.AddComponent<BoxCollider>(); // first, as the one this tile requires can't be removed while it is the only one
       if (oldCollider) {
         Destroy(oldCollider);
       }
-
-      oldCollider = gameObject.AddComponent<BoxCollider>();
 
       Utility.DelayFunction(float.Epsilon, () => {
         ApplyColliderSettings();

@@ -21,7 +21,7 @@ public class OrientationRecorder : MonoBehaviour {
     public List<float> eventTimes = new List<float>();
     public List<string> eventAttrs = new List<string>();
     public List<DataStore> eventDatas = new List<DataStore>();
-    private int eventIndex;
+    private int eventIndex = -1;
 
     public float InternalTime{
         get{
@@ -177,10 +177,11 @@ public class OrientationRecorder : MonoBehaviour {
     }
 
     public void EvalEvent(float time){
-        for(int i = eventIndex + 1; i < eventTimes.Count; i++){
+        for(int i = eventIndex + 1; i < eventTimes.Count && eventTimes[i] <= time; i++){
             if(time - eventTimes[i] <= .1f){
                 EvalEventN(i);
-                break;
+            }else{
+                eventIndex = i;
             }
         }
     }
@@ -219,15 +220,15 @@ public class OrientationRecorder : MonoBehaviour {
 
     public int GetTimeIndex(float time){
         int result = eventTimes.Count - 1;
-        for(int i = result; i > 0; i--){
+        for(int i = result; i >= 0; i--){
             if(eventTimes[i] < time){break;}
             result --;
         }
-        return result > 0 ? result : 0;
+        return result;
     }
 
     public void InsertEvent(float time, string attr, DataStore data){
-        int insertIndex = GetTimeIndex(time);
+        int insertIndex = GetTimeIndex(time) + 1;
         eventTimes.Insert(insertIndex,time);
         eventAttrs.Insert(insertIndex,attr);
         eventDatas.Insert(insertIndex,data);
@@ -260,19 +261,17 @@ public class OrientationRecorder : MonoBehaviour {
     }
 
     public virtual void FixedUpdate(){
+        internalTime = TimeRecordController.me.globalTime;
         if(!startDataSet){
             SetStart();
             startDataSet = true;
         }
-        internalTime = TimeRecordController.me.globalTime;
         if(play){
             EvalTime(internalTime);
-            while(eventIndex < eventTimes.Count - 1 
-            && eventTimes[eventIndex] < internalTime
-            && eventIndex < eventTimes.Count - 1 
-            && eventTimes[eventIndex] < internalTime){
-                EvalEvent(internalTime);
+            while(eventIndex >= 0 && eventTimes[eventIndex] > internalTime){
+                eventIndex--;
             }
+            EvalEvent(internalTime);
         }
         else{
             if(record && internalTime - lastTimeRecorded > recordInterval){
@@ -287,6 +286,8 @@ public class OrientationRecorder : MonoBehaviour {
         attrDatas.Clear();
         startData.Clear();
         startDataSet = false;
+        ClearEventData();
+        eventIndex = -1;
     }
 
     public virtual JSONObject SaveRecording(){
@@ -315,10 +316,8 @@ public class OrientationRecorder : MonoBehaviour {
             JSONObject ads = data.GetField("attrDatas");
             if(atrs.type == JSONObject.Type.ARRAY){
                 for(int i = 0; i < atrs.list.Count; i++){
-                    if(!attrs.Contains(atrs.list[i].str) || attrDatas.Count <= i){
-                        if(!attrs.Contains(atrs.list[i].str)){
-                            attrs.Add(atrs.list[i].str);
-                        }
+                    if(!attrs.Contains(atrs.list[i].str)){
+                        attrs.Add(atrs.list[i].str);
                         attrDatas.Add(CurveAnimData.Create(ads.list[i]));
                     }else{
                         int index = 0;

@@ -256,7 +256,7 @@ public class PlayRecordingScreen : GUIScreen, IListDelegate {
           paver.EndPaving();
           paver.Reset(true);
         }
-        if (TimeRecordController.me.paused) {
+        if (!TimeRecordController.me.paused) {
           TimeRecordController.me.UnPlay();
         }
         TimeRecordController.me.ReplayRecordings(false);
@@ -311,7 +311,7 @@ public class PlayRecordingScreen : GUIScreen, IListDelegate {
       }
       break;
     case "saveRecordings":
-      Debug.Log(SceneController.me.SaveObjectRecordings().Print(false));
+      Debug.Log(SceneController.me.SaveObjectRecordings());
       break;
     case "loadRecordings":
       Debug.Log("loading");
@@ -352,8 +352,8 @@ public class PlayRecordingScreen : GUIScreen, IListDelegate {
   public void OnToucheCell(Button cell, ListView list) {
     Debug.Log("blah");
     if (cell.row > -1 && cell.row < listItem.Length) {
-      Debug.Log("picked number " + cell.row + " in " + cell.buttonNameString);
-      switchSceneObjectsViewed(cell.buttonNameString);
+      Debug.Log("picked number " + cell.row + " in " + listItem[cell.row]);
+      switchSceneObjectsViewed(listItem[cell.row]);
     }
   }
 

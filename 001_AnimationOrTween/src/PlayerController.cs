@@ -237,7 +237,9 @@ public class PlayerController : TBController {
 							}
 	                        else if (GameController.MyPlayer.IsArchitect)
 	                        {
-
+								// The mouse's move, eased by rotationDamping: the tunnel architect turns by it.
+								mouseOffset = new Vector2(Input.GetAxis("Mouse X"), Input.GetAxis("Mouse Y")) * mouseSensitivity;
+								dampedMouseOffset = Vector2.Lerp(dampedMouseOffset, mouseOffset, rotationDamping);
 	                        }
 						}
 

@@ -13,14 +13,14 @@ public class PlayerRound
     public PLAYER_TYPE character;
 
     /// <summary>
-    /// Counts records whose effect type matches, whatever their collected flag.
+    /// Counts the collected records whose effect type matches.
     /// </summary>
     public int NPickupsCollected(Pickup.EffectType effectType)
     { 
       int NPickupsCollected = 0;
       foreach (PickupRecord pickupRecord in pickupRecords)
       {
-         if (pickupRecord.effectType == effectType)
+         if (pickupRecord.effectType == effectType && pickupRecord.collected)
          {
             NPickupsCollected ++;
          }                  

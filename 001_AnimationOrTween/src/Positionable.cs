@@ -57,9 +57,9 @@ public class Positionable : MonoBehaviour
 					if(cam != null)
 					{
 						targetWorldSpace = new Vector3( ( ( cam.ScreenToWorldPoint( new Vector3(0, 0, 10) ).x - cam.ScreenToWorldPoint( new Vector3(Screen.width, 0, 10))
-							.x) / 2 - combinedRR.extents.x) * xSign
+							.x) / 2 + combinedRR.extents.x) * xSign + offsetX
 							,( ( cam.ScreenToWorldPoint( new Vector3(0, 0, 10) ).y - cam.ScreenToWorldPoint( new Vector3(0, Screen.height, 10))
-							.y) / 2 - combinedRR.extents.y) * ySign, transform.localPosition.z);
+							.y) / 2 + combinedRR.extents.y) * ySign + offsetY, transform.localPosition.z);
 
 						transform.localPosition = targetWorldSpace;
 					}

@@ -58,6 +58,7 @@ public class RunnerAgentController : MonoBehaviour {
 	public void Init(Dictionary<NetworkViewID, Player> aiPlayers){
 		
 		numberOfAgents = aiPlayers.Count;
+		packs.Clear(); // a new round's packs replace the last's
 
 		// Each pack defaults to four. The ladder below shrinks them, and packs left at zero are
 		// dropped. The first entry has no type set, so it takes default(PackType).

@@ -19,6 +19,7 @@ public class RunnerParts : MonoBehaviour
         {
             MultiplayerController.connectedPlayers[networkView.owner].runnerDummy = this;
             playerName.text = MultiplayerController.connectedPlayers[networkView.owner].name;
+            GameController.SetPlayerObject(MultiplayerController.connectedPlayers[networkView.owner], gameObject);
         }
     }
 

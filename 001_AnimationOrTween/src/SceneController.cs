@@ -1,11 +1,12 @@
 /*
  * Keeps a static registry of scene objects and stores snapshots of their recordings as a JSON
- * array under one PlayerPrefs key. Awake resets the registry and the array, then Start at once
- * appends a first snapshot. Each snapshot maps an object's saveName to its recording. Loading
+ * array under one PlayerPrefs key. Awake resets the registry and the array, then Start, a frame
+ * later, appends a first snapshot. Each snapshot maps an object's saveName to its recording. Loading
  * walks those keys, feeds registered objects with a matching name, and asks SceneCreator to build
  * any object that is missing, taking its type from the name.
  */
 using UnityEngine;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -54,8 +55,10 @@ public class SceneController : MonoBehaviour
 	}
 
 	// Use this for initialization
-	void Start () 
+	// One frame late, once the scene's objects have registered.
+	IEnumerator Start () 
 	{
+		yield return null;
 		SaveLocal();
 	}
 
@@ -248,12 +251,10 @@ public class SceneController : MonoBehaviour
 				}
 			}
 		}
-		JSONObject			returnJson		= JSONObject.Create();
-		returnJson.Add(json);
 		// deps gains a field only for objects whose sceneDependancies is false; if none did, no
 		// snapshot is returned.
 		if(deps.type == JSONObject.Type.NULL) return null;
-		return returnJson;
+		return json;
 	}
 
 	public void LoadObjectRecordings(string saveData, bool clearScene = false)
@@ -267,7 +268,7 @@ public class SceneController : MonoBehaviour
 		// loop.
 		List<SceneObject>			new_SceneObjs		= new List<SceneObject>(sceneObjects);
 		
-		if(loadedJSON.ToDictionary() == null && clearScene)
+		if(loadedJSON.ToDictionary() != null && clearScene)
 		{
 			for(int i = 0; i < new_SceneObjs.Count; i ++)
 			{

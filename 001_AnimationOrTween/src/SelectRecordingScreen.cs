@@ -196,7 +196,8 @@ public class SelectRecordingScreen : GUIScreen, IListDelegate {
     {
         LoadingIndicator.StartIndication();
         GameController.replayID = args.id;
-        GameController.gameMode = (GAME_MODE)System.Enum.Parse(typeof(GAME_MODE), args.gameMode);
+        if (System.Enum.IsDefined(typeof(GAME_MODE), args.gameMode ?? ""))
+            GameController.gameMode = (GAME_MODE)System.Enum.Parse(typeof(GAME_MODE), args.gameMode);
         PlayRecordingScreen.ingress = args.ingress;
         switch (GameController.gameMode)  
         {               

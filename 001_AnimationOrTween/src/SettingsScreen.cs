@@ -14,6 +14,7 @@ public class SettingsScreen : GUIScreen
     public float mouseSensitivityMin = 1;
     public float mouseSensitivityMax = 7;
     bool changedMouseSensitivity;
+    bool toVRSettings;
 
     private bool UsingController { get { return PlayerController.me.scheme == ControlScheme.CONTROLLER; } }
 
@@ -71,7 +72,9 @@ public class SettingsScreen : GUIScreen
                 VRController.VRMode = !VRController.VRMode;
                 break;
             case "VRSettings":
+                toVRSettings = true; // the round stays paused
                 GUIController.SwitchScreen(VRSettingsScreen.me, true);
+                toVRSettings = false;
                 break;
             case "invertRoll":
                 SetInvertRoll(!PlayerController.invertRoll);
@@ -105,7 +108,7 @@ public class SettingsScreen : GUIScreen
     public override IEnumerator TransitionOut()
     {
         nguiUIRoot.SetActive(false);
-        if (MultiplayerController.SinglePlayer)
+        if (MultiplayerController.SinglePlayer && !toVRSettings)
         {
             GameController.RPC_UnPause();
         }

@@ -587,7 +587,7 @@ public class SnakeJam : GameMode
 				archiBall = GameController.MyPlayer.archiBall;
 				archiBall.archiGameplay.pickupSpawner.enabled = false;
 				archiBall.archiGameplay.coinSpawner.enabled = false;
-				archiBall.speed = 0;
+				archiBall.speed = archiBall.targetSpeed = 0;
 	            ((SphereCollider)GameController.TheArchitect.archiDummy.terrainCollider).radius = archiTerrainColliderRadius;
 				worldCenter.position = archiBall.transform.position;
 			}
@@ -1066,6 +1066,8 @@ public class SnakeJam : GameMode
 				score *= scoreGiveUpMult;
 				break;				
 			}
+			if(score > highScore)
+				highScore = score;
 			AudioContainer.FadeSound(music, true, 0.05f);
 			donePlayingIntroMusic = true;
 			Utility.DelayFunction(0.5f, delegate() {

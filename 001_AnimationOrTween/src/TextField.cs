@@ -123,6 +123,12 @@ public class TextField : Button
         }
     }
 
+    void OnDisable() // its screen went out
+    {
+        if (editing)
+            Editing = false;
+    }
+
     void OnLoadLevel(int level)
     {
         allTextFields = null;

@@ -105,7 +105,7 @@ public class TunnelJam : Mode
 	{
 		get
 		{
-			return me.FloaterFrequencyMultiplier == me.minFloaterFrequencyMultiplier;
+			return Mathf.Approximately(me.FloaterFrequencyMultiplier, me.minFloaterFrequencyMultiplier);
 		}
 	}
 
@@ -148,6 +148,8 @@ public class TunnelJam : Mode
 	protected override void OnSetupScene()
 	{
 		base.OnSetupScene();
+		if (GameController.gameMode == GAME_MODE.TUNNEL_JAM) // the race's ramp-up ends with a getaway
+			Mode.AddMode(((GameObject) Instantiate(floaterFreqGetawayPrefab)).GetComponent<Mode>());
 		
 		archiBall = GameController.TheArchitect.archiBall;
 		

@@ -19,7 +19,7 @@ public class TunnelMirrorFloater : MonoBehaviour
 			return;
 		}
 		
-		float distance = mirroredFloater.position.z - GameController.TheArchitect.dummy.transform.position.z;
+		float distance = mirroredFloater.position.z - GameController.TheArchitect.archiBall.transform.position.z; // the architect flies, its dummy root stays
 		if (distance < 0) // hack
 		{
 			mirroredFloater.SendMessage("OnArrivedAtArchi", SendMessageOptions.DontRequireReceiver);

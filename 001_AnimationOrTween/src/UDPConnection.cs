@@ -1,7 +1,10 @@
 /*
  * The network session as the menus see it: hosting (the host is a server that is also a player),
  * joining a host by address, loading the game level on every peer and leaving. client is the UDP
- * socket that listens on the port for hosts on the local network; found hosts go in serverList.
+ * socket that listens on the port for hosts on the local network (every game on a machine shares it);
+ * a host announces its name there each second by broadcast, and Poll, on the main thread, puts the hosts
+ * heard in serverList (FOUND) and drops those gone quiet (LOST). The game server itself is the network's
+ * own (TCP) port of that number, which one game alone can hold.
  */
 using UnityEngine;
 using System;
@@ -30,6 +33,10 @@ public static class UDPConnection
 
 	public static UdpClient client;
 
+	const float announceEvery = 1f, forgetAfter = 3.5f;
+	static float lastAnnounce = float.NegativeInfinity;
+	static Dictionary<string, float> lastHeard = new Dictionary<string, float>();
+
 	/// <summary>
 	/// Starts a server on the port with this peer as its first player (the host). False, with
 	/// OnUDPError raised, when the server could not start, e.g. the port is taken.
@@ -44,6 +51,7 @@ public static class UDPConnection
 		}
 		MultiplayerController.connectedPlayers.Clear();
 		MultiplayerController.RPC_AddPlayer(Network.player);
+		lastAnnounce = float.NegativeInfinity;
 		return true;
 	}
 
@@ -56,6 +64,7 @@ public static class UDPConnection
 		{
 			client = new UdpClient();
 			client.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+			client.EnableBroadcast = true;
 			client.Client.Bind(new IPEndPoint(IPAddress.Any, Convert.ToInt32(port)));
 		}
 		catch (Exception e)
@@ -75,6 +84,7 @@ public static class UDPConnection
 		if (client != null)
 			client.Close();
 		client = null;
+		lastHeard.Clear();
 		foreach (KeyValuePair<string, ServerData> pair in new List<KeyValuePair<string, ServerData>>(serverList))
 		{
 			serverList.Remove(pair.Key);
@@ -84,10 +94,62 @@ public static class UDPConnection
 		StartClient();
 	}
 
+	/// <summary>
+	/// Each frame: a host announces itself, and the hosts heard or gone quiet change serverList.
+	/// </summary>
+	public static void Poll()
+	{
+		if (client == null)
+			return;
+		try
+		{
+			if (Network.isServer && MultiplayerController.MyPlayer != null && Time.realtimeSinceStartup - lastAnnounce >= announceEvery)
+			{
+				lastAnnounce = Time.realtimeSinceStartup;
+				byte[] announce = System.Text.Encoding.UTF8.GetBytes(MultiplayerController.MyPlayer.name + "\n" + port);
+				client.Send(announce, announce.Length, new IPEndPoint(IPAddress.Broadcast, Convert.ToInt32(port)));
+			}
+			while (client.Available > 0)
+			{
+				IPEndPoint from = null;
+				string[] parts = System.Text.Encoding.UTF8.GetString(client.Receive(ref from)).Split('\n');
+				if (parts.Length != 2 || parts[1] != port)
+					continue;
+				string ip = from.Address.ToString();
+				lastHeard[ip] = Time.realtimeSinceStartup;
+				if (!serverList.ContainsKey(ip))
+				{
+					serverList[ip] = new ServerData(ip, parts[0]);
+					if (OnServerListChanged != null)
+						OnServerListChanged(new ServerEventArgs(SERVER_EVENT.FOUND, serverList[ip]));
+				}
+			}
+		}
+		catch (SocketException e)
+		{
+			Debug.LogWarning("Host discovery: " + e.Message);
+		}
+		if (lastHeard.Count == 0)
+			return;
+		foreach (KeyValuePair<string, ServerData> pair in new List<KeyValuePair<string, ServerData>>(serverList))
+		{
+			float heard;
+			if (!lastHeard.TryGetValue(pair.Key, out heard) || Time.realtimeSinceStartup - heard < forgetAfter)
+				continue;
+			serverList.Remove(pair.Key);
+			lastHeard.Remove(pair.Key);
+			if (OnServerListChanged != null)
+				OnServerListChanged(new ServerEventArgs(SERVER_EVENT.LOST, pair.Value));
+		}
+	}
+
 	public static NetworkConnectionError ConnectToServer(string ip)
 	{
 		MultiplayerController.connectedPlayers.Clear();
-		return Network.Connect(ip, Convert.ToInt32(port));
+		NetworkConnectionError error = Network.Connect(ip, Convert.ToInt32(port));
+		if (error != NetworkConnectionError.NoError)
+			Error("Could not join " + ip + " on port " + port + ": " + error);
+		return error;
 	}
 
 	/// <summary>

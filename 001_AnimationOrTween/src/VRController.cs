@@ -125,6 +125,8 @@ public class VRController : MonoBehaviour
 	public void Awake()
 	{
 		_me = this;
+		if (PlayerPrefs.HasKey("VRguiDepth"))
+			VRCameraDepth = PlayerPrefs.GetFloat("VRguiDepth");
 		//Loading mode is for unity 5. Capture the load screen picture through a seperate camera. Must have the camera looking at a quad. Only doing this in loading mode.
 		if (VRMode)
 		{

@@ -39,7 +39,7 @@ public class VRSettingsScreen : GUIScreen
         return base.TransitionOut();
     }
 
-    void Update()
+    void LateUpdate() // after the knob has moved this frame
     {
         //set camera position live if sliding the slider
         if (guiDepth != null)
@@ -72,6 +72,7 @@ public class VRSettingsScreen : GUIScreen
 
             case "restore":
                 LoadVRSettings();
+                SetCameraSettings();
                 break;
         }
         base.DoButtonDown(button, buttonNum, isTouch);
@@ -103,6 +104,8 @@ public class VRSettingsScreen : GUIScreen
             {
                 guiDepth.SetSliderAbstractValue(PlayerPrefs.GetFloat("VRguiDepth"));
             }
+            VRController.me.VRCameraDepth = guiDepth.GetAbstractValue();
+            applyCamSettings = true;
         }
 
 		if (ipd != null)
@@ -112,6 +115,12 @@ public class VRSettingsScreen : GUIScreen
 			{
 				ipd.SetSliderAbstractValue(PlayerPrefs.GetFloat("VRipd") );
 
+			}
+			else if (ovrCam)
+			{
+				float current = 0;
+				ovrCam.GetIPD(ref current);
+				ipd.SetSliderAbstractValue(current);
 			}
 		}
 

@@ -18,8 +18,10 @@ public class WaitingScreen : GUIScreen {
                 Debug.Log("Replay from waiting");
                 // Do nothing, we are waiting for the replay to load assets
             }
-            else if (!GameController.RoundStarted && MultiplayerController.EverybodyReady) {
-                if (Network.isServer)
+            else if (!GameController.hasSetup) {
+				GUIController.SwitchScreen(RoleSelectScreen.me, true);
+			} else if (!GameController.RoundStarted) {
+                if (Network.isServer && MultiplayerController.EverybodyReady)
 					GUIController.SwitchScreen(BeginScreen.me, true);
 			} else {
 				GUIController.SwitchScreen(HUDScreen.me, true);
@@ -28,9 +30,6 @@ public class WaitingScreen : GUIScreen {
 	}
 
 	public override IEnumerator TransitionIn() {
-		if (!GameController.hasSetup) {
-			GUIController.SwitchScreen(RoleSelectScreen.me, true);
-		}
 		return base.TransitionIn ();
 	}
 

@@ -47,8 +47,11 @@ namespace UnityEngine
         }
     }
 
+    // The controller's parameters are kept (no state machine plays them).
     public class Animator : Behaviour
     {
-        public void SetBool(string name, bool value) { }
+        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        public void SetBool(string name, bool value) { bools[name] = value; }
+        public bool GetBool(string name) { return bools.TryGetValue(name, out bool value) && value; }
     }
 }

@@ -45,9 +45,16 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get { return mouse; } }
         public static string inputString { get { return typed; } }
-        public static int touchCount { get { return 0; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
-        public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
+        static readonly List<Touch> touchList = new List<Touch>();
+        static Vector2? pendingTouch, lastTouch;
+        static bool touchChanged;
+        public static int touchCount { get { return touchList.Count; } }
+        public static Touch[] touches { get { return touchList.ToArray(); } }
+        public static Touch GetTouch(int index)
+        {
+            if (index < 0 || index >= touchList.Count) throw new ArgumentException("Index out of bounds.");
+            return touchList[index];
+        }
         public static Vector3 acceleration { get; set; }
         public static Gyroscope gyro { get; } = new Gyroscope();
         public static Compass compass { get; } = new Compass();
@@ -103,6 +110,8 @@ namespace UnityEngine
         internal static void MoveMouse(Vector3 position) { pendingMouse = position; }
         internal static void SetAxis(string name, float value) { axes[name] = value; }
         internal static void Type(string text) { pendingTyped += text; }
+        // One finger: down at a point (Began), moved to another (Moved), still (Stationary), lifted (null: Ended).
+        internal static void Touch(Vector2? at) { pendingTouch = at; touchChanged = true; }
 
         internal static void BeginFrame()
         {
@@ -126,6 +135,19 @@ namespace UnityEngine
             }
             pending.Clear();
             pending.AddRange(later);
+            if (touchChanged)
+            {
+                touchList.Clear();
+                if (pendingTouch.HasValue) touchList.Add(new Touch { position = pendingTouch.Value, phase = lastTouch.HasValue ? TouchPhase.Moved : TouchPhase.Began });
+                else if (lastTouch.HasValue) touchList.Add(new Touch { position = lastTouch.Value, phase = TouchPhase.Ended });
+                lastTouch = pendingTouch;
+                touchChanged = false;
+            }
+            else if (touchList.Count > 0)
+            {
+                if (touchList[0].phase == TouchPhase.Ended) touchList.Clear();
+                else touchList[0] = new Touch { position = touchList[0].position, phase = TouchPhase.Stationary };
+            }
         }
         internal static void EndFrame() { down.Clear(); up.Clear(); }
         internal static void Clear()
@@ -134,6 +156,9 @@ namespace UnityEngine
             held.Clear();
             pending.Clear();
             axes.Clear();
+            touchList.Clear();
+            pendingTouch = lastTouch = null;
+            touchChanged = false;
             typed = pendingTyped = "";
         }
     }

@@ -36,6 +36,7 @@ namespace UnityEngine
             Resources.loaded.Clear();
             Resources.registry.Clear();
             BMConnection.Reset();
+            Loop.prefabs.Clear();
         }
         public static void RegisterResource(string path, Func<Object> create) { Resources.registry[path] = create; }
         // Builds objects that stay out of the scene (prefabs): they get no messages until instantiated.
@@ -43,7 +44,7 @@ namespace UnityEngine
         {
             bool before = Loop.buildingPrefab;
             Loop.buildingPrefab = true;
-            try { return build(); } finally { Loop.buildingPrefab = before; }
+            try { GameObject go = build(); Loop.prefabs[go.name] = go; return go; } finally { Loop.buildingPrefab = before; }
         }
         public static void LoadScene(string name) { Application.LoadLevel(name); Loop.DoPendingLoad(); }
         public static void Step() { Loop.Frame(); }
@@ -61,6 +62,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in Loop.behaviours.ToArray()) if (!mb.destroyed) Messages.Send(mb, "OnApplicationPause", paused);
         }
+        public static void Touch(Vector2? at) { Input.Touch(at); }
     }
 
     internal static class Loop
@@ -73,6 +75,10 @@ namespace UnityEngine
         internal static readonly List<Object> destroyQueue = new List<Object>();
         internal static bool buildingPrefab, loadingScene, quit, quitAsked, quitCancelled;
         static string pendingLevel;
+        internal static bool LevelPending { get { return pendingLevel != null; } }
+        // The prefabs built, by name, for the copies other peers make (Network.Instantiate).
+        internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+        internal static GameObject Prefab(string name) { return prefabs.TryGetValue(name, out GameObject go) && go ? go : null; }
         static bool pendingAdditive;
         static AsyncOperation pendingOperation;
         static float fixedAccumulator;
@@ -181,6 +187,7 @@ namespace UnityEngine
         internal static void Frame()
         {
             if (pendingLevel != null) DoPendingLoad();
+            Network.Pump();
             Time.BeginFrame();
             Input.BeginFrame();
             RunStarts();

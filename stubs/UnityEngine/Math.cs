@@ -67,6 +67,14 @@ namespace UnityEngine
         }
 
         public static float Lerp(float from, float to, float t) { return from + (to - from) * Clamp01(t); }
+        public static bool Approximately(float a, float b) { return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f); }
+        // The shortest turn from current to target, in degrees (-180..180).
+        public static float DeltaAngle(float current, float target)
+        {
+            float d = (target - current) % 360f;
+            if (d > 180f) d -= 360f; else if (d <= -180f) d += 360f;
+            return d;
+        }
         public static float SmoothStep(float from, float to, float t)
         {
             t = Clamp01(t);

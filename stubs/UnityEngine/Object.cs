@@ -139,6 +139,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.owner = this;
             components.Add(c);
+            if (c is BoxCollider box) box.Fit();
             Loop.ComponentAdded(c);
             return c;
         }

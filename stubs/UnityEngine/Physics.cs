@@ -89,6 +89,15 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
         public Vector3 center { get; set; }
         internal override Bounds LocalBox() { return new Bounds(center, size); }
+
+        // As the engine does for a new box: fitted to what its object draws (a text or a mesh), if anything.
+        internal void Fit()
+        {
+            TextMesh text = GetComponent<TextMesh>();
+            MeshFilter filter = GetComponent<MeshFilter>();
+            Bounds? drawn = text != null ? text.LocalBounds() : filter != null && filter.sharedMesh != null ? filter.sharedMesh.bounds : (Bounds?)null;
+            if (drawn.HasValue && drawn.Value.size != Vector3.zero) { center = drawn.Value.center; size = drawn.Value.size; }
+        }
     }
 
     public class SphereCollider : Collider

@@ -9,7 +9,7 @@ public class InGameMenuTests : GameTest
     public InGameMenuTests()
     {
         GameController.hasSetup = false;
-        GameController.gameMode = GAME_MODE.TUNNEL; // the tunnel round, whatever an earlier test picked
+        GameController.gameMode = GAME_MODE.FREEFLY; // the free flight with its rear view (the tunnel race has none), whatever an earlier test picked
         EngineHost.LoadScene("TedBrush");
         Frames(3);
         Run("click architect");

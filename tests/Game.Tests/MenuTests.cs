@@ -189,11 +189,11 @@ public class MenuTests : GameTest
         DialogOverlayScreen.ShowDialog(new DialogMessage { message = "shown once" });
         Click("ok");
         string port = UDPConnection.port;
-        using (var holder = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0)))
-        {
-            UDPConnection.port = ((System.Net.IPEndPoint)holder.Client.LocalEndPoint).Port.ToString();
-            Click("startGame");
-        }
+        var holder = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Any, 0);
+        holder.Start();
+        UDPConnection.port = ((System.Net.IPEndPoint)holder.LocalEndpoint).Port.ToString();
+        Click("startGame");
+        holder.Stop();
         UDPConnection.port = port;
         Assert.False(Network.isServer);
         Assert.Equal("Some sort of Multiplayer error!", DialogOverlayScreen.me.titleText.text);

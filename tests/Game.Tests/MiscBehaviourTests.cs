@@ -106,7 +106,18 @@ public class MiscBehaviourTests : GameTest
         Program.Run("key Return");
         Frames(20);
         Assert.True(engine.baseSound.isPlaying);
-        Assert.InRange(engine.baseSound.pitch, 0.5f, 3f); // from the slowest beat up as it rides
+        Assert.InRange(engine.baseSound.pitch, 0.5f, 3f); // from the slowest beat up as it speeds
         Assert.Contains(true, Enumerable.Range(0, 15).Select(i => { Frames(1); return engine.popPart1.isPlaying; }));
+    }
+
+    [Fact]
+    public void TheLoadedPlayerIndicatorFacesAwayFromTheMainCamera()
+    {
+        EngineHost.LoadScene("TedBrush");
+        Frames(1);
+        Vector3 cam = Camera.main.transform.position;
+        var indicator = (GameObject)Object.Instantiate(StaticShit.playerIndicatorPrefab, cam + new Vector3(3, 0, 4), Quaternion.identity);
+        Frames(1);
+        Near(new Vector3(0.6f, 0, 0.8f), indicator.transform.forward);
     }
 }

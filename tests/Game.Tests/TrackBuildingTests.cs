@@ -14,7 +14,7 @@ public class TrackBuildingTests : GameTest
     public TrackBuildingTests()
     {
         GameController.hasSetup = false;
-        GameController.gameMode = GAME_MODE.TUNNEL;
+        GameController.gameMode = GAME_MODE.FREEFLY; // the architect alone in free flight (the tunnel race brings its own rules and an AI runner)
         EngineHost.LoadScene("TedBrush");
         Frames(3);
         Program.Run("click architect");
@@ -110,8 +110,7 @@ public class TrackBuildingTests : GameTest
         RingPathContainer path = GameObject.Find("Pickup Container").GetComponentInChildren<RingPathContainer>();
         Assert.Equal(5, path.nRingsTotal);
         Frames(160); // 300 units on
-        Ring[] rings = path.GetComponentsInChildren<Ring>();
-        Assert.Equal(2, rings.Length + path.nRingsCollected);
+        Assert.Equal(1, path.nRingsCollected); // the architect flies through the armed first ring and collects it
     }
 
     [Fact]
@@ -151,7 +150,6 @@ public class TrackRunnerTests : GameTest
         EngineHost.LoadScene("TedBrush");
         Frames(3);
         Program.Run("click runner");
-        Network.Instantiate(StaticShit.architectDummyPrefab, Vector3.zero, Quaternion.identity, 0); // the architect's peer
         Program.Run("key Return");
         Frames(400);
         Paver paver = GameController.MainPaver;

@@ -1,0 +1,155 @@
+// A second player: the host here, in the test's game, and a joining game as a second start program on this
+// machine, driven through its standard input. The port is a free one, so no other game on the machine is met.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class MultiplayerTests : GameTest
+{
+    static void Run(params string[] commands) { foreach (string c in commands) Program.Run(c); }
+
+    // Frames until the condition holds, for some seconds at most.
+    static void Until(Func<bool> condition, int seconds)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!condition() && clock.Elapsed.TotalSeconds < seconds) Program.Run("wait 5");
+        Assert.True(condition(), "not within " + seconds + " s");
+    }
+
+    // The settings screen counts ports up from the default, so the port is the first free one above it.
+    static int FreePortAbove(int port)
+    {
+        while (true)
+            try
+            {
+                var probe = new TcpListener(IPAddress.Any, ++port);
+                probe.Start();
+                probe.Stop();
+                return port;
+            }
+            catch (SocketException) { }
+    }
+
+    // The menu, listening on the port; the static events lose earlier tests' handlers of gone screens.
+    static void Listen(int port)
+    {
+        Network.Disconnect(); // an earlier test's server
+        foreach (string e in new[] { "MP_OnPlayerConnected", "MP_OnPlayerDisconnected", "MP_OnPlayerUpdate", "MP_OnLevelLoad", "MP_OnDisconnectedFromServer" })
+            typeof(MultiplayerController).GetField(e, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        typeof(UDPConnection).GetField("OnServerListChanged", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        EngineHost.LoadScene("Main Menu");
+        UDPConnection.port = port.ToString();
+        UDPConnection.ChangeListenPort();
+        UDPConnection.serverList.Clear();
+    }
+
+    // The menu's host, in the lobby of a tunnel game.
+    static void HostTunnel()
+    {
+        Run("wait 2", "show MM_CreatePlayScreen", "click createTrack", "click tunnel");
+        Assert.True(Network.isServer);
+    }
+
+    [Fact]
+    public void AHostIsAnnouncedAndListedOnTheMainThreadThenLostWhenItLeaves()
+    {
+        var events = new List<ServerEventArgs>();
+        int thread = Thread.CurrentThread.ManagedThreadId;
+        UDPConnection.ServerListChangedHandler heard = e => { Assert.Equal(thread, Thread.CurrentThread.ManagedThreadId); events.Add(e); };
+        Listen(FreePortAbove(25100));
+        UDPConnection.OnServerListChanged += heard;
+        try
+        {
+            HostTunnel();
+            Until(() => events.Count > 0, 5);
+            Assert.Equal(SERVER_EVENT.FOUND, events[0].serverEvent);
+            Assert.Equal(MultiplayerController.MyPlayer.name, ((ServerData)events[0].data).hostName);
+            Assert.Single(UDPConnection.serverList);
+
+            UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT); // no more announcements
+            Until(() => events.Count > 1, 8);
+            Assert.Equal(SERVER_EVENT.LOST, events[1].serverEvent);
+            Assert.Empty(UDPConnection.serverList);
+            Run("click exitLobby"); // its handlers of the static player events go with it
+        }
+        finally { UDPConnection.OnServerListChanged -= heard; }
+    }
+
+    [Fact]
+    public void TheWaitingScreenAsksForARoleAloneAndAgainAfterAResetWithoutRoles()
+    {
+        Network.Disconnect();
+        EngineHost.LoadScene(LevelNames.gameLevel);
+        Run("wait 3");
+        Assert.Same(RoleSelectScreen.me, GUIController.me.currentScreen);
+        Assert.False(WaitingScreen.me.gameObject.activeSelf);
+        Run("click architect", "click begin", "wait 2");
+        Assert.Same(HUDScreen.me, GUIController.me.currentScreen);
+        GameController.RPC_Reset(); // the HUD's "again"
+        Run("wait 3");
+        Assert.Same(RoleSelectScreen.me, GUIController.me.currentScreen);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<ArchitectParts>());
+        UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+        Mode.RemoveAllModes();
+    }
+
+    [Fact]
+    public void ASecondGameJoinsTheLobbyLoadsTheLevelWithItsPlayerAndHearsTheRoundStart()
+    {
+        int port = FreePortAbove(25000);
+        Listen(port);
+        HostTunnel();
+        var output = new ConcurrentQueue<string>();
+        var info = new ProcessStartInfo("dotnet", "\"" + typeof(Program).Assembly.Location + "\" --data \"" + Path.Combine(DataPath, "peer") + "\"")
+        { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+        using Process peer = Process.Start(info);
+        peer.OutputDataReceived += (s, e) => { if (e.Data != null) output.Enqueue(e.Data); };
+        peer.BeginOutputReadLine();
+        Func<string, Func<bool>> peerSays = text => () => output.Any(line => line.Contains(text));
+        try
+        {
+            peer.StandardInput.WriteLine("click settings");
+            for (int i = 25000; i < port; i++) peer.StandardInput.WriteLine("click nextPort");
+            peer.StandardInput.WriteLine("click settingsOk");
+            // Join shows once the host is heard
+            Until(() =>
+            {
+                peer.StandardInput.WriteLine("click joinServer");
+                return MultiplayerController.connectedPlayers.Count == 2;
+            }, 60);
+            Player joiner = MultiplayerController.connectedPlayers.Values.Single(p => !p.isHost);
+            Until(() => GameObject.Find("PlayerRow {" + joiner.name + "}") != null, 5);
+            peer.StandardInput.WriteLine("screen");
+            Until(peerSays("row: " + MultiplayerController.MyPlayer.name + " (Host)"), 10);
+
+            Run("click lobbyGo");
+            Until(() => joiner.dummy != null, 30); // the joiner's runner, made here by its Network.Instantiate
+            Assert.Equal(LevelNames.gameLevel, Application.loadedLevelName);
+            Assert.Equal(joiner.networkPlayer, joiner.dummy.networkView.owner);
+            Assert.NotEqual(GameController.MyPlayer.dummy.networkView.viewID, joiner.dummy.networkView.viewID);
+            Assert.Same(joiner.runnerDummy.gameObject, joiner.dummy);
+
+            Run("click begin");
+            Until(() =>
+            {
+                peer.StandardInput.WriteLine("screen");
+                return peerSays("current screen: HUDScreen")();
+            }, 10);
+        }
+        finally
+        {
+            peer.StandardInput.WriteLine("quit");
+            if (!peer.WaitForExit(10000)) peer.Kill();
+            UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+            Mode.RemoveAllModes();
+        }
+    }
+}

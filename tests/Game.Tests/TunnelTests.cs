@@ -1,0 +1,50 @@
+// The tunnel race in "TedBrush" as the start program builds it for a tunnel game (GAME_MODE.TUNNEL_JAM): a role
+// picked on the role screen, the round begun with Return, the missing role played by the AI.
+using UnityEngine;
+using Xunit;
+
+public class TunnelTests : GameTest
+{
+    public override void Dispose()
+    {
+        UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+        base.Dispose();
+    }
+
+    static void Play(string role, int frames)
+    {
+        GameController.hasSetup = false;
+        GameController.gameMode = GAME_MODE.TUNNEL_JAM;
+        EngineHost.LoadScene("TedBrush");
+        Frames(3);
+        Program.Run("click " + role);
+        Program.Run("key Return");
+        Frames(frames);
+    }
+
+    [Fact]
+    public void ALoneRunnersAIArchitectGetsAwayOnTheResultsScreenAndRestartBringsTheBeginScreen()
+    {
+        Play("runner", 1000);
+        Assert.True(GameController.TheArchitect.isAI);
+        Assert.Same(WinScreen.me, GUIController.me.currentScreen);
+        Assert.Same(GameController.TheArchitect, GameController.CurrentRound.winner);
+        Assert.Equal("AI ARCHITECT GOT AWAY!!", WinScreen.me.winText.text);
+        Program.Run("click restart");
+        Frames(5);
+        Assert.Same(BeginScreen.me, GUIController.me.currentScreen);
+    }
+
+    [Fact]
+    public void TheMouseTurnsTheArchitectAgainstAnAIRunner()
+    {
+        Play("architect", 200);
+        Assert.True(GameController.AIPlayers[0].runnerBall.aiDriven);
+        Transform parent = GameController.MyPlayer.archiBall.transform.parent;
+        Quaternion before = parent.rotation;
+        Program.Run("axis Mouse X 2");
+        Frames(10);
+        Assert.True(TunnelJam.me.ArchiTurnAngle < 0f);
+        Assert.True(Quaternion.Angle(before, parent.rotation) > 10f);
+    }
+}
