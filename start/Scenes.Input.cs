@@ -72,7 +72,8 @@ public static partial class Scenes
 
         Transform tunnel = (gui.archiTunnelGUIGO = Child(root.transform, "archiTunnelGUI", 0f, 1f)).transform;
         GameObject bar = Child(tunnel, "positionBar", 0f, -0.1f);
-        bar.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.03f, 0.01f);
+        bar.transform.localScale = Vector3.one * 0.05f; // its player cubes stay small, below the line of sight
+        bar.AddComponent<BoxCollider>().size = new Vector3(12f, 0.6f, 0.2f);
         gui.atPositionBar = bar.AddComponent<PositionBar>();
         gui.atPositionBar.numberOfSections = 0;
 
