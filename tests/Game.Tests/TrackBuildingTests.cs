@@ -17,6 +17,7 @@ public class TrackBuildingTests : GameTest
         GameController.gameMode = GAME_MODE.FREEFLY; // the architect alone in free flight (the tunnel race brings its own rules and an AI runner)
         EngineHost.LoadScene("TedBrush");
         Frames(3);
+        StaticShit.architectDummyPrefab.GetComponentsInChildren<FloaterPopulator>(true)[0].nextRingPathTime = float.MaxValue; // no ring path moves the paver on its own
         Program.Run("click architect");
     }
 
