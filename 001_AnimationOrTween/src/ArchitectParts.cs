@@ -24,7 +24,8 @@ public class ArchitectParts : MonoBehaviour {
 				playerName.text = MultiplayerController.connectedPlayers[info.sender].name;
 		}
 		MultiplayerController.connectedPlayers[networkView.owner].archiDummy = this;
-		GameController.SetPlayerObject(MultiplayerController.connectedPlayers[networkView.owner], gameObject);
+		if (!networkView.isMine) // a peer's object; ours (and our AI's) were set as spawned
+			GameController.SetPlayerObject(MultiplayerController.connectedPlayers[networkView.owner], gameObject);
      }
 	
     public static void RPC_SwitchTrack(int track) {

@@ -19,7 +19,8 @@ public class RunnerParts : MonoBehaviour
         {
             MultiplayerController.connectedPlayers[networkView.owner].runnerDummy = this;
             playerName.text = MultiplayerController.connectedPlayers[networkView.owner].name;
-            GameController.SetPlayerObject(MultiplayerController.connectedPlayers[networkView.owner], gameObject);
+            if (!networkView.isMine) // a peer's object; ours (and our AI's) were set as spawned
+                GameController.SetPlayerObject(MultiplayerController.connectedPlayers[networkView.owner], gameObject);
         }
     }
 

@@ -25,7 +25,7 @@ public class TunnelTests : GameTest
     [Fact]
     public void ALoneRunnersAIArchitectGetsAwayOnTheResultsScreenAndRestartBringsTheBeginScreen()
     {
-        Play("runner", 1000);
+        Play("runner", 1500); // the AI architect flies at the race's speed (archiSpeed) to the galaxy
         Assert.True(GameController.TheArchitect.isAI);
         Assert.Same(WinScreen.me, GUIController.me.currentScreen);
         Assert.Same(GameController.TheArchitect, GameController.CurrentRound.winner);
