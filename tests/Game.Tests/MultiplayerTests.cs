@@ -87,6 +87,7 @@ public class MultiplayerTests : GameTest
     public void TheWaitingScreenAsksForARoleAloneAndAgainAfterAResetWithoutRoles()
     {
         Network.Disconnect();
+        GameController.hasSetup = false; // an earlier test's game set up in the menus
         EngineHost.LoadScene(LevelNames.gameLevel);
         Run("wait 3");
         Assert.Same(RoleSelectScreen.me, GUIController.me.currentScreen);
@@ -116,6 +117,7 @@ public class MultiplayerTests : GameTest
         Func<string, Func<bool>> peerSays = text => () => output.Any(line => line.Contains(text));
         try
         {
+            peer.StandardInput.WriteLine("wait 5"); // "Loading" loads the menu
             peer.StandardInput.WriteLine("click settings");
             for (int i = 25000; i < port; i++) peer.StandardInput.WriteLine("click nextPort");
             peer.StandardInput.WriteLine("click settingsOk");
