@@ -87,7 +87,8 @@ public class MultiplayerTests : GameTest
     public void TheWaitingScreenAsksForARoleAloneAndAgainAfterAResetWithoutRoles()
     {
         Network.Disconnect();
-        GameController.hasSetup = false; // an earlier test's game set up in the menus
+        GameController.hasSetup = false; // the level as "-- TedBrush" opens it, whatever an earlier test set up
+        GameController.gameMode = GAME_MODE.UNSET;
         EngineHost.LoadScene(LevelNames.gameLevel);
         Run("wait 3");
         Assert.Same(RoleSelectScreen.me, GUIController.me.currentScreen);
