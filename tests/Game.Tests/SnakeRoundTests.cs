@@ -19,6 +19,7 @@ public class SnakeRoundTests : GameTest
     public void ARoundIsWonThroughTheApplesAndOrbKeepsTheHighScoreAndTheNextLevelLoadsThroughTheMap()
     {
         EngineHost.LoadScene("Main Menu");
+        StaticShit.architectDummyPrefab.GetComponentsInChildren<FloaterPopulator>(true)[0].nextRingPathTime = float.MaxValue; // no ring path moves the snake past its apples
         Run("wait 3", "click startGame", "wait 5", "click begin", "wait 60", "click ok", "wait 100");
         Assert.Equal(2, SnakeJam.PickupsGot);
         Assert.NotNull(SnakeLevel.curLevel.knots[0].knotCurve.renderer);
