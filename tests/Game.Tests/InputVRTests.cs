@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -6,7 +5,6 @@ public class InputVRTests : GameTest
 {
     public override void Dispose()
     {
-        typeof(VRController).GetField("vrMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         foreach (SixenseHands hand in new[] { SixenseHands.LEFT, SixenseHands.RIGHT, SixenseHands.UNKNOWN })
             SixenseInput.Plug(hand, false);
         TDx.TDxInput.Sensor.Rotation = Quaternion.identity;
