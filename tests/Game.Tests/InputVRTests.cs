@@ -42,7 +42,7 @@ public class InputVRTests : GameTest
         Assert.Equal(((int)ArchitectBall.me.speed).ToString(), VRCockpitGUI.me.asSpedometer.GetComponent<TextMesh>().text);
 
         EngineHost.Press(KeyCode.LeftControl);
-        Run("key O");
+        Run("hold O"); // the frame VR goes off (the next, the camera's ray meets the track the snake's paver laid ahead)
         Assert.False(VRController.VRMode);
         Assert.Same(GameController.MyPlayer.archiBall.transform, GameController.me.frontCamera.transform.parent);
         Assert.Equal(GameController.me.archiCamOffset, GameController.me.frontCamera.transform.localPosition);
