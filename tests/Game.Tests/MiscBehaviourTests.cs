@@ -98,6 +98,7 @@ public class MiscBehaviourTests : GameTest
     public void TheRunnersEngineRunsFromTheRoundsStartAndPops()
     {
         GameController.hasSetup = false;
+        GameController.gameMode = GAME_MODE.UNSET; // as a fresh start opens the level, whatever an earlier test picked
         EngineHost.LoadScene("TedBrush");
         Frames(3);
         Program.Run("click runner");
