@@ -159,6 +159,7 @@ public static partial class Scenes
     static void Hud(GameObject root, GameController game)
     {
         var hud = Screen<HUDScreen>(root, "HUDScreen", false);
+        hud.barZ = 5f; // the bar's parts in front of the fullscreen tap, between the GUI camera and it
         Pause(hud, "pause");
         hud.genericBillboard = EngineHost.BuildPrefab(() => GameObject.CreatePrimitive(PrimitiveType.Quad));
         hud.genericText = Text(hud.transform, "genericText", "", 0f, 3f);
@@ -193,6 +194,7 @@ public static partial class Scenes
         Child(hud.invertButton, ButtonName.INVERT, hud.tunnelArchiVars.archiGUI);
         hud.archiDropsGUI = Child(hud.tunnelArchiVars.archiGUI.transform, "archiDrops", 0f, 0f).transform;
         hud.trackSelectionGUI = Child(hud.tunnelArchiVars.archiGUI.transform, "trackSelection", 0f, 0f).transform;
+        SwitchTrack(hud);
         hud.dropButtons = new SelectDropButton[0];
         hud.runnerGUI = Hidden(hud, "runnerGUI");
         hud.tunnelRunnerVars = new HUDScreenTunnelRunnerVars

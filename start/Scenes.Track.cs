@@ -49,6 +49,20 @@ public static partial class Scenes
         creator.pickup.AddComponent<Ring>();
     }
 
+    // The architect's track switch: held, then let go over its menu's fan, one part a track type (left to right).
+    static void SwitchTrack(HUDScreen hud)
+    {
+        var button = (SwitchTrackButton)Button(hud, "switchTrack", "Track", 0f, 0f, null, typeof(SwitchTrackButton));
+        button.transform.parent = hud.trackSelectionGUI;
+        button.transform.localPosition = Vector3.up * 2f; // above the screen's bottom edge, where the box sits
+        button.menu = Child(hud.trackSelectionGUI, "switchMenu", 0f, 4f);
+        button.menu.AddComponent<Animation>();
+        GameObject fan = Primitive(PrimitiveType.Quad, "fan", button.menu.transform, Vector3.zero);
+        fan.transform.localScale = new Vector3(4f, 2f, 1f);
+        fan.layer = hud.gameObject.layer;
+        button.iconPlane = Primitive(PrimitiveType.Quad, "trackIcon", button.transform, Vector3.back * 0.1f).renderer;
+    }
+
     // The `screen` line of the main paver's track: its type, the spline's span and the pieces drawn.
     static string TrackLine()
     {

@@ -80,6 +80,14 @@ public class TrackBuildingTests : GameTest
     }
 
     [Fact]
+    public void TheSwitchButtonHeldAndLetGoOnItsFanSwitchesTheTrack()
+    {
+        Begin(50);
+        foreach (string c in new[] { "mouse 320 66", "hold Mouse0", "wait 30", "mouse 400 260", "release Mouse0", "wait 100" }) Program.Run(c); // the fan's right: the last type
+        Assert.Same(TrackData.me.types[4].root, GameController.MainPaver.instructionList[GameController.MainPaver.instructionPointer].Motif);
+    }
+
+    [Fact]
     public void ASwitchChangesTheTrackTypeAndItsLevelsOfDetail()
     {
         Begin(100);
