@@ -48,7 +48,7 @@ public class ReplayTests : GameTest
         var clock = System.Diagnostics.Stopwatch.StartNew();
         while (!done())
         {
-            Assert.True(clock.ElapsedMilliseconds < 20000, "timed out waiting for " + what);
+            Assert.True(clock.ElapsedMilliseconds < 20000, "timed out waiting for " + what + " in " + Application.loadedLevelName + " on " + (GUIController.me ? GUIController.me.currentScreen : null));
             EngineHost.Step();
             Thread.Sleep(1);
         }
