@@ -31,7 +31,7 @@ public class TunnelTests : GameTest
         Assert.Same(GameController.TheArchitect, GameController.CurrentRound.winner);
         Assert.Equal("AI ARCHITECT GOT AWAY!!", WinScreen.me.winText.text);
         Program.Run("click restart");
-        Frames(5);
+        for (int i = 0; i < 200 && GUIController.me.currentScreen != BeginScreen.me; i++) { Frames(1); System.Threading.Thread.Sleep(10); } // the level's server comes back in real time
         Assert.Same(BeginScreen.me, GUIController.me.currentScreen);
     }
 
