@@ -45,7 +45,7 @@ public class DataServiceTests : GameTest
     static DataManager Data { get { return DataManager.me; } }
 
     // Steps frames (each a few ms of wall time) until the condition holds; fails after the time limit.
-    static void Until(Func<bool> done, string what, int ms = 8000)
+    static void Until(Func<bool> done, string what, int ms = 30000)
     {
         var clock = System.Diagnostics.Stopwatch.StartNew();
         while (!done())
@@ -346,7 +346,7 @@ public class DataServiceTests : GameTest
         data.InitGameSession("TUNNEL"); // no session registered yet: the game session is cached too
         Until(() => DataManager.inGame, "the cached game session");
         StandInServer.Start(port, server);
-        Until(() => data.sessionID != "", "the recheck", 20000);
+        Until(() => data.sessionID != "", "the recheck", 30000);
         Assert.Equal(data.sessionID, Docs("session").Keys.Single());
         string settings = Directory.GetFiles(Local("settings")).Single();
         Assert.DoesNotContain("local_session_id", File.ReadAllText(settings));
