@@ -106,7 +106,7 @@ public static partial class Scenes
     public static string Describe()
     {
         var sb = new StringBuilder();
-        sb.AppendLine("scene: " + Application.loadedLevelName);
+        sb.AppendLine("scene: " + Application.loadedLevelName + (Time.timeScale == 0f ? " (paused)" : ""));
         if (GUIController.me)
         {
             GUIScreen current = GUIController.me.currentScreen;

@@ -428,8 +428,8 @@ public class GameController : MonoBehaviour
 		if (OnResetScene != null)
 			OnResetScene();
 
-		ClearRound();
-		hasSetup = keepRoles;
+		hasSetup = keepRoles; // the round is cleared as the level goes (OnDestroy)
+
 		Application.LoadLevel(LevelNames.gameLevel);
 	}
 
@@ -483,6 +483,7 @@ public class GameController : MonoBehaviour
 		MainPaver = null;
 		AIPlayers.Clear();
 		AIRunners.Clear();
+		modes.RemoveAll(mode => mode == null); // those the level's end destroyed have left already
 		Mode.RemoveAllModes(); // the modes were the level's objects: taken down with their handlers
 	}
 

@@ -104,7 +104,7 @@ public class MultiplayerTests : GameTest
     }
 
     [Fact]
-    public void ASecondGameJoinsTheLobbyLoadsTheLevelWithItsPlayerAndHearsTheRoundStart()
+    public void ASecondGameJoinsTheLobbyLoadsTheLevelAndHearsTheRoundsStartPauseWinAndRestart()
     {
         int port = FreePortAbove(25000);
         Listen(port);
@@ -146,6 +146,22 @@ public class MultiplayerTests : GameTest
                 peer.StandardInput.WriteLine("screen");
                 return peerSays("current screen: HUDScreen")();
             }, 10);
+            Action<string> peerShows = text => // a line of the screens it shows
+                Until(() => { peer.StandardInput.WriteLine("screen"); Thread.Sleep(200); return output.Contains(text); }, 20);
+            output.Clear();
+            Run("click pause", "click multiPause");
+            peerShows("scene: TedBrush (paused)");
+            output.Clear();
+            Run("click multiPause", "click resume");
+            peerShows("scene: TedBrush");
+            Until(() => GUIController.me.currentScreen == WinScreen.me, 60); // the architect reaches its getaway
+            peerShows("current screen: WinScreen");
+            peer.StandardInput.WriteLine("click winReady");
+            Until(() => GameObject.Find("restart") != null, 10);
+            output.Clear();
+            Run("click restart");
+            peerShows("current screen: WaitingScreen");
+            Assert.DoesNotContain(output, line => line.Contains("Exception"));
         }
         finally
         {
