@@ -13,6 +13,9 @@ public static partial class Scenes
         new GameObject("StaticShit", typeof(StaticShit));
         new GameObject("DeveloperOptions", typeof(DeveloperOptions));
         new GameObject("ConsoleGUI", typeof(ConsoleGUI)); // the "C" debug window
+        GameObject arena = Primitive(PrimitiveType.Cube, "ArenaVolume", null, Vector3.zero); // the arena's bounds, shown by the settings' toggle
+        Object.DestroyImmediate(arena.collider);
+        arena.AddComponent<ArenaVolume>();
         KeptMultiplayerController();
         TrackDataObject();
 
@@ -179,6 +182,13 @@ public static partial class Scenes
         tap.AddComponent<BoxCollider>().size = new Vector3(30f, 20f, 0.1f);
         tap.AddComponent<FullscreenButton>().buttonNameString = "fullscreen";
 
+        // A fill bar (its own one section) scaling the first of its four sections to its percent.
+        var fill = Child(hud.transform, "fillBar", 6f, 3.5f).AddComponent<FillBar>();
+        fill.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 0.3f, 0.1f);
+        fill.guiFillBar = Child(fill.transform, "fillBarSections", 0f, 0f).AddComponent<GUIBar>();
+        fill.guiFillBar.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 0.3f, 0.1f);
+        fill.guiFillBar.numberOfSections = 4;
+
         GameObject bar = Child(hud.transform, "positionBar", 0f, -4f);
         bar.AddComponent<BoxCollider>().size = new Vector3(10f, 0.3f, 0.1f);
         hud.positionBar = bar.AddComponent<SlideBar>();
@@ -200,13 +210,20 @@ public static partial class Scenes
         hud.tunnelRunnerVars = new HUDScreenTunnelRunnerVars
         {
             runnerGUI = hud.runnerGUI,
-            letterS = Child(hud.runnerGUI.transform, "letterS", 0f, 0f),
-            letterW = Child(hud.runnerGUI.transform, "letterW", 0f, 0f),
+            letterS = Text(hud.runnerGUI.transform, "letterS", "S", 8.5f, -3.5f).gameObject,
+            letterW = Text(hud.runnerGUI.transform, "letterW", "W", 8.5f, -2.5f).gameObject,
             fallenAndCantGetUp = Hidden(hud, "fallenAndCantGetUp"),
             coinText = Text(hud.runnerGUI.transform, "coins", "0", -4f, 3f),
             shieldText = Text(hud.runnerGUI.transform, "shields", "0", -3f, 3f),
             coinsTillShieldText = Text(hud.runnerGUI.transform, "coinsTillShield", "0", -2f, 3f),
         };
+        // The runner's speed-up (held: boost) and brake buttons, with the keys their letters show off mobile.
+        Button speedUp = Button(hud, "speedUp", "Speed up", 7f, -2.5f, null, typeof(SpeedRunnerButton));
+        Child(speedUp, ButtonName.RUNNERSPEEDUP, hud.runnerGUI);
+        speedUp.hotkey = "w";
+        Button brake = Button(hud, "brake", "Brake", 7f, -3.5f);
+        Child(brake, ButtonName.RUNNERBREAK, hud.runnerGUI);
+        brake.hotkey = "s";
         hud.snakeVars = new HUDScreenSnakeVars { snakeGUI = Hidden(hud, "snakeGUI"), ratchetedEmulatedJoystick = Hidden(hud, "emulatedJoystick") };
         EmulatedJoystick(hud.snakeVars.ratchetedEmulatedJoystick);
         TouchParts(hud);
@@ -277,23 +294,35 @@ public static partial class Scenes
             invertOptionsContainer = Child(settings.transform, "invertOptions", 0f, 0f),
             invertRollText = Button(settings, "invertRoll", "Invert roll: On", 0f, 1f).buttonText
         };
+        Button(settings, "arenaBounds", "Arena bounds", 0f, 0f, null, typeof(ArenaVolumeToggle));
         settings.VRModeButton = Button(settings, "VRMode", "VR Mode: False", -2.5f, -1f);
         Button(settings, "VRSettings", "VR Settings", 2.5f, -1f);
         Button(settings, "settingsBack", "Back", 0f, -2.5f).buttonName = ButtonName.BACK;
 
+        // NGUI's root, away from the game's world, with its own camera (layer "UI") that takes the mouse.
         settings.nguiUIRoot = new GameObject("UI Root");
+        settings.nguiUIRoot.transform.position = new Vector3(0f, 1000f, 0f);
         settings.nguiUIRoot.SetActive(false);
-        settings.mouseSensitivitySlider = NguiWidget<UISlider>(settings.nguiUIRoot, "mouseSensitivity");
+        Camera uiCamera = Child(settings.nguiUIRoot.transform, "UICamera", 0f, 0f).AddComponent<Camera>();
+        uiCamera.orthographic = true;
+        uiCamera.depth = 4f;
+        uiCamera.cullingMask = 1 << LayerMask.NameToLayer("UI");
+        uiCamera.gameObject.AddComponent<UICamera>();
+        settings.mouseSensitivitySlider = NguiWidget<UISlider>(settings.nguiUIRoot, "mouseSensitivity", "Mouse sensitivity", 0f, 2f, 6f);
         settings.mouseSensitivitySlider.onChange.Add(new EventDelegate(settings, "SetMouseSensitivity"));
-        settings.invertYToggle = NguiWidget<UIToggle>(settings.nguiUIRoot, "invertY");
+        settings.invertYToggle = NguiWidget<UIToggle>(settings.nguiUIRoot, "invertY", "Invert Y", -2.5f, -1.75f, 2f);
         settings.invertYToggle.onChange.Add(new EventDelegate(settings, "SetInvertY"));
-        settings.showMouseAsJoystickToggle = NguiWidget<UIToggle>(settings.nguiUIRoot, "showMouseAsJoystick");
+        settings.showMouseAsJoystickToggle = NguiWidget<UIToggle>(settings.nguiUIRoot, "showMouseAsJoystick", "Mouse as joystick", 2.5f, -1.75f, 2f);
         settings.showMouseAsJoystickToggle.onChange.Add(new EventDelegate(settings, "SetShowMouseAsJoystick"));
     }
 
-    static T NguiWidget<T>(GameObject uiRoot, string name) where T : Component
+    static T NguiWidget<T>(GameObject uiRoot, string name, string label, float x, float y, float width) where T : Component
     {
-        return Child(uiRoot.transform, name, 0f, 0f).AddComponent<T>();
+        GameObject widget = Label(Child(uiRoot.transform, name, x, y), label);
+        widget.transform.localPosition += Vector3.forward * 10f;
+        widget.layer = LayerMask.NameToLayer("UI");
+        widget.AddComponent<BoxCollider>().size = new Vector3(width, 0.6f, 0.1f);
+        return widget.AddComponent<T>();
     }
 
     // VR settings: GUI depth (5..20) and IPD (0.05..0.08 m) sliders, save, restore and back.

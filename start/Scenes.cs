@@ -125,6 +125,12 @@ public static partial class Scenes
         else
             foreach (TextMesh text in Object.FindObjectsOfType<TextMesh>())
                 if (text.renderer.enabled && text.text != "") sb.AppendLine("text: " + text.text.Replace("\n", " "));
+        foreach (UIToggle toggle in Object.FindObjectsOfType<UIToggle>()) sb.AppendLine("ngui: " + toggle.name + (toggle.value ? " [on]" : " [off]"));
+        foreach (UISlider slider in Object.FindObjectsOfType<UISlider>()) sb.AppendLine("ngui: " + slider.name + " " + slider.value.ToString("0.00"));
+        foreach (GUIBar bar in Object.FindObjectsOfType<GUIBar>())
+            if (!(bar is SlideBar) && bar.fillSections.Count > 0)
+                sb.AppendLine("bar: " + bar.name + ", " + bar.fillSections.Cast<GameObject>().Count(g => g.renderer.enabled) + " of " + bar.fillSections.Count
+                    + " sections shown, the first " + ((GameObject)bar.fillSections[0]).transform.localScale.x.ToString("0.00") + " wide");
         sb.Append(DescribePhoneDemo());
         DescribeRows(sb);
         foreach (string drawn in EngineHost.GuiShown) sb.AppendLine("gui: " + drawn);

@@ -2,6 +2,9 @@
 // the EventDelegate they call), written from how the game calls them so it builds and runs
 // headless on .NET. As in NGUI: a widget whose value changes sets its static `current` to itself,
 // runs the callbacks in onChange (e.g. SettingsScreen.SetMouseSensitivity), then puts `current` back.
+// UICamera, on the widgets' camera, sends the mouse to the widget collider under it as NGUI's does
+// (OnPress(true/false), OnDrag(delta), OnClick on a release over the pressed widget): a toggle flips
+// on OnClick, a slider takes the mouse's place along its collider on OnPress and OnDrag.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -21,6 +24,37 @@ public class EventDelegate
     {
         if (list == null) return;
         foreach (EventDelegate del in list.ToArray()) if (del != null) del.Execute();
+    }
+}
+
+public class UICamera : MonoBehaviour
+{
+    public static Camera currentCamera;
+    public static Vector2 lastTouchPosition;
+
+    GameObject pressed;
+
+    void Update()
+    {
+        Vector2 mouse = Input.mousePosition;
+        Vector2 delta = mouse - lastTouchPosition;
+        currentCamera = camera;
+        lastTouchPosition = mouse;
+        RaycastHit hit;
+        GameObject under = Physics.Raycast(camera.ScreenPointToRay(mouse), out hit, Mathf.Infinity, camera.cullingMask) ? hit.collider.gameObject : null;
+        if (Input.GetMouseButtonDown(0))
+        {
+            pressed = under;
+            if (pressed) pressed.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        }
+        else if (pressed && Input.GetMouseButton(0) && delta != Vector2.zero)
+            pressed.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+        if (pressed && Input.GetMouseButtonUp(0))
+        {
+            pressed.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+            if (pressed == under) pressed.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            pressed = null;
+        }
     }
 }
 
@@ -51,6 +85,13 @@ public class UIProgressBar : MonoBehaviour
 
 public class UISlider : UIProgressBar
 {
+    void OnPress(bool pressed) { if (pressed) OnDrag(Vector2.zero); }
+
+    void OnDrag(Vector2 delta)
+    {
+        Bounds box = collider.bounds;
+        value = Mathf.InverseLerp(box.min.x, box.max.x, UICamera.currentCamera.ScreenToWorldPoint(UICamera.lastTouchPosition).x);
+    }
 }
 
 public class UIToggle : MonoBehaviour
@@ -60,6 +101,8 @@ public class UIToggle : MonoBehaviour
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     bool state;
+
+    void OnClick() { value = !value; }
 
     public bool value
     {

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's immediate-mode GUI (UnityEngine.GUI, GUILayout, GUILayoutUtility, GUIStyle,
 // GUIStyleState, GUISkin, GUILayoutOption, ScaleMode), so the game builds and runs headless on .NET. Nothing is
-// drawn: the visible text of each frame is recorded, and the controls answer the mouse and typed text from Input
+// drawn: the visible text (and a drawn texture's name) of each frame is recorded, and the controls answer the mouse and typed text from Input
 // (GUI coordinates: origin top-left). GUILayout places its elements with a simple one-pass estimate of their sizes.
 using System;
 using System.Collections.Generic;
@@ -111,7 +111,7 @@ namespace UnityEngine
         public static void Label(Rect position, string text, GUIStyle style) { Show(text); }
         public static void Box(Rect position, string text) { Show(text); }
         public static void Box(Rect position, string text, GUIStyle style) { Show(text); }
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
+        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { if (image) Show("[texture] " + image.name); }
 
         public static bool Button(Rect position, string text) { return ButtonShown(position, text); }
         internal static bool ButtonShown(Rect position, string text)

@@ -1,6 +1,8 @@
 // The GUI's jobs that fell short, run as the start program runs them: the "Loading" scene, VR clicks and
 // layout in the menu, screen switches inside a transition, text fields, the pause menu's dialogs, settings,
-// VR settings, dialog sizes and the nine-tile frame's collider.
+// VR settings, dialog sizes and the nine-tile frame's collider; the parts the scenes now hold: the loading
+// picture, the debug console, the runner's hotkeys and the HUD's fill bar.
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -73,13 +75,25 @@ public class GuiTests : GameTest
         Assert.Equal(1920, Screen.width);
     }
 
-    [Fact]
-    public void TedBrushOnItsOwnLeavesTheRoleScreenOnceARoleIsPicked()
+    static void TedBrush()
     {
         GameController.hasSetup = false;
         GameController.gameMode = GAME_MODE.TUNNEL;
         EngineHost.LoadScene("TedBrush");
         Run("wait 3");
+    }
+
+    static TBChar RunnerRound()
+    {
+        TedBrush();
+        Run("click runner", "key Return", "wait 10");
+        return GameController.MyPlayer.character;
+    }
+
+    [Fact]
+    public void TedBrushOnItsOwnLeavesTheRoleScreenOnceARoleIsPicked()
+    {
+        TedBrush();
         Assert.Same(RoleSelectScreen.me, Current);
         Assert.False(WaitingScreen.me.gameObject.activeSelf);
         Run("click runner", "key Return", "wait 10");
@@ -133,5 +147,60 @@ public class GuiTests : GameTest
         TextMesh name = WorldMap.me.selectedLevelDisplayVars.levelName;
         Assert.Single(name.GetComponents<BoxCollider>());
         Assert.Equal(name.renderer.bounds.size.x, name.collider.bounds.size.x, 3);
+    }
+
+    [Fact]
+    public void LoadingPictureIsDrawnFullScreenOutOfVR()
+    {
+        EngineHost.LoadScene("Loading");
+        Frames(1);
+        Assert.Contains("[texture] loadingPicture", EngineHost.GuiShown);
+    }
+
+    [Fact]
+    public void ConsoleButtonOpensTheDebugWindowWhoseButtonsClearAndHideIt()
+    {
+        TedBrush();
+        Click(15, 165);                 // "C" at the window's corner (0, 150)
+        ConsoleGUI.DebugLog("hello");
+        Frames(1);
+        Assert.Equal(new[] { "Debug Console", "[button] Clear", "[button] Hide Console", "hello" }, EngineHost.GuiShown);
+        Click(25, 195);                 // "Clear"
+        Assert.DoesNotContain("hello", EngineHost.GuiShown);
+        Click(100, 195);                // "Hide Console"
+        Frames(1);
+        Assert.Equal(new[] { "[button] C" }, EngineHost.GuiShown);
+    }
+
+    [Fact]
+    public void RunnersKeysSAndWHoldItsBrakeAndSpeedUpButtons()
+    {
+        TBChar runner = RunnerRound();
+        Run("hold S");
+        Assert.Equal(TBChar.RUNNER_STATE.BRAKING, runner.curState);
+        Run("release S");
+        Assert.Equal(TBChar.RUNNER_STATE.NORMAL, runner.curState);
+        runner.speedupSaved = 50f;
+        Run("hold W");
+        Assert.Equal(TBChar.RUNNER_STATE.BOOST_BURST, runner.curState);
+        Assert.True(runner.speedupSaved < 50f);
+        Run("release W");
+        Assert.Equal(TBChar.RUNNER_STATE.NORMAL, runner.curState);
+    }
+
+    [Fact]
+    public void HudFillBarScalesItsFirstSectionAndItsSectionsShowUpToThePercent()
+    {
+        RunnerRound();
+        FillBar fill = HUDScreen.me.GetComponentInChildren<FillBar>();
+        GUIBar bar = fill.guiFillBar;
+        Assert.Equal(4, bar.fillSections.Count);
+        Near(new Vector3(4f, 0.3f, 1f), ((GameObject)bar.fillSections[0]).transform.localScale); // barPercent 1
+        fill.barPercent = 0.25f;
+        Frames(1);
+        Near(new Vector3(1f, 0.3f, 1f), ((GameObject)bar.fillSections[0]).transform.localScale);
+        Near(new Vector3(-1.5f, 0f, 0f), ((GameObject)bar.fillSections[0]).transform.localPosition);
+        fill.UpdateFillBar(0.5f);
+        Assert.Equal(new[] { true, true, false, false }, bar.fillSections.Cast<GameObject>().Select(g => g.renderer.enabled));
     }
 }

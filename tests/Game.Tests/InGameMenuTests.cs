@@ -185,13 +185,20 @@ public class InGameMenuTests : GameTest
         Assert.Equal(invert ? 0 : 1, PlayerPrefs.GetInt("InvertRoll"));
         Assert.Equal("Invert roll: " + (invert ? "Off" : "On"), SettingsScreen.me.controllerSettings.invertRollText.text);
 
-        SettingsScreen.me.mouseSensitivitySlider.value = 0.5f;
-        Assert.Equal(4f, PlayerController.mouseSensitivity);
+        // NGUI's widgets, clicked through their camera: the toggles flip, the slider takes the mouse's place.
+        bool invertY = PlayerController.invertVerticalMovement;
+        Run("click invertY", "click showMouseAsJoystick", "click mouseSensitivity");
+        Assert.Equal(!invertY, PlayerController.invertVerticalMovement);
+        Assert.Equal(1, PlayerPrefs.GetInt("showMouseEmulatedJoystick"));
+        Assert.Equal(4f, PlayerController.mouseSensitivity); // the middle
+        Vector3 end = UICamera.currentCamera.WorldToScreenPoint(SettingsScreen.me.mouseSensitivitySlider.collider.bounds.max);
+        Run("hold Mouse0", "mouse " + end.x + " " + end.y, "release Mouse0");
+        Assert.Equal(7f, PlayerController.mouseSensitivity);
         Run("click settingsBack");
         Assert.Same(GameMenuScreen.me, Current);
         Assert.False(SettingsScreen.me.nguiUIRoot.activeSelf);
         Assert.False(GameController.GamePaused);
-        Assert.Equal(4f, PlayerPrefs.GetFloat("MouseSensitivity"));
+        Assert.Equal(7f, PlayerPrefs.GetFloat("MouseSensitivity"));
     }
 
     [Fact]
@@ -284,13 +291,24 @@ public class InGameMenuTests : GameTest
     }
 
     [Fact]
-    public void SettingsLeftOutsideASnakeRoundStillSaveTheSensitivity()
+    public void ArenaBoundsToggleHidesTheArenaAtFirstAndShowsItOnAClick()
     {
         Run("click beginPause", "click settings");
-        SettingsScreen.me.mouseSensitivitySlider.value = 1f;
-        Run("click settingsBack");
+        GameObject arena = ArenaVolume.me.gameObject;
+        Assert.False(arena.activeSelf);
+        Run("click arenaBounds");
+        Assert.True(arena.activeSelf);
+        Assert.Equal(Color.green, GameObject.Find("arenaBounds").renderer.material.color);
+        Run("click arenaBounds");
+        Assert.False(arena.activeSelf);
+    }
+
+    [Fact]
+    public void SettingsLeftOutsideASnakeRoundStillSaveTheSensitivity()
+    {
+        Run("click beginPause", "click settings", "click mouseSensitivity", "click settingsBack");
         Assert.Same(GameMenuScreen.me, Current);
-        Assert.Equal(7f, PlayerPrefs.GetFloat("MouseSensitivity"));
+        Assert.Equal(4f, PlayerPrefs.GetFloat("MouseSensitivity"));
     }
 
     [Fact]

@@ -44,12 +44,9 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void HotkeyPressesAndAHeldButtonIsLongHeld()
+    public void AHeldButtonIsLongHeld()
     {
-        Button settings = Find<Button>("settings");
-        settings.hotkey = "p";
-        Run("key P");
-        Assert.Same(MM_SettingsScreen.me, Current);
+        Click("settings");
 
         Button ok = Find<Button>("settingsOk");
         EngineHost.MoveMouse(GUIController.me.perspCam.WorldToScreenPoint(ok.collider.bounds.center));
@@ -336,27 +333,6 @@ public class MenuTests : GameTest
         Near(new Vector3(3.36f, 1.36f, 1f), tiles[4].localScale);
         Near(new Vector3(-2f, 1f, 0f), tiles[0].position);
         Near(new Vector3(1.68f, -0.68f, 0f), tiles[8].position); // its far corner at (2, -1)
-    }
-
-    [Fact]
-    public void GUIBarShowsSectionsUpToThePercentAndAFillBarScalesItsFirst()
-    {
-        var go = new GameObject("bar");
-        go.AddComponent<BoxCollider>().size = new Vector3(4f, 1f, 0.1f);
-        GUIBar bar = go.AddComponent<GUIBar>();
-        bar.numberOfSections = 4;
-        bar.Setup();
-        bar.SetDisplay(0.5f);
-        Assert.Equal(new[] { true, true, false, false }, bar.fillSections.Cast<GameObject>().Select(g => g.renderer.enabled));
-        bar.SetDisplay(1f);
-        Assert.All(bar.fillSections.Cast<GameObject>(), g => Assert.True(g.renderer.enabled));
-        FillBar fill = new GameObject("fill").AddComponent<FillBar>();
-        fill.gameObject.AddComponent<BoxCollider>();
-        fill.guiFillBar = bar;
-        fill.barPercent = 0.25f;
-        Frames(1);
-        Near(new Vector3(1f, 1f, 1f), ((GameObject)bar.fillSections[0]).transform.localScale);
-        Near(new Vector3(-1.5f, 0f, 0f), ((GameObject)bar.fillSections[0]).transform.localPosition);
     }
 
     [Fact]
