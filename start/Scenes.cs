@@ -131,6 +131,7 @@ public static partial class Scenes
             if (!(bar is SlideBar) && bar.fillSections.Count > 0)
                 sb.AppendLine("bar: " + bar.name + ", " + bar.fillSections.Cast<GameObject>().Count(g => g.renderer.enabled) + " of " + bar.fillSections.Count
                     + " sections shown, the first " + ((GameObject)bar.fillSections[0]).transform.localScale.x.ToString("0.00") + " wide");
+        if (GameController.MyPlayer != null && GameController.MyPlayer.character) sb.AppendLine("runner: " + GameController.MyPlayer.character.curState);
         sb.Append(DescribePhoneDemo());
         DescribeRows(sb);
         foreach (string drawn in EngineHost.GuiShown) sb.AppendLine("gui: " + drawn);
