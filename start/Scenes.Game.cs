@@ -1,6 +1,7 @@
 // The game level "TedBrush": the round's GameController with its cameras, the sound registry, the shared
-// resources and developer switches, the VR rig, and the in-game GUI root: waiting, role choice, begin,
-// HUD (with its countdown boards and rear view), pause menu, settings (with the NGUI widgets), VR
+// resources and developer switches, the debug console, the arena volume, the VR rig, and the in-game GUI
+// root: waiting, role choice, begin, HUD (with its countdown boards, rear view, fill bar and the runner's
+// speed-up and brake keys), pause menu, settings (arena toggle, the NGUI widgets with their camera), VR
 // settings, loading screen and the dialog overlay.
 using System.Linq;
 using UnityEngine;
