@@ -42,6 +42,7 @@ public static partial class Scenes
         GameObject gui = GameGui(game);
         ReplayParts(gui, front);
         TunnelParts(game);
+        Music();
         bool snake = GameController.gameMode == GAME_MODE.SNAKE_JAM;
         WorldMapScreen map = snake ? SnakeParts(gui) : null;
         if (!snake) // the campaign's map without its screen: a hidden display, no buttons to show
@@ -77,6 +78,7 @@ public static partial class Scenes
         ball.layer = LayerMask.NameToLayer(LayerNames.ARCHITECT_LAYER);
         parts.archiCollider = ball.transform;
         parts.architect = ball.AddComponent<ArchitectBall>();
+        parts.playerName.gameObject.AddComponent<TranslationConstraint>().target = ball.transform; // the label keeps above the flying ball, unturned
         parts.architect.parts = parts;
         parts.architect.acceleration = parts.architect.deceleration = 1f; // up to the round's speed in a second
         parts.architect.floaterPopulatorParent = Child(ball.transform, "floaterPopulator", 0f, 0f).transform;
@@ -99,6 +101,7 @@ public static partial class Scenes
         parts.sc = ball.AddComponent<SLoopController>();
         parts.sc.horizSpeed = 90f; // the speed the runner runs up to on the track
         parts.runner = ball.AddComponent<RunnerBall>();
+        parts.playerName.gameObject.AddComponent<TranslationConstraint>().target = ball.transform; // the label keeps above the ball, unturned
         var character = EngineSound(parts, Child(root.transform, "runnerCharacter", 0f, 0f).AddComponent<TBChar>());
         character.ball = parts.runner;
         GameObject model = Primitive(PrimitiveType.Capsule, "runnerModel", character.transform, Vector3.zero); // blinks when hit

@@ -39,8 +39,9 @@ public static partial class Scenes
         stick.AddComponent<RatchetedEmulatedJoystickDisplay>();
     }
 
-    // The tunnel architect's touch parts of the HUD: the part turned by the device's tilt and the speed
-    // slider dragged by a finger between its top and bottom.
+    // The tunnel architect's touch parts of the HUD: the part turned by the device's tilt, the speed
+    // slider dragged by a finger between its top and bottom, whose speed control drives the architect's ball
+    // (the slider's middle keeps the ball's own speed, 100), and the viewer turned as the player's controls turn.
     static void TouchParts(HUDScreen hud)
     {
         Transform part = hud.tunnelArchiVars.archiGUI.transform;
@@ -52,6 +53,11 @@ public static partial class Scenes
         slider.direction = Vector3.one;
         slider.top = Child(part, "speedTop", 5f, 2f).transform;
         slider.bottom = Child(part, "speedBottom", 5f, -2f).transform;
+        var speed = knob.AddComponent<SpeedControl>();
+        speed.slider = slider;
+        speed.baseSpeed = 200f;
+        Once(speed, false, () => speed.target = GameController.MyPlayer.archiBall);
+        Primitive(PrimitiveType.Cube, "rotationViewer", part, new Vector3(-5f, 2f, 0f)).AddComponent<RotationViewer>();
     }
 
     // The cockpit shown in VR: the runner's, snake architect's and tunnel architect's instruments and the
@@ -147,7 +153,7 @@ public static partial class Scenes
 
     // The device commands: `hydra <left|right|unknown> plug|unplug|pos x y z|rot x y z|press B|release B`,
     // `spacenav rot x y z`, `touch x y` (a finger down, or the held one moved), `touch end`, `accel x y z`;
-    // `where <object>` prints an object's place and turn, `cockpit` the cockpit's instruments.
+    // `where <object>` prints an object's place and turn (a ball's speed, a sound's state), `cockpit` the cockpit's instruments.
     public static void Device(string command, string arg)
     {
         string[] a = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -172,7 +178,9 @@ public static partial class Scenes
                 Camera cam = go ? Camera.allCameras.Where(k => (k.cullingMask & (1 << go.layer)) != 0).OrderByDescending(k => k.depth).FirstOrDefault() : null;
                 Console.WriteLine(go ? arg + " at " + go.transform.position.ToString("F3") + " turned " + go.transform.eulerAngles.ToString("F3")
                     + (cam ? " on screen " + (Vector2)cam.WorldToScreenPoint(go.transform.position) : "")
-                    + (go && go.GetComponent<LineRenderer>() ? " line to " + go.GetComponent<LineRenderer>().GetPosition(1).ToString("F3") : "") : "no active object named " + arg);
+                    + (go && go.GetComponent<LineRenderer>() ? " line to " + go.GetComponent<LineRenderer>().GetPosition(1).ToString("F3") : "")
+                    + (go.GetComponent<ArchitectBall>() ? " speed " + go.GetComponent<ArchitectBall>().speed : go.GetComponent<SLoopController>() ? " speed " + go.GetComponent<SLoopController>().horizSpeed : "")
+                    + (go.audio ? (go.audio.isPlaying ? " playing" : " silent") + (go.audio.mute ? ", muted" : "") : "") : "no active object named " + arg);
                 break;
             case "cockpit":
                 foreach (NumeralDisplay n in UnityEngine.Object.FindObjectsOfType<NumeralDisplay>())

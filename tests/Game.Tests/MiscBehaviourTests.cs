@@ -4,6 +4,12 @@ using Xunit;
 
 public class MiscBehaviourTests : GameTest
 {
+    public override void Dispose()
+    {
+        UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+        base.Dispose();
+    }
+
     [Fact]
     public void MuteButtonTogglesItsOwnAudioSource()
     {
@@ -109,6 +115,44 @@ public class MiscBehaviourTests : GameTest
         Assert.True(engine.baseSound.isPlaying);
         Assert.InRange(engine.baseSound.pitch, 0.5f, 3f); // from the slowest beat up as it speeds
         Assert.Contains(true, Enumerable.Range(0, 15).Select(i => { Frames(1); return engine.popPart1.isPlaying; }));
+    }
+
+    [Fact]
+    public void TheTunnelArchitectsMusicPacesTheAIRunnerAndItsMuteButtonMutesIt()
+    {
+        GameController.hasSetup = false;
+        GameController.gameMode = GAME_MODE.TUNNEL_JAM;
+        EngineHost.LoadScene("TedBrush");
+        Frames(3);
+        Program.Run("click architect");
+        Program.Run("key Return");
+        MusicalAwesome music = (MusicalAwesome)Object.FindObjectOfType(typeof(MusicalAwesome));
+        Assert.Same(GameController.AIPlayers[0].mySC, music.sc);
+        Frames(200); // past the 3 s grace period
+        Assert.True(music.realSource.isPlaying);
+        Assert.Equal(1f / 16f, GameController.MyPlayer.controls.rotationSpeed.z, 4); // the silent spectrum's roll
+        ((Behaviour)Object.FindObjectOfType(typeof(RunnerAgentController))).enabled = false; // the AI's pack and its character
+        GameController.AIPlayers[0].character.enabled = false;                                // set its speed too
+        float speed = music.sc.horizSpeed;
+        Frames(1);
+        Assert.Equal(music.scDelta, Mathf.Abs(music.sc.horizSpeed - speed), 3); // nudged a delta a frame
+        Click(100, 35);
+        Assert.True(music.realSource.mute);
+    }
+
+    [Fact]
+    public void TheArchitectsNameLabelKeepsAboveItsFlyingBall()
+    {
+        GameController.hasSetup = false;
+        GameController.gameMode = GAME_MODE.FREEFLY;
+        EngineHost.LoadScene("TedBrush");
+        Frames(3);
+        Program.Run("click architect");
+        Program.Run("key Return");
+        Frames(100);
+        ArchitectParts parts = GameController.MyPlayer.archiBall.parts;
+        Assert.True(parts.architect.transform.position.z > 100f);
+        Near(parts.architect.transform.position + Vector3.up * 2f, parts.playerName.transform.position, 0.01f);
     }
 
     [Fact]
