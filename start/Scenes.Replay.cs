@@ -12,7 +12,12 @@ public static partial class Scenes
         new GameObject("TimeRecordController").AddComponent<TimeRecordController>();
         new GameObject("SceneController").AddComponent<SceneController>();
         var creator = new GameObject("SceneCreator").AddComponent<SceneCreator>();
-        creator.runnerModel = EngineHost.BuildPrefab(RunnerDummy);
+        creator.runnerModel = EngineHost.BuildPrefab(() => // no engine sound: that is a live runner's (it reads the player's character)
+        {
+            GameObject dummy = RunnerDummy();
+            Object.DestroyImmediate(dummy.GetComponentInChildren<CarAudio>());
+            return dummy;
+        });
         creator.architectPrefab = EngineHost.BuildPrefab(ArchitectDummy);
         creator.camPrefab = Prefab(PrimitiveType.Cube, "cameraModel");
         Recorded(front.gameObject, "camera");

@@ -96,7 +96,7 @@ public class GameController : MonoBehaviour
 
 	public static PLAYER_TYPE PlayerType
 	{
-		get { return MyPlayer.type; }
+		get { return MyPlayer != null ? MyPlayer.type : PLAYER_TYPE.SPECTATOR; } // once left, the level's last frame only looks on
 	}
 
 	/// <summary>
