@@ -1,11 +1,24 @@
 // The snake round's parts of "TedBrush": the input devices its steering reads, the snake mode with its
 // prefabs and its chain of levels, the world map and its screen, and the begin screen's level rows. Each
 // level is a scene of its own, loaded on top of the game level.
+using System.Text;
 using UnityEngine;
 
 public static partial class Scenes
 {
     static SnakeLevelData[] snakeLevels;
+
+    // The `screen` lines of the level's knots (the level each leads to, its curve's alpha, 1 when faded in, its apples
+    // taken) and of the pointer's target.
+    static void DescribeKnots(StringBuilder sb)
+    {
+        if (SnakeLevel.curLevel && GameController.replayID == null)
+            foreach (SnakeKnot knot in SnakeLevel.curLevel.knots)
+                if (knot.knotCurve) sb.AppendLine("knot: " + knot.levelToLoadData.levelName + ", curve alpha " + knot.knotCurve.renderer.material.color.a.ToString("F2")
+                    + ", " + knot.nApplesCollected + " of " + knot.NApplesTotal + " apples" + (knot.KnotActive ? ", active" : ""));
+        if (SnakeJam.me && SnakeJam.me.ptr && SnakeJam.me.ptr.target)
+            sb.AppendLine("pointer: " + SnakeJam.me.ptr.target.name);
+    }
 
     // The level chain (first to last, easy to hard): prefabs made once, kept across loads as the map's
     // progress is.
@@ -118,11 +131,12 @@ public static partial class Scenes
         go.SetActive(true);
 
         BeginScreen begin = gui.GetComponentsInChildren<BeginScreen>(true)[0];
+        GameObject instructions = Hidden(begin, "snakeInstructions"); // shown, rows filled, once the level has loaded
         begin.snakeBeginScreen = new SnakeBeginScreen
         {
-            snakeInstructions = Hidden(begin, "snakeInstructions"),
-            knotsDisplay = Child(begin.transform, "knotsDisplay", 0f, 2f),
-            shiftDisplay = Text(begin.transform, "shiftDisplay", "Shift: look around", 0f, 2.5f).gameObject,
+            snakeInstructions = instructions,
+            knotsDisplay = Child(instructions.transform, "knotsDisplay", 0f, 2f),
+            shiftDisplay = Text(instructions.transform, "shiftDisplay", "Shift: look around", 0f, 2.5f).gameObject,
             centerDot = Hidden(begin, "centerDot"),
             bulletEasyMat = snake.knotCurveMatEasy, bulletMediumMat = snake.knotCurveMatMedium, bulletHardMat = snake.knotCurveMatHard,
         };

@@ -127,6 +127,7 @@ public static partial class Scenes
                 if (text.renderer.enabled && text.text != "") sb.AppendLine("text: " + text.text.Replace("\n", " "));
         sb.Append(DescribePhoneDemo());
         DescribeRows(sb);
+        DescribeKnots(sb);
         foreach (string drawn in EngineHost.GuiShown) sb.AppendLine("gui: " + drawn);
         if (TrackLine() != null) sb.AppendLine(TrackLine());
         return sb.ToString();

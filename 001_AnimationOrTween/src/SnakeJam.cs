@@ -734,6 +734,7 @@ public class SnakeJam : GameMode
 			&& steeringBridge.axis != null && steeringBridge.axis.axis != null)
 			steeringBridge.active = true;
 		hasSetup = true;
+		GameController.MainPaver.Reset(true); // the trail from the start line, not the orbit's moves to it
 		archiBall.targetSpeed = speed;
 		speed = 0;
 		if(GameController.OnMobile)

@@ -155,6 +155,8 @@ public class VRController : MonoBehaviour
 				}
 			}
 		}
+		else if (GameController.me && GameController.me.prefabExists && GameController.MyPlayer != null && GameController.MyPlayer.dummy)
+			ToggleVRMode(false); // the front camera on this peer's ball, where turning VR off puts it
 	}
 
 	bool vrSetup = false;
