@@ -178,6 +178,7 @@ public static partial class Scenes
         parent.gameObject.AddComponent<SphereCollider>().radius = 150f;
         parent.collider.enabled = false; // the volume it fills, read for its radius; no contact under the ball's body
         FloaterPopulator populator = parent.gameObject.AddComponent<FloaterPopulator>();
+        populator.nextRingPathTime = float.MaxValue; // no ring path (key K still lays one) moves the snake off its level's line
         GameObject obstacle = Prefab(PrimitiveType.Cube, "obstacle");
         obstacle.layer = LayerNames.FLOATER_LAYER_NUM;
         obstacle.AddComponent<Floater>().minGrowSize = obstacle.GetComponent<Floater>().maxGrowSize = 3f;
