@@ -1300,7 +1300,7 @@ public class SnakeJam : GameMode
 				GUILayout.BeginVertical();
 				{
 					GUILayout.Label("Unlock levels:");
-					if(GUILayout.Button("Unlock default level: " + curLevelData.defaultNextLevel.levelName))
+					if(curLevelData.defaultNextLevel != null && GUILayout.Button("Unlock default level: " + curLevelData.defaultNextLevel.levelName)) // none past the last level
 					{
 						UnlockLevel(curLevelData.defaultNextLevel);
 					}
