@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -8,6 +9,7 @@ public class SnakeRoundTests : GameTest
     public override void Dispose()
     {
         Mode.RemoveAllModes();
+        GameController.replayID = null; // a replay viewed
         ArchitectGameplay.activeCameraDirection = CAMERA_DIRECTION.FRONT;
         UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
         base.Dispose();
@@ -35,9 +37,57 @@ public class SnakeRoundTests : GameTest
         Assert.Same(BeginScreen.me, GUIController.me.currentScreen);
         Assert.Equal("Snake Level 2", SnakeLevel.curLevel.name);
 
+        float high = PlayerPrefs.GetFloat("HighScore");
         Run("click begin", "wait 60", "click ok", "wait 300"); // straight on into the last level's rock
         Assert.True(GameController.RoundOver);
         Assert.Equal(Conclusion.Crashed, SnakeJam.me.conclusion);
         Assert.False(HUDScreen.me.snakeVars.continueButton.activeSelf);
+        Assert.Equal(high, PlayerPrefs.GetFloat("HighScore")); // a lower score keeps it
+        Run("hold T", "hold U", "hold I", "wait 1"); // the cheat panel, no default next level to unlock
+        Assert.Contains("Unlock levels:", EngineHost.GuiShown);
+    }
+
+    [Fact]
+    public void TheFrontCameraRidesTheBallAndARoundWithVRTurnedOffMidwayIsStillWon()
+    {
+        EngineHost.LoadScene("Main Menu");
+        Run("wait 3", "click startGame", "wait 5");
+        Assert.Same(GameController.MyPlayer.archiBall.transform, GameController.me.frontCamera.transform.parent);
+        Run("click begin", "wait 60", "click ok", "wait 20", "hold LeftControl", "key O", "wait 20", "key O", "release LeftControl");
+        Assert.False(VRController.VRMode);
+        Run("wait 300"); // the camera's crash ray meets no track laid before the round
+        Assert.Equal(Conclusion.Success, SnakeJam.me.conclusion);
+    }
+
+    [Fact]
+    public void AfterARoundShareUploadsTheShotAgainPlaysTheLevelAnewAndViewReplayPlaysTheRound()
+    {
+        string server = DataPath + "-server";
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        Scenes.ServerURL = "http://127.0.0.1:" + port;
+        StandInServer.Start(port, server);
+        try
+        {
+            EngineHost.LoadScene("Main Menu");
+            Run("wait 3", "click startGame", "wait 5", "click begin", "wait 60", "click ok", "wait 300", "click share_facebook");
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!Directory.Exists(server + "/screenshots") || Directory.GetFiles(server + "/screenshots").Length == 0)
+            {
+                Assert.True(clock.ElapsedMilliseconds < 30000, "no screenshot reached the server");
+                Run("wait 5");
+            }
+
+            Run("click again", "wait 10");
+            Assert.Same(BeginScreen.me, GUIController.me.currentScreen);
+            Assert.Equal("Snake Level 1", SnakeLevel.curLevel.name);
+            Run("click begin", "wait 300");
+            Assert.Equal(Conclusion.Success, SnakeJam.me.conclusion);
+            Run("click viewReplay", "wait 10");
+            Assert.Same(PlayRecordingScreen.me, GUIController.me.currentScreen);
+        }
+        finally { StandInServer.Stop(); }
     }
 }

@@ -62,6 +62,26 @@ public class SnakeTests : GameTest
     }
 
     [Fact]
+    public void AKnotsRowFadesItsCurveInWhileHoveredAndKeepsItOnceClicked()
+    {
+        EngineHost.LoadScene("Main Menu");
+        Run("wait 3", "click startGame", "mouse 100 100", "wait 200"); // the level's preview of its knots has faded
+        SnakeLevelDisplayRow row = BeginScreen.me.snakeBeginScreen.levelRow;
+        Material curve = SnakeLevel.curLevel.knots[0].knotCurve.renderer.material;
+        Assert.Same(SnakeLevel.curLevel.knots[0].knotCurve, row.knotCurve);
+        Assert.Equal(0f, curve.color.a);
+        Camera cam = System.Linq.Enumerable.First(System.Linq.Enumerable.OrderByDescending(Camera.allCameras, c => c.depth), c => (c.cullingMask & (1 << row.gameObject.layer)) != 0);
+        EngineHost.MoveMouse(cam.WorldToScreenPoint(row.collider.bounds.center));
+        Frames(60);
+        Assert.Equal(1f, curve.color.a);
+        Run("mouse 100 100", "wait 60");
+        Assert.Equal(0f, curve.color.a);
+        Run("click levelRow", "mouse 100 100", "wait 60");
+        Assert.True(row.clicked);
+        Assert.Equal(1f, curve.color.a);
+    }
+
+    [Fact]
     public void TheFirstLevelsTutorialPopsUpASecondAfterTheRoundStartsOnlyOnce()
     {
         DisplayDialog.dialogsNotToBeShownAgain.Clear();
