@@ -72,20 +72,27 @@ public class SnakeRoundTests : GameTest
         try
         {
             EngineHost.LoadScene("Main Menu");
-            Run("wait 3", "click startGame", "wait 5", "click begin", "wait 60", "click ok", "wait 300", "click share_facebook");
+            Run("wait 100", "click startGame", "wait 5", "click begin", "wait 60", "click ok", "wait 300", "click share_facebook"); // the data service's session registered first
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!Directory.Exists(server + "/screenshots") || Directory.GetFiles(server + "/screenshots").Length == 0)
             {
                 Assert.True(clock.ElapsedMilliseconds < 30000, "no screenshot reached the server");
                 Run("wait 5");
             }
+            Assert.Equal(DataManager.me.gameSessionHold + ".png", Path.GetFileName(Directory.GetFiles(server + "/screenshots")[0])); // named by the round's game session
 
             Run("click again", "wait 10");
             Assert.Same(BeginScreen.me, GUIController.me.currentScreen);
             Assert.Equal("Snake Level 1", SnakeLevel.curLevel.name);
             Run("click begin", "wait 300");
             Assert.Equal(Conclusion.Success, SnakeJam.me.conclusion);
-            Run("click viewReplay", "wait 10");
+            Run("click viewReplay");
+            clock.Restart();
+            while (!PlayRecordingScreen.me || !PlayRecordingScreen.me.loaded)
+            {
+                Assert.True(clock.ElapsedMilliseconds < 30000, "the round's replay did not load");
+                Run("wait 5");
+            }
             Assert.Same(PlayRecordingScreen.me, GUIController.me.currentScreen);
         }
         finally { StandInServer.Stop(); }
