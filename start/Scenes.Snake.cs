@@ -12,7 +12,7 @@ public static partial class Scenes
     // taken) and of the pointer's target.
     static void DescribeKnots(StringBuilder sb)
     {
-        if (SnakeLevel.curLevel && GameController.replayID == null)
+        if (SnakeLevel.curLevel)
             foreach (SnakeKnot knot in SnakeLevel.curLevel.knots)
                 if (knot.knotCurve) sb.AppendLine("knot: " + knot.levelToLoadData.levelName + ", curve alpha " + knot.knotCurve.renderer.material.color.a.ToString("F2")
                     + ", " + knot.nApplesCollected + " of " + knot.NApplesTotal + " apples" + (knot.KnotActive ? ", active" : ""));
