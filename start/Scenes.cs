@@ -134,6 +134,7 @@ public static partial class Scenes
         if (GameController.MyPlayer != null && GameController.MyPlayer.character) sb.AppendLine("runner: " + GameController.MyPlayer.character.curState);
         sb.Append(DescribePhoneDemo());
         DescribeRows(sb);
+        DescribeKnots(sb);
         foreach (string drawn in EngineHost.GuiShown) sb.AppendLine("gui: " + drawn);
         if (TrackLine() != null) sb.AppendLine(TrackLine());
         return sb.ToString();

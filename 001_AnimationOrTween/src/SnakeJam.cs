@@ -734,6 +734,7 @@ public class SnakeJam : GameMode
 			&& steeringBridge.axis != null && steeringBridge.axis.axis != null)
 			steeringBridge.active = true;
 		hasSetup = true;
+		GameController.MainPaver.Reset(true); // the trail from the start line, not the orbit's moves to it
 		archiBall.targetSpeed = speed;
 		speed = 0;
 		if(GameController.OnMobile)
@@ -1299,7 +1300,7 @@ public class SnakeJam : GameMode
 				GUILayout.BeginVertical();
 				{
 					GUILayout.Label("Unlock levels:");
-					if(GUILayout.Button("Unlock default level: " + curLevelData.defaultNextLevel.levelName))
+					if(curLevelData.defaultNextLevel != null && GUILayout.Button("Unlock default level: " + curLevelData.defaultNextLevel.levelName)) // none past the last level
 					{
 						UnlockLevel(curLevelData.defaultNextLevel);
 					}
