@@ -195,7 +195,7 @@ public static partial class Scenes
         hud.archiDropsGUI = Child(hud.tunnelArchiVars.archiGUI.transform, "archiDrops", 0f, 0f).transform;
         hud.trackSelectionGUI = Child(hud.tunnelArchiVars.archiGUI.transform, "trackSelection", 0f, 0f).transform;
         SwitchTrack(hud);
-        hud.dropButtons = new SelectDropButton[0];
+        DropButtons(hud);
         hud.runnerGUI = Hidden(hud, "runnerGUI");
         hud.tunnelRunnerVars = new HUDScreenTunnelRunnerVars
         {
@@ -207,6 +207,7 @@ public static partial class Scenes
             shieldText = Text(hud.runnerGUI.transform, "shields", "0", -3f, 3f),
             coinsTillShieldText = Text(hud.runnerGUI.transform, "coinsTillShield", "0", -2f, 3f),
         };
+        RunnerControls(hud);
         hud.snakeVars = new HUDScreenSnakeVars { snakeGUI = Hidden(hud, "snakeGUI"), ratchetedEmulatedJoystick = Hidden(hud, "emulatedJoystick") };
         EmulatedJoystick(hud.snakeVars.ratchetedEmulatedJoystick);
         TouchParts(hud);

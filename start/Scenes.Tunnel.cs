@@ -1,6 +1,7 @@
 // The tunnel race's parts: the players' control prefabs (a PlayerController each, the runner's rolling only), the
 // AI's prototype, the getaway galaxy (the architect's side sized to its ball's turn, 35 x 15 from the middle); in the game level the flash over the view, and in a tunnel game the
 // TunnelJam with its rules and blank placeholder prefabs (pickups, bullets, floaters), and the results screen.
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -29,6 +30,60 @@ public static partial class Scenes
             go.AddComponent<PlayerController>().isRunner = runner;
             return go;
         });
+    }
+
+    // The runner's HUD keys: W boosts (a burst as it goes down, boosting while held; its graphic plays "goingDown" and
+    // "goingUp"), S brakes; and the catch-up offer's pictures (its box, check and cross).
+    static void RunnerControls(HUDScreen hud)
+    {
+        var speedUp = (SpeedRunnerButton)Button(hud, "speedUp", "W", 6f, -1.5f, null, typeof(SpeedRunnerButton));
+        Child(speedUp, ButtonName.RUNNERSPEEDUP, hud.runnerGUI);
+        speedUp.hotkey = "w";
+        speedUp.runnerButton = Primitive(PrimitiveType.Quad, "speedUpGraphic", speedUp.transform, Vector3.forward * 0.1f);
+        Object.DestroyImmediate(speedUp.runnerButton.collider);
+        Animation clips = speedUp.runnerButton.AddComponent<Animation>();
+        foreach (string clip in new[] { "goingDown", "goingUp" })
+            clips.AddClip(new AnimationClip { name = clip }, clip);
+        Button brake = Button(hud, "brake", "S", -6f, -1.5f);
+        Child(brake, ButtonName.RUNNERBREAK, hud.runnerGUI);
+        brake.hotkey = "s";
+        hud.check = Tile("check");
+        hud.ex = Tile("ex");
+        hud.catchUpTextGUI = Tile("catchUpText");
+    }
+
+    // The `screen` line of this player's runner: its state, speed, saved speed-up, lives, distance behind the
+    // architect and the boost graphic's clip.
+    static string RunnerLine()
+    {
+        Player player = MultiplayerController.MyPlayer;
+        TBChar runner = player != null && player.IsRunner ? player.character : null;
+        if (!runner || !HUDScreen.me)
+            return null;
+        AnimationClip clip = HUDScreen.me.buttons.OfType<SpeedRunnerButton>().First().runnerButton.animation.clip;
+        return "runner: " + runner.curState + ", speed " + (int)player.mySC.horizSpeed + ", speed-up " + runner.speedupSaved.ToString("F1")
+            + ", lives " + runner.livesCount + ", " + (int)player.AverageRunnerDist + " behind" + (clip ? ", " + clip.name : "");
+    }
+
+    // The architect's drop buttons, one a drop type, each with its menu of that type's drops (opened while the button
+    // is held; let go over one to pick it), set up by the architect's rules with the track's drops.
+    static void DropButtons(HUDScreen hud)
+    {
+        hud.dropButtons = new[] { DROP_TYPE.STICKER, DROP_TYPE.BULLET }.Select((type, i) =>
+        {
+            string name = type.ToString().ToLower();
+            var button = (SelectDropButton)Button(hud, name + "Drop", type.ToString(), 0f, 0f, null, typeof(SelectDropButton));
+            button.transform.parent = hud.archiDropsGUI;
+            button.transform.localPosition = new Vector3((i - 1) * 2.5f, 2.5f, 0f); // above the screen's bottom edge
+            button.dropType = type;
+            button.iconPlane = Primitive(PrimitiveType.Quad, name + "Icon", button.transform, Vector3.back * 0.1f).renderer;
+            button.menu = Child(button.transform, name + "Menu", 0f, 1.5f);
+            button.menu.AddComponent<Animation>();
+            button.menu.AddComponent<DropMenuData>().buttons = Enumerable.Range(0, 2)
+                .Select(j => Primitive(PrimitiveType.Quad, name + "Item" + j, button.menu.transform, new Vector3(j * 1.2f, 0f, 0f)).AddComponent<DropMenuButtonData>()).ToArray();
+            button.menu.SetActive(false);
+            return button;
+        }).ToArray();
     }
 
     // The flash: a screen always shown behind the others, its plane covering the view, blank until a flash

@@ -129,6 +129,7 @@ public static partial class Scenes
         DescribeRows(sb);
         foreach (string drawn in EngineHost.GuiShown) sb.AppendLine("gui: " + drawn);
         if (TrackLine() != null) sb.AppendLine(TrackLine());
+        if (RunnerLine() != null) sb.AppendLine(RunnerLine());
         return sb.ToString();
     }
 }

@@ -5,7 +5,8 @@
  * so (SpawnGetaway: HUD count from archiGetawayStartTime, the mode places it through
  * SpawnGetawayOverride). It also keeps the architect's drops: the one chosen per drop type from the
  * current track's drops (GameController.AllTracksDropsData), the mana of each type, which grows
- * over time up to maxMana and pays for each drop when usingMana, and the placing of a drop on the
+ * over time up to maxMana and pays for each drop when usingMana (the HUD's drop buttons show them,
+ * set up here with each track's drops), and the placing of a drop on the
  * track: looking back (CAMERA_DIRECTION.BACK) the drop is held under the pointer and let go on
  * release, looking ahead it goes down at once on the track under the architect.
  */
@@ -143,6 +144,9 @@ public class ArchitectGameplay : MonoBehaviour
 			if (!dropMana.ContainsKey(pair.Key))
 				dropMana[pair.Key] = usingMana ? 0f : maxMana;
 		}
+		if (HUDScreen.me != null && GameController.MainPaver != null)
+			foreach (SelectDropButton button in HUDScreen.me.dropButtons)
+				button.SetupButtonAndMenu(); // the HUD's drop buttons and menus show this track's drops
 	}
 
 	bool CanAfford(Drop drop)

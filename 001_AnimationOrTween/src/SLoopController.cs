@@ -4,7 +4,7 @@
  * attached the controller is in currentSpline.followers. A positive horizSpeed moves toward the
  * chain's end (the paver: runners chase the architect, AverageRunnerDist falls), a negative one
  * toward its begin (the oldest track). Running off the begin calls LeaveSplineFront, off the end
- * LeaveSplineBack.
+ * LeaveSplineBack; a runner's ball waits at the end instead.
  */
 using UnityEngine;
 
@@ -79,6 +79,10 @@ public class SLoopController : MonoBehaviour {
 		float along = Vector3.Dot(pos - from.position, dir);
 
 		if(horizSpeed > 0f && groundNode.next == null && along >= segment.magnitude){
+			if(GetComponent<RunnerBall>()){ // a runner caught up with the architect: it waits at the track's end
+				rigidbody.velocity = Vector3.zero;
+				return;
+			}
 			detach();
 			LeaveSplineBack();
 			return;

@@ -28,6 +28,7 @@ namespace UnityEngine
             return i >= 0 ? clips[i] : null;
         }
         public int GetClipCount() { return clips.Count; }
+        public void AddClip(AnimationClip clip, string newName) { clips.Add(clip); names.Add(newName); }
 
         // Plays the default clip; false if it is not one of this component's clips.
         public bool Play()
