@@ -8,18 +8,28 @@ public class TunnelTests : GameTest
     public override void Dispose()
     {
         UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+        UDPConnection.port = "25000";
         base.Dispose();
     }
 
-    static void Play(string role, int frames)
+    static void Play(string role, int frames, GAME_MODE mode = GAME_MODE.TUNNEL_JAM, int framesBeforeBegin = 0)
     {
         GameController.hasSetup = false;
-        GameController.gameMode = GAME_MODE.TUNNEL_JAM;
+        GameController.gameMode = mode;
+        UDPConnection.port = "25013"; // the level hosts its game: off the port other games on this machine share
         EngineHost.LoadScene("TedBrush");
         Frames(3);
         Program.Run("click " + role);
+        Frames(framesBeforeBegin);
         Program.Run("key Return");
         Frames(frames);
+    }
+
+    // The mouse over an object of the HUD, as the GUI camera sees it.
+    static void MouseOver(string name)
+    {
+        Vector3 point = GUIController.me.perspCam.WorldToScreenPoint(GameObject.Find(name).transform.position);
+        Program.Run("mouse " + point.x + " " + point.y);
     }
 
     [Fact]
@@ -46,5 +56,72 @@ public class TunnelTests : GameTest
         Frames(10);
         Assert.True(TunnelJam.me.ArchiTurnAngle < 0f);
         Assert.True(Quaternion.Angle(before, parent.rotation) > 10f);
+    }
+
+    [Fact]
+    public void TheRunnersWKeyBoostsWithItsGraphicsClipsAndSBrakes()
+    {
+        Play("runner", 200);
+        TBChar runner = GameController.MyPlayer.character;
+        runner.speedupSaved = 40f; // one speed pickup's worth
+        Animation graphic = GameObject.Find("speedUpGraphic").animation;
+        Program.Run("hold W");
+        Assert.Equal(TBChar.RUNNER_STATE.BOOST_BURST, runner.curState);
+        Assert.Equal("goingDown", graphic.clip.name);
+        Assert.Equal(37.5f, runner.speedupSaved);
+        Program.Run("release W");
+        Assert.Equal(TBChar.RUNNER_STATE.NORMAL, runner.curState);
+        Assert.Equal("goingUp", graphic.clip.name);
+        Program.Run("hold S");
+        Assert.Equal(TBChar.RUNNER_STATE.BRAKING, runner.curState);
+        Program.Run("release S");
+        Assert.Equal(TBChar.RUNNER_STATE.NORMAL, runner.curState);
+    }
+
+    [Fact]
+    public void ARunnerFarBehindIsOfferedTheCatchUpAndReturnTakesIt()
+    {
+        Play("runner", 10);
+        ArchitectBall architect = GameController.TheArchitect.archiBall;
+        architect.speed = architect.targetSpeed = 400f; // away from the runner
+        TBChar runner = GameController.MyPlayer.character;
+        for (int i = 0; i < 1000 && System.Array.IndexOf(EngineHost.GuiShown, "[button] check") < 0; i++) Frames(1);
+        Assert.True(GameController.MyPlayer.AverageRunnerDist > 1500f);
+        Assert.Contains("[button] ex", EngineHost.GuiShown);
+        Program.Run("key Return");
+        Assert.Equal(TBChar.RUNNER_STATE.BULLET_BILL, runner.curState);
+        Assert.Equal(2, runner.livesCount);
+        Assert.Equal(runner.bulletBillSpeed, GameController.MyPlayer.mySC.horizSpeed);
+    }
+
+    [Fact]
+    public void TheArchitectPicksADropFromItsButtonsMenuAndTheDropsBulletsUseItsType()
+    {
+        Play("architect", 50, GAME_MODE.TUNNEL);
+        Assert.Equal("Sticker1-Coral", ArchitectGameplay.me.dropSelectedPerType[DROP_TYPE.STICKER].name);
+        MouseOver("bulletDrop");
+        Program.Run("hold Mouse0");
+        Frames(30); // held: its menu opens with the type's other drop
+        MouseOver("Bullet2-Skull");
+        Program.Run("release Mouse0");
+        Assert.Equal("Bullet2-Skull", ArchitectGameplay.me.dropSelectedPerType[DROP_TYPE.BULLET].name);
+        Assert.Equal(DROP_TYPE.BULLET, ArchitectGameplay.me.dropTypeSelected);
+        Assert.NotNull(GameObject.Find("Bullet1-Bullet")); // the menu now offers the other one
+    }
+
+    [Fact]
+    public void ARunnerThatCaughtUpWithTheArchitectStaysOnTheTrackAndThrowsTheBulletItTakes()
+    {
+        Play("runner", 300, GAME_MODE.TUNNEL_JAM, 150); // on the begin screen the runner reaches the track's end
+        TBChar runner = GameController.MyPlayer.character;
+        Assert.NotNull(GameController.MyPlayer.mySC.groundNode);
+        GameObject pickup = (GameObject)Object.Instantiate(TunnelJam.me.runnerPickupVars.pickupPrefab, Vector3.up * 5000f, Quaternion.identity);
+        Frames(1);
+        pickup.transform.position = runner.transform.position;
+        Frames(2);
+        Assert.Equal(1, runner.nBulletsCollected);
+        var bullet = (RunnerBulletSplineController)Object.FindObjectOfType(typeof(RunnerBulletSplineController));
+        Assert.Same(runner, bullet.shooter);
+        Assert.Equal(-TunnelJam.me.runnerBulletSpeed, bullet.horizSpeed);
     }
 }
