@@ -220,9 +220,7 @@ public class HUDScreen : GUIScreen {
                             snakeVars.ratchetedEmulatedJoystick.SetActive(true);
                         break;
 
-                    case GAME_MODE.TUNNEL_JAM:
-                        break;
-
+                    case GAME_MODE.TUNNEL_JAM: // its tracks switch by hand (TunnelJam.manualTrackSwitching)
                     case GAME_MODE.TUNNEL:
                     default: // fall through to the tunnel run, the default
                         tunnelArchiVars.archiGUI.SetActive(true);

@@ -97,7 +97,7 @@ public class TunnelTests : GameTest
     [Fact]
     public void TheArchitectPicksADropFromItsButtonsMenuAndTheDropsBulletsUseItsType()
     {
-        Play("architect", 50, GAME_MODE.TUNNEL);
+        Play("architect", 50); // the lobby's race shows the architect's HUD too
         Assert.Equal("Sticker1-Coral", ArchitectGameplay.me.dropSelectedPerType[DROP_TYPE.STICKER].name);
         MouseOver("bulletDrop");
         Program.Run("hold Mouse0");
