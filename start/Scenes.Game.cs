@@ -209,7 +209,7 @@ public static partial class Scenes
         hud.archiDropsGUI = Child(hud.tunnelArchiVars.archiGUI.transform, "archiDrops", 0f, 0f).transform;
         hud.trackSelectionGUI = Child(hud.tunnelArchiVars.archiGUI.transform, "trackSelection", 0f, 0f).transform;
         SwitchTrack(hud);
-        hud.dropButtons = new SelectDropButton[0];
+        DropButtons(hud);
         hud.runnerGUI = Hidden(hud, "runnerGUI");
         hud.tunnelRunnerVars = new HUDScreenTunnelRunnerVars
         {
@@ -221,13 +221,7 @@ public static partial class Scenes
             shieldText = Text(hud.runnerGUI.transform, "shields", "0", -3f, 3f),
             coinsTillShieldText = Text(hud.runnerGUI.transform, "coinsTillShield", "0", -2f, 3f),
         };
-        // The runner's speed-up (held: boost) and brake buttons, with the keys their letters show off mobile.
-        Button speedUp = Button(hud, "speedUp", "Speed up", 7f, -2.5f, null, typeof(SpeedRunnerButton));
-        Child(speedUp, ButtonName.RUNNERSPEEDUP, hud.runnerGUI);
-        speedUp.hotkey = "w";
-        Button brake = Button(hud, "brake", "Brake", 7f, -3.5f);
-        Child(brake, ButtonName.RUNNERBREAK, hud.runnerGUI);
-        brake.hotkey = "s";
+        RunnerControls(hud);
         hud.snakeVars = new HUDScreenSnakeVars { snakeGUI = Hidden(hud, "snakeGUI"), ratchetedEmulatedJoystick = Hidden(hud, "emulatedJoystick") };
         EmulatedJoystick(hud.snakeVars.ratchetedEmulatedJoystick);
         TouchParts(hud);

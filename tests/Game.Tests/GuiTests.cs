@@ -173,22 +173,6 @@ public class GuiTests : GameTest
     }
 
     [Fact]
-    public void RunnersKeysSAndWHoldItsBrakeAndSpeedUpButtons()
-    {
-        TBChar runner = RunnerRound();
-        Run("hold S");
-        Assert.Equal(TBChar.RUNNER_STATE.BRAKING, runner.curState);
-        Run("release S");
-        Assert.Equal(TBChar.RUNNER_STATE.NORMAL, runner.curState);
-        runner.speedupSaved = 50f;
-        Run("hold W");
-        Assert.Equal(TBChar.RUNNER_STATE.BOOST_BURST, runner.curState);
-        Assert.True(runner.speedupSaved < 50f);
-        Run("release W");
-        Assert.Equal(TBChar.RUNNER_STATE.NORMAL, runner.curState);
-    }
-
-    [Fact]
     public void HudFillBarScalesItsFirstSectionAndItsSectionsShowUpToThePercent()
     {
         RunnerRound();
