@@ -26,9 +26,9 @@ public static class Program
         Directory.CreateDirectory(Application.persistentDataPath);
         Scenes.Register();
         EngineHost.LoadScene(scene);
-        if (replay != null) // as a replay link opens the game, once the data service has started
+        if (replay != null) // as a replay link opens the game, once the data service has started (after "Loading")
         {
-            EngineHost.Step();
+            while (DataManager.me == null) EngineHost.Step();
             DataManager.me.LoadReplayById(replay);
         }
 
