@@ -64,7 +64,7 @@ public static partial class Scenes
     }
 
     // The architect's object: ArchitectParts on the root (its terrain collider and name label), the ball's parent
-    // that turns and moves, and the ball with the architect's rules and its trigger.
+    // that turns and moves, and the ball with the architect's rules, its trigger and the Builder that paves where it flies.
     static GameObject ArchitectDummy()
     {
         var root = new GameObject("ArchitectDummy");
@@ -73,9 +73,9 @@ public static partial class Scenes
         parts.playerName = Text(root.transform, "playerName", "", 0f, 2f);
         parts.terrainCollider = Child(root.transform, "terrainCollider", 0f, 0f).AddComponent<SphereCollider>();
         GameObject parent = Child(root.transform, "architectParent", 0f, 0f);
-        parts.paver = Child(parent.transform, "Builder", 0f, 0f).AddComponent<Paver>(); // lays the track behind
-        parts.paver.PaveOnStart = true;
         GameObject ball = Child(parent.transform, "architectBall", 0f, 0f);
+        parts.paver = Child(ball.transform, "Builder", 0f, 0f).AddComponent<Paver>(); // lays the track behind the ball (the runners' track ends at the architect)
+        parts.paver.PaveOnStart = true;
         Primitive(PrimitiveType.Cube, "Car", root.transform, Vector3.zero); // the body, hidden in VR's cockpit
         ball.AddComponent<SphereCollider>().isTrigger = true;
         ball.AddComponent<Rigidbody>().isKinematic = true; // its trigger meets what it flies into

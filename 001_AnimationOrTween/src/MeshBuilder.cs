@@ -537,10 +537,10 @@ public class MeshBuilder {
 		tmp.type = type;
 		tmp.LODLevel = LODLevel;
 		if(trackMesh != null) trackMesh.AddLoop(tmp);		
+		Vector3 zeroPosition = new Vector3(tmp.localPosition.x, tmp.localPosition.y);
 		if(!addBone) tmp.ParentTo(parent);
 		
 		parent.trackLoops.Add(tmp);
-		Vector3 zeroPosition = new Vector3(tmp.localPosition.x, tmp.localPosition.y);
 		tmp.position = zeroPosition + position;
 		tmp.localScale = Vector3.Scale(tmp.localScale, scale);
 		

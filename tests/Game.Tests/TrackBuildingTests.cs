@@ -165,8 +165,11 @@ public class TrackRunnerTests : GameTest
         SLoopController sc = GameController.MyPlayer.mySC;
         Assert.Same(paver.coreSpline, sc.currentSpline);
         Assert.True(sc.transform.position.z > 400f);
-        Assert.Equal(paver.transform.position.z - sc.transform.position.z, GameController.MyPlayer.AverageRunnerDist, 0);
+        Assert.Equal(paver.coreSpline.length - sc.groundNode.lengthSoFar - (sc.transform.position - sc.groundNode.position).z, GameController.MyPlayer.AverageRunnerDist, 0); // along the track, which turns with the architect
         Assert.True(GameController.MyPlayer.character.onGround);
+        RaycastHit ground;
+        Assert.True(Physics.Raycast(sc.transform.position, Vector3.down, out ground, 40f, LayerNames.TERRAIN_LAYER_MASK)); // the track's ground is under the ball the architect's turns took off the axis
+        Assert.Equal(GameController.MyPlayer.character.maxNormalSpeed, sc.horizSpeed); // running, not slowed as fallen off
         UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
     }
 }

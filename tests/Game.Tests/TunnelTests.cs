@@ -79,6 +79,22 @@ public class TunnelTests : GameTest
     }
 
     [Fact]
+    public void SpaceJumpsTheRunnerOffTheTrackAndItLandsBack()
+    {
+        Play("runner", 300, GAME_MODE.TUNNEL); // behind the architect, on the track
+        TBChar runner = GameController.MyPlayer.character;
+        Transform ball = GameController.MyPlayer.mySC.transform;
+        float standing = runner.transform.position.y - ball.position.y;
+        Program.Run("key Space");
+        Frames(10);
+        Assert.False(runner.onGround);
+        Assert.True(runner.transform.position.y - ball.position.y > standing + 3f);
+        Frames(100);
+        Assert.True(runner.onGround);
+        Assert.Equal(standing, runner.transform.position.y - ball.position.y, 0);
+    }
+
+    [Fact]
     public void ARunnerFarBehindIsOfferedTheCatchUpAndReturnTakesIt()
     {
         Play("runner", 10);
