@@ -15,6 +15,7 @@ public static partial class Scenes
         new GameObject("ConsoleGUI", typeof(ConsoleGUI)); // the "C" debug window
         KeptMultiplayerController();
         TrackDataObject();
+        new GameObject("Drive-By container"); // the architect's drive-bys gather here
 
         Camera front = new GameObject("Main Camera").AddComponent<Camera>();
         front.tag = "MainCamera";
@@ -59,7 +60,7 @@ public static partial class Scenes
     }
 
     // The architect's object: ArchitectParts on the root (its terrain collider and name label), the ball's parent
-    // that turns and moves, and the ball with the architect's rules and its trigger.
+    // that turns and moves, and the ball with the architect's rules, its trigger and its drive-by spawner.
     static GameObject ArchitectDummy()
     {
         var root = new GameObject("ArchitectDummy");
@@ -83,6 +84,7 @@ public static partial class Scenes
         FloaterPopulatorParts(parts.architect.floaterPopulatorParent);
         ball.AddComponent<PickupSpawner>();
         RingPath(ball);
+        ball.AddComponent<DriveBySpawner>().prefabs.Add(TunnelPrefab(PrimitiveType.Cube, "driveBy", 5f, "Default", "Obstacle", null)); // hazards left at the track's end
         ball.AddComponent<ArchitectGameplay>().coinSpawner = Child(ball.transform, "coinSpawner", 0f, 0f).AddComponent<PickupSpawner>();
         return root;
     }

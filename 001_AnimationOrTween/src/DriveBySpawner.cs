@@ -90,7 +90,7 @@ public class DriveBySpawner : MonoBehaviour
 
                 dropPositionDriveBys = droppedDriveBy.position;
 
-                GameController.AttachObjectToSpline(driveByParent, speed, GameController.MainPaver.coreSpline.end.previous, "SLoopController");
+                GameController.AttachObjectToSpline(driveByParent, speed, GameController.MainPaver.coreSpline.end.previous, "DriveBySplineController");
             }
         }
 
