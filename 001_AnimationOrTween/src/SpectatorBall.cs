@@ -24,27 +24,27 @@ public class SpectatorBall : TBBall
 
 			if (Input.GetKey(KeyCode.W))
 			{
-				transform.Translate(transform.forward * speed);
+				transform.Translate(Vector3.forward * speed);
 			}
 			if (Input.GetKey(KeyCode.S))
 			{
-				transform.Translate(transform.forward * -speed );
+				transform.Translate(Vector3.forward * -speed );
 			}
 			if (Input.GetKey(KeyCode.D))
 			{
-				transform.Translate(transform.right * speed);
+				transform.Translate(Vector3.right * speed);
 			}
 			if (Input.GetKey(KeyCode.A))
 			{
-				transform.Translate(transform.right * -speed);
+				transform.Translate(Vector3.right * -speed);
 			}
 			if (Input.GetKey(KeyCode.Q))
 			{
-				transform.Translate(transform.up * speed);
+				transform.Translate(Vector3.up * speed);
 			}
 			if (Input.GetKey(KeyCode.E))
 			{
-				transform.Translate(transform.up * -speed);
+				transform.Translate(Vector3.up * -speed);
 			}
 			// Shift affects the next step's movement, since it is checked after the translations;
 			// releasing it restores the speed captured in Start.
