@@ -121,4 +121,39 @@ public class MiscBehaviourTests : GameTest
         Frames(1);
         Near(new Vector3(0.6f, 0, 0.8f), indicator.transform.forward);
     }
+
+    [Fact]
+    public void TheBTRToysRacersJumpOnTheirHalfsClickTheSecondOnlyAfterItsDelay()
+    {
+        EngineHost.LoadScene("BTRController");
+        Frames(50);
+        Transform racer = GameObject.Find("racer").transform, second = GameObject.Find("secondRacer").transform;
+        foreach (string command in new[] { "mouse 200 360", "hold Mouse0", "release Mouse0", "mouse 1000 360", "hold Mouse0", "release Mouse0", "wait 5" })
+            Program.Run(command);
+        Assert.True(racer.position.y > 1f);
+        Assert.Equal(0.5f, second.position.y, 2); // held still until its delay
+        Assert.Equal(racer.position.x, GameObject.Find("racerCamera").transform.position.x);
+        Frames(250);
+        foreach (string command in new[] { "mouse 200 360", "hold Mouse0", "release Mouse0", "wait 5" })
+            Program.Run(command);
+        Assert.True(second.position.x > 0f);
+        Assert.True(second.position.y > 1f);
+    }
+
+    [Fact]
+    public void TheSpectatorFliesWhereItLooksFasterWithShift()
+    {
+        EngineHost.LoadScene("Spectator");
+        Frames(2);
+        foreach (string command in new[] { "mouse 700 360", "mouse 760 360", "hold W" })
+            Program.Run(command);
+        Transform spectator = GameObject.Find("Spectator").transform;
+        Vector3 from = spectator.position;
+        Frames(1);
+        Near(spectator.forward, spectator.position - from, 0.05f);
+        Program.Run("hold LeftShift");
+        from = spectator.position;
+        Frames(1);
+        Assert.Equal(2f, (spectator.position - from).magnitude, 2);
+    }
 }

@@ -47,4 +47,38 @@ public class TunnelTests : GameTest
         Assert.True(TunnelJam.me.ArchiTurnAngle < 0f);
         Assert.True(Quaternion.Angle(before, parent.rotation) > 10f);
     }
+
+    [Fact]
+    public void TheRunnersCameraTakesItsBallsRoll()
+    {
+        Play("runner", 200);
+        Program.Run("axis Mouse X 2");
+        Frames(10);
+        Transform ball = GameController.MyPlayer.runnerBall.transform;
+        RunnerCameraFollower follower = (RunnerCameraFollower)Object.FindObjectOfType(typeof(RunnerCameraFollower));
+        Assert.True(Quaternion.Angle(Quaternion.identity, ball.rotation) > 10f);
+        Assert.Equal(ball.rotation, follower.runnerCamera.transform.rotation);
+    }
+
+    [Fact]
+    public void TheArchitectLeavesDriveBysAtTheTracksEndThatGoWhenTheyRunOffIt()
+    {
+        Play("architect", 152); // the grace period ends: the first drive-by at once
+        Transform driveBy = GameObject.Find("DriveBy 0").transform;
+        Assert.Same(GameObject.Find("Drive-By container").transform, driveBy.parent.parent);
+        Assert.True(Vector3.Distance(GameController.MainPaver.coreSpline.end.position, driveBy.position) < 30f);
+        SLoopController rider = driveBy.parent.GetComponent<DriveBySplineController>();
+        Assert.Equal(75f, rider.horizSpeed);
+        Frames(300); // faster than the track grows, it runs off its end
+        Assert.False(rider);
+    }
+
+    [Fact]
+    public void ALoneArchitectsAIRunnerIsHandedToTheRunnerAgentController()
+    {
+        Play("architect", 5);
+        Assert.Equal(1, RunnerAgentController.me.numberOfAgents);
+        Assert.Same(GameController.MyPlayer, RunnerAgentController.me.player);
+        Assert.Equal("RunnerAgentController", RunnerAgentController.me.name);
+    }
 }
