@@ -53,7 +53,7 @@ public class AgentPack
 		if (player == null)
 			return;
 		float playerDist = player.AverageRunnerDist;
-		SLoopController playerSC = SCOf(player);
+		SLoopController playerSC = player.mySC;
 		if (float.IsInfinity(playerDist) || playerSC == null)
 			return;
 
@@ -79,7 +79,7 @@ public class AgentPack
 		for (int i = 0; i < agents.Count; i++)
 		{
 			Player agent = agents[i];
-			SLoopController agentSC = SCOf(agent);
+			SLoopController agentSC = agent.mySC;
 			if (agentSC == null)
 				continue;
 			float agentDist = agent.AverageRunnerDist;
@@ -88,14 +88,5 @@ public class AgentPack
 			float targetDist = playerDist + offset + agentSpacing * i;
 			agentSC.horizSpeed = Mathf.Clamp(playerSC.horizSpeed + (agentDist - targetDist) * catchUpRate, minSpeed, maxSpeed);
 		}
-	}
-
-	static SLoopController SCOf(Player p)
-	{
-		if (p.mySC != null)
-			return p.mySC;
-		if (p.runnerDummy != null)
-			return p.runnerDummy.sc;
-		return null;
 	}
 }

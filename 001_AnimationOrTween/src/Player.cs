@@ -44,10 +44,7 @@ public class Player
 	{
 		get
 		{
-			SLoopController sc = mySC;
-			if (sc == null && runnerDummy != null)
-				sc = runnerDummy.sc;
-			float distance = SLoop.DistanceAlongTrack(sc);
+			float distance = SLoop.DistanceAlongTrack(mySC);
 			return distance == -1 ? float.PositiveInfinity : distance;
 		}
 	}

@@ -3,8 +3,8 @@
  * vertex at or behind the object on the chain, currentSpline the loop it belongs to; while
  * attached the controller is in currentSpline.followers. A positive horizSpeed moves toward the
  * chain's end (the paver: runners chase the architect, AverageRunnerDist falls), a negative one
- * toward its begin (the oldest track). Running off the begin calls LeaveSplineFront, off the end
- * LeaveSplineBack.
+ * toward its begin (the oldest track). Running off the begin calls LeaveSplineFront; reaching the
+ * end calls LeaveSplineBack and the object waits there (a runner at the architect) while the chain grows.
  */
 using UnityEngine;
 
@@ -79,8 +79,8 @@ public class SLoopController : MonoBehaviour {
 		float along = Vector3.Dot(pos - from.position, dir);
 
 		if(horizSpeed > 0f && groundNode.next == null && along >= segment.magnitude){
-			detach();
 			LeaveSplineBack();
+			rigidbody.velocity = (to.position - pos) / Time.fixedDeltaTime; // waits at the end for the track to grow
 			return;
 		}
 		if(horizSpeed < 0f && groundNode.previous == null && along <= 0f){

@@ -327,7 +327,7 @@ public class TunnelJam : Mode
 			Transform archiBulletTrans = ((GameObject) Network.Instantiate(archiBullet, archiBall.transform.position, archiBall.transform.rotation, 0)).transform;
 			
 			// On AI, or if a person and this is the host, then attach & follow as usual
-			StartCoroutine(ArchiBulletSpawnObstacleWhenNearRunner(GameController.AttachObjectToSpline(archiBulletTrans, archiBulletSpeed, GameController.MainPaver.coreSpline.end.previous, "SLoopController")));
+			StartCoroutine(ArchiBulletSpawnObstacleWhenNearRunner(GameController.AttachObjectToSpline(archiBulletTrans, archiBulletSpeed, GameController.MainPaver.coreSpline.end.previous ?? GameController.MainPaver.coreSpline.end, "SLoopController")));
 
 			Destroy(colObj);
 		}

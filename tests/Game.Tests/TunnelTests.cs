@@ -11,10 +11,10 @@ public class TunnelTests : GameTest
         base.Dispose();
     }
 
-    static void Play(string role, int frames)
+    static void Play(string role, int frames, GAME_MODE mode = GAME_MODE.TUNNEL_JAM)
     {
         GameController.hasSetup = false;
-        GameController.gameMode = GAME_MODE.TUNNEL_JAM;
+        GameController.gameMode = mode;
         EngineHost.LoadScene("TedBrush");
         Frames(3);
         Program.Run("click " + role);
@@ -80,5 +80,31 @@ public class TunnelTests : GameTest
         Assert.Equal(1, RunnerAgentController.me.numberOfAgents);
         Assert.Same(GameController.MyPlayer, RunnerAgentController.me.player);
         Assert.Equal("RunnerAgentController", RunnerAgentController.me.name);
+    }
+
+    [Fact]
+    public void ALoneArchitectsAIRunnerFallsBehindOnTheTrackAndTheArchitectGetsAwayInTheMainMenusTunnel()
+    {
+        Play("architect", 2000, GAME_MODE.TUNNEL); // the AI runner waits at the track's end until the round, then falls behind
+        Assert.True(GameController.AIPlayers[0].AverageRunnerDist > 1000f && GameController.AIPlayers[0].AverageRunnerDist < 2000f);
+        for (int i = 0; i < 2000 && GUIController.me.currentScreen != WinScreen.me; i++) Frames(1); // the getaway after 35 s, 1000 ahead
+        Frames(2);
+        Assert.Same(GameController.MyPlayer, GameController.CurrentRound.winner);
+        Assert.Equal("YOU GOT AWAY!", WinScreen.me.winText.text);
+    }
+
+    [Fact]
+    public void TheArchitectsPickupBeforeTheTracksSecondVertexSendsItsBulletDownTheTrack()
+    {
+        EngineHost.LoadScene("Main Menu");
+        Frames(150);
+        Program.Run("click go"); // on the begin screen the first pickup meets the architect before the track has its second vertex
+        bool oneVertex = false;
+        ArchitectGameplay.ArchitectTriggerEnterHandler hit = (sender, args) => oneVertex |= GameController.MainPaver.coreSpline.end.previous == null;
+        ArchitectGameplay.OnArchitectTriggerEnter += hit;
+        for (int i = 0; i < 300 && !oneVertex; i++) { Frames(1); System.Threading.Thread.Sleep(10); } // the level loads in real time
+        ArchitectGameplay.OnArchitectTriggerEnter -= hit;
+        Assert.True(oneVertex, Application.loadedLevelName + " " + Time.time);
+        Assert.Null(GameObject.Find("archiBullet(Clone)")); // it rode the track, dropped its obstacle and went
     }
 }
