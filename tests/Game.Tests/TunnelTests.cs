@@ -87,8 +87,8 @@ public class TunnelTests : GameTest
     {
         Play("architect", 2000, GAME_MODE.TUNNEL); // the AI runner waits at the track's end until the round, then falls behind
         Assert.True(GameController.AIPlayers[0].AverageRunnerDist > 1000f && GameController.AIPlayers[0].AverageRunnerDist < 2000f);
-        for (int i = 0; i < 2000 && GUIController.me.currentScreen != WinScreen.me; i++) Frames(1); // the getaway after 35 s, 1000 ahead
-        Frames(2);
+        for (int i = 0; i < 2500 && WinScreen.me.winText.text == ""; i++) Frames(1); // the getaway after 35 s, 1000 ahead; the results after their scroll
+        Assert.Same(WinScreen.me, GUIController.me.currentScreen);
         Assert.Same(GameController.MyPlayer, GameController.CurrentRound.winner);
         Assert.Equal("YOU GOT AWAY!", WinScreen.me.winText.text);
     }
@@ -104,7 +104,7 @@ public class TunnelTests : GameTest
         ArchitectGameplay.OnArchitectTriggerEnter += hit;
         for (int i = 0; i < 300 && !oneVertex; i++) { Frames(1); System.Threading.Thread.Sleep(10); } // the level loads in real time
         ArchitectGameplay.OnArchitectTriggerEnter -= hit;
-        Assert.True(oneVertex, Application.loadedLevelName + " " + Time.time);
+        Assert.True(oneVertex);
         Assert.Null(GameObject.Find("archiBullet(Clone)")); // it rode the track, dropped its obstacle and went
     }
 }
