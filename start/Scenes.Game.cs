@@ -47,7 +47,6 @@ public static partial class Scenes
         GameObject gui = GameGui(game);
         ReplayParts(gui, front);
         TunnelParts(game);
-        Music();
         bool snake = GameController.gameMode == GAME_MODE.SNAKE_JAM;
         WorldMapScreen map = snake ? SnakeParts(gui) : null;
         if (!snake) // the campaign's map without its screen: a hidden display, no buttons to show
@@ -86,7 +85,7 @@ public static partial class Scenes
         parts.architect = ball.AddComponent<ArchitectBall>();
         parts.playerName.gameObject.AddComponent<TranslationConstraint>().target = ball.transform; // the label keeps above the flying ball, unturned
         parts.architect.parts = parts;
-        parts.architect.acceleration = parts.architect.deceleration = 1f; // up to the round's speed in a second
+        parts.architect.acceleration = 1f; // up to the round's speed in a second; a faster start (the tunnel's 250) eases off slowly
         parts.architect.floaterPopulatorParent = Child(ball.transform, "floaterPopulator", 0f, 0f).transform;
         FloaterPopulatorParts(parts.architect.floaterPopulatorParent);
         ball.AddComponent<PickupSpawner>();

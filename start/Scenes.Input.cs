@@ -40,8 +40,8 @@ public static partial class Scenes
     }
 
     // The tunnel architect's touch parts of the HUD: the part turned by the device's tilt, the speed
-    // slider dragged by a finger between its top and bottom, whose speed control drives the architect's ball
-    // (the slider's middle keeps the ball's own speed, 100), and the viewer turned as the player's controls turn.
+    // slider dragged by a finger between its top and bottom, whose speed control drives the architect's ball on a
+    // phone (the slider's middle: 100), and the viewer turned as the player's controls turn.
     static void TouchParts(HUDScreen hud)
     {
         Transform part = hud.tunnelArchiVars.archiGUI.transform;
@@ -56,7 +56,8 @@ public static partial class Scenes
         var speed = knob.AddComponent<SpeedControl>();
         speed.slider = slider;
         speed.baseSpeed = 200f;
-        Once(speed, false, () => speed.target = GameController.MyPlayer.archiBall);
+        Once(speed, () => speed.target = GameController.MyPlayer.archiBall);
+        speed.enabled = GameController.OnMobile; // a phone's slider sets the speed; on a desktop the round's own speeds hold
         Primitive(PrimitiveType.Cube, "rotationViewer", part, new Vector3(-5f, 2f, 0f)).AddComponent<RotationViewer>();
     }
 

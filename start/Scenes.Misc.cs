@@ -1,8 +1,7 @@
 // The small behaviours' placements: the player indicator prefab carries its PlayerIndicator (a LookAtConstraint
-// that faces away from the main camera), blank art; the game level's music-driven pacing, placed by hand; the
-// hand-placed parts that read a spawned player join it when the game sets its scene up or starts the round; the toy
-// scenes, each named after its script: the BTR toy and the spectator's free camera.
-using System.Linq;
+// that faces away from the main camera), blank art; the hand-placed parts that read a spawned player join it when
+// the game sets its scene up; the toy scenes, each named after its script: the BTR toy and the
+// spectator's free camera.
 using UnityEngine;
 
 public static partial class Scenes
@@ -45,49 +44,16 @@ public static partial class Scenes
         cam.gameObject.AddComponent<SpectatorBall>().control = cam.gameObject.AddComponent<TBController>();
     }
 
-    // The music-driven pacing: the spectrum of archSource (blank art: silent) stretches the object and rolls the
-    // architect's controls; after the grace period the music (realSource, with its Mute button) plays and the
-    // runner's speed is nudged to keep its distance from the architect. It runs on the architect's peer with a runner
-    // when the round starts (a joined runner has come by then).
-    static void Music()
-    {
-        var go = new GameObject("MusicalAwesome");
-        go.SetActive(false);
-        var music = go.AddComponent<MusicalAwesome>();
-        music.samples = new float[64];
-        music.archSource = MusicSource(go, "archSource");
-        music.realSource = MusicSource(go, "music");
-        music.realSource.gameObject.AddComponent<MuteMe>();
-        Once(music, true, () =>
-        {
-            Player runner = GameController.AIPlayers.Concat(MultiplayerController.connectedPlayers.Values).FirstOrDefault(p => p.IsRunner && p.mySC);
-            if (!GameController.MyPlayer.IsArchitect || runner == null) return;
-            music.controller = GameController.MyPlayer.controls;
-            music.sc = runner.mySC;
-            go.SetActive(true);
-        });
-    }
-
-    static AudioSource MusicSource(GameObject parent, string name)
-    {
-        AudioSource source = Child(parent.transform, name, 0f, 0f).AddComponent<AudioSource>();
-        source.clip = AudioClip.Create(name, 44100, 1, 44100, false, false);
-        source.loop = true;
-        return source;
-    }
-
-    // A scene's part that reads a spawned player is joined to it when the game sets its scene up (or when the round
-    // starts), once: an editor can't point a scene's object at one spawned later.
-    static void Once(Component part, bool roundStart, System.Action join)
+    // A scene's part that reads a spawned player is joined to it when the game sets its scene up, once: an editor
+    // can't point a scene's object at one spawned later.
+    static void Once(Component part, System.Action join)
     {
         GameController.SceneResetHandler once = null;
         once = () =>
         {
-            if (roundStart) GameController.OnRoundStart -= once;
-            else GameController.OnSetupScene -= once;
+            GameController.OnSetupScene -= once;
             if (part) join();
         };
-        if (roundStart) GameController.OnRoundStart += once;
-        else GameController.OnSetupScene += once;
+        GameController.OnSetupScene += once;
     }
 }

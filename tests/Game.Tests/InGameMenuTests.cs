@@ -98,7 +98,7 @@ public class InGameMenuTests : GameTest
         EngineHost.Release(KeyCode.Mouse0);
         Frames(2);
         Assert.True(held.collider.enabled);
-        Assert.Equal(mana - 1f, ArchitectGameplay.me.dropMana[DROP_TYPE.STICKER], 1);
+        Assert.InRange(ArchitectGameplay.me.dropMana[DROP_TYPE.STICKER], mana - 1f, mana - 0.9f); // paid, while mana grows
     }
 
     [Fact]

@@ -84,7 +84,7 @@ public class InputVRTests : GameTest
     }
 
     [Fact]
-    public void AFingerDragsTheArchitectsSpeedSliderThatDrivesItsBallAndTheDeviceTiltTurnsItsPart()
+    public void AFingerDragsTheArchitectsSpeedSliderAndTheDeviceTiltTurnsItsPart()
     {
         GameController.gameMode = GAME_MODE.TUNNEL;
         EngineHost.LoadScene(LevelNames.gameLevel);
@@ -94,8 +94,6 @@ public class InputVRTests : GameTest
         Vector2 at = HUDScreen.me.cam.WorldToScreenPoint(slider.transform.position);
         Run("touch " + at.x + " " + at.y, "touch " + at.x + " " + (at.y + 1000), "touch end");
         Assert.Equal(1f, slider.SliderValue, 3);
-        Frames(1);
-        Assert.Equal(200f, GameController.MyPlayer.archiBall.speed, 0); // the speed control: baseSpeed at the top
         GameController.me.playerController.rotation = Quaternion.Euler(0, 0, 30); // as a phone's tilt turns the controls
         Frames(1);
         Assert.Equal(30f, ((RotationViewer)Object.FindObjectOfType(typeof(RotationViewer))).transform.eulerAngles.z, 0.5f);

@@ -118,29 +118,6 @@ public class MiscBehaviourTests : GameTest
     }
 
     [Fact]
-    public void TheTunnelArchitectsMusicPacesTheAIRunnerAndItsMuteButtonMutesIt()
-    {
-        GameController.hasSetup = false;
-        GameController.gameMode = GAME_MODE.TUNNEL_JAM;
-        EngineHost.LoadScene("TedBrush");
-        Frames(3);
-        Program.Run("click architect");
-        Program.Run("key Return");
-        MusicalAwesome music = (MusicalAwesome)Object.FindObjectOfType(typeof(MusicalAwesome));
-        Assert.Same(GameController.AIPlayers[0].mySC, music.sc);
-        Frames(200); // past the 3 s grace period
-        Assert.True(music.realSource.isPlaying);
-        Assert.Equal(1f / 16f, GameController.MyPlayer.controls.rotationSpeed.z, 4); // the silent spectrum's roll
-        ((Behaviour)Object.FindObjectOfType(typeof(RunnerAgentController))).enabled = false; // the AI's pack and its character
-        GameController.AIPlayers[0].character.enabled = false;                                // set its speed too
-        float speed = music.sc.horizSpeed;
-        Frames(1);
-        Assert.Equal(music.scDelta, Mathf.Abs(music.sc.horizSpeed - speed), 3); // nudged a delta a frame
-        Click(100, 35);
-        Assert.True(music.realSource.mute);
-    }
-
-    [Fact]
     public void TheArchitectsNameLabelKeepsAboveItsFlyingBall()
     {
         GameController.hasSetup = false;
