@@ -193,7 +193,7 @@ public class TunnelTests : GameTest
         EngineHost.LoadScene("Main Menu");
         Frames(150);
         Program.Run("click go");
-        for (int i = 0; i < 300 && (GameController.MainPaver == null || GameController.MainPaver.coreSpline == null); i++) { Frames(1); System.Threading.Thread.Sleep(10); } // the level loads in real time
+        for (int i = 0; i < 300 && (Application.loadedLevelName != LevelNames.gameLevel || GameController.MainPaver == null || GameController.MainPaver.coreSpline == null); i++) { Frames(1); System.Threading.Thread.Sleep(10); } // the level loads in real time
         Assert.Null(GameController.MainPaver.coreSpline.end.previous); // on the begin screen the track has one vertex yet
         Object.Instantiate(TunnelJam.me.archiPickupVars.bulletPickup, GameController.MyPlayer.archiBall.transform.position, Quaternion.identity);
         Frames(3);
