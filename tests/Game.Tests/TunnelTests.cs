@@ -195,9 +195,9 @@ public class TunnelTests : GameTest
         Program.Run("click go");
         for (int i = 0; i < 300 && (Application.loadedLevelName != LevelNames.gameLevel || GameController.MainPaver == null || GameController.MainPaver.coreSpline == null); i++) { Frames(1); System.Threading.Thread.Sleep(10); } // the level loads in real time
         Assert.Null(GameController.MainPaver.coreSpline.end.previous); // on the begin screen the track has one vertex yet
-        Object.Instantiate(TunnelJam.me.archiPickupVars.bulletPickup, GameController.MyPlayer.archiBall.transform.position, Quaternion.identity);
+        var pickup = (GameObject)Object.Instantiate(TunnelJam.me.archiPickupVars.bulletPickup, GameController.MyPlayer.archiBall.transform.position, Quaternion.identity);
         Frames(3);
-        Assert.Null(GameObject.Find("archiPickup(Clone)")); // taken
+        Assert.True(pickup == null); // taken
         Assert.Null(GameObject.Find("archiBullet(Clone)")); // its bullet rode the track, dropped its obstacle and went
     }
 }
