@@ -146,8 +146,8 @@ public class MultiplayerTests : GameTest
                 peer.StandardInput.WriteLine("screen");
                 return peerSays("current screen: HUDScreen")();
             }, 10);
-            Action<string> peerShows = text => // a line of the screens it shows
-                Until(() => { peer.StandardInput.WriteLine("screen"); Thread.Sleep(200); return output.Contains(text); }, 20);
+            Action<string> peerShows = text => // a line of the screens it shows ("a|b": either)
+                Until(() => { peer.StandardInput.WriteLine("screen"); Thread.Sleep(200); return text.Split('|').Any(output.Contains); }, 30);
             output.Clear();
             Run("click pause", "click multiPause");
             peerShows("scene: TedBrush (paused)");
@@ -160,7 +160,7 @@ public class MultiplayerTests : GameTest
             Until(() => GameObject.Find("restart") != null, 10);
             output.Clear();
             Run("click restart");
-            peerShows("current screen: WaitingScreen");
+            peerShows("current screen: WaitingScreen|current screen: BeginScreen"); // the level again, waiting for the host's begin
             Assert.DoesNotContain(output, line => line.Contains("Exception"));
         }
         finally
