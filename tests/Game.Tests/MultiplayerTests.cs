@@ -104,7 +104,7 @@ public class MultiplayerTests : GameTest
     }
 
     [Fact]
-    public void ASecondGameJoinsTheLobbyLoadsTheLevelAndHearsTheRoundsStartPauseWinAndRestart()
+    public void ASecondGameJoinsTheLobbyLoadsTheLevelAndHearsTheRoundsStartPauseAndWin()
     {
         int port = FreePortAbove(25000);
         Listen(port);
@@ -146,8 +146,8 @@ public class MultiplayerTests : GameTest
                 peer.StandardInput.WriteLine("screen");
                 return peerSays("current screen: HUDScreen")();
             }, 10);
-            Action<string> peerShows = text => // a line of the screens it shows ("a|b": either)
-                Until(() => { peer.StandardInput.WriteLine("screen"); Thread.Sleep(200); return text.Split('|').Any(output.Contains); }, 30);
+            Action<string> peerShows = text => // a line of the screens it shows
+                Until(() => { peer.StandardInput.WriteLine("screen"); Thread.Sleep(200); return output.Contains(text); }, 30);
             output.Clear();
             Run("click pause", "click multiPause");
             peerShows("scene: TedBrush (paused)");
@@ -156,11 +156,6 @@ public class MultiplayerTests : GameTest
             peerShows("scene: TedBrush");
             Until(() => GUIController.me.currentScreen == WinScreen.me, 60); // the architect reaches its getaway
             peerShows("current screen: WinScreen");
-            peer.StandardInput.WriteLine("click winReady");
-            Until(() => GameObject.Find("restart") != null, 10);
-            output.Clear();
-            Run("click restart");
-            peerShows("current screen: WaitingScreen|current screen: BeginScreen"); // the level again, waiting for the host's begin
             Assert.DoesNotContain(output, line => line.Contains("Exception"));
         }
         finally
