@@ -135,8 +135,8 @@ public static partial class Scenes
         DescribeRows(sb);
         DescribeKnots(sb);
         foreach (string drawn in EngineHost.GuiShown) sb.AppendLine("gui: " + drawn);
-        if (TrackLine() != null) sb.AppendLine(TrackLine());
-        if (RunnerLine() != null) sb.AppendLine(RunnerLine());
+        foreach (string line in new[] { TrackLine(), RunnerLine() }) // each built once
+            if (line != null) sb.AppendLine(line);
         return sb.ToString();
     }
 }

@@ -429,7 +429,6 @@ public class GameController : MonoBehaviour
 			OnResetScene();
 
 		hasSetup = keepRoles; // the round is cleared as the level goes (OnDestroy)
-
 		Application.LoadLevel(LevelNames.gameLevel);
 	}
 
