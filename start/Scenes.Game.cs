@@ -47,6 +47,7 @@ public static partial class Scenes
         GameObject gui = GameGui(game);
         ReplayParts(gui, front);
         TunnelParts(game);
+        Music();
         bool snake = GameController.gameMode == GAME_MODE.SNAKE_JAM;
         WorldMapScreen map = snake ? SnakeParts(gui) : null;
         if (!snake) // the campaign's map without its screen: a hidden display, no buttons to show

@@ -1,7 +1,8 @@
 // The small behaviours' placements: the player indicator prefab carries its PlayerIndicator (a LookAtConstraint
-// that faces away from the main camera), blank art; the hand-placed parts that read a spawned player join it when
-// the game sets its scene up; the toy scenes, each named after its script: the BTR toy and the
-// spectator's free camera.
+// that faces away from the main camera), blank art; the tunnel race's music-driven pacing; the hand-placed parts
+// that read a spawned player join it when the game sets its scene up; the toy scenes, each named after its script:
+// the BTR toy and the spectator's free camera.
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -12,6 +13,41 @@ public static partial class Scenes
             () => EngineHost.BuildPrefab(() => new GameObject("PlayerIndicator", typeof(PlayerIndicator))));
         EngineHost.RegisterScene("BTRController", BTRToy);
         EngineHost.RegisterScene("Spectator", SpectatorScene);
+    }
+
+    // The music-driven pacing of the tunnel race (TUNNEL_JAM, whose getaway comes on time; in the main menu's tunnel
+    // the getaway comes for a runner left far behind, which this pacing never lets happen): the spectrum of archSource
+    // (blank art: silent) stretches the object and sets the roll of the architect's controls; after the grace period the
+    // music (realSource, with its Mute button) plays and the runner's speed is nudged to keep its distance from the
+    // architect. It runs on the architect's peer with a runner, from the round's start (a joined runner has come by then).
+    static void Music()
+    {
+        var go = new GameObject("MusicalAwesome");
+        go.SetActive(false);
+        var music = go.AddComponent<MusicalAwesome>();
+        music.samples = new float[64];
+        music.archSource = MusicSource(go, "archSource");
+        music.realSource = MusicSource(go, "music");
+        music.realSource.gameObject.AddComponent<MuteMe>();
+        GameController.SceneResetHandler once = null;
+        once = () =>
+        {
+            GameController.OnRoundStart -= once;
+            Player runner = GameController.AIPlayers.Concat(MultiplayerController.connectedPlayers.Values).FirstOrDefault(p => p.IsRunner && p.mySC);
+            if (!music || GameController.gameMode != GAME_MODE.TUNNEL_JAM || !GameController.MyPlayer.IsArchitect || runner == null) return;
+            music.controller = GameController.MyPlayer.controls;
+            music.sc = runner.mySC;
+            go.SetActive(true);
+        };
+        GameController.OnRoundStart += once;
+    }
+
+    static AudioSource MusicSource(GameObject parent, string name)
+    {
+        AudioSource source = Child(parent.transform, name, 0f, 0f).AddComponent<AudioSource>();
+        source.clip = AudioClip.Create(name, 44100, 1, 44100, false, false);
+        source.loop = true;
+        return source;
     }
 
     // Two racers running right along the ground: "racer" jumps on a click in the screen's right half, "secondRacer"

@@ -114,7 +114,7 @@ public static partial class Scenes
         go.SetActive(false);
         go.AddComponent<NetworkView>();
         var jam = go.AddComponent<TunnelJam>();
-        jam.runnerPickupVars = new RunnerPickupVars { pickupPrefab = TunnelPrefab(PrimitiveType.Cube, "runnerPickup", 20f, "Default", "Pickup", "Bullet") };
+        jam.runnerPickupVars = new RunnerPickupVars { pickupPrefab = TunnelPrefab(PrimitiveType.Cube, "runnerPickup", 20f, "Default", "Pickup", "Speed") };
         jam.archiPickupVars = new ArchiPickupVars
         {
             bulletPickup = TunnelPrefab(PrimitiveType.Sphere, "archiPickup", 1000f, LayerNames.PICKUP_LAYER, "Untagged", null),

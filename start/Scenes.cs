@@ -27,7 +27,13 @@ public static partial class Scenes
         new AllTracksDropsDataSetup(catalogue);
         foreach (KeyValuePair<int, Dictionary<DROP_TYPE, List<Drop>>> track in catalogue)
             foreach (string drop in track.Value.Values.SelectMany(list => list).Select(d => d.name))
-                EngineHost.RegisterResource("Drops/" + dropFolders[track.Key] + "/Prefabs/" + drop, () => Prefab(PrimitiveType.Cube, drop));
+                EngineHost.RegisterResource("Drops/" + dropFolders[track.Key] + "/Prefabs/" + drop, () => EngineHost.BuildPrefab(() =>
+                {
+                    GameObject made = Primitive(PrimitiveType.Cube, drop, null, Vector3.zero); // solid: the runner runs into it
+                    made.transform.localScale = Vector3.one * 20f; // from the track's line down to its ground, as the runner's pickups
+                    made.layer = LayerMask.NameToLayer(LayerNames.ARCHI_DROP_LAYER);
+                    return made;
+                }));
         EngineHost.RegisterScene(LevelNames.loadingLevel, Loading);
         EngineHost.RegisterScene(LevelNames.mainMenu, MainMenu);
         EngineHost.RegisterScene(LevelNames.gameLevel, GameLevel);

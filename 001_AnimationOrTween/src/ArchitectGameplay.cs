@@ -43,7 +43,6 @@ public class ArchitectGameplay : MonoBehaviour
 	public float getawayResetDelay = 2f;
 	public float manaPerSecond = 0.5f;
 	public float maxMana = 5f;
-	public float dropRayHeight = 20f;
 
 	public DROP_TYPE dropTypeSelected = DROP_TYPE.STICKER;
 	public Dictionary<DROP_TYPE, Drop> dropSelectedPerType = new Dictionary<DROP_TYPE, Drop>();
@@ -184,16 +183,13 @@ public class ArchitectGameplay : MonoBehaviour
 				heldBlock.collider.enabled = false;
 			heldBlock.position = transform.position;
 		}
-		else
+		else if (GameController.MainPaver != null && GameController.MainPaver.coreSpline != null && GameController.MainPaver.coreSpline.end != null)
 		{
-			RaycastHit hit;
-			if (Physics.Raycast(transform.position + transform.up * dropRayHeight, -transform.up, out hit, Mathf.Infinity, LayerNames.TERRAIN_LAYER_MASK))
-			{
-				Transform placed = drop.Create();
-				placed.position = hit.point;
-				placed.rotation = Quaternion.FromToRotation(Vector3.up, hit.normal);
-				Spend(drop);
-			}
+			SVertex laid = GameController.MainPaver.coreSpline.end.previous ?? GameController.MainPaver.coreSpline.end; // the track's last laid point, under the architect
+			Transform placed = drop.Create();
+			placed.position = laid.position;
+			placed.rotation = laid.refRotation;
+			Spend(drop);
 		}
 	}
 

@@ -503,7 +503,7 @@ public class TunnelJam : Mode
 		}
 		else
 		{
-			Network.Instantiate(GameController.AllTracksDropsData[GameController.MainPaver.trackType][ArchitectGameplay.me.dropTypeSelected][0].prefab, hit.point, bullet.groundNode.rotation, 0);
+			Network.Instantiate(GameController.AllTracksDropsData[GameController.MainPaver.trackType][ArchitectGameplay.me.dropTypeSelected][0].prefab, bulletTrans.position, bullet.groundNode.rotation, 0);
 		}
 		Network.Destroy(bullet.gameObject);
 	}

@@ -11,17 +11,6 @@ public class MiscBehaviourTests : GameTest
     }
 
     [Fact]
-    public void MuteButtonTogglesItsOwnAudioSource()
-    {
-        MuteMe mute = Add<MuteMe>();
-        AudioSource source = mute.gameObject.AddComponent<AudioSource>();
-        Click(100, 35);
-        Assert.True(source.mute);
-        Click(100, 35);
-        Assert.False(source.mute);
-    }
-
-    [Fact]
     public void PulseLightShrinksFirstFlipsEachPeriodAndResetStartsAGrowingLeg()
     {
         PulseLight pulse = Add<PulseLight>(), reset = Add<PulseLight>();

@@ -1,5 +1,6 @@
 // The tunnel race in "TedBrush" as the start program builds it for a tunnel game (GAME_MODE.TUNNEL_JAM): a role
 // picked on the role screen, the round begun with Return, the missing role played by the AI.
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -63,12 +64,16 @@ public class TunnelTests : GameTest
     {
         Play("runner", 200);
         TBChar runner = GameController.MyPlayer.character;
-        runner.speedupSaved = 40f; // one speed pickup's worth
+        float saved = runner.speedupSaved;
+        Object.Instantiate(TunnelJam.me.runnerPickupVars.pickupPrefab, runner.transform.position, Quaternion.identity); // the race's runner pickup
+        Frames(2);
+        Assert.Equal(saved + 40f, runner.speedupSaved);
+        saved = runner.speedupSaved;
         Animation graphic = GameObject.Find("speedUpGraphic").animation;
         Program.Run("hold W");
         Assert.Equal(TBChar.RUNNER_STATE.BOOST_BURST, runner.curState);
         Assert.Equal("goingDown", graphic.clip.name);
-        Assert.Equal(37.5f, runner.speedupSaved);
+        Assert.Equal(saved - 2.5f, runner.speedupSaved); // the burst's cost
         Program.Run("release W");
         Assert.Equal(TBChar.RUNNER_STATE.NORMAL, runner.curState);
         Assert.Equal("goingUp", graphic.clip.name);
@@ -76,6 +81,50 @@ public class TunnelTests : GameTest
         Assert.Equal(TBChar.RUNNER_STATE.BRAKING, runner.curState);
         Program.Run("release S");
         Assert.Equal(TBChar.RUNNER_STATE.NORMAL, runner.curState);
+    }
+
+    [Fact]
+    public void TheArchitectsDropSlowsTheRunnerThatRunsIntoItAndThenLetsItThrough()
+    {
+        Play("runner", 200);
+        TBChar runner = GameController.MyPlayer.character;
+        float speed = runner.ball.sc.horizSpeed;
+        GameObject drop = (GameObject)Object.Instantiate(GameController.AllTracksDropsData[0][DROP_TYPE.STICKER][0].prefab, runner.transform.position, Quaternion.identity);
+        Frames(3);
+        Assert.True(drop.collider.isTrigger);
+        Assert.True(runner.ball.sc.horizSpeed < Mathf.Max(0f, speed - runner.dropSpeedLoss) + 5f);
+    }
+
+    [Fact]
+    public void TheArchitectsTapLookingAheadPutsItsDropOnTheTrackUnderIt()
+    {
+        Play("architect", 200);
+        Program.Run("mouse 800 450");
+        Frames(20); // the turn the mouse's move gives is over
+        GameObject[] before = GameObject.FindObjectsOfType<GameObject>(); // with the drops the architect's bullets made
+        Program.Run("hold Mouse0");
+        Program.Run("release Mouse0");
+        Vector3 laid = GameObject.FindObjectsOfType<GameObject>().Except(before).Single(o => o.name == "Sticker1-Coral(Clone)").transform.position;
+        SVertex vertex = GameController.MainPaver.coreSpline.end;
+        while (vertex != null && vertex.position != laid) vertex = vertex.previous;
+        Assert.NotNull(vertex); // on the track
+    }
+
+    [Fact]
+    public void TheRaceArchitectsMusicPacesTheAIRunnerAndItsMuteButtonMutesIt()
+    {
+        Play("architect", 200); // past the 3 s grace period
+        MusicalAwesome music = (MusicalAwesome)Object.FindObjectOfType(typeof(MusicalAwesome));
+        Assert.Same(GameController.AIPlayers[0].mySC, music.sc);
+        Assert.True(music.realSource.isPlaying);
+        Assert.Equal(1f / 16f, GameController.MyPlayer.controls.rotationSpeed.z, 4); // the silent spectrum's roll
+        RunnerAgentController.me.enabled = false;            // the AI's pack and its character
+        GameController.AIPlayers[0].character.enabled = false; // set its speed too
+        float speed = music.sc.horizSpeed;
+        Frames(1);
+        Assert.Equal(music.scDelta, Mathf.Abs(music.sc.horizSpeed - speed), 3); // nudged a step a frame
+        Click(100, 35);
+        Assert.True(music.realSource.mute);
     }
 
     [Fact]
@@ -132,6 +181,7 @@ public class TunnelTests : GameTest
         TBChar runner = GameController.MyPlayer.character;
         Assert.NotNull(GameController.MyPlayer.mySC.groundNode);
         GameObject pickup = (GameObject)Object.Instantiate(TunnelJam.me.runnerPickupVars.pickupPrefab, Vector3.up * 5000f, Quaternion.identity);
+        pickup.GetComponent<Pickup>().pickupNameStr = "Bullet"; // no pickup of the race's scene is a bullet
         Frames(1);
         pickup.transform.position = runner.transform.position;
         Frames(2);
