@@ -29,17 +29,14 @@ public static partial class Scenes
         music.archSource = MusicSource(go, "archSource");
         music.realSource = MusicSource(go, "music");
         music.realSource.gameObject.AddComponent<MuteMe>();
-        GameController.SceneResetHandler once = null;
-        once = () =>
+        Once(music, () =>
         {
-            GameController.OnRoundStart -= once;
             Player runner = GameController.AIPlayers.Concat(MultiplayerController.connectedPlayers.Values).FirstOrDefault(p => p.IsRunner && p.mySC);
-            if (!music || GameController.gameMode != GAME_MODE.TUNNEL_JAM || !GameController.MyPlayer.IsArchitect || runner == null) return;
+            if (GameController.gameMode != GAME_MODE.TUNNEL_JAM || !GameController.MyPlayer.IsArchitect || runner == null) return;
             music.controller = GameController.MyPlayer.controls;
             music.sc = runner.mySC;
             go.SetActive(true);
-        };
-        GameController.OnRoundStart += once;
+        }, true);
     }
 
     static AudioSource MusicSource(GameObject parent, string name)
@@ -80,16 +77,18 @@ public static partial class Scenes
         cam.gameObject.AddComponent<SpectatorBall>().control = cam.gameObject.AddComponent<TBController>();
     }
 
-    // A scene's part that reads a spawned player is joined to it when the game sets its scene up, once: an editor
-    // can't point a scene's object at one spawned later.
-    static void Once(Component part, System.Action join)
+    // A scene's part that reads a spawned player is joined to it when the game sets its scene up (or when the round
+    // starts), once: an editor can't point a scene's object at one spawned later.
+    static void Once(Component part, System.Action join, bool roundStart = false)
     {
         GameController.SceneResetHandler once = null;
         once = () =>
         {
-            GameController.OnSetupScene -= once;
+            if (roundStart) GameController.OnRoundStart -= once;
+            else GameController.OnSetupScene -= once;
             if (part) join();
         };
-        GameController.OnSetupScene += once;
+        if (roundStart) GameController.OnRoundStart += once;
+        else GameController.OnSetupScene += once;
     }
 }

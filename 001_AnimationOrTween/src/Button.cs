@@ -90,7 +90,7 @@ public class Button : Positionable
 		
 		
 		
-		clickPosition = Vector2.zero;
+		// clickPosition keeps the release point: the subclasses read it after this returns
 		clickDXY = Vector2.zero;
 		if(AudioContainer.SelectUI.enabled)
 			AudioContainer.SelectUI.Play();
@@ -106,7 +106,6 @@ public class Button : Positionable
 			return false;
 		}
 		
-		clickPosition = Vector2.zero;
 		clickDXY = Vector2.zero;
 		return true;
 	}

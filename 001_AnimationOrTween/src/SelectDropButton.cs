@@ -63,10 +63,8 @@ public class SelectDropButton : Button {
 
 	public override bool OnButtonUp(int buttonNum = 0, bool isTouch = false) 
 	{
-		Vector2 releasedAt = clickPosition; // the base clears it
 		if (base.OnButtonUp(buttonNum, isTouch)) 
 		{
-			clickPosition = releasedAt;
 			OnButtonOffAndUp();
 			
 			return true;
@@ -76,7 +74,6 @@ public class SelectDropButton : Button {
 	
 	//Handles the drop menu deactivation when it has lost focus.
 	public override bool OnButtonOffAndUp(int buttonNum = 0, bool isTouch = false) {
-		Vector2 releasedAt = clickPosition; // the base clears it
 		if (base.OnButtonOffAndUp(buttonNum, isTouch)) 
 		{
 			if (wasLongHolding) //If the menu was being displayed we need to close it and check if a drop has been seleceted
@@ -84,7 +81,7 @@ public class SelectDropButton : Button {
 				//Raycast to see what was released on
 				if (acceptor != null) 
 				{
-					ray = screen.cam.ScreenPointToRay(new Vector3(releasedAt.x, releasedAt.y, 10));	
+					ray = screen.cam.ScreenPointToRay(new Vector3(clickPosition.x, clickPosition.y, 10));	
 					if (Physics.Raycast (ray, out hit, 50, screen.LayerMask)) 
 					{
 						DropMenuButtonData db = hit.transform.GetComponent<DropMenuButtonData>() as DropMenuButtonData;

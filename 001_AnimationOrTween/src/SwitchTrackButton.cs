@@ -37,10 +37,8 @@ public class SwitchTrackButton : Button{
 	}
 	
 	public override bool OnButtonUp(int buttonNum = 0, bool isTouch = false) {
-		Vector2 releasedAt = clickPosition; // the base clears it
 		if (base.OnButtonUp(buttonNum, isTouch)) 
 		{
-			clickPosition = releasedAt;
 			OnButtonOffAndUp();
 			
 			return true;
@@ -49,7 +47,6 @@ public class SwitchTrackButton : Button{
 	}
 	
 	public override bool OnButtonOffAndUp(int buttonNum = 0, bool isTouch = false) {
-		Vector2 releasedAt = clickPosition; // the base clears it
 		if (base.OnButtonOffAndUp(buttonNum, isTouch)) 
 		{
 			if (wasLongHolding) 
@@ -57,7 +54,7 @@ public class SwitchTrackButton : Button{
 				//Raycast to see what was released on
 				if (screen) 
 				{
-					ray = screen.cam.ScreenPointToRay(releasedAt);
+					ray = screen.cam.ScreenPointToRay(clickPosition);
 					if (Physics.Raycast (ray, out hit, float.PositiveInfinity, screen.LayerMask)){
 						if(hit.collider.gameObject.name == "fan" && TrackData.me){
 							int newType = (int)(Vector3.Angle(hit.point - hit.collider.transform.position, Vector3.left) / (180/(TrackData.me.types.Count - 1)));

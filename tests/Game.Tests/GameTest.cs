@@ -31,6 +31,20 @@ public abstract class GameTest : IDisposable
 
     protected static void Frames(int n) { for (int i = 0; i < n; i++) EngineHost.Step(); }
 
+    // A round of the game level as the start program plays it: the level for the mode, a role picked on the role
+    // screen, the round begun with Return, then the frames.
+    protected static void PlayRound(string role, GAME_MODE mode, int frames, int framesBeforeBegin = 0)
+    {
+        GameController.hasSetup = false;
+        GameController.gameMode = mode;
+        EngineHost.LoadScene("TedBrush");
+        Frames(3);
+        Program.Run("click " + role);
+        Frames(framesBeforeBegin);
+        Program.Run("key Return");
+        Frames(frames);
+    }
+
     protected static T Add<T>(string name = null) where T : Component
     {
         return new GameObject(name ?? typeof(T).Name).AddComponent<T>();

@@ -83,13 +83,6 @@ public class GuiTests : GameTest
         Run("wait 3");
     }
 
-    static TBChar RunnerRound()
-    {
-        TedBrush();
-        Run("click runner", "key Return", "wait 10");
-        return GameController.MyPlayer.character;
-    }
-
     [Fact]
     public void TedBrushOnItsOwnLeavesTheRoleScreenOnceARoleIsPicked()
     {
@@ -175,7 +168,7 @@ public class GuiTests : GameTest
     [Fact]
     public void HudFillBarScalesItsFirstSectionAndItsSectionsShowUpToThePercent()
     {
-        RunnerRound();
+        PlayRound("runner", GAME_MODE.TUNNEL, 10);
         FillBar fill = HUDScreen.me.GetComponentInChildren<FillBar>();
         GUIBar bar = fill.guiFillBar;
         Assert.Equal(4, bar.fillSections.Count);

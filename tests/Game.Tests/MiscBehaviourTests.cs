@@ -109,13 +109,7 @@ public class MiscBehaviourTests : GameTest
     [Fact]
     public void TheArchitectsNameLabelKeepsAboveItsFlyingBall()
     {
-        GameController.hasSetup = false;
-        GameController.gameMode = GAME_MODE.FREEFLY;
-        EngineHost.LoadScene("TedBrush");
-        Frames(3);
-        Program.Run("click architect");
-        Program.Run("key Return");
-        Frames(100);
+        PlayRound("architect", GAME_MODE.FREEFLY, 100);
         ArchitectParts parts = GameController.MyPlayer.archiBall.parts;
         Assert.True(parts.architect.transform.position.z > 100f);
         Near(parts.architect.transform.position + Vector3.up * 2f, parts.playerName.transform.position, 0.01f);

@@ -154,13 +154,7 @@ public class TrackRunnerTests : GameTest
     [Fact]
     public void TheRunnerRidesTheArchitectsTrackAndLandsOnIt()
     {
-        GameController.hasSetup = false;
-        GameController.gameMode = GAME_MODE.TUNNEL;
-        EngineHost.LoadScene("TedBrush");
-        Frames(3);
-        Program.Run("click runner");
-        Program.Run("key Return");
-        Frames(400);
+        PlayRound("runner", GAME_MODE.TUNNEL, 400);
         Paver paver = GameController.MainPaver;
         SLoopController sc = GameController.MyPlayer.mySC;
         Assert.Same(paver.coreSpline, sc.currentSpline);

@@ -15,15 +15,8 @@ public class TunnelTests : GameTest
 
     static void Play(string role, int frames, GAME_MODE mode = GAME_MODE.TUNNEL_JAM, int framesBeforeBegin = 0)
     {
-        GameController.hasSetup = false;
-        GameController.gameMode = mode;
         UDPConnection.port = "25013"; // the level hosts its game: off the port other games on this machine share
-        EngineHost.LoadScene("TedBrush");
-        Frames(3);
-        Program.Run("click " + role);
-        Frames(framesBeforeBegin);
-        Program.Run("key Return");
-        Frames(frames);
+        PlayRound(role, mode, frames, framesBeforeBegin);
     }
 
     // The mouse over an object of the HUD, as the GUI camera sees it.
