@@ -154,7 +154,9 @@ public class TrackRunnerTests : GameTest
     [Fact]
     public void TheRunnerRidesTheArchitectsTrackAndLandsOnIt()
     {
-        PlayRound("runner", GAME_MODE.TUNNEL, 400);
+        PlayRound("runner", GAME_MODE.TUNNEL, 0);
+        GameController.MyPlayer.character.shieldCount = 100; // the AI architect's drops break on it: the ride alone is looked at
+        Frames(400);
         Paver paver = GameController.MainPaver;
         SLoopController sc = GameController.MyPlayer.mySC;
         Assert.Same(paver.coreSpline, sc.currentSpline);
