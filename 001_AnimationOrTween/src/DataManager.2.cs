@@ -188,7 +188,7 @@ public class DataObject
       }
       // One-off record types have their local file deleted once the upload is answered
       // (DataGroup.SyncRequest). Track data and settings are instead saved again, with the
-      // server's ids in place of the local ones.
+      // server's ids in place of the local ones, and so are replay chunks, by DataGroup.SyncRequest.
       switch(owner.type)
       {
          case "session":
@@ -196,6 +196,7 @@ public class DataObject
          case "game_session":
          case "event":
          case "error":
+         case "high_score":
             owner.uploaded.Add(this);
             break;
          case "trackdata":

@@ -794,6 +794,14 @@ public class DataManager : MonoBehaviour
     // Back after a start without the server: the cache goes up, and the session cached then is this run's.
     IEnumerator Reconnect()
     {
+        bool back = false; // asked quietly first: while the server stays down a recheck logs (and caches) nothing
+        foreach (IEnumerable _ in Request(ESURL + "/" + deviceType + "/" + SystemInfo.deviceUniqueIdentifier, null, answer => back = true, null, "GET"))
+            yield return _;
+        if (!back)
+        {
+            SetNoConnection();
+            yield break;
+        }
         foreach (IEnumerable _ in Refresh(true))
             yield return _;
         yield return StartCoroutine(LocalSync());

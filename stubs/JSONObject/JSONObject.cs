@@ -75,7 +75,7 @@ public class JSONObject
 
     public void AddField(string name, JSONObject obj)
     {
-        if (type == Type.NULL) type = Type.OBJECT;
+        if (type == Type.NULL || type == Type.BAKED) type = Type.OBJECT; // a baked object is one again, its fields kept
         keys.Add(name);
         list.Add(obj ?? new JSONObject());
     }
@@ -203,11 +203,10 @@ public class JSONObject
         Frozen();
     }
 
+    // Fields are no longer found, but are kept for an AddField that makes it an object again.
     void Frozen()
     {
         type = Type.BAKED;
-        list = new List<JSONObject>();
-        keys = new List<string>();
     }
 
     // Printing

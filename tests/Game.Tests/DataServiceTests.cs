@@ -290,6 +290,26 @@ public class DataServiceTests : GameTest
     }
 
     [Fact]
+    public void UploadedHighScoresAndReplayChunksLeaveTheCache()
+    {
+        StandInServer.Stop();
+        DataManager data = Boot(false);
+        JSONObject chunk = JSONObject.Create("{\"local_session_id\":1,\"order\":0,\"data\":{}}");
+        chunk.Bake(); // as a sync bakes a round's chunk before it caches it
+        data.groupDict["replay"].SaveJSON(chunk);
+        GameController.CurrentRound = new RoundRecord();
+        data.EndGameSession(JSONObject.Create(h => h.AddField("score", 3)));
+        Until(() => File.Exists(Local("high_score/local/1.json")), "the cached high score");
+
+        StandInServer.Start(port, server);
+        Boot();
+        Until(() => Directory.GetFiles(Local("replay")).Length > 0, "the chunk saved again with its server id");
+        Assert.Equal(Docs("replay").Keys.Single() + ".json", Path.GetFileName(Directory.GetFiles(Local("replay")).Single()));
+        Assert.Empty(Directory.GetFiles(Local("replay/local")));
+        Assert.Empty(Directory.GetFiles(Local("high_score/local")));
+    }
+
+    [Fact]
     public void CachedRecordsOutliveABootThatFindsNoServer()
     {
         StandInServer.Stop();
@@ -355,6 +375,20 @@ public class DataServiceTests : GameTest
         Assert.Equal(data.sessionID, (string)Docs("game_session").Values.Single()["session_id"]);
         foreach (string type in new[] { "frame", "event", "game_session" })
             Assert.DoesNotContain(Docs(type).Values, d => d["local_session_id"] != null);
+    }
+
+    [Fact]
+    public void RechecksWhileTheServerIsDownCacheNoErrorRecords()
+    {
+        StandInServer.Stop();
+        DataManager data = Boot(false);
+        float start = Time.time;
+        Until(() => Time.time - start > 35, "two rechecks");
+        data.ForceSync(); // the run's warnings are cached as an error record
+        string errors = string.Concat(Directory.GetFiles(Local("error/local")).Select(File.ReadAllText));
+        Assert.Contains("Connection refused", errors); // the start's own
+        Assert.DoesNotContain("syncLocal", errors);
+        Assert.DoesNotContain("referenced but not found", errors);
     }
 
     [Fact]
