@@ -8,13 +8,13 @@ public static partial class Scenes
 {
     static SnakeLevelData[] snakeLevels;
 
-    // The `screen` lines of the level's knots (the level each leads to, its curve's alpha, 1 when faded in, its apples
-    // taken) and of the pointer's target.
+    // The `screen` lines of the level's knots (the level each leads to, none on the last level, its curve's alpha, 1
+    // when faded in, its apples taken) and of the pointer's target.
     static void DescribeKnots(StringBuilder sb)
     {
         if (SnakeLevel.curLevel)
             foreach (SnakeKnot knot in SnakeLevel.curLevel.knots)
-                if (knot.knotCurve) sb.AppendLine("knot: " + knot.levelToLoadData.levelName + ", curve alpha " + knot.knotCurve.renderer.material.color.a.ToString("F2")
+                if (knot.knotCurve) sb.AppendLine("knot: " + (knot.levelToLoadData ? knot.levelToLoadData.levelName : "no level") + ", curve alpha " + knot.knotCurve.renderer.material.color.a.ToString("F2")
                     + ", " + knot.nApplesCollected + " of " + knot.NApplesTotal + " apples" + (knot.KnotActive ? ", active" : ""));
         if (SnakeJam.me && SnakeJam.me.ptr && SnakeJam.me.ptr.target)
             sb.AppendLine("pointer: " + SnakeJam.me.ptr.target.name);
@@ -57,9 +57,9 @@ public static partial class Scenes
     }
 
     // A level, named after its scene: its apples (named as the mode's apple prefab) on the architect's start line
-    // ((0,-123.6,-193.9) heading (0,0.537,0.843)), a knot through them on all but the last level, the getaway orb
-    // beyond them (hidden until a level is unlocked), its music (intro, then loop) and its tutorial pop-up, a
-    // second after the round starts, once.
+    // ((0,-123.6,-193.9) heading (0,0.537,0.843)) and beside it, a knot through the two on the line (on the last
+    // level it leads nowhere, but its end unlocks the orb), the getaway orb beyond them (hidden until a level is
+    // unlocked), its music (intro, then loop) and its tutorial pop-up, a second after the round starts, once.
     static void SnakeLevelScene(string name, bool last, string tip)
     {
         var go = new GameObject(name);
@@ -72,14 +72,14 @@ public static partial class Scenes
         level.isLastLevel = last;
         level.applesRoot = Child(level.transform, "apples", 0f, 0f).transform;
         Vector3 start = new Vector3(0f, -123.6f, -193.9f), heading = new Vector3(0f, 0.537f, 0.843f);
-        var apples = new Transform[2];
+        var apples = new Transform[4]; // two on the line, two 40 to its side (so half the apples come with the knot's end)
         for (int i = 0; i < apples.Length; i++)
         {
-            apples[i] = Primitive(PrimitiveType.Sphere, "apple", level.applesRoot, start + heading * (60f * (i + 1))).transform;
+            apples[i] = Primitive(PrimitiveType.Sphere, "apple", level.applesRoot, start + heading * (60f * (i % 2 + 1)) + Vector3.right * (40f * (i / 2))).transform;
             apples[i].localScale = Vector3.one * 4f;
             apples[i].gameObject.layer = LayerNames.PICKUP_LAYER_NUM;
         }
-        level.knots = last ? new SnakeKnot[0] : new[] { new SnakeKnot { appleOrder = apples } };
+        level.knots = new[] { new SnakeKnot { appleOrder = new[] { apples[0], apples[1] } } };
         if (last) // an obstacle past the apples: steer round it or crash
         {
             GameObject rock = Primitive(PrimitiveType.Cube, "rock", level.transform, start + heading * 150f);
@@ -161,7 +161,9 @@ public static partial class Scenes
     {
         HUDScreenSnakeVars vars = hud.snakeVars;
         vars.postGameGUI = Hidden(hud, "postGameGUI");
+        vars.postGameGUI.AddComponent<Positionable>(); // placed where it is laid out, re-placed by the screen's camera
         vars.shareButtons = Hidden(hud, "shareButtons");
+        vars.shareButtons.AddComponent<Positionable>();
         Button(hud, "again", "Again", -3f, -2f).transform.parent = vars.postGameGUI.transform;
         Button(hud, "viewReplay", "View replay", 0f, -2f).transform.parent = vars.postGameGUI.transform;
         vars.continueButton = Button(hud, "nextLevel", "Continue", 3f, -2f, "continue").gameObject;

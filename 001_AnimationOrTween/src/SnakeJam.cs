@@ -437,7 +437,7 @@ public class SnakeJam : GameMode
 			{
 				Color col = kvp.Key.renderer.material.color;
 				kvp.Key.renderer.material.color =
-						new Color(col.r, col.g, col.b, col.a + (col.a > kvp.Value ? -curveFadeTime : curveFadeTime));
+						new Color(col.r, col.g, col.b, col.a + (kvp.Value == 0 ? -curveFadeTime : curveFadeTime));
 				if(col.a > 1f || col.a < 0f)
 				{
 					curvesToRemoveFromFadeTargets.Add(kvp.Key);
@@ -860,6 +860,7 @@ public class SnakeJam : GameMode
 						}
 						if(!anyNodesAwayCollected)
 						{
+							curSnakeKnot.activeNode = null;
 							UnlockLevel(curSnakeKnot.levelToLoadData);
 						}
 						if(eachKnot.num == 0)

@@ -6,16 +6,38 @@ using Xunit;
 // to the orb (a win) or, on the last level, into its rock (a crash).
 public class SnakeRoundTests : GameTest
 {
+    public SnakeRoundTests() { UDPConnection.port = FreePort().ToString(); } // a round hosts its game: off the port other games on this machine share
+
+    internal static int FreePort()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
     public override void Dispose()
     {
         Mode.RemoveAllModes();
         GameController.replayID = null; // a replay viewed
         ArchitectGameplay.activeCameraDirection = CAMERA_DIRECTION.FRONT;
         UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+        UDPConnection.port = "25000";
         base.Dispose();
     }
 
     static void Run(params string[] commands) { foreach (string c in commands) Program.Run(c); }
+
+    // The lines logged as errors while the commands run.
+    static string[] Errors(params string[] commands)
+    {
+        var output = new StringWriter();
+        TextWriter console = System.Console.Out;
+        System.Console.SetOut(output);
+        try { Run(commands); } finally { System.Console.SetOut(console); }
+        return System.Array.FindAll(output.ToString().Split('\n'), line => line.StartsWith("Error:"));
+    }
 
     [Fact]
     public void ARoundIsWonThroughTheApplesAndOrbKeepsTheHighScoreAndTheNextLevelLoadsThroughTheMap()
@@ -25,7 +47,8 @@ public class SnakeRoundTests : GameTest
         Run("wait 3", "click startGame", "wait 5", "click begin", "wait 60", "click ok", "wait 100");
         Assert.Equal(2, SnakeJam.PickupsGot);
         Assert.NotNull(SnakeLevel.curLevel.knots[0].knotCurve.renderer);
-        Run("wait 200");
+        Assert.Same(SnakeLevel.curLevel.getawayOrb.renderer, SnakeJam.me.ptr.target); // the knot's end turns the pointer to the orb
+        Assert.Empty(Errors("wait 200")); // the post-game GUI and share buttons are placed
         Assert.True(GameController.RoundOver);
         Assert.Equal(Conclusion.Success, SnakeJam.me.conclusion);
         Assert.True(PlayerPrefs.GetFloat("HighScore") > 0f); // twice the track laid
@@ -48,6 +71,21 @@ public class SnakeRoundTests : GameTest
     }
 
     [Fact]
+    public void TheLastLevelsKnotOpensItsOrbAndItsWinShowsTheFinishedDialogWhoseOkLeadsBackToTheFirstLevel()
+    {
+        EngineHost.LoadScene("Main Menu");
+        Run("wait 3", "click startGame", "wait 5", "click begin", "wait 60", "click ok", "wait 300", "click nextLevel", "wait 10", "click continue",
+            "wait 10", "click begin", "wait 60", "click ok", "wait 70"); // the knot's apples on the line
+        Assert.True(SnakeLevel.curLevel.isLastLevel);
+        Run("mouse 1240 220.7", "wait 13", "mouse 40 220.7", "wait 27", "mouse 1240 220.7", "wait 13", "mouse 640 220.7", "wait 160"); // round the rock, back to the orb
+        Assert.Equal(Conclusion.Success, SnakeJam.me.conclusion); // the orb was open
+        Assert.Equal(DialogMessages.finishedEasy.title, DialogOverlayScreen.me.titleText.text);
+
+        Run("click ok", "wait 10", "click startGame", "wait 5");
+        Assert.Equal("Snake Level 1", SnakeLevel.curLevel.name);
+    }
+
+    [Fact]
     public void TheFrontCameraRidesTheBallAndARoundWithVRTurnedOffMidwayIsStillWon()
     {
         EngineHost.LoadScene("Main Menu");
@@ -63,10 +101,7 @@ public class SnakeRoundTests : GameTest
     public void AfterARoundShareUploadsTheShotAgainPlaysTheLevelAnewAndViewReplayPlaysTheRound()
     {
         string server = DataPath + "-server";
-        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = FreePort();
         Scenes.ServerURL = "http://127.0.0.1:" + port;
         StandInServer.Start(port, server);
         try

@@ -24,11 +24,14 @@ public class SnakeTests : GameTest
         Assert.False(arrow.renderer.enabled);
     }
 
+    public SnakeTests() { UDPConnection.port = SnakeRoundTests.FreePort().ToString(); } // a round hosts its game: off the port other games on this machine share
+
     public override void Dispose()
     {
         Mode.RemoveAllModes(); // the snake mode's handlers of the static round events, and its turned camera
         ArchitectGameplay.activeCameraDirection = CAMERA_DIRECTION.FRONT;
         UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+        UDPConnection.port = "25000";
         base.Dispose();
     }
 
@@ -79,6 +82,19 @@ public class SnakeTests : GameTest
         Run("click levelRow", "mouse 100 100", "wait 60");
         Assert.True(row.clicked);
         Assert.Equal(1f, curve.color.a);
+    }
+
+    [Fact]
+    public void LeavingARowWhoseCurveHasFadedWhileHoveredLeavesItOut()
+    {
+        EngineHost.LoadScene("Main Menu");
+        Run("wait 3", "click startGame", "wait 200"); // the row comes up under the mouse, then the level's preview fades its curve
+        Material curve = SnakeLevel.curLevel.knots[0].knotCurve.renderer.material;
+        Assert.Equal(0f, curve.color.a);
+        Run("mouse 100 100", "wait 1");
+        Assert.Equal(0f, curve.color.a);
+        Frames(1);
+        Assert.Equal(0f, curve.color.a);
     }
 
     [Fact]
