@@ -92,7 +92,7 @@ public static partial class Scenes
         ball.AddComponent<PickupSpawner>();
         RingPath(ball);
         ball.AddComponent<DriveBySpawner>().prefabs.Add(TunnelPrefab(PrimitiveType.Cube, "driveBy", 5f, "Default", "Obstacle", null)); // hazards left at the track's end
-        ball.AddComponent<ArchitectGameplay>().coinSpawner = Child(ball.transform, "coinSpawner", 0f, 0f).AddComponent<PickupSpawner>();
+        ball.AddComponent<ArchitectGameplay>().coinSpawner = CoinSpawner(ball.transform);
         return root;
     }
 

@@ -114,7 +114,7 @@ public static partial class Scenes
         go.SetActive(false);
         go.AddComponent<NetworkView>();
         var jam = go.AddComponent<TunnelJam>();
-        jam.runnerPickupVars = new RunnerPickupVars { pickupPrefab = TunnelPrefab(PrimitiveType.Cube, "runnerPickup", 20f, "Default", "Pickup", "Speed") };
+        jam.runnerPickupVars = new RunnerPickupVars { pickupPrefab = RunnerPickup() };
         jam.archiPickupVars = new ArchiPickupVars
         {
             bulletPickup = TunnelPrefab(PrimitiveType.Sphere, "archiPickup", 1000f, LayerNames.PICKUP_LAYER, "Untagged", null),
@@ -147,6 +147,35 @@ public static partial class Scenes
         jam.oncomingGetawayMat = new Material("") { name = "oncomingGetaway" };
         jam.floaterFreqGetawayPrefab = EngineHost.BuildPrefab(() => new GameObject("FloaterFreqGetaway", typeof(FloaterFreqGetaway)));
         go.SetActive(true);
+    }
+
+    // The runner's pickup: a bullet (the race fires it at the architect; TBChar hands no bullet to OnPickupPickedUp)
+    // holding a speed pickup, which saves the race's speed-up (runnerSpeedupIncreaseOnCollect).
+    static GameObject RunnerPickup()
+    {
+        return EngineHost.BuildPrefab(() =>
+        {
+            GameObject bullet = TunnelPrefab(PrimitiveType.Cube, "runnerPickup", 20f, "Default", "Pickup", "Bullet");
+            GameObject speed = Primitive(PrimitiveType.Cube, "speed", bullet.transform, Vector3.zero);
+            speed.transform.localScale = Vector3.one; // as big as the bullet
+            speed.tag = "Pickup";
+            speed.collider.isTrigger = true;
+            speed.AddComponent<Pickup>().pickupNameStr = "Speed";
+            return bullet;
+        });
+    }
+
+    // The architect's coin spawner (on its ball): a coin on the track ahead every second, which a runner takes.
+    static PickupSpawner CoinSpawner(Transform ball)
+    {
+        var spawner = Child(ball, "coinSpawner", 0f, 0f).AddComponent<PickupSpawner>();
+        spawner.pickupPrefabs.Add(EngineHost.BuildPrefab(() =>
+        {
+            GameObject coin = TunnelPrefab(PrimitiveType.Cylinder, "coin", 20f, "Default", "Coin", null);
+            coin.AddComponent<Coin>();
+            return coin;
+        }));
+        return spawner;
     }
 
     // A blank networked prefab with a trigger, on its layer and tag; a Pickup of that name when given one.

@@ -1,6 +1,6 @@
 /*
- * Spline bullet that, in TunnelJam mode only, hands its transform to TunnelJam when it leaves the
- * front of its spline.
+ * Spline bullet that, in TunnelJam mode only, hands its transform to TunnelJam when it reaches the
+ * end of its spline (the architect's).
  */
 using UnityEngine;
 
@@ -9,7 +9,7 @@ public class RunnerBulletSplineController : SLoopController {
 	public bool shouldSpawnBigFloater;
 	public TBChar shooter;
 	
-	public override void LeaveSplineFront()
+	public override void LeaveSplineBack()
 	{
 		// In any other mode it logs an error and does nothing.
 		if (GameController.gameMode != GAME_MODE.TUNNEL_JAM)

@@ -66,7 +66,10 @@ public class SLoopController : MonoBehaviour {
 
 		SVertex from = groundNode;
 		SVertex to = groundNode.next;
-		if(to == null){
+		// Past groundNode toward a new end of no length yet: groundNode is the end.
+		bool atEnd = to == null || to.next == null && to.position == groundNode.position && groundNode.previous != null
+			&& Vector3.Dot(pos - groundNode.position, groundNode.position - groundNode.previous.position) > 0f;
+		if(atEnd){
 			if(groundNode.previous == null){
 				rigidbody.velocity = Vector3.zero;
 				return;
@@ -78,7 +81,7 @@ public class SLoopController : MonoBehaviour {
 		Vector3 dir = segment.sqrMagnitude > 0f ? segment.normalized : Vector3.forward;
 		float along = Vector3.Dot(pos - from.position, dir);
 
-		if(horizSpeed > 0f && groundNode.next == null && along >= segment.magnitude){
+		if(horizSpeed > 0f && atEnd && along >= segment.magnitude){
 			LeaveSplineBack();
 			rigidbody.velocity = (to.position - pos) / Time.fixedDeltaTime; // waits at the end for the track to grow
 			return;

@@ -343,7 +343,7 @@ public class TunnelJam : Mode
 				TBChar player = (TBChar) sender;
 				player.nBulletsCollected++;
 				Transform runnerBullet = ((GameObject) Network.Instantiate(this.runnerBullet, Vector3.zero, Quaternion.identity, 0)).transform;
-				RunnerBulletSplineController rBullet = (RunnerBulletSplineController) GameController.AttachObjectToSpline(runnerBullet, -runnerBulletSpeed, player.ball.sc.groundNode, "RunnerBulletSplineController");
+				RunnerBulletSplineController rBullet = (RunnerBulletSplineController) GameController.AttachObjectToSpline(runnerBullet, runnerBulletSpeed, player.ball.sc.groundNode, "RunnerBulletSplineController");
 				rBullet.shouldSpawnBigFloater = player.BulletsTillBigBullet == 0;
 				rBullet.shooter = player;
 				

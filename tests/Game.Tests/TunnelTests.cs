@@ -174,14 +174,58 @@ public class TunnelTests : GameTest
         TBChar runner = GameController.MyPlayer.character;
         Assert.NotNull(GameController.MyPlayer.mySC.groundNode);
         GameObject pickup = (GameObject)Object.Instantiate(TunnelJam.me.runnerPickupVars.pickupPrefab, Vector3.up * 5000f, Quaternion.identity);
-        pickup.GetComponent<Pickup>().pickupNameStr = "Bullet"; // no pickup of the race's scene is a bullet
         Frames(1);
         pickup.transform.position = runner.transform.position;
         Frames(2);
         Assert.True(runner.nBulletsCollected >= 1);
         var bullet = (RunnerBulletSplineController)Object.FindObjectOfType(typeof(RunnerBulletSplineController));
         Assert.Same(runner, bullet.shooter);
-        Assert.Equal(-TunnelJam.me.runnerBulletSpeed, bullet.horizSpeed);
+        Assert.Equal(TunnelJam.me.runnerBulletSpeed, bullet.horizSpeed); // toward the architect
+    }
+
+    [Fact]
+    public void TheRunnersPickupSavesSpeedUpAndItsThirdBulletRidesToTheArchitectAndBecomesAHexagonAheadOfIt()
+    {
+        Play("runner", 1, GAME_MODE.TUNNEL_JAM, 150); // on the begin screen the runner reaches the track's end
+        ArchitectBall architect = GameController.TheArchitect.archiBall;
+        architect.speed = architect.targetSpeed = TunnelJam.me.archiSpeed; // the race's speed, which its start's 250 eases off to
+        TBChar runner = GameController.MyPlayer.character;
+        runner.nBulletsCollected = 2;
+        float saved = runner.speedupSaved;
+        GameObject pickup = (GameObject)Object.Instantiate(TunnelJam.me.runnerPickupVars.pickupPrefab, Vector3.up * 5000f, Quaternion.identity);
+        Frames(1);
+        pickup.transform.position = runner.transform.position;
+        Frames(2);
+        Assert.Equal(saved + 40f, runner.speedupSaved);
+        var bullet = (RunnerBulletSplineController)Object.FindObjectOfType(typeof(RunnerBulletSplineController));
+        Assert.True(bullet.shouldSpawnBigFloater); // the third
+        for (int i = 0; i < 500 && GameObject.Find("hexagon(Clone)") == null; i++) Frames(1); // handed on at the track's end, it flies ahead
+        Transform hexagon = GameObject.Find("hexagon(Clone)").transform;
+        Assert.InRange(hexagon.position.z - architect.transform.position.z, 200f, 220f); // ahead of the architect
+        Assert.Equal(4, hexagon.childCount); // two chunks out
+        Assert.Null(GameObject.Find("runnerBullet(Clone)"));
+    }
+
+    [Fact]
+    public void TheArchitectsCoinsLieOnTheTrackAndTheRunnersTenthGivesAShield()
+    {
+        Play("runner", 200);
+        Vector3 coin = GameObject.Find("coin(Clone)").transform.position;
+        SVertex vertex = GameController.MainPaver.coreSpline.end;
+        while (vertex != null && vertex.position != coin) vertex = vertex.previous;
+        Assert.NotNull(vertex); // on the track
+        TBChar runner = GameController.MyPlayer.character;
+        int coins = runner.nCoinsCollected, shields = runner.shieldCount;
+        GameObject prefab = ((PickupSpawner)ArchitectGameplay.me.coinSpawner).pickupPrefabs[0];
+        for (int i = 0; i < 10; i++)
+        {
+            Object.Instantiate(prefab, runner.transform.position, Quaternion.identity);
+            Frames(2);
+        }
+        Assert.Equal(coins + 10, runner.nCoinsCollected);
+        Assert.Equal(shields + 1, runner.shieldCount);
+        Assert.Equal((coins + 10).ToString(), HUDScreen.me.tunnelRunnerVars.coinText.text);
+        Assert.Equal((shields + 1).ToString(), HUDScreen.me.tunnelRunnerVars.shieldText.text);
     }
 
     [Fact]
