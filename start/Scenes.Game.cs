@@ -75,6 +75,7 @@ public static partial class Scenes
         parts.playerName = Text(root.transform, "playerName", "", 0f, 2f);
         parts.terrainCollider = Child(root.transform, "terrainCollider", 0f, 0f).AddComponent<SphereCollider>();
         GameObject parent = Child(root.transform, "architectParent", 0f, 0f);
+        root.networkView.observed = parent.transform; // the other peers' copies turn and move as it does here
         GameObject ball = Child(parent.transform, "architectBall", 0f, 0f);
         parts.paver = Child(ball.transform, "Builder", 0f, 0f).AddComponent<Paver>(); // lays the track behind the ball (the runners' track ends at the architect)
         parts.paver.PaveOnStart = true;

@@ -1,5 +1,5 @@
-// The tunnel race's parts: the players' control prefabs (a PlayerController each, the runner's rolling only, with its
-// camera follower), the AI's prototype, the getaway galaxy (the architect's side sized to its ball's turn, 35 x 15 from the middle); in the game level the flash over the view, and in a tunnel game the
+// The tunnel race's parts: the players' control prefabs (a PlayerController each, networked, the runner's rolling only,
+// with its camera follower), the AI's prototype, the getaway galaxy (the architect's side sized to its ball's turn, 35 x 15 from the middle); in the game level the flash over the view, and in a tunnel game the
 // TunnelJam with its rules and blank placeholder prefabs (pickups, bullets, floaters), and the results screen.
 using System.Linq;
 using UnityEngine;
@@ -27,6 +27,7 @@ public static partial class Scenes
         return EngineHost.BuildPrefab(() =>
         {
             var go = new GameObject(name);
+            go.AddComponent<NetworkView>(); // networked: its PlayerController's state reaches the other peers' copies
             go.AddComponent<PlayerController>().isRunner = runner;
             if (runner) // the runner's camera, turned as its ball by the follower
                 go.AddComponent<RunnerCameraFollower>().runnerCamera = Child(go.transform, "runnerCamera", 0f, 0f).AddComponent<Camera>().gameObject;

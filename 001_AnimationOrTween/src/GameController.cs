@@ -59,6 +59,7 @@ public class GameController : MonoBehaviour
 	public static Dictionary<NetworkViewID, Player> AIRunners = new Dictionary<NetworkViewID, Player>();
 
 	static bool gamePaused;
+	Player levelPlayer;
 
 	#endregion
 
@@ -87,16 +88,17 @@ public class GameController : MonoBehaviour
 	#region Properties
 
 	/// <summary>
-	/// This peer's player: the same one as MultiplayerController.MyPlayer.
+	/// This peer's player: the same one as MultiplayerController.MyPlayer. A level left (UDPConnection.Disconnect
+	/// forgets the players at once) plays out its last frame with the player it was set up with.
 	/// </summary>
 	public static Player MyPlayer
 	{
-		get { return MultiplayerController.MyPlayer; }
+		get { return MultiplayerController.MyPlayer ?? (me ? me.levelPlayer : null); }
 	}
 
 	public static PLAYER_TYPE PlayerType
 	{
-		get { return MyPlayer != null ? MyPlayer.type : PLAYER_TYPE.SPECTATOR; } // once left, the level's last frame only looks on
+		get { return MyPlayer.type; }
 	}
 
 	/// <summary>
@@ -482,6 +484,7 @@ public class GameController : MonoBehaviour
 		MainPaver = null;
 		AIPlayers.Clear();
 		AIRunners.Clear();
+		MultiplayerController.controlViewID = NetworkViewID.unassigned;
 		modes.RemoveAll(mode => mode == null); // those the level's end destroyed have left already
 		Mode.RemoveAllModes(); // the modes were the level's objects: taken down with their handlers
 	}
@@ -492,6 +495,7 @@ public class GameController : MonoBehaviour
 	/// </summary>
 	void SetupScene()
 	{
+		levelPlayer = MyPlayer;
 		AllTracksDropsData = new Dictionary<int, Dictionary<DROP_TYPE, List<Drop>>>();
 		new AllTracksDropsDataSetup(AllTracksDropsData);
 		// The coming round's record: the players' scripts read it from now on; StartGame begins a new one.
@@ -532,15 +536,45 @@ public class GameController : MonoBehaviour
 
 		if (controlsPrefab != null)
 		{
-			GameObject controls = Instantiate(controlsPrefab) as GameObject;
-			player.controls = controls.GetComponentInChildren<TBController>();
+			// A player's controls are networked: the other peers' copies steer its ball there as it steers here.
+			GameObject controls = (player.isAI ? Instantiate(controlsPrefab) : Network.Instantiate(controlsPrefab, transform.position, Quaternion.identity, 0)) as GameObject;
+			SetPlayerControls(player, controls.GetComponentInChildren<TBController>());
 			if (!player.isAI)
 				playerController = player.controls as PlayerController;
-			if (player.archiBall && player.controls)
-				player.archiBall.control = player.controls;
-			if (player.runnerBall && player.controls)
-				player.runnerBall.control = player.controls;
 		}
+	}
+
+	static void SetPlayerControls(Player player, TBController controls)
+	{
+		player.controls = controls;
+		if (player.archiBall && player.controls)
+			player.archiBall.control = player.controls;
+		if (player.runnerBall && player.controls)
+			player.runnerBall.control = player.controls;
+	}
+
+	/// <summary>
+	/// Another peer's controls, copied here: they steer its player's ball with the state their owner sends
+	/// (OnSerializeNetworkView), not with this peer's input, camera or follower; an architect's are the
+	/// control view its ball follows.
+	/// </summary>
+	public static void SetNetworkControls(TBController controls)
+	{
+		Player player = MultiplayerController.connectedPlayers[controls.networkView.owner];
+		SetPlayerControls(player, controls);
+		PlayerController input = controls as PlayerController;
+		if (input)
+		{
+			input.scheme = ControlScheme.NETWORK;
+			PlayerController.me = me.playerController; // its Awake took this peer's place
+		}
+		foreach (RunnerCameraFollower follower in controls.GetComponentsInChildren<RunnerCameraFollower>())
+		{
+			follower.enabled = false;
+			follower.runnerCamera.SetActive(false);
+		}
+		if (player.IsArchitect)
+			MultiplayerController.controlViewID = controls.networkView.viewID;
 	}
 
 	/// <summary>

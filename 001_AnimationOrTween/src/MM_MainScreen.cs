@@ -34,6 +34,11 @@ public class MM_MainScreen : GUIScreen {
         DetatchEvents();
     }
 
+    void OnDestroy()
+    {
+        DetatchEvents();
+    }
+
     void Update()
     {
         // Check to see if we press any buttons

@@ -41,6 +41,13 @@ public class TBController : MonoBehaviour {
 		}
 	}
   
+	// Another peer's controls, copied here by Network.Instantiate, steer its player's ball.
+	void OnNetworkInstantiate(NetworkMessageInfo info)
+	{
+		if (!networkView.isMine)
+			GameController.SetNetworkControls(this);
+	}
+
 	public static TBController Create()
 	{
 	  GameObject go = new GameObject();

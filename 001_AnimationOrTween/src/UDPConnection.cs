@@ -113,7 +113,7 @@ public static class UDPConnection
 			{
 				IPEndPoint from = null;
 				string[] parts = System.Text.Encoding.UTF8.GetString(client.Receive(ref from)).Split('\n');
-				if (parts.Length != 2 || parts[1] != port)
+				if (parts.Length != 2 || parts[1] != port || Network.isServer) // a host lists no hosts, nor itself
 					continue;
 				string ip = from.Address.ToString();
 				lastHeard[ip] = Time.realtimeSinceStartup;

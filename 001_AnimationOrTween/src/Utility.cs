@@ -34,7 +34,7 @@ public static class Utility
 	}
 
 	/// <summary>
-	/// Runs the coroutines of DelayFunction; made on first use and kept across level loads.
+	/// Runs the coroutines of DelayFunction; made on first use in a level and gone with it.
 	/// </summary>
 	class DelayHost : MonoBehaviour {}
 
@@ -45,18 +45,14 @@ public static class Utility
 		get
 		{
 			if (delayHost == null)
-			{
-				GameObject go = new GameObject("Utility delay host");
-				go.hideFlags = HideFlags.HideAndDontSave;
-				UnityEngine.Object.DontDestroyOnLoad(go);
-				delayHost = go.AddComponent<DelayHost>();
-			}
+				delayHost = new GameObject("Utility delay host").AddComponent<DelayHost>();
 			return delayHost;
 		}
 	}
 
 	/// <summary>
-	/// Calls function after seconds have passed (game time); float.Epsilon waits for the next frame.
+	/// Calls function after seconds have passed (game time); float.Epsilon waits for the next frame. A call
+	/// still waiting when its level is left is dropped with it.
 	/// </summary>
 	public static void DelayFunction(float seconds, EmptyVoid function)
 	{

@@ -6,7 +6,8 @@
 // and relays. Messages are read on the main thread at the start of each frame, and held while a level loads.
 // A scene object's view is found by its path in the scene, a Network.Instantiate copy's by its owner and id;
 // Network.Instantiate finds the prefab by its Resources path or its name. Buffered RPCs and instantiations go
-// to late joiners; OnSerializeNetworkView runs each frame, written by the view's owner and read by the others.
+// to late joiners; each frame a view's owner writes its observed transform, else its scripts' OnSerializeNetworkView,
+// and the others read it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -161,9 +162,21 @@ namespace UnityEngine
             return ps.Length == count || ps.Length == count + 1 && ps[count].ParameterType == typeof(NetworkMessageInfo);
         }
 
+        // The component whose state the view sends: a transform's place and turn under its parent, else
         // OnSerializeNetworkView on the object's scripts that have it.
+        public Component observed;
+
         internal bool Serialize(BitStream stream, NetworkPlayer sender)
         {
+            if (observed is Transform t)
+            {
+                Vector3 position = t.localPosition;
+                Quaternion rotation = t.localRotation;
+                stream.Serialize(ref position);
+                stream.Serialize(ref rotation);
+                if (stream.isReading) { t.localPosition = position; t.localRotation = rotation; }
+                return true;
+            }
             bool any = false;
             foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
                 if (Messages.Find(mb.GetType(), "OnSerializeNetworkView", 2) != null)
