@@ -44,7 +44,8 @@ public class MultiplayerTests : GameTest
         Network.Disconnect(); // an earlier test's server
         foreach (string e in new[] { "MP_OnPlayerConnected", "MP_OnPlayerDisconnected", "MP_OnPlayerUpdate", "MP_OnLevelLoad", "MP_OnDisconnectedFromServer" })
             typeof(MultiplayerController).GetField(e, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
-        typeof(UDPConnection).GetField("OnServerListChanged", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        foreach (string e in new[] { "OnServerListChanged", "OnUDPError" })
+            typeof(UDPConnection).GetField(e, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         EngineHost.LoadScene("Main Menu");
         UDPConnection.port = port.ToString();
         UDPConnection.ChangeListenPort();
@@ -58,29 +59,124 @@ public class MultiplayerTests : GameTest
         Assert.True(Network.isServer);
     }
 
+    // A second game on this machine, a start program moved to the port, its output gathered.
+    Process StartPeer(int port, ConcurrentQueue<string> output)
+    {
+        var info = new ProcessStartInfo("dotnet", "\"" + typeof(Program).Assembly.Location + "\" --data \"" + Path.Combine(DataPath, "peer") + "\"")
+        { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+        Process peer = Process.Start(info);
+        peer.OutputDataReceived += (s, e) => { if (e.Data != null) output.Enqueue(e.Data); };
+        peer.BeginOutputReadLine();
+        peer.StandardInput.WriteLine("wait 5"); // "Loading" loads the menu
+        peer.StandardInput.WriteLine("click settings");
+        peer.StandardInput.WriteLine("wait 5");
+        for (int i = 25000; i < port; i++) peer.StandardInput.WriteLine("click nextPort");
+        peer.StandardInput.WriteLine("click settingsOk");
+        return peer;
+    }
+
+    static void Quit(Process peer)
+    {
+        peer.StandardInput.WriteLine("quit");
+        if (!peer.WaitForExit(10000)) peer.Kill();
+        peer.Dispose();
+    }
+
+    // What the game prints while the commands run.
+    static string Printed(params string[] commands)
+    {
+        TextWriter console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try { Run(commands); } finally { Console.SetOut(console); }
+        return output.ToString();
+    }
+
     [Fact]
-    public void AHostIsAnnouncedAndListedOnTheMainThreadThenLostWhenItLeaves()
+    public void AHostListsNoHostsNorItselfAndAHostHeardIsListedOnTheMainThreadThenLostWhenItGoesQuiet()
     {
         var events = new List<ServerEventArgs>();
         int thread = Thread.CurrentThread.ManagedThreadId;
         UDPConnection.ServerListChangedHandler heard = e => { Assert.Equal(thread, Thread.CurrentThread.ManagedThreadId); events.Add(e); };
-        Listen(FreePortAbove(25100));
+        int port = FreePortAbove(25100);
+        Listen(port);
         UDPConnection.OnServerListChanged += heard;
         try
         {
             HostTunnel();
-            Until(() => events.Count > 0, 5);
-            Assert.Equal(SERVER_EVENT.FOUND, events[0].serverEvent);
-            Assert.Equal(MultiplayerController.MyPlayer.name, ((ServerData)events[0].data).hostName);
-            Assert.Single(UDPConnection.serverList);
+            Run("wait 100"); // two of its own announcements
+            Assert.Empty(events);
+            Run("click exitLobby");
 
-            UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT); // no more announcements
+            using (var other = new UdpClient { EnableBroadcast = true }) // a host on another game
+            {
+                byte[] announce = System.Text.Encoding.UTF8.GetBytes("Tester\n" + port);
+                Until(() => { other.Send(announce, announce.Length, new IPEndPoint(IPAddress.Broadcast, port)); return events.Count > 0; }, 5);
+            }
+            Assert.Equal(SERVER_EVENT.FOUND, events[0].serverEvent);
+            Assert.Equal("Tester", ((ServerData)events[0].data).hostName);
+            Assert.Single(UDPConnection.serverList);
             Until(() => events.Count > 1, 8);
             Assert.Equal(SERVER_EVENT.LOST, events[1].serverEvent);
             Assert.Empty(UDPConnection.serverList);
-            Run("click exitLobby"); // its handlers of the static player events go with it
         }
         finally { UDPConnection.OnServerListChanged -= heard; }
+    }
+
+    // A snake round, left by the pause menu: back in the main menu.
+    static void PlaySnakeRoundAndLeave()
+    {
+        Run("wait 3", "click startGame", "wait 5", "click begin", "wait 60", "click ok", "wait 20");
+        Run("click pause", "click exitGame", "click ok2", "wait 10");
+        Assert.Equal(LevelNames.mainMenu, Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void AfterARoundAFailedHostShowsOneErrorDialogThenThePortLockedOne()
+    {
+        int port = FreePortAbove(25100);
+        Listen(port);
+        PlaySnakeRoundAndLeave();
+        var held = new TcpListener(IPAddress.Any, port);
+        held.Start();
+        try
+        {
+            Run("wait 3", "click startGame", "wait 3");
+            Assert.Equal("Some sort of Multiplayer error!", DialogOverlayScreen.me.titleText.text);
+            Run("click ok", "wait 3");
+            Assert.Equal("Port locked?!", DialogOverlayScreen.me.titleText.text);
+        }
+        finally { held.Stop(); }
+    }
+
+    [Fact]
+    public void AfterASnakeRoundALaterHostOnAnotherGameIsListedAndJoined()
+    {
+        int port = FreePortAbove(25000);
+        Listen(port);
+        PlaySnakeRoundAndLeave();
+        Assert.Empty(MultiplayerController.connectedPlayers);
+        var output = new ConcurrentQueue<string>();
+        Process peer = StartPeer(port, output);
+        try
+        {
+            peer.StandardInput.WriteLine("show MM_CreatePlayScreen");
+            peer.StandardInput.WriteLine("click createTrack");
+            peer.StandardInput.WriteLine("click tunnel");
+            string printed = "";
+            Until(() =>
+            {
+                printed += Printed("click joinServer");
+                return MultiplayerController.connectedPlayers.Count == 2;
+            }, 60);
+            Assert.Same(MM_Lobby.me, GUIController.me.currentScreen);
+            Assert.DoesNotContain("Exception", printed);
+        }
+        finally
+        {
+            Quit(peer);
+            UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+        }
     }
 
     [Fact]
@@ -110,18 +206,10 @@ public class MultiplayerTests : GameTest
         Listen(port);
         HostTunnel();
         var output = new ConcurrentQueue<string>();
-        var info = new ProcessStartInfo("dotnet", "\"" + typeof(Program).Assembly.Location + "\" --data \"" + Path.Combine(DataPath, "peer") + "\"")
-        { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-        using Process peer = Process.Start(info);
-        peer.OutputDataReceived += (s, e) => { if (e.Data != null) output.Enqueue(e.Data); };
-        peer.BeginOutputReadLine();
+        Process peer = StartPeer(port, output);
         Func<string, Func<bool>> peerSays = text => () => output.Any(line => line.Contains(text));
         try
         {
-            peer.StandardInput.WriteLine("wait 5"); // "Loading" loads the menu
-            peer.StandardInput.WriteLine("click settings");
-            for (int i = 25000; i < port; i++) peer.StandardInput.WriteLine("click nextPort");
-            peer.StandardInput.WriteLine("click settingsOk");
             // Join shows once the host is heard
             Until(() =>
             {
@@ -156,12 +244,26 @@ public class MultiplayerTests : GameTest
             peerShows("scene: TedBrush");
             Until(() => GUIController.me.currentScreen == WinScreen.me, 60); // the architect reaches its getaway
             peerShows("current screen: WinScreen");
+            Run("mouse 640 360", "wait 2", "mouse 1100 360", "wait 30"); // the host's architect, flying on, steers by the mouse
+            Assert.NotEqual(0f, GameController.MyPlayer.archiBall.transform.parent.eulerAngles.z, 1);
+            Until(() => // the joiner's copy of it turns as well
+            {
+                peer.StandardInput.WriteLine("where architectParent");
+                Thread.Sleep(200);
+                return output.Any(line => line.StartsWith("architectParent at") && !line.Contains("turned (0.000, 0.000, 0.000)"));
+            }, 30);
+            Assert.NotNull(joiner.controls); // its copy of the joiner's controls steers the joiner's runner here
+            Assert.Equal(ControlScheme.NETWORK, ((PlayerController)joiner.controls).scheme);
+            Assert.Same(joiner.controls, joiner.runnerBall.control);
+            peer.StandardInput.WriteLine("click exit"); // the joiner leaves, then the host
+            peerShows("scene: Main Menu");
+            Assert.DoesNotContain("Exception", Printed("click exit", "wait 2"));
+            Assert.Equal(LevelNames.mainMenu, Application.loadedLevelName);
             Assert.DoesNotContain(output, line => line.Contains("Exception"));
         }
         finally
         {
-            peer.StandardInput.WriteLine("quit");
-            if (!peer.WaitForExit(10000)) peer.Kill();
+            Quit(peer);
             UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
             Mode.RemoveAllModes();
         }

@@ -48,6 +48,19 @@ public class SnakeRoundTests : GameTest
     }
 
     [Fact]
+    public void ARoundLeftBeforeItsTutorialPopUpShowsItNeitherInTheMenuNorTwiceInTheNextRound()
+    {
+        EngineHost.LoadScene("Main Menu");
+        Run("wait 3", "click startGame", "wait 5", "click begin", "wait 10", "click pause", "click exitGame", "click ok2", "wait 100");
+        Assert.Equal(LevelNames.mainMenu, Application.loadedLevelName);
+        Assert.False(DialogOverlayScreen.me.gameObject.activeSelf, DialogOverlayScreen.me.titleText.text);
+        Run("click startGame", "wait 5", "click begin", "wait 60");
+        Assert.Equal("Gotta go fast.", DialogOverlayScreen.me.titleText.text);
+        Run("click ok", "wait 100");
+        Assert.False(DialogOverlayScreen.me.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void TheFrontCameraRidesTheBallAndARoundWithVRTurnedOffMidwayIsStillWon()
     {
         EngineHost.LoadScene("Main Menu");
