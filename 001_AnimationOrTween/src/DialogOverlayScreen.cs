@@ -79,12 +79,7 @@ public class DialogOverlayScreen : GUIScreen
         messageQueue.Clear();
     }
 
-    void OnDestroy()
-    {
-        UDPConnection.OnUDPError -= HandleUDPError;
-    }
-
-    private void HandleUDPError(UDPErrorEventArgs args)
+    private static void HandleUDPError(UDPErrorEventArgs args)
     {
         ShowDialog(new DialogMessage { message = args.error, title = "Some sort of Multiplayer error!", isError = true });
     }

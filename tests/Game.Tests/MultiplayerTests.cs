@@ -25,7 +25,7 @@ public class MultiplayerTests : GameTest
     }
 
     // The settings screen counts ports up from the default, so the port is the first free one above it.
-    static int FreePortAbove(int port)
+    internal static int FreePortAbove(int port)
     {
         while (true)
             try
@@ -132,11 +132,11 @@ public class MultiplayerTests : GameTest
     }
 
     [Fact]
-    public void AfterARoundAFailedHostShowsOneErrorDialogThenThePortLockedOne()
+    public void AFailedHostShowsOneErrorDialogThenThePortLockedOneThoughTheMenuWasLoadedBefore()
     {
         int port = FreePortAbove(25100);
         Listen(port);
-        PlaySnakeRoundAndLeave();
+        EngineHost.LoadScene("Main Menu"); // once more, as back from a round
         var held = new TcpListener(IPAddress.Any, port);
         held.Start();
         try

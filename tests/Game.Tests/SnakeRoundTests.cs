@@ -10,6 +10,7 @@ public class SnakeRoundTests : GameTest
     {
         Mode.RemoveAllModes();
         GameController.replayID = null; // a replay viewed
+        UDPConnection.port = "25000";
         ArchitectGameplay.activeCameraDirection = CAMERA_DIRECTION.FRONT;
         UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
         base.Dispose();
@@ -51,10 +52,12 @@ public class SnakeRoundTests : GameTest
     public void ARoundLeftBeforeItsTutorialPopUpShowsItNeitherInTheMenuNorTwiceInTheNextRound()
     {
         EngineHost.LoadScene("Main Menu");
+        UDPConnection.port = MultiplayerTests.FreePortAbove(25100).ToString(); // the round hosts its game
         Run("wait 3", "click startGame", "wait 5", "click begin", "wait 10", "click pause", "click exitGame", "click ok2", "wait 100");
         Assert.Equal(LevelNames.mainMenu, Application.loadedLevelName);
         Assert.False(DialogOverlayScreen.me.gameObject.activeSelf, DialogOverlayScreen.me.titleText.text);
         Run("click startGame", "wait 5", "click begin", "wait 60");
+        Assert.True(DialogOverlayScreen.me.gameObject.activeSelf);
         Assert.Equal("Gotta go fast.", DialogOverlayScreen.me.titleText.text);
         Run("click ok", "wait 100");
         Assert.False(DialogOverlayScreen.me.gameObject.activeSelf);
