@@ -53,6 +53,7 @@ public class SnakeRoundTests : GameTest
     {
         EngineHost.LoadScene("Main Menu");
         UDPConnection.port = MultiplayerTests.FreePortAbove(25100).ToString(); // the round hosts its game
+        DisplayDialog.dialogsNotToBeShownAgain.Clear(); // shown once a run: an earlier test's round showed it
         Run("wait 3", "click startGame", "wait 5", "click begin", "wait 10", "click pause", "click exitGame", "click ok2", "wait 100");
         Assert.Equal(LevelNames.mainMenu, Application.loadedLevelName);
         Assert.False(DialogOverlayScreen.me.gameObject.activeSelf, DialogOverlayScreen.me.titleText.text);
