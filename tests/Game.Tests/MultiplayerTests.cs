@@ -183,6 +183,7 @@ public class MultiplayerTests : GameTest
     public void TheWaitingScreenAsksForARoleAloneAndAgainAfterAResetWithoutRoles()
     {
         Network.Disconnect();
+        UDPConnection.port = FreePortAbove(25100).ToString(); // the level hosts its game: off the port other games share
         GameController.hasSetup = false; // the level as "-- TedBrush" opens it, whatever an earlier test set up
         GameController.gameMode = GAME_MODE.UNSET;
         EngineHost.LoadScene(LevelNames.gameLevel);
