@@ -1,10 +1,12 @@
 // The track data of "TedBrush" (the game reads it only from this scene object, TrackData.Awake): one kernel, a
 // tube built in code (an apex vertex at the highest z, then rings at falling z, the UV seam at the top), one
-// LOD set, no transitions, and one track type a drop folder (the drops are keyed by the types' sorted order).
-// Blank placeholder materials. And "Track Debug", the kernel's debug views: DrawMesh labels the tube's vertices
-// (arrow keys walk its cursor), the camera's CircleDrawer draws a half ring with GL (the stand-in draws nothing).
+// LOD set, no transitions, and one track type a drop folder (the drops are keyed by the types' sorted order), each
+// with a root motif and a spout motif over the tube, the first type's root with one prop. Blank placeholder
+// materials. And "Track Debug", the kernel's debug views: DrawMesh labels the tube's vertices (arrow keys walk its
+// cursor), the camera's CircleDrawer draws a half ring with GL (the stand-in draws nothing).
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public static partial class Scenes
@@ -28,13 +30,47 @@ public static partial class Scenes
         foreach (string name in types)
         {
             var type = Child(go.transform, name, 0f, 0f).AddComponent<TrackType>();
-            type.root = type.gameObject.AddComponent<Motif>();
+            type.root = Child(type.transform, name, 0f, 0f).AddComponent<Motif>(); // beside its caps and spouts, as TrackType.Create lays them
             type.root.lodSet = lods;
             type.root.graphics = Enumerable.Range(0, lods.LODLevels.Length).Select(level => Section(tube, level)).ToList();
             type.root.physics = new[] { Section(tube, 0) };
+            Motif spout = Child(type.transform, "Spout", 0f, 0f).AddComponent<Motif>(); // the piece between the last laid section and the paving end
+            spout.graphics = type.root.graphics.Select(section => Section(tube, section.LODLevel)).ToList();
+            type.spouts = type.root.spout = new[] { spout };
         }
+        Prop(go.transform.Find(types[0]).GetComponent<TrackType>().root, lods);
         go.SetActive(true);
         return data;
+    }
+
+    // The first type's one prop, as the editor saves one: a blank cube keyed to the first two vertices of the
+    // first loop and the first of the second loop of every pass (their long index), its frame that triangle's
+    // (identity: the cube sits on the first vertex), its textures alternated.
+    static void Prop(Motif motif, LODSet lods)
+    {
+        GameObject cube = Prefab(PrimitiveType.Cube, "Prop");
+        PropController textures = cube.AddComponent<PropController>();
+        textures.useAlternateTextures = true;
+        textures.propTextures = new Texture[] { new Texture2D(1, 1) { name = "propA" }, new Texture2D(1, 1) { name = "propB" } };
+        var prop = (PropData)RuntimeHelpers.GetUninitializedObject(typeof(PropData)); // as the scene holds it: its saved fields
+        prop.prefab = cube;
+        prop.name = cube.name;
+        prop.enabled = prop.useLongIndex = true;
+        prop.LODLevel = lods.LODLevels.Length - 1; // the highest level of detail's builder places props
+        prop.triTransform = prop.propTransform = Matrix4x4.identity;
+        prop.rotation = Quaternion.identity;
+        prop.scaleFactor = Vector3.one;
+        prop.vertRefs = new[] { VertRef(0, 0), VertRef(0, 1), VertRef(1, 0) };
+        motif.props.Add(prop);
+        motif.low = motif.high = 4; // four passes of its section a motif, so one prop in four loops
+    }
+
+    static PropVertRef VertRef(int loop, int vertex)
+    {
+        var vertRef = (PropVertRef)RuntimeHelpers.GetUninitializedObject(typeof(PropVertRef));
+        vertRef.loopIndex = loop;
+        vertRef.vertIndex = vertex;
+        return vertRef;
     }
 
     // The architect ball's ring paths (key K, or the floater populator's timer): the floater it stands on, and the
@@ -63,15 +99,19 @@ public static partial class Scenes
         button.iconPlane = Primitive(PrimitiveType.Quad, "trackIcon", button.transform, Vector3.back * 0.1f).renderer;
     }
 
-    // The `screen` line of the main paver's track: its type, the spline's span and the pieces drawn.
+    // The `screen` line of the main paver's track: its type, the spline's span and the pieces drawn, its paving end
+    // and the spout's bones, and the props placed under "Prop Holder".
     static string TrackLine()
     {
         Paver paver = GameController.MainPaver;
         if (!paver || paver.coreSpline == null || !Paver.pieceholder)
             return null;
         SLoop spline = paver.coreSpline;
+        MeshBuilder spout = paver.builders.FirstOrDefault(b => b.spoutLoops.Count > 0);
         return "track: type " + paver.trackType + ", " + (int)spline.begin.lengthSoFar + " to " + (int)spline.length
-            + ", " + Paver.pieceholder.GetComponentsInChildren<SRenderer>().Length + " pieces";
+            + ", " + Paver.pieceholder.GetComponentsInChildren<SRenderer>().Length + " pieces, end at " + spline.end.position.ToString("F0")
+            + (spout != null ? ", spout bones at " + string.Join(" ", spout.spoutLoops.Select((l, i) => spout.spoutRenderer.GetBone(i).position.ToString("F0"))) : "")
+            + ", " + (PropData.propholder ? PropData.propholder.GetComponentsInChildren<PropController>().Length : 0) + " props";
     }
 
     static void TrackDebug()

@@ -294,7 +294,7 @@ public class MeshBuilder {
 			spoutScale = scaleFactor;			
 			
 		}
-		else if (capDone && spoutDone) {
+		else if (capDone && (spoutDone || nextSpout != null)) {
 			if(!sectionsStarted) {
 				addedSpout = !DontUpdateSpout;
 				if (endCap) {
@@ -520,7 +520,7 @@ public class MeshBuilder {
 			lastWidth = current.transitionOut * scaleFactor.z;
 		} else if (next != null && next.transitionPrevious) {
 			lastWidth = next.transitionIn * scaleFactor.z;
-		} else if(current) {
+		} else if(next) {
 			lastWidth = next.GetSectionWidth(0) * scaleFactor.z;
 		}
 		this.LODLevel = LODLevel;

@@ -79,6 +79,55 @@ public class TrackBuildingTests : GameTest
         Assert.False(TrackAt(spline.begin.position.z - 30f));
     }
 
+    // The spout: the skinned piece from the last laid section to the paving end, its first bone on the end.
+    [Fact]
+    public void TheSpoutsBonesFollowThePavingEnd()
+    {
+        Begin(100);
+        Paver paver = GameController.MainPaver;
+        MeshBuilder builder = paver.builders.Single(b => b.spoutRenderer);
+        foreach (int frames in new[] { 0, 100 })
+        {
+            Frames(frames);
+            Assert.Equal(2, builder.spoutLoops.Count);
+            Assert.Equal(paver.coreSpline.end.position, builder.spoutRenderer.GetBone(0).position);
+            Assert.InRange(builder.spoutRenderer.GetBone(1).position.z, paver.coreSpline.end.position.z - 12f, paver.coreSpline.end.position.z - 1f); // on the last laid section
+        }
+        Assert.Equal(16, builder.spoutRenderer.tris.Count); // the two rings' quads
+    }
+
+    // The first type's prop: a cube on the first vertex of every motif pass (four loops), under "Prop Holder".
+    [Fact]
+    public void PropsArePlacedAlongTheTrackUnderThePropHolder()
+    {
+        Begin(300);
+        PropController[] props = GameObject.Find("Prop Holder").GetComponentsInChildren<PropController>();
+        Assert.True(props.Length > 20);
+        Assert.All(props.Skip(1).Zip(props.Skip(2)), p => Assert.Equal(16f, p.Second.transform.position.z - p.First.transform.position.z, 3)); // the first pass five loops
+        Assert.All(props, p => Near(new Vector3(0f, 10f, p.transform.position.z), p.transform.position)); // the tube's top vertex
+        Assert.Equal(new[] { "propA", "propB", "propA" }, props.Take(3).Select(p => p.renderer.material.mainTexture.name));
+        Assert.Contains(GameController.MainPaver.coreSpline.vertices.SelectMany(v => v.trackLoops), l => l.props.Contains(props[1].gameObject));
+    }
+
+    // Switched to a type and back, each with its own spout: the spouts change over as the track grows.
+    [Fact]
+    public void ASwitchAwayAndBackKeepsPavingAndBringsTheSpoutBack()
+    {
+        Begin(100);
+        Paver paver = GameController.MainPaver;
+        foreach (int type in new[] { 4, 0 })
+        {
+            ArchitectParts.RPC_SwitchTrack(type);
+            Frames(300);
+        }
+        Frames(600);
+        Assert.False(paver.CatchUpLock);
+        Assert.True(TrackAt(paver.transform.position.z - 30f));
+        MeshBuilder builder = paver.builders.Single(b => b.spoutRenderer);
+        Assert.Equal(2, builder.spoutLoops.Count);
+        Assert.Equal(paver.coreSpline.end.position, builder.spoutRenderer.GetBone(0).position);
+    }
+
     [Fact]
     public void TheSwitchButtonHeldAndLetGoOnItsFanSwitchesTheTrack()
     {
