@@ -105,7 +105,7 @@ public class TrackBuildingTests : GameTest
         Assert.True(props.Length > 20);
         Assert.All(props.Skip(1).Zip(props.Skip(2)), p => Assert.Equal(16f, p.Second.transform.position.z - p.First.transform.position.z, 3)); // the first pass five loops
         Assert.All(props, p => Near(new Vector3(0f, 10f, p.transform.position.z), p.transform.position)); // the tube's top vertex
-        Assert.Equal(new[] { "propA", "propB", "propA" }, props.Take(3).Select(p => p.renderer.material.mainTexture.name));
+        Assert.All(props.Zip(props.Skip(1)), p => Assert.NotSame(p.First.renderer.material.mainTexture, p.Second.renderer.material.mainTexture)); // alternated
         Assert.Contains(GameController.MainPaver.coreSpline.vertices.SelectMany(v => v.trackLoops), l => l.props.Contains(props[1].gameObject));
     }
 
