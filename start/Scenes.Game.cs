@@ -45,7 +45,7 @@ public static partial class Scenes
         CameraFollower(game);
 
         GameObject gui = GameGui(game);
-        ReplayParts(gui, front);
+        ReplayParts(gui, game.camFollower);
         TunnelParts(game);
         Music();
         bool snake = GameController.gameMode == GAME_MODE.SNAKE_JAM;
@@ -93,6 +93,9 @@ public static partial class Scenes
         RingPath(ball);
         ball.AddComponent<DriveBySpawner>().prefabs.Add(TunnelPrefab(PrimitiveType.Cube, "driveBy", 5f, "Default", "Obstacle", null)); // hazards left at the track's end
         ball.AddComponent<ArchitectGameplay>().coinSpawner = Child(ball.transform, "coinSpawner", 0f, 0f).AddComponent<PickupSpawner>();
+        var onBall = root.AddComponent<RootOnBall>(); // the root carries the flight: the parent turns and moves the ball
+        onBall.ball = ball.transform;
+        onBall.ownMotion = new[] { parent.transform };
         return root;
     }
 
@@ -115,6 +118,9 @@ public static partial class Scenes
         Object.DestroyImmediate(model.collider);
         character.render = (MeshRenderer)model.renderer;
         Primitive(PrimitiveType.Cube, "Car", root.transform, Vector3.zero); // the body, hidden in VR's cockpit
+        var onBall = root.AddComponent<RootOnBall>(); // the root carries the ride: the ball and the character move on their own
+        onBall.ball = ball.transform;
+        onBall.ownMotion = new[] { ball.transform, character.transform };
         return root;
     }
 

@@ -1,26 +1,33 @@
 // The game level's recording and replay parts: the record/playback clock, the scene registry, the object
-// maker with its prefabs (the player dummies, a blank camera model), the recorded front camera, the replay
-// loader, the replay player screen with its object list and ingress buttons, the replay camera with its
-// viewer, and the HUD's round-end replay buttons. The players' dummies carry their SceneObject (Register).
+// maker with its prefabs (the player dummies, a blank camera model), the recorded view (the follower of the
+// camera the player looks through; a replay plays it back on the camera model), the replay loader, the replay
+// player screen with its object list and ingress buttons, the replay camera with its viewer, and the HUD's
+// round-end replay buttons. The players' dummies carry their SceneObject (Register).
 using UnityEngine;
 
 public static partial class Scenes
 {
     // The clock and the registry wake before any recorded object starts and before the object maker is used.
-    static void ReplayParts(GameObject gui, Camera front)
+    static void ReplayParts(GameObject gui, ParentConstraint view)
     {
         new GameObject("TimeRecordController").AddComponent<TimeRecordController>();
         new GameObject("SceneController").AddComponent<SceneController>();
         var creator = new GameObject("SceneCreator").AddComponent<SceneCreator>();
-        creator.runnerModel = EngineHost.BuildPrefab(() => // no engine sound: that is a live runner's (it reads the player's character)
+        creator.runnerModel = EngineHost.BuildPrefab(() => // the runner's model alone: the recording moves it
         {
-            GameObject dummy = RunnerDummy();
-            Object.DestroyImmediate(dummy.GetComponentInChildren<CarAudio>());
+            GameObject model = Primitive(PrimitiveType.Capsule, "runnerModel", null, Vector3.zero);
+            Object.DestroyImmediate(model.collider);
+            return model;
+        });
+        creator.architectPrefab = EngineHost.BuildPrefab(() => // its Builder paves where the recording takes it; the ball flies not
+        {
+            GameObject dummy = ArchitectDummy();
+            dummy.GetComponent<ArchitectParts>().architect.enabled = false;
             return dummy;
         });
-        creator.architectPrefab = EngineHost.BuildPrefab(ArchitectDummy);
         creator.camPrefab = Prefab(PrimitiveType.Cube, "cameraModel");
-        Recorded(front.gameObject, "camera");
+        if (GameController.replayID == null) // in a replay the follower keeps following, so the recording goes to a camera model
+            Recorded(view.gameObject, "camera");
         new GameObject("ReplayLoader").AddComponent<ReplayLoader>();
 
         Camera cam = new GameObject("Replay Camera").AddComponent<Camera>();

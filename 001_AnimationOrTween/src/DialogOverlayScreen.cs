@@ -258,6 +258,7 @@ public class DialogOverlayScreen : GUIScreen
     {
         if (PlayerController.AnyProceedInputDown || (Input.GetMouseButton(0) && VRController.VRMode && !twoButton))
         {
+            okButton.InvalidateButtonDown(); // answered by the press: the ok button's release answers not again
             DoResponse(okButtonDelegate);
         }
         else if (PlayerController.AnyCancelInputDown)

@@ -359,13 +359,15 @@ public class PlayRecordingScreen : GUIScreen, IListDelegate {
 
   private void switchSceneObjectsViewed(string str) {
     if (str == "null") {
-      SceneObjectViewer.me.tOffset += SceneObjectViewer.me.currentSceneObject.transform.position;
+      if (SceneObjectViewer.me.currentSceneObject != null) // none viewed already: the offset is the camera's place
+        SceneObjectViewer.me.tOffset += SceneObjectViewer.me.currentSceneObject.transform.position;
       SceneObjectViewer.me.currentSceneObject = null;
     } else {
       foreach (SceneObject so in SceneController.sceneObjects) {
         if (so == null)
           continue;
         if (so.saveName == str) {
+          SceneObjectViewer.me.currentSceneObject = so;
           MouseOrbit.Setup(so.transform, null, VRController.VRMode).distance = defaultOrbitDistance;
           break;
         }

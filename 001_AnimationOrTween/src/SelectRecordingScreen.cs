@@ -115,7 +115,10 @@ public class SelectRecordingScreen : GUIScreen, IListDelegate {
 
                     list.Reset();
                 },
-                null,
+                delegate(string error)
+                {
+                    LoadingIndicator.StopIndication();
+                },
                 "POST");
         }
 
