@@ -1,8 +1,9 @@
 // The player dummies' root stands on the player's ball, as the game's code expects of the dummy: the VR
 // headset and cockpit hang on it (Player.dummy), the recorder records its pose and a replay plays that pose
-// back onto the root of the dummy it makes. Each frame, once the ball has moved, the root takes the ball's
-// pose; its parts that move on their own (the architect's turning parent, the runner's ball and character)
-// keep theirs, the rest (the car's body, the terrain collider, the headset) travel with it.
+// back onto the root of the dummy it makes. Each physics step the root takes the ball's pose (before the frame's
+// Update places the headset, the cockpit and the VR GUI against it); its parts that move on their own (the
+// architect's turning parent, the runner's ball and character) keep theirs, the rest (the car's body, the terrain
+// collider, the headset) travel with it.
 using UnityEngine;
 
 public class RootOnBall : MonoBehaviour
@@ -10,7 +11,7 @@ public class RootOnBall : MonoBehaviour
     public Transform ball;
     public Transform[] ownMotion;
 
-    void LateUpdate()
+    void FixedUpdate()
     {
         Vector3[] positions = new Vector3[ownMotion.Length];
         Quaternion[] rotations = new Quaternion[ownMotion.Length];

@@ -56,7 +56,7 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return parent == null ? localRotation : parent.rotation * localRotation; }
-            set { localRotation = parent == null ? value : Quaternion.Inverse(parent.rotation) * value; }
+            set { localRotation = Quaternion.Normalize(parent == null ? value : Quaternion.Inverse(parent.rotation) * value); } // kept a unit quaternion, as Unity keeps it
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 localEulerAngles { set { localRotation = Quaternion.Euler(value); } }
