@@ -40,6 +40,10 @@ public class InputVRTests : GameTest
         Assert.Same(vr.ovrCamera, GameController.me.camFollower.target);
         Assert.True(VRCockpitGUI.me.archiSnakeGUIGO.activeSelf);
         Assert.Equal(((int)ArchitectBall.me.speed).ToString(), VRCockpitGUI.me.asSpedometer.GetComponent<TextMesh>().text);
+        Vector3 start = ArchitectBall.me.transform.position;
+        Run("wait 30");
+        Assert.True(Vector3.Distance(start, ArchitectBall.me.transform.position) > 5f);
+        Near(ArchitectBall.me.transform.position, vr.Cockpit.transform.position, 3f); // the cockpit (and the headset in it) rides the ball
 
         EngineHost.Press(KeyCode.LeftControl);
         Run("hold O"); // the frame VR goes off (the next, the camera's ray meets the track the snake's paver laid ahead)
@@ -47,6 +51,17 @@ public class InputVRTests : GameTest
         Assert.Same(GameController.MyPlayer.archiBall.transform, GameController.me.frontCamera.transform.parent);
         Assert.Equal(GameController.me.archiCamOffset, GameController.me.frontCamera.transform.localPosition);
         Assert.True(dummy.transform.Find("Car").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void InVrTheTutorialDialogClosesWithOneClick()
+    {
+        SnakeRound(true);
+        Run("wait 60");
+        Assert.True(DialogOverlayScreen.me.gameObject.activeSelf);
+        Run("click ok");
+        Assert.False(DialogOverlayScreen.me.gameObject.activeSelf);
+        Assert.False(DialogOverlayScreen.me.okButton.clickDown); // its release answered not again
     }
 
     [Fact]

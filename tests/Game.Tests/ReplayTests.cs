@@ -96,6 +96,11 @@ public class ReplayTests : GameTest
         float firstOfSecond = (float)chunks[1]["data"]["architect"]["attrDatas"][0]["x"]["keys"][0]["time"];
         Assert.InRange(firstOfSecond - LastKey(chunks[0], "architect"), 0f, 0.1f);
         Assert.True(Directory.GetFiles(Path.Combine(DataPath, "replay"), "*.json").Length >= 2); // kept by server id
+        foreach (string name in new[] { "architect", "camera", "runner" }) // the dummies' roots ride their balls, the view follows
+        {
+            float[] z = chunks.SelectMany(c => c["data"][name]["attrDatas"][0]["z"]["keys"].AsArray()).Select(k => (float)k["value"]).ToArray();
+            Assert.True(z.Max() - z.Min() > 20f, name + " keys at z " + z.Min() + " to " + z.Max());
+        }
     }
 
     [Fact]
@@ -110,6 +115,13 @@ public class ReplayTests : GameTest
         Assert.Equal(LastKey(Chunks(id).Last(), "architect"), PlayRecordingScreen.me.TimeSlider.maxValue, 3);
         Assert.True(PlayRecordingScreen.me.ingressGUIMainMenu.activeSelf);
         Assert.Equal(new[] { "architect", "camera", "runner" }, SceneController.sceneObjects.Select(o => o.saveName).OrderBy(n => n));
+        SceneObject architect = SceneController.sceneObjects.First(o => o.saveName == "architect");
+        ArchitectBall ball = architect.GetComponentInChildren<ArchitectBall>();
+        Assert.False(ball.enabled); // it follows the recording, it flies not
+        Frames(25);
+        float recorded = architect.myORecord.attrDatas[0].z.Evaluate(TimeRecordController.me.globalTime);
+        Assert.True(recorded > 50f);
+        Assert.InRange(ball.transform.position.z, recorded - 10f, recorded + 10f);
     }
 
     [Fact]
@@ -132,11 +144,29 @@ public class ReplayTests : GameTest
         Assert.Equal(time, TimeRecordController.me.globalTime); // paused
         Run("click sceneObject 1"); // the rows: null, then the objects
         Assert.Same(SceneController.sceneObjects[0].transform, MouseOrbit.me.target);
+        Assert.Same(SceneController.sceneObjects[0], SceneObjectViewer.me.currentSceneObject);
+        Transform cam = SceneObjectViewer.me.transform, viewed = SceneController.sceneObjects[0].transform;
+        Vector3 offset = cam.position - viewed.position;
+        Run("hold W", "wait 10", "release W");
+        Assert.True(Vector3.Distance(offset, cam.position - viewed.position) > 5f); // the replay camera moves round the object
+        Run("click sceneObject 0", "click sceneObject 0"); // null: none viewed, twice
+        Assert.Null(SceneObjectViewer.me.currentSceneObject);
         Run("click sceneObject 2");
         Assert.Single(Camera.main.GetComponents<MouseOrbit>());
         Run("click mainMenu");
         Until(() => Application.loadedLevelName == "Main Menu", "the main menu");
         Assert.Null(GameController.replayID);
+    }
+
+    [Fact]
+    public void TheReplayListWithNoServerStopsItsSpinner()
+    {
+        StandInServer.Stop();
+        Run("click replay");
+        Until(() => !GameObject.Find("LoadingIndicator(Clone)"), "the spinner to stop");
+        var spinner = (GameObject)typeof(LoadingIndicator).GetField("indicator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        Assert.True(spinner); // it was shown
+        Assert.Same(SelectRecordingScreen.me, Current);
     }
 
     [Fact]

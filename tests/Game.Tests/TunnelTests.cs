@@ -27,6 +27,20 @@ public class TunnelTests : GameTest
     }
 
     [Fact]
+    public void TheVrHeadsetTravelsWithTheArchitectsBall()
+    {
+        Play("architect", 10);
+        EngineHost.Press(KeyCode.LeftControl);
+        Program.Run("key O");
+        EngineHost.Release(KeyCode.LeftControl);
+        Transform ball = GameController.MyPlayer.archiBall.transform, headset = VRController.me.ovrCamera;
+        Vector3 seat = headset.position - ball.position, start = ball.position;
+        Frames(50);
+        Assert.True(Vector3.Distance(start, ball.position) > 100f);
+        Near(seat, headset.position - ball.position, 2f);
+    }
+
+    [Fact]
     public void ALoneRunnersAIArchitectGetsAwayOnTheResultsScreenAndRestartBringsTheBeginScreen()
     {
         Play("runner", 1500); // the AI architect flies at the race's speed (archiSpeed) to the galaxy
