@@ -207,7 +207,7 @@ public class TunnelTests : GameTest
         Transform ball = GameController.MyPlayer.runnerBall.transform;
         RunnerCameraFollower follower = (RunnerCameraFollower)Object.FindObjectOfType(typeof(RunnerCameraFollower));
         Assert.True(Quaternion.Angle(Quaternion.identity, ball.rotation) > 10f);
-        Assert.Equal(ball.rotation, follower.runnerCamera.transform.rotation);
+        Assert.True(Quaternion.Angle(ball.rotation, follower.runnerCamera.transform.rotation) < 0.1f); // a set rotation is kept a unit quaternion: equal to the float's rounding
     }
 
     [Fact]
