@@ -45,7 +45,7 @@ public static partial class Scenes
         CameraFollower(game);
 
         GameObject gui = GameGui(game);
-        ReplayParts(gui, front);
+        ReplayParts(gui, game.camFollower);
         TunnelParts(game);
         Music();
         bool snake = GameController.gameMode == GAME_MODE.SNAKE_JAM;
@@ -75,7 +75,7 @@ public static partial class Scenes
         parts.playerName = Text(root.transform, "playerName", "", 0f, 2f);
         parts.terrainCollider = Child(root.transform, "terrainCollider", 0f, 0f).AddComponent<SphereCollider>();
         GameObject parent = Child(root.transform, "architectParent", 0f, 0f);
-        root.networkView.observed = parent.transform; // the other peers' copies turn and move as it does here
+        root.networkView.observed = root.transform; // the other peers' copies fly where it flies here (the root carries the ball's pose)
         GameObject ball = Child(parent.transform, "architectBall", 0f, 0f);
         parts.paver = Child(ball.transform, "Builder", 0f, 0f).AddComponent<Paver>(); // lays the track behind the ball (the runners' track ends at the architect)
         parts.paver.PaveOnStart = true;
@@ -94,6 +94,9 @@ public static partial class Scenes
         RingPath(ball);
         ball.AddComponent<DriveBySpawner>().prefabs.Add(TunnelPrefab(PrimitiveType.Cube, "driveBy", 5f, "Default", "Obstacle", null)); // hazards left at the track's end
         ball.AddComponent<ArchitectGameplay>().coinSpawner = CoinSpawner(ball.transform);
+        var onBall = root.AddComponent<RootOnBall>(); // the root carries the flight: the parent turns and moves the ball
+        onBall.ball = ball.transform;
+        onBall.ownMotion = new[] { parent.transform };
         return root;
     }
 
@@ -116,6 +119,9 @@ public static partial class Scenes
         Object.DestroyImmediate(model.collider);
         character.render = (MeshRenderer)model.renderer;
         Primitive(PrimitiveType.Cube, "Car", root.transform, Vector3.zero); // the body, hidden in VR's cockpit
+        var onBall = root.AddComponent<RootOnBall>(); // the root carries the ride: the ball and the character move on their own
+        onBall.ball = ball.transform;
+        onBall.ownMotion = new[] { ball.transform, character.transform };
         return root;
     }
 

@@ -27,6 +27,20 @@ public class TunnelTests : GameTest
     }
 
     [Fact]
+    public void TheVrHeadsetTravelsWithTheArchitectsBall()
+    {
+        Play("architect", 10);
+        EngineHost.Press(KeyCode.LeftControl);
+        Program.Run("key O");
+        EngineHost.Release(KeyCode.LeftControl);
+        Transform ball = GameController.MyPlayer.archiBall.transform, headset = VRController.me.ovrCamera;
+        Vector3 seat = headset.position - ball.position, start = ball.position;
+        Frames(50);
+        Assert.True(Vector3.Distance(start, ball.position) > 100f);
+        Near(seat, headset.position - ball.position, 2f);
+    }
+
+    [Fact]
     public void ALoneRunnersAIArchitectGetsAwayOnTheResultsScreenAndRestartBringsTheBeginScreen()
     {
         Play("runner", 1500); // the AI architect flies at the race's speed (archiSpeed) to the galaxy
@@ -237,7 +251,7 @@ public class TunnelTests : GameTest
         Transform ball = GameController.MyPlayer.runnerBall.transform;
         RunnerCameraFollower follower = (RunnerCameraFollower)Object.FindObjectOfType(typeof(RunnerCameraFollower));
         Assert.True(Quaternion.Angle(Quaternion.identity, ball.rotation) > 10f);
-        Assert.Equal(ball.rotation, follower.runnerCamera.transform.rotation);
+        Assert.True(Quaternion.Angle(ball.rotation, follower.runnerCamera.transform.rotation) < 0.1f); // a set rotation is kept a unit quaternion: equal to the float's rounding
     }
 
     [Fact]
