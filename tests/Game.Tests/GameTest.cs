@@ -16,6 +16,7 @@ public abstract class GameTest : IDisposable
         EngineHost.Reset();
         typeof(VRController).GetField("vrMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false); // VR off, whatever an earlier test left
         UnityEngine.Random.seed = 0; // reproducible runs
+        DisplayDialog.dialogsNotToBeShownAgain.Clear(); // a tutorial shows once a run: an earlier test's round showed it
         DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataPath);
         Application.persistentDataPath = DataPath;

@@ -89,7 +89,6 @@ public class SnakeRoundTests : GameTest
     public void ARoundLeftBeforeItsTutorialPopUpShowsItNeitherInTheMenuNorTwiceInTheNextRound()
     {
         EngineHost.LoadScene("Main Menu");
-        DisplayDialog.dialogsNotToBeShownAgain.Clear(); // shown once a run: an earlier test's round showed it
         Run("wait 3", "click startGame", "wait 5", "click begin", "wait 10", "click pause", "click exitGame", "click ok2", "wait 100");
         Assert.Equal(LevelNames.mainMenu, Application.loadedLevelName);
         Assert.False(DialogOverlayScreen.me.gameObject.activeSelf, DialogOverlayScreen.me.titleText.text);

@@ -100,7 +100,6 @@ public class SnakeTests : GameTest
     [Fact]
     public void TheFirstLevelsTutorialPopsUpASecondAfterTheRoundStartsOnlyOnce()
     {
-        DisplayDialog.dialogsNotToBeShownAgain.Clear();
         EngineHost.LoadScene("Main Menu");
         Run("wait 3", "click startGame", "wait 5", "click begin");
         Assert.False(DialogOverlayScreen.me.gameObject.activeSelf);
