@@ -1,11 +1,24 @@
 // The tests play the host's part as the start program does: a fresh data folder and world, the game's
 // scenes, and frames stepped by hand.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
+using Xunit.Abstractions;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("ByName", "Game.Tests")] // one order every run: the engine's statics outlive a test
+
+// The test classes in the order of their names (the default order changes from run to run).
+public class ByName : ITestCollectionOrderer
+{
+    public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+    {
+        return collections.OrderBy(c => c.DisplayName, StringComparer.Ordinal);
+    }
+}
 
 public abstract class GameTest : IDisposable
 {
@@ -16,6 +29,7 @@ public abstract class GameTest : IDisposable
         EngineHost.Reset();
         typeof(VRController).GetField("vrMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false); // VR off, whatever an earlier test left
         UnityEngine.Random.seed = 0; // reproducible runs
+        PlayerController.dampedMouseOffset = Vector2.zero; // the steering an earlier test's mouse left
         DisplayDialog.dialogsNotToBeShownAgain.Clear(); // a tutorial shows once a run: an earlier test's round showed it
         DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataPath);
