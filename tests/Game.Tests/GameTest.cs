@@ -60,6 +60,16 @@ public abstract class GameTest : IDisposable
         Frames(frames);
     }
 
+    // A free port, for a level that hosts its game off the port other games on this machine share.
+    protected static int FreePort()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
     protected static T Add<T>(string name = null) where T : Component
     {
         return new GameObject(name ?? typeof(T).Name).AddComponent<T>();

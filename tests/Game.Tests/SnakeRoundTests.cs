@@ -8,15 +8,6 @@ public class SnakeRoundTests : GameTest
 {
     public SnakeRoundTests() { UDPConnection.port = FreePort().ToString(); } // a round hosts its game: off the port other games on this machine share
 
-    internal static int FreePort()
-    {
-        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return port;
-    }
-
     public override void Dispose()
     {
         Mode.RemoveAllModes();

@@ -24,7 +24,7 @@ public class SnakeTests : GameTest
         Assert.False(arrow.renderer.enabled);
     }
 
-    public SnakeTests() { UDPConnection.port = SnakeRoundTests.FreePort().ToString(); } // a round hosts its game: off the port other games on this machine share
+    public SnakeTests() { UDPConnection.port = FreePort().ToString(); } // a round hosts its game: off the port other games on this machine share
 
     public override void Dispose()
     {

@@ -15,7 +15,7 @@ public class TunnelTests : GameTest
 
     static void Play(string role, int frames, GAME_MODE mode = GAME_MODE.TUNNEL_JAM, int framesBeforeBegin = 0)
     {
-        UDPConnection.port = SnakeRoundTests.FreePort().ToString(); // the level hosts its game: off the port other games on this machine share
+        UDPConnection.port = FreePort().ToString(); // the level hosts its game: off the port other games on this machine share
         PlayRound(role, mode, frames, framesBeforeBegin);
     }
 
