@@ -87,7 +87,7 @@ public static partial class Scenes
         parts.architect = ball.AddComponent<ArchitectBall>();
         parts.playerName.gameObject.AddComponent<TranslationConstraint>().target = ball.transform; // the label keeps above the flying ball, unturned
         parts.architect.parts = parts;
-        parts.architect.acceleration = 1f; // up to the round's speed in a second; a faster start (the tunnel's 250) eases off slowly
+        parts.architect.acceleration = parts.architect.deceleration = 1f; // to the round's speed in a second or so
         parts.architect.floaterPopulatorParent = Child(ball.transform, "floaterPopulator", 0f, 0f).transform;
         FloaterPopulatorParts(parts.architect.floaterPopulatorParent);
         ball.AddComponent<PickupSpawner>();

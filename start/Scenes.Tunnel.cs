@@ -115,6 +115,8 @@ public static partial class Scenes
         go.SetActive(false);
         go.AddComponent<NetworkView>();
         var jam = go.AddComponent<TunnelJam>();
+        if (GameController.gameMode == GAME_MODE.TUNNEL)
+            jam.archiSpeed = 250f; // the main menu's tunnel keeps its start's speed: its getaway comes for a runner left behind
         jam.runnerPickupVars = new RunnerPickupVars { pickupPrefab = RunnerPickup() };
         jam.archiPickupVars = new ArchiPickupVars
         {

@@ -4,11 +4,11 @@
  * attached the controller is in currentSpline.followers. A positive horizSpeed moves toward the
  * chain's end (the paver: runners chase the architect, AverageRunnerDist falls), a negative one
  * toward its begin (the oldest track). Running off the begin calls LeaveSplineFront; reaching the
- * end calls LeaveSplineBack and the object waits there (a runner at the architect) while the chain grows.
+ * end calls LeaveSplineBack once and the object waits there (a runner at the architect) while the chain grows.
+ * It moves a Rigidbody, added if the object has none (a bullet handed on removes both).
  */
 using UnityEngine;
 
-[RequireComponent(typeof(Rigidbody))]
 public class SLoopController : MonoBehaviour {
 
 	public SVertex groundNode;
@@ -16,6 +16,7 @@ public class SLoopController : MonoBehaviour {
 	[SerializeField]
 	private float _horizSpeed;
 	private SLoop followedSpline;
+	private bool waitingAtEnd;
 
 	public float horizSpeed {
 		get { return _horizSpeed; }
@@ -23,8 +24,9 @@ public class SLoopController : MonoBehaviour {
 	}
 
 	protected virtual void Awake(){
-		if(rigidbody != null)
-			rigidbody.useGravity = false;
+		if(rigidbody == null)
+			gameObject.AddComponent<Rigidbody>();
+		rigidbody.useGravity = false;
 	}
 
 	/// <summary>
@@ -82,7 +84,9 @@ public class SLoopController : MonoBehaviour {
 		float along = Vector3.Dot(pos - from.position, dir);
 
 		if(horizSpeed > 0f && atEnd && along >= segment.magnitude){
-			LeaveSplineBack();
+			if(!waitingAtEnd)
+				LeaveSplineBack();
+			waitingAtEnd = true;
 			rigidbody.velocity = (to.position - pos) / Time.fixedDeltaTime; // waits at the end for the track to grow
 			return;
 		}
@@ -92,6 +96,7 @@ public class SLoopController : MonoBehaviour {
 			return;
 		}
 
+		waitingAtEnd = false;
 		// Along the chain at horizSpeed, pulled back onto the chain sideways.
 		Vector3 onChain = from.position + dir * along;
 		rigidbody.velocity = dir * horizSpeed + (onChain - pos) / Time.fixedDeltaTime;

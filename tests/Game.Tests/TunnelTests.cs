@@ -43,7 +43,8 @@ public class TunnelTests : GameTest
     [Fact]
     public void ALoneRunnersAIArchitectGetsAwayOnTheResultsScreenAndRestartBringsTheBeginScreen()
     {
-        Play("runner", 1500); // the AI architect flies at the race's speed (archiSpeed) to the galaxy
+        Play("runner", 1); // the AI architect eases off to the race's speed (archiSpeed) and flies to the galaxy
+        for (int i = 0; i < 2500 && WinScreen.me.winText.text == ""; i++) Frames(1);
         Assert.True(GameController.TheArchitect.isAI);
         Assert.Same(WinScreen.me, GUIController.me.currentScreen);
         Assert.Same(GameController.TheArchitect, GameController.CurrentRound.winner);
@@ -201,8 +202,7 @@ public class TunnelTests : GameTest
     public void TheRunnersPickupSavesSpeedUpAndItsThirdBulletRidesToTheArchitectAndBecomesAHexagonAheadOfIt()
     {
         Play("runner", 1, GAME_MODE.TUNNEL_JAM, 150); // on the begin screen the runner reaches the track's end
-        ArchitectBall architect = GameController.TheArchitect.archiBall;
-        architect.speed = architect.targetSpeed = TunnelJam.me.archiSpeed; // the race's speed, which its start's 250 eases off to
+        ArchitectBall architect = GameController.TheArchitect.archiBall; // its start's 250 eases off to the race's speed, slower than a bullet
         TBChar runner = GameController.MyPlayer.character;
         runner.nBulletsCollected = 2;
         float saved = runner.speedupSaved;
@@ -257,7 +257,7 @@ public class TunnelTests : GameTest
     [Fact]
     public void TheArchitectLeavesDriveBysAtTheTracksEndThatRideItSlowerThanIt()
     {
-        Play("architect", 152); // the grace period ends: the first drive-by at once
+        Play("architect", 152, GAME_MODE.TUNNEL); // the grace period ends: the first drive-by at once
         Transform driveBy = GameObject.Find("DriveBy 0").transform;
         Assert.Same(GameObject.Find("Drive-By container").transform, driveBy.parent.parent);
         Assert.True(Vector3.Distance(GameController.MainPaver.coreSpline.end.position, driveBy.position) < 30f);
