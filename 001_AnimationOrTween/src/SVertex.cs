@@ -480,6 +480,7 @@ public class SVertex : SComponent {
 			drawFlag = false;
 			renderVertIndex.Clear();
 			renderVertList.Clear();
+			trackLoops.Clear(); // a pooled vertex brings no other spline's loops to a later trim
 			_renderVert = null;
 			ClearState();
 			lock (releaseQueue) releaseQueue.Enqueue(this);

@@ -291,6 +291,7 @@ public class TunnelTests : GameTest
     [Fact]
     public void TheArchitectsPickupBeforeTheTracksSecondVertexSendsItsBulletDownTheTrack()
     {
+        UDPConnection.port = FreePort().ToString(); // the game it hosts: off the port other games on this machine share
         EngineHost.LoadScene("Main Menu");
         Frames(150);
         Program.Run("click go");
