@@ -10,11 +10,17 @@ public class RootOnBall : MonoBehaviour
 {
     public Transform ball;
     public Transform[] ownMotion;
+    Vector3[] positions;
+    Quaternion[] rotations;
+
+    void Start()
+    {
+        positions = new Vector3[ownMotion.Length];
+        rotations = new Quaternion[ownMotion.Length];
+    }
 
     void FixedUpdate()
     {
-        Vector3[] positions = new Vector3[ownMotion.Length];
-        Quaternion[] rotations = new Quaternion[ownMotion.Length];
         for (int i = 0; i < ownMotion.Length; i++)
         {
             positions[i] = ownMotion[i].position;

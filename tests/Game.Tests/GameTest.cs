@@ -70,6 +70,16 @@ public abstract class GameTest : IDisposable
         return port;
     }
 
+    // What the game prints while the commands run.
+    protected static string Printed(params string[] commands)
+    {
+        TextWriter console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try { foreach (string c in commands) Program.Run(c); } finally { Console.SetOut(console); }
+        return output.ToString();
+    }
+
     protected static T Add<T>(string name = null) where T : Component
     {
         return new GameObject(name ?? typeof(T).Name).AddComponent<T>();

@@ -25,7 +25,7 @@ public class MultiplayerTests : GameTest
     }
 
     // The settings screen counts ports up from the default, so the port is the first free one above it.
-    internal static int FreePortAbove(int port)
+    static int FreePortAbove(int port)
     {
         while (true)
             try
@@ -80,16 +80,6 @@ public class MultiplayerTests : GameTest
         peer.StandardInput.WriteLine("quit");
         if (!peer.WaitForExit(10000)) peer.Kill();
         peer.Dispose();
-    }
-
-    // What the game prints while the commands run.
-    static string Printed(params string[] commands)
-    {
-        TextWriter console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        try { Run(commands); } finally { Console.SetOut(console); }
-        return output.ToString();
     }
 
     [Fact]

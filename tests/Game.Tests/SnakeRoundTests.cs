@@ -23,11 +23,7 @@ public class SnakeRoundTests : GameTest
     // The lines logged as errors while the commands run.
     static string[] Errors(params string[] commands)
     {
-        var output = new StringWriter();
-        TextWriter console = System.Console.Out;
-        System.Console.SetOut(output);
-        try { Run(commands); } finally { System.Console.SetOut(console); }
-        return System.Array.FindAll(output.ToString().Split('\n'), line => line.StartsWith("Error:"));
+        return System.Array.FindAll(Printed(commands).Split('\n'), line => line.StartsWith("Error:"));
     }
 
     [Fact]

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -10,11 +8,7 @@ public class StartTests : GameTest
     {
         EngineHost.LoadScene("Main Menu");
         Program.Run("wait 2");
-        var output = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(output);
-        try { Program.Run("screen"); } finally { Console.SetOut(console); }
-        Assert.Contains("scene: Main Menu", output.ToString());
+        Assert.Contains("scene: Main Menu", Printed("screen"));
         Program.Run("quit"); // the data service holds the quit for a last sync
         for (int i = 0; i < 300 && !EngineHost.QuitRequested; i++) { EngineHost.Step(); System.Threading.Thread.Sleep(1); }
         Assert.True(EngineHost.QuitRequested);
