@@ -23,11 +23,13 @@ public class AudioTests : GameTest
         AudioSource theme = AudioContainer.MainMenuTheme;
         theme.Stop();
         Time.timeScale = 0f;
+        float start = Time.realtimeSinceStartup;
         AudioContainer.FadeSound(theme, false, 0.1f);
         Assert.True(theme.isPlaying);
         Assert.Equal(0.1f, theme.volume, 3);
-        for (int i = 0; i < 7; i++) { System.Threading.Thread.Sleep(20); Frames(1); }
-        Assert.Equal(0.2f, theme.volume, 3);
+        Until(() => theme.volume > 0.15f, "the fade's next step", 5);
+        Assert.True(Time.realtimeSinceStartup >= start + 0.1f); // not before the delay, in real time
+        Assert.Equal(0.2f, theme.volume, 3); // one step at a time
     }
 
     [Fact]

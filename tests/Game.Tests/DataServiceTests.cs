@@ -44,18 +44,6 @@ public class DataServiceTests : GameTest
 
     static DataManager Data { get { return DataManager.me; } }
 
-    // Steps frames (each a few ms of wall time) until the condition holds; fails after the time limit.
-    static void Until(Func<bool> done, string what, int ms = 30000)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (!done())
-        {
-            Assert.True(clock.ElapsedMilliseconds < ms, "timed out waiting for " + what);
-            EngineHost.Step();
-            Thread.Sleep(1);
-        }
-    }
-
     static DataManager Boot(bool online = true)
     {
         EngineHost.Reset();
@@ -366,7 +354,7 @@ public class DataServiceTests : GameTest
         data.InitGameSession("TUNNEL"); // no session registered yet: the game session is cached too
         Until(() => DataManager.inGame, "the cached game session");
         StandInServer.Start(port, server);
-        Until(() => data.sessionID != "", "the recheck", 30000);
+        Until(() => data.sessionID != "", "the recheck");
         Assert.Equal(data.sessionID, Docs("session").Keys.Single());
         string settings = Directory.GetFiles(Local("settings")).Single();
         Assert.DoesNotContain("local_session_id", File.ReadAllText(settings));
@@ -383,7 +371,7 @@ public class DataServiceTests : GameTest
         StandInServer.Stop();
         DataManager data = Boot(false);
         float start = Time.time;
-        Until(() => Time.time - start > 35, "two rechecks");
+        Until(() => Time.time - start > 35, "two rechecks", 60);
         data.ForceSync(); // the run's warnings are cached as an error record
         string errors = string.Concat(Directory.GetFiles(Local("error/local")).Select(File.ReadAllText));
         Assert.Contains("Connection refused", errors); // the start's own

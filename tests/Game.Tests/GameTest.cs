@@ -46,6 +46,21 @@ public abstract class GameTest : IDisposable
 
     protected static void Frames(int n) { for (int i = 0; i < n; i++) EngineHost.Step(); }
 
+    // Steps (by default a frame, then a millisecond's sleep) until the condition holds. It fails once the bound has
+    // passed in real time and in game time (the frames stepped) both: neither slow frames on a busy machine nor slow
+    // replies from outside make it fail.
+    protected static void Until(Func<bool> done, string what, double seconds = 30, Action step = null)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        int first = Time.frameCount;
+        while (!done())
+        {
+            Assert.True(clock.Elapsed.TotalSeconds < seconds || (Time.frameCount - first) * Time.frameStep < seconds, "not within " + seconds + " s: "
+                + what + " in " + Application.loadedLevelName + " on " + (GUIController.me ? GUIController.me.currentScreen : null));
+            if (step != null) step(); else { EngineHost.Step(); System.Threading.Thread.Sleep(1); }
+        }
+    }
+
     // A round of the game level as the start program plays it: the level for the mode, a role picked on the role
     // screen, the round begun with Return, then the frames.
     protected static void PlayRound(string role, GAME_MODE mode, int frames, int framesBeforeBegin = 0)

@@ -16,13 +16,8 @@ public class MultiplayerTests : GameTest
 {
     static void Run(params string[] commands) { foreach (string c in commands) Program.Run(c); }
 
-    // Frames until the condition holds, for some seconds at most.
-    static void Until(Func<bool> condition, int seconds)
-    {
-        var clock = Stopwatch.StartNew();
-        while (!condition() && clock.Elapsed.TotalSeconds < seconds) Program.Run("wait 5");
-        Assert.True(condition(), "not within " + seconds + " s");
-    }
+    // Frames paced as the start program's until the condition holds, for some seconds at most.
+    static void Until(Func<bool> condition, int seconds) { Until(condition, "the condition", seconds, () => Program.Run("wait 5")); }
 
     // The settings screen counts ports up from the default, so the port is the first free one above it.
     static int FreePortAbove(int port)

@@ -43,17 +43,6 @@ public class ReplayTests : GameTest
     static void Run(params string[] commands) { foreach (string c in commands) Program.Run(c); }
     static GUIScreen Current { get { return GUIController.me.currentScreen; } }
 
-    static void Until(Func<bool> done, string what)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (!done())
-        {
-            Assert.True(clock.ElapsedMilliseconds < 20000, "timed out waiting for " + what + " in " + Application.loadedLevelName + " on " + (GUIController.me ? GUIController.me.currentScreen : null));
-            EngineHost.Step();
-            Thread.Sleep(1);
-        }
-    }
-
     JsonObject[] Chunks(string gameSession)
     {
         string file = Path.Combine(server, "docs", "replay.json");

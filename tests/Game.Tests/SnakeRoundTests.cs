@@ -109,12 +109,7 @@ public class SnakeRoundTests : GameTest
         {
             EngineHost.LoadScene("Main Menu");
             Run("wait 100", "click startGame", "wait 5", "click begin", "wait 60", "click ok", "wait 300", "click share_facebook"); // the data service's session registered first
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!Directory.Exists(server + "/screenshots") || Directory.GetFiles(server + "/screenshots").Length == 0)
-            {
-                Assert.True(clock.ElapsedMilliseconds < 30000, "no screenshot reached the server");
-                Run("wait 5");
-            }
+            Until(() => Directory.Exists(server + "/screenshots") && Directory.GetFiles(server + "/screenshots").Length > 0, "a screenshot on the server", 30, () => Run("wait 5"));
             Assert.Equal(DataManager.me.gameSessionHold + ".png", Path.GetFileName(Directory.GetFiles(server + "/screenshots")[0])); // named by the round's game session
 
             Run("click again", "wait 10");
@@ -123,12 +118,7 @@ public class SnakeRoundTests : GameTest
             Run("click begin", "wait 300");
             Assert.Equal(Conclusion.Success, SnakeJam.me.conclusion);
             Run("click viewReplay");
-            clock.Restart();
-            while (!PlayRecordingScreen.me || !PlayRecordingScreen.me.loaded)
-            {
-                Assert.True(clock.ElapsedMilliseconds < 30000, "the round's replay did not load");
-                Run("wait 5");
-            }
+            Until(() => PlayRecordingScreen.me && PlayRecordingScreen.me.loaded, "the round's replay", 30, () => Run("wait 5"));
             Assert.Same(PlayRecordingScreen.me, GUIController.me.currentScreen);
         }
         finally { StandInServer.Stop(); }
