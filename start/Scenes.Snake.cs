@@ -8,7 +8,7 @@ public static partial class Scenes
 {
     static SnakeLevelData[] snakeLevels;
 
-    // The `screen` lines of the level's knots (the level each leads to, none on the last level, its curve's alpha, 1
+    // The `screen` lines of the level's knots (the level each leads to, its curve's alpha, 1
     // when faded in, its apples taken) and of the pointer's target.
     static void DescribeKnots(StringBuilder sb)
     {
@@ -58,8 +58,8 @@ public static partial class Scenes
 
     // A level, named after its scene: its apples (named as the mode's apple prefab) on the architect's start line
     // ((0,-123.6,-193.9) heading (0,0.537,0.843)) and beside it, a knot through the two on the line (on the last
-    // level it leads nowhere, but its end unlocks the orb), the getaway orb beyond them (hidden until a level is
-    // unlocked), its music (intro, then loop) and its tutorial pop-up, a second after the round starts, once.
+    // level it leads to the first, where the campaign's finish goes), the getaway orb beyond them (hidden until a level
+    // is unlocked), its music (intro, then loop) and its tutorial pop-up, a second after the round starts, once.
     static void SnakeLevelScene(string name, bool last, string tip)
     {
         var go = new GameObject(name);
@@ -80,6 +80,8 @@ public static partial class Scenes
             apples[i].gameObject.layer = LayerNames.PICKUP_LAYER_NUM;
         }
         level.knots = new[] { new SnakeKnot { appleOrder = new[] { apples[0], apples[1] } } };
+        if (last) // SnakeLevel sets the others' from the level chain
+            level.knots[0].levelToLoadData = snakeLevels[0];
         if (last) // an obstacle past the apples: steer round it or crash
         {
             GameObject rock = Primitive(PrimitiveType.Cube, "rock", level.transform, start + heading * 150f);

@@ -20,10 +20,10 @@ public class SnakeRoundTests : GameTest
 
     static void Run(params string[] commands) { foreach (string c in commands) Program.Run(c); }
 
-    // The lines logged as errors while the commands run.
+    // The lines logged as errors or exceptions while the commands run.
     static string[] Errors(params string[] commands)
     {
-        return System.Array.FindAll(Printed(commands).Split('\n'), line => line.StartsWith("Error:"));
+        return System.Array.FindAll(Printed(commands).Split('\n'), line => line.StartsWith("Error:") || line.StartsWith("Exception:"));
     }
 
     [Fact]
@@ -61,14 +61,14 @@ public class SnakeRoundTests : GameTest
     public void TheLastLevelsKnotOpensItsOrbAndItsWinShowsTheFinishedDialogWhoseOkLeadsBackToTheFirstLevel()
     {
         EngineHost.LoadScene("Main Menu");
-        Run("wait 3", "click startGame", "wait 5", "click begin", "wait 60", "click ok", "wait 300", "click nextLevel", "wait 10", "click continue",
-            "wait 10", "click begin", "wait 60", "click ok", "wait 70"); // the knot's apples on the line
+        Assert.Empty(Errors("wait 3", "click startGame", "wait 5", "click begin", "wait 60", "click ok", "wait 300", "click nextLevel", "wait 10", "click continue",
+            "wait 10", "click begin", "wait 60", "click ok", "wait 70")); // the knot's apples on the line: its end unlocks the first level
         Assert.True(SnakeLevel.curLevel.isLastLevel);
-        Run("mouse 1240 220.7", "wait 13", "mouse 40 220.7", "wait 27", "mouse 1240 220.7", "wait 13", "mouse 640 220.7", "wait 160"); // round the rock, back to the orb
+        Assert.Empty(Errors("mouse 1240 220.7", "wait 13", "mouse 40 220.7", "wait 27", "mouse 1240 220.7", "wait 13", "mouse 640 220.7", "wait 160")); // round the rock, back to the orb
         Assert.Equal(Conclusion.Success, SnakeJam.me.conclusion); // the orb was open
         Assert.Equal(DialogMessages.finishedEasy.title, DialogOverlayScreen.me.titleText.text);
 
-        Run("click ok", "wait 10", "click startGame", "wait 5");
+        Assert.Empty(Errors("click ok", "wait 10", "click startGame", "wait 5"));
         Assert.Equal("Snake Level 1", SnakeLevel.curLevel.name);
     }
 
