@@ -309,6 +309,7 @@ public class SceneController : MonoBehaviour
 				// architect stays architect. Start is called directly so that the recorder exists
 				// before the data is loaded.
 				SceneObject new_SO = SceneCreator.me.CreateSceneObject(key, (Regex.IsMatch(key, "[0-9]$") ? Regex.Replace(key, "[0-9]+$", string.Empty) : key) );
+				if(new_SO == null) continue; // a type SceneCreator has no prefab for
 				new_SO.Start();
 				if(new_SO.myORecord != null)
 				{

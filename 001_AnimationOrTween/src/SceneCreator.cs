@@ -69,6 +69,7 @@ public class SceneCreator : MonoBehaviour
 				break;
 		}
 		
+		if(O == null) return null; // no prefab for this type
 		// These fields are the keys LoadObjectRecordingJSON and SaveObjectRecordings match on.
 		O.saveName				= name;
 		O.saveType				= objectType;

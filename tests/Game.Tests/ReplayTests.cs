@@ -24,6 +24,7 @@ public class ReplayTests : GameTest
         probe.Stop();
         Scenes.ServerURL = "http://127.0.0.1:" + port;
         StandInServer.Start(port, server);
+        UDPConnection.port = FreePort().ToString(); // a round hosts its game: off the port other games on this machine share
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         GameController.replayID = null;
         GameController.hasSetup = DataManager.inGame = false;
@@ -208,7 +209,8 @@ public class ReplayTests : GameTest
         EngineHost.LoadScene("TedBrush");
         Frames(5);
         Assert.StartsWith("[{\"camera\":", PlayerPrefs.GetString("theSave")); // taken once the camera registered
-        SceneController.me.LoadObjectRecordings("{\"runner3\":{\"attrs\":[\"pos\"],\"attrDatas\":[" + Curve(0f) + "]}}");
+        string rec = "{\"attrs\":[\"pos\"],\"attrDatas\":[" + Curve(0f) + "]}";
+        SceneController.me.LoadObjectRecordings("{\"thing\":" + rec + ",\"runner3\":" + rec + "}"); // a SceneObject's own type: no prefab, left out
         SceneObject runner = SceneController.sceneObjects.Last();
         Assert.Equal(("runner3", "runner"), (runner.saveName, runner.saveType));
         SceneController.me.LoadObjectRecordingJSON(SceneController.me.SaveObjectRecordings(), true);
