@@ -176,6 +176,7 @@ public class DataObject
       {
          Debug.LogWarning("Can't get data, no owner");
          yield return string.Empty;
+         yield break;
       }
       foreach (IEnumerable e in GetJSON())
       {

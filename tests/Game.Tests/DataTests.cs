@@ -28,6 +28,12 @@ public class DataTests : GameTest
     }
 
     [Fact]
+    public void ARecordWithNoGroupGivesAnEmptyUploadLine()
+    {
+        Assert.Equal(new[] { "" }, new DataObject(null).CreateRequest());
+    }
+
+    [Fact]
     public void CredentialsComeBackFromPrefsKeepingWhatIsNotStoredAndRememberIsAnInt()
     {
         UserInfo.id = "kept";
