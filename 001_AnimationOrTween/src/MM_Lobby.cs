@@ -59,9 +59,9 @@ public class MM_Lobby : GUIScreen {
 
 	void Update()
 	{
-	    if (Input.GetButtonDown("Gamepad_Button_Start_P1") || Input.GetButtonDown("Gamepad_Button_A_P1"))
+	    if (goButton.gameObject.activeSelf && (Input.GetButtonDown("Gamepad_Button_Start_P1") || Input.GetButtonDown("Gamepad_Button_A_P1")))
 	    {
-	        DoGoButton();
+	        DoButtonUp(goButton); // as the go button: the host's alone, with its checks
 	    }
 	}
 
@@ -111,7 +111,7 @@ public class MM_Lobby : GUIScreen {
         {
             Transform rowTransform = playerRows[i].Value.transform;
             rowTransform.parent = playerIcon;
-            rowTransform.position = Vector3.zero + (Vector3.up * playerListingMargin * i);
+            rowTransform.position += Vector3.up * playerListingMargin; // one row up, into the gap
             rowTransform.parent = null;
         }
 

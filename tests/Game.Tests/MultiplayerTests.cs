@@ -165,6 +165,23 @@ public class MultiplayerTests : GameTest
     }
 
     [Fact]
+    public void APlayerLeavingTheLobbyLeavesNoGapInItsRows()
+    {
+        Listen(FreePortAbove(25100));
+        HostTunnel();
+        Player[] players = { new Player { name = "A" }, new Player { name = "B" }, new Player { name = "C" } };
+        Action<string, Player> raise = (e, p) => ((Delegate)typeof(MultiplayerController).GetField(e, System.Reflection.BindingFlags.Static
+            | System.Reflection.BindingFlags.NonPublic).GetValue(null)).DynamicInvoke(null, new PlayerEventArgs(p)); // as the peers' RPCs do
+        foreach (Player p in players) raise("MP_OnPlayerConnected", p);
+        Func<string, Vector3> row = name => GameObject.Find("PlayerRow {" + name + "}").GetComponentInChildren<TextMesh>().transform.position;
+        Vector3 a = row("A"), b = row("B");
+        raise("MP_OnPlayerDisconnected", players[0]);
+        Near(a, row("B"));
+        Near(b, row("C"));
+        UDPConnection.Disconnect(DISCONNECTION_EVENT.I_LEFT);
+    }
+
+    [Fact]
     public void TheWaitingScreenAsksForARoleAloneAndAgainAfterAResetWithoutRoles()
     {
         Network.Disconnect();
@@ -204,8 +221,11 @@ public class MultiplayerTests : GameTest
             }, 60);
             Player joiner = MultiplayerController.connectedPlayers.Values.Single(p => !p.isHost);
             Until(() => GameObject.Find("PlayerRow {" + joiner.name + "}") != null, 5);
+            peer.StandardInput.WriteLine("key JoystickButton0"); // the joiner's gamepad A starts nothing: the go button is the host's
             peer.StandardInput.WriteLine("screen");
             Until(peerSays("row: " + MultiplayerController.MyPlayer.name + " (Host)"), 10);
+            Run("wait 25");
+            Assert.Equal(LevelNames.mainMenu, Application.loadedLevelName);
 
             Run("click lobbyGo");
             Until(() => joiner.dummy != null, 30); // the joiner's runner, made here by its Network.Instantiate
