@@ -92,7 +92,7 @@ public class CharacterModelSelectScreen : GUIScreen, GridDelegate
 			
 			GameObject temp = (GameObject)Instantiate(characterModels[index]);
 			temp.transform.parent = cell.transform;
-			cell.transform.position = Vector3.zero;
+			temp.transform.localPosition = Vector3.zero;
 			
 			if(cellTextMesh.text.Length > maxTextLength)//clamp text MUST MUST MUST MUST MUST MUST DO THIS!!!!!!!!!!!
 			{

@@ -33,6 +33,7 @@ public class PlayerRepresentationButton : Button
 	public static PlayerRepresentationButton CreateRep( GameObject GO, TextMesh label, Texture PlayerPic, bool runner, bool topAlignedLabel = true ) {
 		
 		PlayerRepresentationButton rep = GO.AddComponent<PlayerRepresentationButton>();
+		rep.label = label;
 		rep.renderer.material.mainTexture = PlayerPic;
 		rep.isRunner = runner;
 		rep.topLabel = topAlignedLabel;

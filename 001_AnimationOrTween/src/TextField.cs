@@ -9,6 +9,7 @@ public class TextField : Button
 	string _text = string.Empty;
     TextMesh _textMesh;
     static List<TextField> allTextFields;
+    static int tabFrame = -1; // the frame a Tab last moved the focus: once a press
     public static bool CaptureInput;
     
 	public string defaultText;
@@ -89,17 +90,19 @@ public class TextField : Button
         foreach(Transform child in transform)
             child.gameObject.SetActive(Editing);
 
-        if(Input.GetKeyDown(KeyCode.Tab))
+        if((Editing || !CaptureInput) && Input.GetKeyDown(KeyCode.Tab) && tabFrame != Time.frameCount)//the field being edited moves on, or any while none is
         {
             if(Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))//shift-tab = go through textfields in reverse order
             {
                 if(previous) {
+                    tabFrame = Time.frameCount;
                     Editing = false;
                     previous.Editing = true;
                     return;
                 }
             }
             else if(next) {
+                tabFrame = Time.frameCount;
                 Editing = false;
                 next.Editing = true;
                 return;

@@ -86,7 +86,7 @@ public class VRSettingsScreen : GUIScreen
             PlayerPrefs.SetFloat("VRguiDepth", guiDepth.GetAbstractValue());
         }
 
-		if (ipd != null)
+		if (ipd != null && ovrCam)
 		{
 			Debug.Log ("saving IPD");
 			ovrCam.SetIPD( ipd.GetAbstractValue () );
@@ -136,7 +136,7 @@ public class VRSettingsScreen : GUIScreen
         }
 
         //IPD changed
-        if (ipd != null)
+        if (ipd != null && ovrCam)
         {
 			float f = 0;
             ovrCam.GetIPD(ref f);

@@ -63,27 +63,26 @@ public class WordWrap {
 					splitPos = found.LastIndexOf(' ', found.Length - 2) + 1;
 					found = found.Substring(0, splitPos);
 				}
-				if(newlinePoss.Count > 0) {
-					for(int z = 0; z < (newlinePoss.Count); z++)
-					{
-						if(newlinePoss[z] < found.Length && newlinePoss[z] >= 0) {
-							before += found.Substring(0, newlinePoss[z]) + "\n";
-							input = found.Substring(newlinePoss[z] + newLineKey.Length) + input.Substring(splitPos, input.Length - splitPos);
-						} else {
-							before += found + "\n";
-							input = input.Substring(splitPos, input.Length - splitPos);
-						}
-						newlinePoss[z] -= found.Length;
-					}
+				if(splitPos == 0) { //no space to split at: the word is broken at the box's edge
+					splitPos = Mathf.Max(1, (int)(widthRatio * input.Length));
+					found = input.Substring(0, splitPos);
 				}
-				else {
+				if(newlinePoss.Count > 0 && newlinePoss[0] <= found.Length) { //the first line break within the line ends it
+					before += found.Substring(0, newlinePoss[0]) + "\n";
+					splitPos = newlinePoss[0];
+					newlinePoss.RemoveAt(0);
+				}
+				else
 					before += found + "\n";
-					input = input.Substring(splitPos, input.Length - splitPos);
-				}
+				input = input.Substring(splitPos, input.Length - splitPos);
+				for(int z = 0; z < (newlinePoss.Count); z++)
+					newlinePoss[z] -= splitPos;
 				textMesh.text = before + input;
 				lines++;
 				numLines = lines;
 			} else {
+				for(int z = newlinePoss.Count - 1; z >= 0; z--) //the rest's line breaks, taken out above, go back in
+					input = input.Insert(newlinePoss[z], newLineKey);
 				textMesh.text = before + input; break;
 			}
 

@@ -312,6 +312,14 @@ public class InGameMenuTests : GameTest
     }
 
     [Fact]
+    public void VRSettingsOpenAndSaveWithoutAVRCamera()
+    {
+        VRController.me.ovrCamera = null; // a rig without the headset's camera
+        Run("click beginPause", "click settings", "click VRSettings", "click save");
+        Assert.Same(VRSettingsScreen.me, Current);
+    }
+
+    [Fact]
     public void TheIpdFollowsItsKnobOnlyWhileDragged()
     {
         Run("click beginPause", "click settings", "click VRSettings");

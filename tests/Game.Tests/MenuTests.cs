@@ -105,6 +105,9 @@ public class MenuTests : GameTest
         Click("email");
         Run("key Backspace", "key Return");
         Assert.Equal("email", email.GetComponent<TextMesh>().text); // emptied: the placeholder again
+        pass.next = email; // a ring: Tab moves once a press
+        Run("click email", "key Tab");
+        Assert.True(pass.Editing && !email.Editing);
     }
 
     [Fact]
@@ -203,7 +206,9 @@ public class MenuTests : GameTest
     [Fact]
     public void CharacterScreensPickAModelTintTheChosenSlotAndTurnTheModel()
     {
-        Run("show CharacterModelSelectScreen", "click model 1", "click colorScreen");
+        Run("show CharacterModelSelectScreen", "wait 1");
+        Near(Find<Button>("model 1").transform.position, GameObject.Find("Robot(Clone)").transform.position); // each model in its cell
+        Run("click model 1", "click colorScreen");
         Assert.Equal("Robot", CharacterModelSelectScreen.me.selectedModel.name);
         Assert.Same(CharacterCustomizationScreen.me, Current);
         Run("click slot 1", "click swatch 2");
@@ -403,5 +408,10 @@ public class MenuTests : GameTest
         Assert.Equal("", WordWrap.WrapText("a long line of words to wrap", text, box)); // nothing left over
         Assert.Contains("\n", text.text);
         Assert.Equal("a long line of words to wrap", text.text.Replace("\n", " ").Replace("  ", " ").Trim());
+        WordWrap.WrapText("one two three four\nfive\nsix seven", text, box);
+        Assert.Equal("one two three\nfour\nfive\nsix seven", text.text.Replace(" \n", "\n")); // each break once, no text lost
+        WordWrap.WrapText("abcdefghijklmnopqrstuvwxyz", text, box);
+        Assert.Equal("abcdefghijklmnopqrstuvwxyz", text.text.Replace("\n", "")); // a word wider than the box is broken
+        Assert.DoesNotContain("\n\n", text.text);
     }
 }
