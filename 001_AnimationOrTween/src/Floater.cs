@@ -46,7 +46,7 @@ public class Floater : MonoBehaviour {
 
     public IEnumerator GrowIntoExistance()
     {
-        while (!stop && transform.localScale.magnitude < targetSize)
+        while (!stop && transform.localScale.x < targetSize)
         {
             transform.localScale += Vector3.one * growRate;
             yield return null;

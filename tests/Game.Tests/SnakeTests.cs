@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -115,5 +116,15 @@ public class SnakeTests : GameTest
         again.SetActive(true);
         Frames(1);
         Assert.Null(again.GetComponent<DisplayDialog>());
+    }
+
+    [Fact]
+    public void TheArchitectsFloatersGrowInToTheirFullSize()
+    {
+        EngineHost.LoadScene("Main Menu");
+        Run("wait 3", "click startGame", "wait 5", "click begin", "wait 60");
+        Floater[] grown = Object.FindObjectsOfType<Floater>().Where(f => f.transform.parent && f.transform.parent.name == "Obstacle container").ToArray();
+        Assert.NotEmpty(grown);
+        Assert.All(grown, f => Assert.InRange(f.transform.localScale.x, f.targetSize, f.targetSize + 0.1f));
     }
 }
