@@ -111,7 +111,7 @@ public class AnimatedCurve : CurveObject
 		{
 			for(int j = 0; j < animAttrs.Count; j++)
 			{
-				if(animAttrData[j].i == i)
+				if(animAttrs[j] == str && animAttrData[j].i == i)
 					return true;
 			}
 		}
@@ -130,7 +130,7 @@ public class AnimatedCurve : CurveObject
 			
 			for(int i = 0; i < startDataKeys.Count; i++)
 			{
-				if(startDataKeys[i].str == data.str)
+				if(startDataKeys[i].str == data.str && startDataKeys[i].i == data.i)
 				{
 					if(data.str == CurveAnimationAttributes.curvePointPos.ToString())
 					{
@@ -150,7 +150,7 @@ public class AnimatedCurve : CurveObject
 					else if(
 						data.str == CurveAnimationAttributes.tube.ToString() || 
 						data.str == CurveAnimationAttributes.spiral.ToString() || 
-						data.str == CurveAnimationAttributes.spiral.ToString()
+						data.str == CurveAnimationAttributes.reverseSpiral.ToString()
 						)
 					{
 						newAnim.n = new AnimationCurve(new Keyframe(StartTime, startDataKeys[i].b == true ? 1 : 0), new Keyframe(time, data.b == true ? 1 : 0));
@@ -175,7 +175,7 @@ public class AnimatedCurve : CurveObject
 			
 			for(int i = 0; i < animAttrs.Count; i++)
 			{
-				if(data.i == i)
+				if(animAttrs[i] == data.str && animAttrData[i].i == data.i)
 				{
 					keyNumber = i;
 				}
@@ -196,7 +196,7 @@ public class AnimatedCurve : CurveObject
 			else if(
 				data.str == CurveAnimationAttributes.tube.ToString() || 
 				data.str == CurveAnimationAttributes.spiral.ToString() || 
-				data.str == CurveAnimationAttributes.spiral.ToString()
+				data.str == CurveAnimationAttributes.reverseSpiral.ToString()
 				)
 			{
 				animAttrData[keyNumber].n.AddKey(new Keyframe(time, (data.b == true ? 1 : 0)));
@@ -277,11 +277,12 @@ public class AnimatedCurve : CurveObject
 		//for statically driven animations
 		
 		//Also since most things are packed in curveanimdata as animationCurves only two datatypes will need to be stored in the 
-		//dataStore the normal n float, as well as the vectors which will be reconstructed from pulling the x,y,and z curves out of curveanimdata
+		//dataStore the normal n float (b, for the switches, is read off it), as well as the vectors which will be reconstructed from pulling the x,y,and z curves out of curveanimdata
 		
 		for(int i = 0; i < animAttrs.Count; i++)
 		{
-			DataStore newData = new DataStore{str = animAttrs[i], i=animAttrData[i].i, n = animAttrData[i].n.Evaluate(currentTime), v3 = new Vector3(animAttrData[i].x.Evaluate(currentTime), animAttrData[i].y.Evaluate(currentTime), animAttrData[i].z.Evaluate(currentTime))};
+			float n = animAttrData[i].n != null ? animAttrData[i].n.Evaluate(currentTime) : 0;
+			DataStore newData = new DataStore{str = animAttrs[i], i=animAttrData[i].i, n = n, b = n > 0.5f, v3 = animAttrData[i].x == null ? Vector3.zero : new Vector3(animAttrData[i].x.Evaluate(currentTime), animAttrData[i].y.Evaluate(currentTime), animAttrData[i].z == null ? 0 : animAttrData[i].z.Evaluate(currentTime))};
 			
 			EvalData(newData);
 		}

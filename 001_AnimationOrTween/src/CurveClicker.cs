@@ -32,7 +32,7 @@ public class CurveClicker : MonoBehaviour {
 	void OnMouseDown () {
 		hitManipPoint = false;
 		mouseRay = Camera.main.ScreenPointToRay (Input.mousePosition);
-		mouseHits = Physics.RaycastAll(	mouseRay, curveCollider.bounds.center.magnitude + curveCollider.bounds.max.magnitude + curveCollider.bounds.min.magnitude );
+		mouseHits = Physics.RaycastAll(	mouseRay, (curveCollider.bounds.center - mouseRay.origin).magnitude + curveCollider.bounds.extents.magnitude );
 		if(mouseHits.Length > 1){
 			for(int i = 0; i < mouseHits.Length; i++){
 				// The hit the curve

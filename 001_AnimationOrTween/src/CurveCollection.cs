@@ -38,13 +38,13 @@ public class CurveCollection : MonoBehaviour {
 		if(curveList.Count <= 0)
 			return Vector3.zero;
 		
-		float percentage = currentTime / (timeEnd - timeStart);
+		float percentage = (currentTime - timeStart) / (timeEnd - timeStart);
 		int curveIndex = Mathf.FloorToInt(curveList.Count * percentage);
 		int curveIndexPlus = curveIndex + 1;
 		
-		if(curveList.Count <= curveIndex)
+		if(curveList.Count <= curveIndex || curveIndex < 0)
 		{
-			// If we're past the end of the curve of the list, just return zero 
+			// If we're past the end of the curve of the list (or before its start), just return zero 
 			// (alternatively, could have it loop and go back to the front. Wahoo.)
 			return Vector3.zero;
 		}

@@ -71,7 +71,7 @@ public class CurvePopulator : MonoBehaviour {
 	}
 	
 	public void UpdatePlacement(int i){
-		float inc = 1f/(placedObjects.Count-1 + (placeOnEnds ? 0 : 2));
+		float inc = 1f/Mathf.Max(1, placedObjects.Count-1 + (placeOnEnds ? 0 : 2));
 		
 		float percentAlongCurve = placeEvenly ? (i + (placeOnEnds ? 0 : 1)) * inc : objectPlacement[i];
 		
@@ -106,7 +106,7 @@ public class CurvePopulator : MonoBehaviour {
 	{
 		for(int i = 0; i < placedObjects.Count; i++)
 		{
-			objectPlacement[i] = i * (1f / (placedObjects.Count - 1));
+			objectPlacement[i] = i * (1f / Mathf.Max(1, placedObjects.Count - 1));
 		}
 	}
 	

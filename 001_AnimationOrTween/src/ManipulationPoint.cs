@@ -59,16 +59,16 @@ public class ManipulationPoint : MonoBehaviour {
 		transform.localPosition = holdPosition;
 	}
 	
-	void OnMouseDown(){
+	void OnMouseOver(){
 		// If we're right clicking, delete ourselves instead of dragging
-		if(Input.GetMouseButton(1)){
+		if(Input.GetMouseButtonDown(1)){
 			if(!curve){
 				curve = transform.parent.gameObject.GetComponent<CurveObject>();
 			}if(curve != null){
 				curve.curveControlPoints.Remove(this.gameObject);
 			}
 			Destroy(this.gameObject);
-		}else{
+		}else if(Input.GetMouseButtonDown(0)){
 			Held = true;
 		}
 	}

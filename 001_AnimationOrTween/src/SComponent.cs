@@ -199,7 +199,7 @@ public class SComponent
 			{
 				if (parent != null)
 				{
-					rotationCache = _localRotation*parent.rotation;
+					rotationCache = parent.rotation*_localRotation;
 				}
 				else
 				{
@@ -219,7 +219,7 @@ public class SComponent
 			}
 			else if (parent != null)
 			{
-				_localRotation = Quaternion.Inverse(parent.rotation*Quaternion.Inverse(value));
+				_localRotation = Quaternion.Inverse(parent.rotation)*value;
 			}
 			else
 			{
@@ -373,7 +373,6 @@ public class SComponent
 	 */
 	public void AttachObject(Transform t, bool setPosition = false)
 	{
-		hasTransform = true;
 		transform = t;
 		if (setPosition)
 		{
@@ -392,6 +391,7 @@ public class SComponent
 			transform.position = position;
 			transform.rotation = rotation;
 		}
+		hasTransform = true;
 		_localPosition = t.localPosition;
 		_localScale    = t.localScale;
 		_localRotation = t.localRotation;
@@ -407,13 +407,14 @@ public class SComponent
 			Transform ret = transform;
 			if (setPosition)
 			{
-				if (_parent == null && transform.parent.GetComponent<SMeshBehavior>())
+				if (_parent == null && transform.parent && transform.parent.GetComponent<SMeshBehavior>())
 				{
 					ParentTo(transform.parent.GetComponent<SMeshBehavior>().sMesh, false);
 				}
 				_localPosition = transform.localPosition;
 				_localScale = transform.localScale;
 				_localRotation = transform.localRotation;
+				Invalidate();
 			}
 			hasTransform = false;
 			transform = null;
@@ -451,6 +452,7 @@ public class SComponent
 					}
 				} else {
 					_parent = parent;
+					Invalidate();
 					if (_parent.transform && transform)
 					{
 						Vector3    tPosition = localPosition;
@@ -484,7 +486,7 @@ public class SComponent
 		{
 			transform.parent = null;
 		} else {
-			InvalidateChildren();
+			Invalidate();
 		}
 	}
 

@@ -26,4 +26,88 @@ public class TrackTests : GameTest
         Assert.Same(toothOff, tooth.iconOff);
         Assert.Null(tooth.icon);
     }
+
+    [Fact]
+    public void ObjectLessTrackNodesComposeTheirPoseAsTransformsDoAndCarryItToAnObject()
+    {
+        SComponent a = new SComponent(), b = new SComponent(), node = new SComponent(), rooted = new SComponent();
+        foreach (SComponent c in new[] { a, b, node }) c.SetUp();
+        a.localRotation = Quaternion.Euler(0, 90, 0);
+        b.position = new Vector3(10, 0, 0);
+        node.localRotation = Quaternion.Euler(90, 0, 0);
+        node.localPosition = Vector3.forward;
+        node.ParentTo(a, false);
+        Assert.True(Quaternion.Angle(a.rotation * node.localRotation, node.rotation) < 0.1f); // parent first, as a Transform
+        Near(Vector3.right, node.position);
+        node.ParentTo(b, false); // keeps its local pose under the new parent
+        Near(new Vector3(10, 0, 1), node.position);
+        Transform t = new GameObject("node").transform;
+        node.AttachObject(t, true);
+        Near(new Vector3(10, 0, 1), t.position);
+        rooted.SetUp(new GameObject("rooted").transform);
+        Assert.NotNull(rooted.DetachTransform());
+    }
+
+    [Fact]
+    public void AnAnimatedCurvePlaysEachKeyedAttributeFromItsOwnStart()
+    {
+        AnimatedCurve curve = Add<AnimatedCurve>();
+        curve.AddControlPoint(Vector3.zero, false);
+        curve.AddControlPoint(new Vector3(10, 0, 0), false);
+        curve.SetStartKeys();
+        curve.StoreDataKey(2, new DataStore { str = "curvePointPos", i = 0, v3 = new Vector3(0, 4, 0) });
+        curve.StoreDataKey(2, new DataStore { str = "taperCurveKey", i = 1, v3 = new Vector3(1, 0.5f, 0) });
+        curve.StoreDataKey(2, new DataStore { str = "curvePointPos", i = 1, v3 = new Vector3(10, 6, 0) });
+        curve.StoreDataKey(2, new DataStore { str = "reverseSpiral", b = true });
+        curve.StoreDataKey(2, new DataStore { str = "radius", n = 3 });
+        curve.StoreDataKey(4, new DataStore { str = "radius", n = 5 });
+        curve.SetToStart();
+        Near(new Vector3(10, 0, 0), curve.curveControlPoints[1].transform.localPosition);
+        Assert.False(curve.reverseSpiral);
+        curve.TimedIndexEval(4);
+        Near(new Vector3(0, 4, 0), curve.curveControlPoints[0].transform.localPosition);
+        Near(new Vector3(10, 6, 0), curve.curveControlPoints[1].transform.localPosition);
+        Assert.Equal((0.5f, 5f, true), (curve.taperCurve.keys[1].value, curve.radius, curve.reverseSpiral));
+    }
+
+    static CurveObject Line(CurveObject curve, Vector3 from, Vector3 to)
+    {
+        curve.AddControlPoint(from, false);
+        curve.AddControlPoint(to, true);
+        return curve;
+    }
+
+    [Fact]
+    public void AClickOnACurveAddsAPointThatARightClickDeletes()
+    {
+        new GameObject("Main Camera").AddComponent<Camera>().transform.position = new Vector3(0, 0, -50);
+        CurveObject curve = Line(CurveObject.CreateCurve(), new Vector3(-10, 0, 0), new Vector3(10, 0, 0));
+        curve.gameObject.AddComponent<CurveClicker>();
+        curve.radius = 0.1f; // the points stand out of the tube
+        Frames(1);
+        EngineHost.MoveMouse(Camera.main.WorldToScreenPoint(Vector3.zero));
+        foreach (KeyCode button in new[] { KeyCode.Mouse0, KeyCode.Mouse1 })
+        {
+            EngineHost.Press(button);
+            Frames(1);
+            EngineHost.Release(button);
+            Frames(1);
+            Assert.Equal(button == KeyCode.Mouse0 ? 3 : 2, curve.curveControlPoints.Count);
+        }
+    }
+
+    [Fact]
+    public void ACurvePlacesALoneObjectAtItsStartAndAGroupLerpsFromItsStartTime()
+    {
+        CurveObject curve = Line(CurveObject.CreateCurve(), Vector3.zero, new Vector3(10, 0, 0));
+        Transform apple = new GameObject("apple").transform;
+        curve.gameObject.AddComponent<CurvePopulator>().AddObject(apple);
+        curve.UpdateCurve();
+        Near(Vector3.zero, apple.position);
+
+        CurveCollection group = Add<CurveCollection>();
+        Line(group.CreateCurve(), Vector3.zero, new Vector3(10, 0, 0));
+        Line(group.CreateCurve(), new Vector3(0, 10, 0), new Vector3(10, 10, 0));
+        Near(new Vector3(5, 0, 0), group.GetCurveCollectionLerp(10, 30, 15), 0.01f);
+    }
 }
