@@ -102,9 +102,16 @@ public class PropData
 		data.GetField("rotation", (JSONObject obj) => {
 			rotation = JSONTemplates.ToQuaternion(obj);
 		});
+		data.GetField("scale", (JSONObject obj) => {
+			scaleFactor = JSONTemplates.ToVector3(obj);
+		});
 		data.GetField(ref useLongIndex, "useLI");
 		data.GetField(ref LODLevel, "LOD");
 		data.GetField(ref levelOffset, "offset");
+		data.GetField("vRefs", (JSONObject obj) => {
+			for(int i=0; i<obj.list.Count; i++)
+				vertRefs[i] = new PropVertRef(obj.list[i]);
+		});
 	}
 	
 	public void Place(SLoop lastLoop, Vector3[] points, Vector3 scale, int layer = 0, bool distortionScale = false)
@@ -246,6 +253,7 @@ public class PropData
 		data.AddField("tt", JSONTemplates.FromMatrix4x4(triTransform));
 		data.AddField("pt", JSONTemplates.FromMatrix4x4(propTransform));
 		data.AddField("rotation", JSONTemplates.FromQuaternion(rotation));
+		data.AddField("scale", JSONTemplates.FromVector3(scaleFactor));
 		data.AddField("useLI", useLongIndex);
 		data.AddField("LOD", LODLevel);
 		data.AddField("offset", levelOffset);

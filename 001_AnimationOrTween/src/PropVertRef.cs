@@ -52,6 +52,15 @@ public class PropVertRef
 		
 	}
 
+	public PropVertRef(JSONObject data)
+	{
+		data.GetField(ref loopIndex, "loopIndex");
+		data.GetField(ref vertIndex, "vertIndex");
+		data.GetField("origPosition", (JSONObject obj) => {
+			origPosition = JSONTemplates.ToVector3(obj);
+		});
+	}
+
 	public JSONObject JSON()
 	{
 		JSONObject data = JSONObject.Create();

@@ -667,7 +667,7 @@ public class SRenderer : MonoBehaviour {
     }
 
     public void ClearBones() {
-        if(bones.Count > 0) {
+        if(bones.Count > 1) {
             Destroy(bones[1].gameObject);
         }
         bindPoses.Clear();

@@ -76,12 +76,13 @@ public class SectionInfo : Nullable
 	
 	/// <summary>
 	/// The array is new but holds the same LoopData objects, so editing a loop in one copy changes
-	/// the other; path strings are not copied.
+	/// the other.
 	/// </summary>
 	public SectionInfo(SectionInfo info)
 	{
 		enabled = info.enabled;
 		kernelMesh = info.kernelMesh;
+		kernelMeshPath = info.kernelMeshPath;
 		loops = new LoopData[info.loops.Length];
 		for(int i=0; i<info.loops.Length; i++)
 		{
@@ -94,6 +95,7 @@ public class SectionInfo : Nullable
 		scale = info.scale;
 		offset = info.offset;
 		materialOVR = info.materialOVR;
+		materialOVRPath = info.materialOVRPath;
 	}
 	
 	public SectionInfo(JSONObject data)
@@ -234,7 +236,7 @@ public class SectionInfo : Nullable
 	
 	public override int GetHashCode()
 	{
-		return kernelMesh.GetHashCode();
+		return kernelMesh ? kernelMesh.GetHashCode() : 0;
 	}
 	
 	private bool isEqual(SectionInfo info)

@@ -96,23 +96,29 @@ public class TrackBuildingTests : GameTest
         Assert.Equal(16, builder.spoutRenderer.tris.Count); // the two rings' quads
     }
 
-    // The first type's prop: a cube on the first vertex of every motif pass (four loops), under "Prop Holder".
+    // The first type's prop, saved to JSON and loaded back (its prefab a scene object): a cube on the first vertex of
+    // every motif pass (four loops), under "Prop Holder".
     [Fact]
     public void PropsArePlacedAlongTheTrackUnderThePropHolder()
     {
+        Motif root = TrackData.me.types[0].root;
+        root.props[0] = new PropData(root.props[0].JSON()) { prefab = root.props[0].prefab };
         Begin(300);
         PropController[] props = GameObject.Find("Prop Holder").GetComponentsInChildren<PropController>();
         Assert.True(props.Length > 20);
         Assert.All(props.Skip(1).Zip(props.Skip(2)), p => Assert.Equal(16f, p.Second.transform.position.z - p.First.transform.position.z, 3)); // the first pass five loops
         Assert.All(props, p => Near(new Vector3(0f, 10f, p.transform.position.z), p.transform.position)); // the tube's top vertex
+        Assert.All(props, p => Assert.Equal(Vector3.one, p.transform.localScale));
         Assert.All(props.Zip(props.Skip(1)), p => Assert.NotSame(p.First.renderer.material.mainTexture, p.Second.renderer.material.mainTexture)); // alternated
         Assert.Contains(GameController.MainPaver.coreSpline.vertices.SelectMany(v => v.trackLoops), l => l.props.Contains(props[1].gameObject));
     }
 
-    // Switched to a type and back, each with its own spout: the spouts change over as the track grows.
+    // Switched to a type and back, each with its own spout (the other type's of one loop, one bone): the spouts change
+    // over as the track grows.
     [Fact]
     public void ASwitchAwayAndBackKeepsPavingAndBringsTheSpoutBack()
     {
+        foreach (SectionInfo section in TrackData.me.types[4].spouts[0].graphics) section.loops = section.loops.Take(1).ToArray();
         Begin(100);
         Paver paver = GameController.MainPaver;
         foreach (int type in new[] { 4, 0 })
@@ -145,6 +151,7 @@ public class TrackBuildingTests : GameTest
         lava.lodSet = new GameObject("three").AddComponent<LODSet>();
         lava.lodSet.LODLevels = new float[3];
         lava.graphics.Add(new SectionInfo(lava.graphics[1]) { LODLevel = 2 });
+        Assert.Equal(Scenes.KernelPath, TrackData.me.JSON()["types"][1]["root"]["gra"][2]["kernel"].str); // the copy saves its kernel
         foreach (int type in new[] { 1, 2 }) // to three levels of detail and back to two
         {
             ArchitectParts.RPC_SwitchTrack(type);
