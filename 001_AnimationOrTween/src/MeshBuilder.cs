@@ -110,7 +110,7 @@ public class MeshBuilder {
 				}
 
 				if (owner.animateSpoutUV) {
-					float tmpLength = (spoutRenderer.GetBone(spoutLoops.Count-1).position - spoutRenderer.GetBone(spoutLoops.Count-2).position).magnitude;
+					float tmpLength = spoutLoops.Count > 1 ? (spoutRenderer.GetBone(spoutLoops.Count-1).position - spoutRenderer.GetBone(spoutLoops.Count-2).position).magnitude : 0;
 					float splineOffset = (capLength + meshLength) * owner.UVcoeff / (spoutScale.z);
 					for(int j = 0; j < spoutRenderer.verts.Count; j++) {
 						spoutRenderer.SetUVY(j, splineOffset);
@@ -357,14 +357,13 @@ public class MeshBuilder {
 										
 									if(junctionVert.lengthSoFar + spoutLength + lastSpoutWidth > length) { NoCanAdd(); yield break; }
 									nextscaleFactor.Scale(spout.scale);
-									nextOffset += spout.offset;
-									nextOffset.Scale(scaleFactor);
+									nextOffset.Scale(nextscaleFactor);
 									SLoop spoutLoop = spout.GetLoop(spoutPointer++);
 									spoutLoop.offsetInverse = -(nextOffset + spout.offset);
 									spoutLoop.transitionPrevious = true;
 									tmpPrevRend = tmpNextRend = spoutRenderer; 	
 									SLoop connection = capSideLoop;
-									foreach (IEnumerator e in InsertSection(spoutLoop, junctionVert, Vector3.zero, instruction, nextscaleFactor, true, SLoop.Type.SPOUT, connection, newSpoutLoop, info.materialOVR, trackMesh))
+									foreach (IEnumerator e in InsertSection(spoutLoop, junctionVert, Vector3.zero, instruction, nextscaleFactor, true, SLoop.Type.SPOUT, connection, newSpoutLoop, spout.materialOVR, trackMesh))
 										yield return e;
 									newSpoutLoop = tmpLoop;
 									
@@ -462,7 +461,7 @@ public class MeshBuilder {
 								
 				switch(instruction.Motif.switchType) {
 				case Motif.SwitchType.RANDOM:
-					instruction.SetPointer(UnityEngine.Random.Range(0, info.loops.Length-1), MESH_PART.SECTION, trackRenderer.isCollider, LODLevel);					
+					instruction.SetPointer(UnityEngine.Random.Range(0, info.loops.Length), MESH_PART.SECTION, trackRenderer.isCollider, LODLevel);					
 					
 					if(highestLOD && !trackRenderer.isCollider) {
 						instruction.counter.count++;

@@ -342,9 +342,10 @@ public class Motif : MonoBehaviour
     
     public float GetLength(MotifInstruction instruction)
     {
-        if (instruction.chosenCap != this.withCap)
+        if (instruction != this.lengthOf || instruction.chosenCap != this.withCap)
         {
             length = 0;
+            lengthOf = instruction;
         }
         if (length == 0)
         {
@@ -382,6 +383,7 @@ public class Motif : MonoBehaviour
     }
     float length;
     bool withCap;
+    MotifInstruction lengthOf;
     
     public float SimpleLength
     {

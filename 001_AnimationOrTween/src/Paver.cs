@@ -160,7 +160,8 @@ public class Paver : MonoBehaviour {
         }
 
         if (createDummy) {
-            GameObject d = new GameObject();
+            GameObject d = dummy ? dummy.gameObject : new GameObject();
+            if (dummy) Destroy(dummy);
             dummy = d.AddComponent<Paver>();
             d.name = "PaverDummy";
             dummy.master = this;
@@ -240,7 +241,7 @@ public class Paver : MonoBehaviour {
         }
 
         if (master) {
-            transform.position = lastPosition + (master.transform.position - masterLastPosition).magnitude * Vector3.left;
+            transform.position += (master.transform.position - masterLastPosition).magnitude * Vector3.left;
             masterLastPosition = master.transform.position;
         }
 
@@ -322,8 +323,10 @@ public class Paver : MonoBehaviour {
             if (instructionList.Count > 0)
                 triCursor = MeshBuilder.TotalTriangleCount;
 
-            if (instructionList.Count - 1 > instructionPointer)
+            if (instructionList.Count - 1 > instructionPointer) {
                 instructionList.RemoveRange(instructionPointer + 1, instructionList.Count - instructionPointer - 1);
+                lastInstruction = instructionList[instructionPointer];
+            }
 
             MotifInstruction newInstruction = new MotifInstruction(this, TrackData.me.GetRandomLeaf(type), (lastInstruction == null), true);
 
@@ -438,7 +441,7 @@ public class Paver : MonoBehaviour {
                         prevVert.RemoveLoops(updateRenders);
                         prevVert = prevVert.next;
                     }
-                    margin -= (prevVert.position - prevVert.next.position).magnitude;
+                    margin -= (prevVert.position - prevVert.previous.position).magnitude;
                 }
                 else
                 { margin = 0; }
@@ -449,7 +452,7 @@ public class Paver : MonoBehaviour {
                         nextVert.RemoveLoops(updateRenders);
                         nextVert = nextVert.previous;
                     }
-                    margin2 -= (nextVert.position - nextVert.previous.position).magnitude;
+                    margin2 -= (nextVert.position - nextVert.next.position).magnitude;
                 }
                 else
                 { margin2 = 0; }
@@ -494,7 +497,7 @@ public class Paver : MonoBehaviour {
                 }
 
                 if (addBuilders < 0) {
-                    builders.RemoveRange(builders.Count - 1 + addBuilders, -addBuilders);
+                    builders.RemoveRange(builders.Count + addBuilders, -addBuilders);
                     builders[builders.Count - 1].highestLOD = true;
                 }
                 else {

@@ -201,11 +201,10 @@ public class TBKernel : Nullable {
 						}
 					}
 					//check to see if we found any new vertices
-					if(newloop.vertices.Count < 1)
+					if(newloop.vertices.Count < 1 && loopVert == loop.vertices[loop.vertices.Count - 1])
 					{
-						// The check runs after each vertex, so the walk ends as soon as the first
-						// vertex of a loop yields no new neighbours; the empty loop object is then
-						// destroyed.
+						// Once the loop's last vertex yields no new neighbours either, the walk
+						// ends; the empty loop object is then destroyed.
 						looping = false;
 						if(newloop.gameObject)
 						{
@@ -214,7 +213,8 @@ public class TBKernel : Nullable {
 							else
 								GameObject.DestroyImmediate(newloop.gameObject);
 						}
-						loopVert.nextLoop = null;
+						foreach(SVertex lastVert in loop.vertices)
+							lastVert.nextLoop = null;
 						newloop = null;
 						break;
 					}

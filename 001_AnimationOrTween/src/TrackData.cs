@@ -151,6 +151,7 @@ public class TrackData : MonoBehaviour
 			});
 			root.AddField("transitions", delegate(JSONObject transitions)
 			{
+				if(transitionContainer)
 				foreach(Transform t in transitionContainer)
 				{
 					if(t.GetComponent<Motif>())

@@ -13,6 +13,7 @@ public class TrackBuildingTests : GameTest
 {
     public TrackBuildingTests()
     {
+        UDPConnection.port = FreePort().ToString(); // the level hosts its game: off the port other games on this machine share
         GameController.hasSetup = false;
         GameController.gameMode = GAME_MODE.FREEFLY; // the architect alone in free flight (the tunnel race brings its own rules and an AI runner)
         EngineHost.LoadScene("TedBrush");
@@ -41,6 +42,7 @@ public class TrackBuildingTests : GameTest
         TBKernel kernel = data.kernelSetup[0];
         Assert.Equal(new[] { 1, 8, 8, 8 }, kernel.loops.Select(l => l.vertices.Count));
         Assert.Equal(new[] { 4f, 4f, 4f, 0f }, kernel.sectionGaps);
+        Assert.Equal(new[] { 0f, 20f, 20f, 20f }, kernel.loops.Select(l => l.width)); // the last ring's too, walked to its last vertex
         Assert.All(kernel.loops.Skip(1), l => Assert.True(l.vertices[0].seamVert && l.vertices[1].localPosition.x > 0f)); // one way round
         Assert.Equal("0 Octo/", data.types[0].root.path);
     }
@@ -96,6 +98,19 @@ public class TrackBuildingTests : GameTest
         Assert.Equal(16, builder.spoutRenderer.tris.Count); // the two rings' quads
     }
 
+    // A spout that starts 22 along, its UV animated: its first loop, laid alone until the track is long enough for the next.
+    [Fact]
+    public void AnAnimatedSpoutIsLaidFromItsFirstLoop()
+    {
+        Paver paver = GameController.MainPaver;
+        paver.animateSpoutUV = true;
+        foreach (SectionInfo section in paver.instructionList[0].chosenSpout.graphics)
+            section.transitionIn = 22f;
+        Program.Run("key Return");
+        Assert.DoesNotContain("Exception", Printed("wait 100"));
+        Assert.Equal(2, paver.builders.Single(b => b.spoutRenderer).spoutLoops.Count);
+    }
+
     // The first type's prop: a cube on the first vertex of every motif pass (four loops), under "Prop Holder".
     [Fact]
     public void PropsArePlacedAlongTheTrackUnderThePropHolder()
@@ -128,6 +143,90 @@ public class TrackBuildingTests : GameTest
         Assert.Equal(paver.coreSpline.end.position, builder.spoutRenderer.GetBone(0).position);
     }
 
+    // Switched on again before the first switch's queued instructions are laid: the new ones follow the one being laid.
+    [Fact]
+    public void ASecondSwitchMeasuresOnFromTheInstructionBeingLaid()
+    {
+        Begin(100);
+        Paver paver = GameController.MainPaver;
+        ArchitectParts.RPC_SwitchTrack(4);
+        ArchitectParts.RPC_SwitchTrack(1);
+        MotifInstruction at = paver.instructionList[paver.instructionPointer], next = paver.instructionList[paver.instructionPointer + 1];
+        Assert.Equal(at.distance + next.Length * next.Motif.Scale.z * paver.trackScale.z, next.distance, 3);
+    }
+
+    [Fact]
+    public void EachPassOfAMotifIsAsLongAsItsOwnRepeatCount()
+    {
+        Motif root = TrackData.me.types[0].root;
+        root.low = 1;
+        root.high = 9;
+        Begin(300);
+        Assert.All(GameController.MainPaver.instructionList, i => Assert.Equal(i.counter.choice * root.SimpleLength, i.Length, 3));
+    }
+
+    [Fact]
+    public void ARandomMotifDrawsEachOfItsLoops()
+    {
+        TrackData.me.types[0].root.switchType = Motif.SwitchType.RANDOM;
+        GameController.MainPaver.Reset(true); // its instructions drawn afresh
+        Begin(300);
+        Assert.Contains(GameController.MainPaver.coreSpline.vertices.SelectMany(v => v.trackLoops), l => l.type == SLoop.Type.SECTION && l.prototype == TrackData.me.kernelSetup[0].loops[2]);
+    }
+
+    // The paver reset twice with a dummy: one dummy, moving as far as its master and laying its own joints.
+    [Fact]
+    public void AResetPaverKeepsOneDummyThatPavesAsItsMasterMoves()
+    {
+        Begin(50);
+        Paver paver = GameController.MainPaver;
+        paver.createDummy = true;
+        paver.Reset(true);
+        Frames(1);
+        paver.Reset(true);
+        Frames(100);
+        Paver dummy = Object.FindObjectsOfType<Paver>().Single(p => p.master == paver);
+        Assert.True(dummy.coreSpline.vertices.Count > 10);
+    }
+
+    [Fact]
+    public void RemovingTheMiddleUpToTheSplinesEndStopsThere()
+    {
+        Begin(100);
+        SLoop spline = GameController.MainPaver.coreSpline;
+        SVertex center = spline.end.previous;
+        GameController.MainPaver.RemoveMiddle(center, center.position, 30f);
+        Assert.Empty(center.previous.trackLoops);
+    }
+
+    [Fact]
+    public void TheTrackJsonOfDataWithoutTransitionsHasNone()
+    {
+        TrackData.me.transitionContainer = null;
+        Assert.Empty(TrackData.me.JSON()["transitions"].list);
+    }
+
+    // The new type's spout, brought in by a switch, placed as a first spout is: its own material, offset and scale.
+    [Fact]
+    public void ASwitchedInSpoutHasItsOwnMaterialOffsetAndScale()
+    {
+        Begin(100);
+        Paver paver = GameController.MainPaver;
+        paver.offset = Vector3.up;
+        Material candy = new Material("") { name = "candy spout" };
+        foreach (SectionInfo section in TrackData.me.types[4].spouts[0].graphics)
+        {
+            section.materialOVR = candy;
+            section.offset = Vector3.up * 5f;
+            section.scale = Vector3.one * 2f;
+        }
+        ArchitectParts.RPC_SwitchTrack(4);
+        Frames(300);
+        SRenderer spout = paver.builders.Single(b => b.spoutRenderer).spoutRenderer;
+        Assert.Contains(candy, spout.materials);
+        Near(paver.coreSpline.end.position + paver.coreSpline.end.rotation * (Vector3.up * 7f), spout.GetBone(0).position); // the paver's offset scaled 2, then the spout's
+    }
+
     [Fact]
     public void TheSwitchButtonHeldAndLetGoOnItsFanSwitchesTheTrack()
     {
@@ -151,6 +250,7 @@ public class TrackBuildingTests : GameTest
             Frames(150);
             Assert.Same(TrackData.me.types[type].root, paver.instructionList[paver.instructionPointer].Motif);
             Assert.Equal(type == 1 ? 3 : 2, paver.builders.Count);
+            Assert.Equal(Enumerable.Range(0, paver.builders.Count), paver.builders.Select(b => b.trackRenderer.LODLevel)); // the highest level's builder goes
             Assert.False(paver.CatchUpLock);
             Assert.True(TrackAt(paver.transform.position.z - 30f));
         }
