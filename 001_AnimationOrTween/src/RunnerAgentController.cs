@@ -38,8 +38,7 @@ public class RunnerAgentController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A repeat call runs Init again on the same instance, which appends to packs rather than
-	/// replacing them.
+	/// A repeat call runs Init again on the same instance, whose packs then replace the last's.
 	/// </summary>
 	public static void SuperInit(Dictionary<NetworkViewID, Player> aiPlayers, Player playerToFollow=null){
 		if(me == null){
@@ -60,17 +59,17 @@ public class RunnerAgentController : MonoBehaviour {
 		numberOfAgents = aiPlayers.Count;
 		packs.Clear(); // a new round's packs replace the last's
 
-		// Each pack defaults to four. The ladder below shrinks them, and packs left at zero are
+		// Each pack defaults to none. The ladder below sizes them, and packs left at zero are
 		// dropped. The first entry has no type set, so it takes default(PackType).
 		AgentPackSetupData [] packParams = new AgentPackSetupData[4];
-		packParams[0] = new AgentPackSetupData{nInPack=4};
-		packParams[1] = new AgentPackSetupData{nInPack=4, type=AgentPack.PackType.MID};
-		packParams[2] = new AgentPackSetupData{nInPack=4, type=AgentPack.PackType.REAR};
-		packParams[3] = new AgentPackSetupData{nInPack=4, type=AgentPack.PackType.FOLLOW};
+		packParams[0] = new AgentPackSetupData{nInPack=0};
+		packParams[1] = new AgentPackSetupData{nInPack=0, type=AgentPack.PackType.MID};
+		packParams[2] = new AgentPackSetupData{nInPack=0, type=AgentPack.PackType.REAR};
+		packParams[3] = new AgentPackSetupData{nInPack=0, type=AgentPack.PackType.FOLLOW};
 
 		// Each row sums to the count it covers: 5 agents give 1, 2, 1, 1. From seven agents up the
 		// sizes stay 2, 2, 1, 2, so agents beyond seven get no pack. Zero agents match no branch
-		// and all four packs stay at four.
+		// and get no pack.
 		if(numberOfAgents>= 7){
 			packParams[0].nInPack = 2;
 			packParams[1].nInPack = 2;
@@ -152,17 +151,18 @@ public class RunnerAgentController : MonoBehaviour {
 					continue;
 				} 
 
-				// Each player fills at most one role per pass, testing lead first. With distances
-				// 30, 10, 20 in that order, 30 becomes lead, 10 becomes rear, and 20 is compared
-				// to totalAverage for mid.
+				// Each player is tested for every role: the farthest is lead, the nearest rear, and
+				// the one nearest totalAverage mid, so two runners in any order fill all three.
 				if(p.AverageRunnerDist > maxDis){
 					maxDis = p.AverageRunnerDist;
 					leadPlayer = p;
-				}else if(p.AverageRunnerDist < minDis){
+				}
+				if(p.AverageRunnerDist < minDis){
 					minDis = p.AverageRunnerDist;
 					rearPlayer = p;
-				}else if(p.AverageRunnerDist - totalAverage < minMidDis){
-					minMidDis = p.AverageRunnerDist - totalAverage;
+				}
+				if(Mathf.Abs(p.AverageRunnerDist - totalAverage) < minMidDis){
+					minMidDis = Mathf.Abs(p.AverageRunnerDist - totalAverage);
 					midPlayer = p; 					
 				}
 
