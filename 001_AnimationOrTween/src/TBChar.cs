@@ -276,6 +276,8 @@ public class TBChar : MonoBehaviour
 		if(info.gameObject.layer == LayerMask.NameToLayer("Terrain"))
 		{
 			rawOnGround--;
+			if(rawOnGround <= 0)
+				onGround = false;
 		}
 	}
 	
@@ -482,10 +484,10 @@ public class TBChar : MonoBehaviour
 	
 	public void ReleaseSpeed()
 	{
+		AudioContainer.BoostBurst.Stop();
+		AudioContainer.BoostLoop.Stop();
 		if(speedupSaved != 0 && !GameController.CurrentRound.RoundOver && !ball.aiDriven)
 		{
-			AudioContainer.BoostBurst.Stop();
-			AudioContainer.BoostLoop.Stop();
 			AudioContainer.BoostSpent.Play();
 		}
 		

@@ -131,6 +131,11 @@ public class InGameMenuTests : GameTest
         track.transform.localScale = new Vector3(20f, 1f, 20f);
         Frames(200);
         Assert.True(runner.onGround);
+        track.transform.position += Vector3.right * 30f; // off its edge without a jump: no longer on the ground
+        Frames(1);
+        Assert.False(runner.onGround);
+        track.transform.position -= Vector3.right * 30f;
+        Frames(1);
 
         EngineHost.MoveMouse(new Vector3(800f, 450f, 0f));
         EngineHost.Press(KeyCode.Mouse0);

@@ -82,7 +82,9 @@ public class TunnelTests : GameTest
         Assert.Equal(TBChar.RUNNER_STATE.BOOST_BURST, runner.curState);
         Assert.Equal("goingDown", graphic.clip.name);
         Assert.Equal(saved - 2.5f, runner.speedupSaved); // the burst's cost
+        Until(() => runner.speedupSaved == 0f, "the speed-up used up");
         Program.Run("release W");
+        Assert.False(AudioContainer.BoostLoop.isPlaying);
         Assert.Equal(TBChar.RUNNER_STATE.NORMAL, runner.curState);
         Assert.Equal("goingUp", graphic.clip.name);
         Program.Run("hold S");
