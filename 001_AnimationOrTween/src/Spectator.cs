@@ -43,7 +43,9 @@ public class Spectator : ControlledObject {
 		TwoAxisRotation gamepadBridge = new TwoAxisRotation();
 		gamepadBridge.name = "Gamepad Left Stick Bridge";
 		gamepadBridge.axis = new AxisAdapterVector2();
-		gamepadBridge.axis.axis = GamePadInput.me.leftStickAxis;
+		if (GamePadInput.me) {
+			gamepadBridge.axis.axis = GamePadInput.me.leftStickAxis;
+		}
 		gamepadBridge.axis.sensitivity = new Vector2 (5, -5);
 
 		ControlBridge<bool> aButtonBridge = new ControlBridge<bool>();

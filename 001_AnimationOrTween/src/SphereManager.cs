@@ -85,7 +85,7 @@ public class SphereManager : MonoBehaviour {
 		}
 		
 		//Demo of how to invoke a Javascript method on the phone
-		if(Input.GetKeyUp(KeyCode.T))
+		if(Input.GetKeyUp(KeyCode.T) && left.device != null)
         {
 			left.device.MessageHandler.Call(left.device, "setReliabilityForTouch", new object[]{1,1});
 		}

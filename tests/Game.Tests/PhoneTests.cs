@@ -100,6 +100,7 @@ public class PhoneTests : GameTest
     public void SpheresTakeAPhoneEachRollJumpAndPause()
     {
         Demo<SphereManager>();
+        Assert.DoesNotContain("Exception", Printed("key T")); // before a phone is there
         SphereControl one = GameObject.Find("Player 1").GetComponent<SphereControl>(), two = GameObject.Find("Player 2").GetComponent<SphereControl>();
         Run("phone connect A", "phone connect B", "phone status B PRIMARY_SWAPPED", "wait 5");
         Assert.Equal("B", two.device.GetDeviceName());
