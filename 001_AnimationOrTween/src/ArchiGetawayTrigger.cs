@@ -10,8 +10,8 @@ public class ArchiGetawayTrigger : MonoBehaviour
 			if(!GameController.RoundOver)
 			{
 				Debug.Log("Archi won by hitting the getaway guy.");
+				GameController.RPC_Win(GameController.TheArchitect.networkPlayer, GameController.TheArchitect.isAI == wined); // the architect's win
 			}
-			GameController.RPC_Win(GameController.TheArchitect.networkPlayer, GameController.TheArchitect.isAI == wined); // the architect's win
 		}
 	}
 

@@ -397,10 +397,7 @@ public class PlayerController : TBController {
 					Vector3.OrthoNormalize(ref gravCurr, ref geomagCurr);
 					
 
-					// destRotation is recomputed only with the compass on; otherwise the previous
-					// value is reused.
-					if(Input.compass.enabled)
-						destRotation = Quaternion.Inverse(Quaternion.LookRotation(geomagCurr.normalized, gravCurr.normalized)) * offset;
+					destRotation = Quaternion.Inverse(Quaternion.LookRotation(geomagCurr.normalized, gravCurr.normalized)) * offset;
 						
 					angle = Quaternion.Angle(lastRotation, destRotation);
 					

@@ -933,7 +933,7 @@ public class SnakeJam : GameMode
 
 	void ApplyBrakes() {
 		nBrake = Mathf.Clamp(nBrake - brakeDec, 0, nBrake - brakeDec);
-		archiBall.speed = Mathf.Clamp(archiBall.speed, 0, archiBall.speed - brakingPower * PlayerController.TriggerAxis_P1 * 2f);
+		archiBall.speed = Mathf.Clamp(archiBall.speed, 0, archiBall.speed - brakingPower * (Input.GetKey("s") ? 1f : PlayerController.TriggerAxis_P1) * 2f);
 	}
 	
 	public void EndRound(Conclusion ending)

@@ -376,6 +376,9 @@ public partial class SnakeMode : Mode {
                     score *= scoreGiveUpMult;
                     break;
             }
+            if ( score > HighScore ) {
+                HighScore = score;
+            }
 
             PlayerPrefs.SetFloat("HighScore", HighScore);
             PlayerPrefs.SetInt("HighPickupsScore", highPickupsScore);
