@@ -207,7 +207,8 @@ public class SnakeJam : GameMode
 	    TwoAxisRotation gpBridge = new TwoAxisRotation();
 	    gpBridge.name = "Gamepad Left Stick Bridge";
 	        AxisAdapterVector2 gpAxis = new AxisAdapterVector2();
-	        gpAxis.axis = GamePadInput.me.leftStickAxis;
+	        if(GamePadInput.me)
+	        	gpAxis.axis = GamePadInput.me.leftStickAxis;
 	        gpAxis.sensitivity = new Vector2(1.5f, -1.5f);
 	    gpBridge.axis = gpAxis;
 	    
