@@ -207,7 +207,8 @@ public class SnakeJam : GameMode
 	    TwoAxisRotation gpBridge = new TwoAxisRotation();
 	    gpBridge.name = "Gamepad Left Stick Bridge";
 	        AxisAdapterVector2 gpAxis = new AxisAdapterVector2();
-	        gpAxis.axis = GamePadInput.me.leftStickAxis;
+	        if(GamePadInput.me)
+	        	gpAxis.axis = GamePadInput.me.leftStickAxis;
 	        gpAxis.sensitivity = new Vector2(1.5f, -1.5f);
 	    gpBridge.axis = gpAxis;
 	    
@@ -933,7 +934,7 @@ public class SnakeJam : GameMode
 
 	void ApplyBrakes() {
 		nBrake = Mathf.Clamp(nBrake - brakeDec, 0, nBrake - brakeDec);
-		archiBall.speed = Mathf.Clamp(archiBall.speed, 0, archiBall.speed - brakingPower * PlayerController.TriggerAxis_P1 * 2f);
+		archiBall.speed = Mathf.Clamp(archiBall.speed, 0, archiBall.speed - brakingPower * (Input.GetKey("s") ? 1f : PlayerController.TriggerAxis_P1) * 2f);
 	}
 	
 	public void EndRound(Conclusion ending)
