@@ -4,13 +4,12 @@ public class ArchiGetawayTrigger : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		var wined = true;
 		if(other.gameObject.layer == LayerMask.NameToLayer("Architect"))
 		{
 			if(!GameController.RoundOver)
 			{
 				Debug.Log("Archi won by hitting the getaway guy.");
-				GameController.RPC_Win(GameController.TheArchitect.networkPlayer, GameController.TheArchitect.isAI == wined); // the architect's win
+				GameController.RPC_Win(GameController.TheArchitect.networkPlayer, GameController.TheArchitect.isAI); // the architect's win
 			}
 		}
 	}

@@ -203,16 +203,14 @@ public class BMPaint : MonoBehaviour
 		Vector3 mousePos = Input.mousePosition;
 		mousePos.z = distanceFromCamera;
 		
-		Vector3 point = Camera.main.ScreenToWorldPoint(mousePos);
-		return point;	
+		return Camera.main.ScreenToWorldPoint(mousePos);	
 	}
 	
     Vector3 TouchToWorldPoint(TouchState touchState)
 	{
         Vector3 touchPos = new Vector3( touchState.NormalisedPosition.x * Screen.width, Screen.height - touchState.NormalisedPosition.y * Screen.height, 0 );
         touchPos.z = distanceFromCamera;
-        Vector3 point = Camera.main.ScreenToWorldPoint(touchPos);
-        return point;
+        return Camera.main.ScreenToWorldPoint(touchPos);
     }
 	
 	#endregion

@@ -57,8 +57,7 @@ public class CurveCollection : MonoBehaviour {
 			float thisCurveTimeStart	= curveIndex * timePerCurve + timeStart;
 			float thisCurveTimeEnd		= curveIndexPlus * timePerCurve + timeStart;
 			
-			Vector3 p = curveList[curveIndex].GetCurveLerp(thisCurveTimeStart, thisCurveTimeEnd, currentTime);
-			return p;
+			return curveList[curveIndex].GetCurveLerp(thisCurveTimeStart, thisCurveTimeEnd, currentTime);
 		}
 		
 	}
@@ -156,7 +155,7 @@ public class CurveCollection : MonoBehaviour {
 	
 	public CurveObject CreatePhysicsCurve()
 	{
-		PhysicsCurve newCurve = (PhysicsCurve)PhysicsCurve.CreateCurve();
+		PhysicsCurve newCurve = PhysicsCurve.CreateCurve();
 		newCurve.name = "Curve" + (curveList.Count + 1);
 		newCurve.transform.parent = transform;
 		curveList.Add(newCurve);
