@@ -46,7 +46,7 @@ public AllTracksDropsDataSetup( Dictionary<int, Dictionary<DROP_TYPE, List<Drop>
 		curDrop.dropType = DROP_TYPE.BULLET;
 		AddCurDrop( bullets );
 	
-	AllTracksDropsData.Add( 0, track0 );
+	AllTracksDropsData.Add( tentacleTrackIdx, track0 );
 	
 	// WESTERN
 	track = "Western";
@@ -83,7 +83,7 @@ public AllTracksDropsDataSetup( Dictionary<int, Dictionary<DROP_TYPE, List<Drop>
 		curDrop.dropType = DROP_TYPE.BULLET;
 		AddCurDrop( bullets2 );
 
-	AllTracksDropsData.Add( 2, track2 );
+	AllTracksDropsData.Add( westernTrackIdx, track2 );
 
 	// CANDY
 	track = "Candy";
@@ -119,7 +119,7 @@ public AllTracksDropsDataSetup( Dictionary<int, Dictionary<DROP_TYPE, List<Drop>
 		curDrop.dropType = DROP_TYPE.BULLET;
 		AddCurDrop( bullets4 );
 	
-	AllTracksDropsData.Add( 4, track4 );
+	AllTracksDropsData.Add( candyTrackIdx, track4 );
 
 	// SKELETON
 	track = "Spine";
@@ -155,7 +155,7 @@ public AllTracksDropsDataSetup( Dictionary<int, Dictionary<DROP_TYPE, List<Drop>
 		curDrop.dropType = DROP_TYPE.BULLET;
 		AddCurDrop( bullets3 );
 
-	AllTracksDropsData.Add( 3, track3 );
+	AllTracksDropsData.Add( skeletonTrackIdx, track3 );
 	
 
 	// LAVA
@@ -192,7 +192,7 @@ public AllTracksDropsDataSetup( Dictionary<int, Dictionary<DROP_TYPE, List<Drop>
 		curDrop.dropType = DROP_TYPE.BULLET;
 		AddCurDrop( bullets1 );
 
-	AllTracksDropsData.Add( 1, track1 );
+	AllTracksDropsData.Add( lavaTrackIdx, track1 );
 
 }
 

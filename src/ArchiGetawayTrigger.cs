@@ -4,7 +4,7 @@ public class ArchiGetawayTrigger : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		if(other.gameObject.layer == LayerMask.NameToLayer("Architect"))
+		if(other.gameObject.layer == LayerNames.ARCHITECT_LAYER_NUM)
 		{
 			if(!GameController.RoundOver)
 			{

@@ -83,7 +83,7 @@ public class CurveCollection : MonoBehaviour {
 	
 	void SaveCurve(CurveObject co, bool b = false, string str = "", int i = 0, float n = 0)
 	{
-		co.SaveToFile(str + co.name + ".txt");
+		co.SaveToFile(str + co.name + curveFileExtension);
 	}
 	
 	void SetCurveSubdivisionDel(CurveObject co, bool b = false, string str = "", int i = 0, float n = 0)
