@@ -157,16 +157,16 @@ public class DialogOverlayScreen : GUIScreen
             {
                 switch (option)
                 {
-                    case 0:
+                    case DialogOptions.hideOkButton:
                         if (!message.twoButton)
                         {
                             me.okButton.gameObject.SetActive(false);
                         }
                         break;
-                    case 1:
+                    case DialogOptions.dontPause:
                         pause = false;
                         break;
-                    case 2:
+                    case DialogOptions.dontChangePause:
                         dontChangePause = true;
                         break;
                 }
