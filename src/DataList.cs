@@ -22,11 +22,11 @@ public class DataList
 
     public void GetLocal()
     {
-        if (DataManager.ReadString(listPath) != "notfound")
+        if (DataManager.ReadString(listPath) != DataManager.fileNotFound)
         {
-            JSONObject obj = JSONObject.Create(DataManager.ReadString(listPath));
-            if (obj["list"] && obj["list"].isContainer)
-                foreach (JSONObject o in obj["list"].list)
+            JSONObject json = JSONObject.Create(DataManager.ReadString(listPath));
+            if (json["list"] && json["list"].isContainer)
+                foreach (JSONObject o in json["list"].list)
                     list.Add(new DataObject(o, owner));
         }
     }
@@ -70,13 +70,13 @@ public class DataList
             string[] unixSplit = file.Split(new char[] { '/' });
             string[] split = unixSplit[unixSplit.Length - 1].Split(new char[] { '\\' });
             string fName = split[split.Length - 1].Split(new char[] { '.' })[0];
-            DataObject obj = new DataObject(owner);
+            DataObject dataObject = new DataObject(owner);
 
             if (local)
-                int.TryParse(fName, out obj.localID);
+                int.TryParse(fName, out dataObject.localID);
             else
-                obj.id = fName;
-            result.list.Add(obj);
+                dataObject.id = fName;
+            result.list.Add(dataObject);
         }
         yield return result;
     }
