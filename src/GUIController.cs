@@ -79,12 +79,12 @@ public class GUIController : MonoBehaviour {
 		nineTileParent.parent = transform;
 		foreach(int corner in corners){
 			foreach(NineTileSet set in allNineTileSets){
-				GameObject item = Instantiate(set.ULPivotPlane) as GameObject;
-				item.name = set.name + " corner " + corner;
-				item.renderer.enabled = false;
-				item.transform.localScale = new Vector3(set.tiles[corner].width * scale, set.tiles[corner].height * scale, 1);
-				set.cornerSizes[corner] = item.transform.localScale;
-				item.transform.parent = nineTileParent;
+				GameObject cornerPlane = Instantiate(set.ULPivotPlane) as GameObject;
+				cornerPlane.name = set.name + " corner " + corner;
+				cornerPlane.renderer.enabled = false;
+				cornerPlane.transform.localScale = new Vector3(set.tiles[corner].width * scale, set.tiles[corner].height * scale, 1);
+				set.cornerSizes[corner] = cornerPlane.transform.localScale;
+				cornerPlane.transform.parent = nineTileParent;
 			}
 		}
 	}
@@ -230,16 +230,16 @@ public class GUIController : MonoBehaviour {
 		System.Array.Copy(orthoHit, hits, orthoHit.Length);
 		System.Array.Copy(perspHit, 0, hits, orthoHit.Length, perspHit.Length);
 		
-		float[] sqrDistances = new float[hits.Length];
+		float[] distances = new float[hits.Length];
 		for(int i = 0; i < hits.Length; i++){
 			if(i < orthoHit.Length){
-				sqrDistances[i] = (hits[i].point - orthoCam.transform.position).magnitude;
+				distances[i] = (hits[i].point - orthoCam.transform.position).magnitude;
 			} else {
-				sqrDistances[i] = (hits[i].point - perspCam.transform.position).magnitude;
+				distances[i] = (hits[i].point - perspCam.transform.position).magnitude;
 			}
 		}
 		
-		System.Array.Sort(sqrDistances, hits);
+		System.Array.Sort(distances, hits);
 		
 		foreach(RaycastHit hit in hits){
 			if(hit.collider.tag == "GUIBlocker"){
@@ -287,16 +287,16 @@ public class GUIController : MonoBehaviour {
 			hits = rightHit;
 		}
 		
-		float[] sqrDistances = new float[hits.Length];
+		float[] distances = new float[hits.Length];
 		for(int i = 0; i < hits.Length; i++){
 			if(i < leftHit.Length){
-				sqrDistances[i] = (hits[i].point - VRLeftEye.transform.position).magnitude;
+				distances[i] = (hits[i].point - VRLeftEye.transform.position).magnitude;
 			} else {
-				sqrDistances[i] = (hits[i].point - VRRightEye.transform.position).magnitude;
+				distances[i] = (hits[i].point - VRRightEye.transform.position).magnitude;
 			}
 		}
 		
-		System.Array.Sort(sqrDistances, hits);
+		System.Array.Sort(distances, hits);
 		
 		foreach(RaycastHit hit in hits){
 			if(hit.collider.tag == "GUIBlocker"){
