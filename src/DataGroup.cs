@@ -17,7 +17,7 @@ public class DataGroup
     public List<DataObject> uploaded = new List<DataObject>();
 
     [NonSerialized]
-    public int AI;
+    public int lastLocalID;
     public int totalSynced = 0;
     public int syncCount = 0;
     public int syncFail = 0;
@@ -60,8 +60,8 @@ public class DataGroup
                 try
                 {
                     int i = Convert.ToInt32(split[0]);
-                    if (i > AI)
-                        AI = i;
+                    if (i > lastLocalID)
+                        lastLocalID = i;
                 }
                 catch
                 {
@@ -148,7 +148,7 @@ public class DataGroup
             });
         if (id == null)
         {
-            data.AddField("localID", AI + 1);
+            data.AddField("localID", lastLocalID + 1);
             SaveString(data.ToString());
         }
         else
@@ -161,7 +161,7 @@ public class DataGroup
     {
         if (id == null)
         {
-            DataManager.SaveString(DataManager.GetLocalPath(pathSuffix, true) + "/" + (++AI) + extension, data);
+            DataManager.SaveString(DataManager.GetLocalPath(pathSuffix, true) + "/" + (++lastLocalID) + extension, data);
         }
         else
         {

@@ -302,7 +302,7 @@ public class DataManager : MonoBehaviour
             foreach (IEnumerable _ in me.SetUpLocal())
                 yield return _;
             foreach (DataGroup group in me.groups) // the counters start again with the emptied folders
-                group.AI = 0;
+                group.lastLocalID = 0;
             foreach (IEnumerable _ in me.Refresh(true))
                 yield return _;
             if (String.IsNullOrEmpty(me.sessionID)) // the cached session went with them: cache it again
@@ -1098,7 +1098,7 @@ public class DataManager : MonoBehaviour
         {
             Debug.Log("Caching session because " + response[errorType]);
             if (SaveJSON(sessionType, session))
-                localSessionID = groupDict[sessionType].AI;
+                localSessionID = groupDict[sessionType].lastLocalID;
         }
 
         AddSessionIDs(settings, false);
@@ -1477,7 +1477,7 @@ public class DataManager : MonoBehaviour
         {
             Debug.Log("Caching game session because " + response[errorType]);
             if (SaveJSON(gameSessionType, session))
-                localGameSessionID = groupDict[gameSessionType].AI;
+                localGameSessionID = groupDict[gameSessionType].lastLocalID;
         }
         else
         {

@@ -324,7 +324,7 @@ public class DataServiceTests : GameTest
         JSONObject list = JSONObject.Create(File.ReadAllText(Local("lists/frame Local.list")));
         Assert.Equal("frame Local", list["name"].str);
         Assert.Equal(new[] { 1, 2 }, list["list"].list.Select(o => (int)o["localID"].n).OrderBy(n => n));
-        Assert.Equal(2, data.groupDict["frame"].AI);
+        Assert.Equal(2, data.groupDict["frame"].lastLocalID);
     }
 
     [Fact]
@@ -388,7 +388,7 @@ public class DataServiceTests : GameTest
         foreach (string click in new[] { "settings", "clearlocal", "ok2", "settingsOk" }) Program.Run("click " + click);
         Until(() => File.Exists(Local("session/local/1.json")), "the session cached again");
         Assert.All(data.groups, g => Assert.True(Directory.Exists(Local(g.type + "/local")), g.type));
-        Assert.Equal((1, 0), (data.localSessionID, data.groupDict["event"].AI));
+        Assert.Equal((1, 0), (data.localSessionID, data.groupDict["event"].lastLocalID));
     }
 
     [Fact]
