@@ -1075,9 +1075,9 @@ public class DataManager : MonoBehaviour
                         {
                             item.GetField("create", delegate(JSONObject create)
                             {
-                                create.GetField("_type", delegate(JSONObject item2)
+                                create.GetField("_type", delegate(JSONObject type)
                                 {
-                                    if (item2.str == sessionType)
+                                    if (type.str == sessionType)
                                     {
                                         create.GetField(ref sessionID, "_id", null);
                                     }
@@ -1448,9 +1448,9 @@ public class DataManager : MonoBehaviour
                         {
                             item.GetField("create", delegate(JSONObject create)
                             {
-                                create.GetField("_type", delegate(JSONObject item2)
+                                create.GetField("_type", delegate(JSONObject type)
                                 {
-                                    if (item2.str == gameSessionType)
+                                    if (type.str == gameSessionType)
                                     {
                                         create.GetField(ref gameSessionID, "_id", null);
                                         gameSessionHold = gameSessionID;
