@@ -41,10 +41,10 @@ public class DriveBySpawner : MonoBehaviour
 	// Use this for initialization
 	void Start ()
     {
-        GameObject temp = GameObject.Find("Drive-By container");
+        GameObject existingContainer = GameObject.Find("Drive-By container");
 
-        if (temp != null)
-            driveByContainer = temp.transform;
+        if (existingContainer != null)
+            driveByContainer = existingContainer.transform;
         else
             driveByContainer = new GameObject("Drive-By container: " + name).transform;
 

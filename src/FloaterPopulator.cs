@@ -58,10 +58,10 @@ public class FloaterPopulator : MonoBehaviour {
 		bool obstaclesEmpty = obstacles.Count == 0 && goals.Count != 0;
 		bool goalsEmpty = obstacles.Count != 0 && goals.Count == 0;
 
-		bool desiredObject = obstaclesEmpty ? false :
+		bool isObstacle = obstaclesEmpty ? false :
 								(goalsEmpty ? true : Random.value > GameController.ArchitectPickupRatio);
 		
-		if(desiredObject)
+		if(isObstacle)
 		{
 			newObstacle = (Instantiate(obstacles[Random.Range(0, obstacles.Count)]) as GameObject).transform;
 			newObstacle.name = "Obstacle";

@@ -141,10 +141,10 @@ public class GUIScreen : MonoBehaviour, ActionAcceptor{
         GO.transform.parent = transform;
     }
     public Vector3 PercentPosition(float topPercent, float leftPercent){
-        Vector3 temp = new Vector3();
-        temp.x = Mathf.Lerp(topLeftWorld.x, bottomRightWorld.x, leftPercent);
-        temp.y = Mathf.Lerp(topLeftWorld.y, bottomRightWorld.y, topPercent);
-        return temp;
+        Vector3 position = new Vector3();
+        position.x = Mathf.Lerp(topLeftWorld.x, bottomRightWorld.x, leftPercent);
+        position.y = Mathf.Lerp(topLeftWorld.y, bottomRightWorld.y, topPercent);
+        return position;
     }
     public Vector3 GetButtonBottom(Button b){
         if(b == null){Debug.Log("no button given!"); return Vector3.zero;}
