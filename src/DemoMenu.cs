@@ -142,7 +142,7 @@ public class DemoMenu : MonoBehaviour
 	 {
 		GUI.skin = skin;
 		GUILayout.Space (20);
-		GUILayout.BeginHorizontal (new GUILayoutOption[0]);
+		GUILayout.BeginHorizontal ();
 		GUILayout.Space (10);
 		if (BMConnection.ControllerDevice == null) {
 			GUILayout.Label ("Waiting for device to connect");

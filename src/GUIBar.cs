@@ -119,8 +119,7 @@ public class GUIBar : MonoBehaviour
 			{
 				Vector3 fromcenter = GetPositionFromPercent(((float)i + 1)/numberOfSections) - (goVertical ? Vector3.up : Vector3.right) * (barHeight / 2);
 				
-				GameObject g = null;
-				g = (GameObject.CreatePrimitive(PrimitiveType.Quad));
+				GameObject g = GameObject.CreatePrimitive(PrimitiveType.Quad);
 				if(fillSectionMaterial != null)
 					g.renderer.material = fillSectionMaterial;
 				g.transform.parent = barGO.transform;
