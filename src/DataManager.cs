@@ -302,7 +302,7 @@ public class DataManager : MonoBehaviour
             foreach (IEnumerable _ in me.SetUpLocal())
                 yield return _;
             foreach (DataGroup group in me.groups) // the counters start again with the emptied folders
-                group.AI = 0;
+                group.lastLocalID = 0;
             foreach (IEnumerable _ in me.Refresh(true))
                 yield return _;
             if (String.IsNullOrEmpty(me.sessionID)) // the cached session went with them: cache it again
@@ -1075,9 +1075,9 @@ public class DataManager : MonoBehaviour
                         {
                             item.GetField("create", delegate(JSONObject create)
                             {
-                                create.GetField("_type", delegate(JSONObject item2)
+                                create.GetField("_type", delegate(JSONObject type)
                                 {
-                                    if (item2.str == sessionType)
+                                    if (type.str == sessionType)
                                     {
                                         create.GetField(ref sessionID, "_id", null);
                                     }
@@ -1098,7 +1098,7 @@ public class DataManager : MonoBehaviour
         {
             Debug.Log("Caching session because " + response[errorType]);
             if (SaveJSON(sessionType, session))
-                localSessionID = groupDict[sessionType].AI;
+                localSessionID = groupDict[sessionType].lastLocalID;
         }
 
         AddSessionIDs(settings, false);
@@ -1448,9 +1448,9 @@ public class DataManager : MonoBehaviour
                         {
                             item.GetField("create", delegate(JSONObject create)
                             {
-                                create.GetField("_type", delegate(JSONObject item2)
+                                create.GetField("_type", delegate(JSONObject type)
                                 {
-                                    if (item2.str == gameSessionType)
+                                    if (type.str == gameSessionType)
                                     {
                                         create.GetField(ref gameSessionID, "_id", null);
                                         gameSessionHold = gameSessionID;
@@ -1477,7 +1477,7 @@ public class DataManager : MonoBehaviour
         {
             Debug.Log("Caching game session because " + response[errorType]);
             if (SaveJSON(gameSessionType, session))
-                localGameSessionID = groupDict[gameSessionType].AI;
+                localGameSessionID = groupDict[gameSessionType].lastLocalID;
         }
         else
         {
