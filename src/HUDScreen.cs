@@ -101,7 +101,7 @@ public class HUDScreen : GUIScreen {
     public int lives;
     public float tmpLives = 3.0f;
 
-    private int lastSpeed = 0, lastTargetSpeed = 0, num, lastPickups = -1, lastShields = -1;
+    private int lastSpeed = 0, lastTargetSpeed = 0, wholeSpeed, lastPickups = -1, lastShields = -1;
     public float lastTime = float.PositiveInfinity;
 	#endregion
 
@@ -653,15 +653,15 @@ public class HUDScreen : GUIScreen {
 
     private void UpdateSnakeHud()
     {
-        num = (int)ArchitectBall.me.speed;
-        if (num != lastSpeed) {
-            snakeVars.speedText.text = num.ToString();
-            lastSpeed = num;
+        wholeSpeed = (int)ArchitectBall.me.speed;
+        if (wholeSpeed != lastSpeed) {
+            snakeVars.speedText.text = wholeSpeed.ToString();
+            lastSpeed = wholeSpeed;
         }
-        num = (int)ArchitectBall.me.targetSpeed;
-        if (num != lastTargetSpeed) {
-            snakeVars.targetSpeedText.text = num.ToString();
-            lastTargetSpeed = num;
+        wholeSpeed = (int)ArchitectBall.me.targetSpeed;
+        if (wholeSpeed != lastTargetSpeed) {
+            snakeVars.targetSpeedText.text = wholeSpeed.ToString();
+            lastTargetSpeed = wholeSpeed;
         }
         if (lastTime - SnakeJam.TimeRemaining > 0.1f) {
             snakeVars.timeText.text = SnakeJam.TimeRemaining.ToString("f1");
