@@ -6,5 +6,5 @@ using UnityEngine;
 public interface GridDelegate
 {
     bool 			CellForGrid		(int index, Button cell, GridView grid);
-    void 			OnToucheCell	(Button cell, GridView list);
+    void 			OnToucheCell	(Button cell, GridView grid);
 }

@@ -534,8 +534,8 @@ public class HUDScreen : GUIScreen {
 
         // screen readout with runner info
         if (GameController.MyPlayer.mySC) {
-            SVertex svs = GameController.MyPlayer.mySC.groundNode;
-            if (svs != null) {
+            SVertex groundNode = GameController.MyPlayer.mySC.groundNode;
+            if (groundNode != null) {
                 ret += GameController.RunnerTrackPosition + " / " + GameController.MainPaver.coreSpline.length + "\n";
                 ret += "d: " + GameController.RunnerToArchitectDistance + "\n";
                 ret += "A.ratio: " + GUIController.DecimalChop(GameController.ArchitectPickupRatio) + "\n";
@@ -561,21 +561,21 @@ public class HUDScreen : GUIScreen {
         }
         // current speed speedometer only!
         int truespeed = 0;
-        float f = 0f;
+        float speedupSaved = 0f;
         if (GameController.MyPlayer != null) {
             if (GameController.MyPlayer.mySC != null) {
                 truespeed = (int)GameController.MyPlayer.mySC.horizSpeed;
             }
-            f = runnerChar.speedupSaved;
+            speedupSaved = runnerChar.speedupSaved;
         }
         // speedup bar speedometer level
-        float f2 = f;
-        int i = 0;
-        while (f2 >= speedBarMax) {
-            i++;
-            f2 -= speedBarMax;
+        float speedupInBar = speedupSaved;
+        int barsFilled = 0;
+        while (speedupInBar >= speedBarMax) {
+            barsFilled++;
+            speedupInBar -= speedBarMax;
         }
-        speedBarsFilled = i;
+        speedBarsFilled = barsFilled;
 
         if (barsFilledText == null) {
             if (genericText) {
@@ -586,22 +586,22 @@ public class HUDScreen : GUIScreen {
             barsFilledText.text = "x" + speedBarsFilled;
         }
 
-        speedUpOMeterGO.transform.localScale = new Vector3(speedUpOMeterGO.transform.localScale.x, Mathf.Lerp(speedBarScaleMin, speedBarScaleMax, f2 / speedBarMax), speedUpOMeterGO.transform.localScale.z);
+        speedUpOMeterGO.transform.localScale = new Vector3(speedUpOMeterGO.transform.localScale.x, Mathf.Lerp(speedBarScaleMin, speedBarScaleMax, speedupInBar / speedBarMax), speedUpOMeterGO.transform.localScale.z);
 
-        string s = truespeed + string.Empty;
-        if (s.Length > 2) {
-            float dialRotateAngleFirstD = dialDegreePerN * (s[0] - '0') - dialOffset;
-            float dialRotateAngleSecondD = dialDegreePerN * (s[1] - '0') - dialOffset;
-            float dialRotateAngleThirdD = dialDegreePerN * (s[2] - '0') - dialOffset;
+        string speedDigits = truespeed + string.Empty;
+        if (speedDigits.Length > 2) {
+            float dialRotateAngleFirstD = dialDegreePerN * (speedDigits[0] - '0') - dialOffset;
+            float dialRotateAngleSecondD = dialDegreePerN * (speedDigits[1] - '0') - dialOffset;
+            float dialRotateAngleThirdD = dialDegreePerN * (speedDigits[2] - '0') - dialOffset;
 
             dial1GO.transform.localEulerAngles = Vector3.left * dialRotateAngleFirstD;
             dial2GO.transform.localEulerAngles = Vector3.left * dialRotateAngleSecondD;
             dial3GO.transform.localEulerAngles = Vector3.left * dialRotateAngleThirdD;
         }
-        else if (s.Length > 1) {
+        else if (speedDigits.Length > 1) {
             float dialRotateAngleFirstD = dialDegreePerN * 8 - dialOffset;
-            float dialRotateAngleSecondD = dialDegreePerN * (s[0] - '0') - dialOffset;
-            float dialRotateAngleThirdD = dialDegreePerN * (s[1] - '0') - dialOffset;
+            float dialRotateAngleSecondD = dialDegreePerN * (speedDigits[0] - '0') - dialOffset;
+            float dialRotateAngleThirdD = dialDegreePerN * (speedDigits[1] - '0') - dialOffset;
 
             dial1GO.transform.localEulerAngles = Vector3.left * dialRotateAngleFirstD;
             dial2GO.transform.localEulerAngles = Vector3.left * dialRotateAngleSecondD;
@@ -610,7 +610,7 @@ public class HUDScreen : GUIScreen {
         else {
             float dialRotateAngleFirstD = dialDegreePerN * 8 - dialOffset;
             float dialRotateAngleSecondD = dialDegreePerN * 8 - dialOffset;
-            float dialRotateAngleThirdD = dialDegreePerN * (s[0] - '0') - dialOffset;
+            float dialRotateAngleThirdD = dialDegreePerN * (speedDigits[0] - '0') - dialOffset;
 
             dial1GO.transform.localEulerAngles = Vector3.left * dialRotateAngleFirstD;
             dial2GO.transform.localEulerAngles = Vector3.left * dialRotateAngleSecondD;

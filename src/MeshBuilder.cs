@@ -531,51 +531,51 @@ public class MeshBuilder {
 			yield break;
 		}
 		owner.loopCount++;
-		SLoop tmp = SLoop.Create();
-		tmp.SetUp(loop, type, SComponent.ShouldUseObjects);
-		tmp.type = type;
-		tmp.LODLevel = LODLevel;
-		if(trackMesh != null) trackMesh.AddLoop(tmp);		
-		Vector3 zeroPosition = new Vector3(tmp.localPosition.x, tmp.localPosition.y);
-		if(!addBone) tmp.ParentTo(parent);
+		SLoop newLoop = SLoop.Create();
+		newLoop.SetUp(loop, type, SComponent.ShouldUseObjects);
+		newLoop.type = type;
+		newLoop.LODLevel = LODLevel;
+		if(trackMesh != null) trackMesh.AddLoop(newLoop);		
+		Vector3 zeroPosition = new Vector3(newLoop.localPosition.x, newLoop.localPosition.y);
+		if(!addBone) newLoop.ParentTo(parent);
 		
-		parent.trackLoops.Add(tmp);
-		tmp.position = zeroPosition + position;
-		tmp.localScale = Vector3.Scale(tmp.localScale, scale);
+		parent.trackLoops.Add(newLoop);
+		newLoop.position = zeroPosition + position;
+		newLoop.localScale = Vector3.Scale(newLoop.localScale, scale);
 		
-		tmp.sRenderer = tmpPrevRend;
+		newLoop.sRenderer = tmpPrevRend;
 		GameObject bone = null;
 		
 		if(addBone && tmpPrevRend != null && tmpPrevRend.SMR) {
-			tmp.position = zeroPosition;
+			newLoop.position = zeroPosition;
 			bone = new GameObject();
 			bone.transform.parent = tmpPrevRend.LastBone;
-			boneIdx = tmp.boneIdx = tmpPrevRend.AddBone(bone.transform);
+			boneIdx = newLoop.boneIdx = tmpPrevRend.AddBone(bone.transform);
 
 			if(previous != null && boneIdx+1 < tmpNextRend.SMR.bones.Length) previous.boneIdx = boneIdx+1;
 		}
 		
 		if (previous != null && tmpPrevRend != null) {
 						
-			previous.next = tmp;
-			tmp.previous = previous;	
+			previous.next = newLoop;
+			newLoop.previous = previous;	
 
 			previous.ClearTris(true);			
 			tmpRenderer = tmpPrevRend;
 			if(tmpRenderer.splineGuess == null) tmpRenderer.splineGuess = parent;
-			foreach (IEnumerator e in Triangulate(previous, tmp, true, material))
+			foreach (IEnumerator e in Triangulate(previous, newLoop, true, material))
 				yield return e;
 			tmpPrevRend = tmpRenderer;
 		}
-		tmp.position = zeroPosition + position;
+		newLoop.position = zeroPosition + position;
 		
 		if(addBone && tmpNextRend != null && tmpNextRend.SMR) {
-			tmp.position = zeroPosition;
+			newLoop.position = zeroPosition;
 
 			if(!bone && tmpPrevRend != tmpNextRend) {
 				bone = new GameObject();
 				bone.transform.parent = tmpNextRend.LastBone;
-				boneIdx = tmp.boneIdx = tmpNextRend.AddBone(bone.transform);
+				boneIdx = newLoop.boneIdx = tmpNextRend.AddBone(bone.transform);
 			
 				if(next != null && boneIdx > 0) next.boneIdx = boneIdx-1;
 			}
@@ -583,31 +583,31 @@ public class MeshBuilder {
 		
 		if (next != null && tmpNextRend != null) {
 			
-			next.previous = tmp;
-			tmp.next = next;
+			next.previous = newLoop;
+			newLoop.next = next;
 			next.ClearTris(false);
 			
 			tmpRenderer = tmpNextRend;
 			if(tmpRenderer.splineGuess == null) tmpRenderer.splineGuess = parent;
-			foreach (IEnumerator e in Triangulate(tmp, next, false, material))
+			foreach (IEnumerator e in Triangulate(newLoop, next, false, material))
 				yield return e;
 			tmpNextRend = tmpRenderer;
 		}
-		tmp.position = zeroPosition + position;	
-		tmpLoop = tmp;	
+		newLoop.position = zeroPosition + position;	
+		tmpLoop = newLoop;	
 		tmpLoop.instruction = instruction;
 		tmpLoop.lengthSoFar = capLength + meshLength;
 		
-		if(tmp.type == SLoop.Type.SECTION && !isPhysics && highestLOD) {
+		if(newLoop.type == SLoop.Type.SECTION && !isPhysics && highestLOD) {
 			Motif motif = instruction.Motif;
-			if(tmp.type == SLoop.Type.CAP) motif = instruction.chosenCap;
-			if(tmp.type == SLoop.Type.SPOUT) motif = instruction.chosenSpout;
+			if(newLoop.type == SLoop.Type.CAP) motif = instruction.chosenCap;
+			if(newLoop.type == SLoop.Type.SPOUT) motif = instruction.chosenSpout;
 			MotifCoutner counter = instruction.counter;
 			while(motif != null) {
 			
 				if(counter.parent == null && motif.parent != null) counter.parent = new MotifCoutner(motif.parent);
 				tmpLoop.indices.Add(new MotifIndex() { motif = motif, longIndex = counter.longLoopCount, repeatIndex = counter.repeatLoopCount });
-				switch(tmp.type) {
+				switch(newLoop.type) {
 					case SLoop.Type.SECTION:
 						counter.repeatLoopCount++;
 						counter.longLoopCount++;				

@@ -148,18 +148,18 @@ public class Mode: MonoBehaviour
 
         List<GameObject> toRemove = new List<GameObject>();
 
-        foreach (GameObject item in GameController.modes)
+        foreach (GameObject modeObject in GameController.modes)
         {
-            if (item.GetComponent<Mode>().modeType == type)
+            if (modeObject.GetComponent<Mode>().modeType == type)
             {
-                toRemove.Add(item);
+                toRemove.Add(modeObject);
             }
         }
 
-        foreach (GameObject a in toRemove)
+        foreach (GameObject modeObject in toRemove)
         {
-            a.GetComponent<Mode>().DeactivateMode();
-            GameController.modes.Remove(a);
+            modeObject.GetComponent<Mode>().DeactivateMode();
+            GameController.modes.Remove(modeObject);
         }
 	}
 
@@ -175,10 +175,10 @@ public class Mode: MonoBehaviour
             toRemove.Add(GameController.modes[i]);
         }
 
-        foreach (GameObject a in toRemove)
+        foreach (GameObject modeObject in toRemove)
         {
-            a.GetComponent<Mode>().DeactivateMode();
-            GameController.modes.Remove(a);
+            modeObject.GetComponent<Mode>().DeactivateMode();
+            GameController.modes.Remove(modeObject);
         }
         Debug.Log("All modes have been deactivated.");
 	}
