@@ -454,9 +454,9 @@ public class HUDScreen : GUIScreen {
 				float distFromArchi = 0f;
 				Vector3 pos = Vector3.zero;
                 if (rep.player != null) {
-                    distFromArchi = (float)rep.player.AverageRunnerDist / (float)totalRepresentedLength;
+                    distFromArchi = rep.player.AverageRunnerDist / totalRepresentedLength;
 				} else {
-                    distFromArchi = (float)(GameController.RunnerToArchitectDistance) / (float)totalRepresentedLength;
+                    distFromArchi = GameController.RunnerToArchitectDistance / totalRepresentedLength;
 				}
 				pos = positionBar.GetPositionFromPercent(1-distFromArchi);
 				pos += Vector3.forward*zRepOffset;
@@ -476,11 +476,11 @@ public class HUDScreen : GUIScreen {
         switch (p.type) {
             case PLAYER_TYPE.ARCHITECT:
                 positionBar.maxCap = rep;
-                prepCS = PlayerRepresentationButton.CreateRep(rep, null, architectTexture, p, (runnerGUI) ? true : false);
+                prepCS = PlayerRepresentationButton.CreateRep(rep, null, architectTexture, p, runnerGUI);
                 break;
             // maybe their is no in-game GUI for representing other runners...
             case PLAYER_TYPE.RUNNER:
-                prepCS = PlayerRepresentationButton.CreateRep(rep, null, runnerTexture, p, (runnerGUI) ? true : false);
+                prepCS = PlayerRepresentationButton.CreateRep(rep, null, runnerTexture, p, runnerGUI);
                 break;
         }
 		
@@ -497,11 +497,11 @@ public class HUDScreen : GUIScreen {
         PlayerRepresentationButton prepCS = null;
 
 		if (runner) {
-            prepCS = PlayerRepresentationButton.CreateRep(rep, null, runnerTexture, runner, (runnerGUI) ? true : false);
+            prepCS = PlayerRepresentationButton.CreateRep(rep, null, runnerTexture, runner, runnerGUI);
         }
 		else{
             positionBar.maxCap = rep;
-			prepCS = PlayerRepresentationButton.CreateRep(rep, null, architectTexture, runner, (runnerGUI) ? true : false);
+			prepCS = PlayerRepresentationButton.CreateRep(rep, null, architectTexture, runner, runnerGUI);
 		}
 
         rep.transform.parent = positionBar.transform;
