@@ -509,7 +509,7 @@ public class HUDScreen : GUIScreen {
     }
 
 	public static string NameTruncate(string name){
-		if(name.Length > 6)
+		if(name.Length > barNameLength)
             return name.Substring(0,barNameLength-1);
         return name;
 	}

@@ -66,10 +66,9 @@ public class LayerNames : MonoBehaviour
     public static int FLOATER_LAYER_NUM    {  get { return (LayerMask.NameToLayer(LayerNames.FLOATER_LAYER)); } }
     public static int ARCHITECT_LAYER_NUM  {  get { return (LayerMask.NameToLayer(LayerNames.ARCHITECT_LAYER)); } }
     /// <summary>
-    /// Typed LayerMask but holding the layer number, not a bit mask. It is looked up from the
-    /// literal "Pickup", which equals PICKUP_LAYER.
+    /// Typed LayerMask but holding the layer number, not a bit mask.
     /// </summary>
-    public static LayerMask PICKUP_LAYER_NUM {  get { return (LayerMask)LayerMask.NameToLayer("Pickup"); } }
+    public static LayerMask PICKUP_LAYER_NUM {  get { return (LayerMask)LayerMask.NameToLayer(LayerNames.PICKUP_LAYER); } }
     public static int ORTHO_HUD_LAYER_NUM {  get { return (LayerMask.NameToLayer(LayerNames.ORTHO_HUD_LAYER)); } }
     public static int PERSP_HUD_LAYER_NUM {  get { return (LayerMask.NameToLayer(LayerNames.PERSP_HUD_LAYER)); } }
     public static int PROP_LAYER_NUM {  get { return (LayerMask.NameToLayer(LayerNames.PROP_LAYER)); } }
