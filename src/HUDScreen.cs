@@ -529,7 +529,7 @@ public class HUDScreen : GUIScreen {
 
     #region outdated neon stuff
     #region neon 
-    private string NumTracksGUI() {
+    private string RunnerReadoutGUI() {
         string ret = string.Empty;
 
         // screen readout with runner info

@@ -24,7 +24,7 @@ public class IntelPCInput : DeviceInput{
 	public float rotThresh = 20.0f;
 
     //Intel PC SDK
-	PXCUPipeline pp;
+	PXCUPipeline pipeline;
 	Texture2D handImage;
 	byte[] labelmap;
 	public PXCMGesture.GeoNode[][] handData;
