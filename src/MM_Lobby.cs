@@ -226,8 +226,8 @@ public class MM_Lobby : GUIScreen {
     
     void CreatePlayerRow(Player p)
     {
-        GameObject icon = Instantiate(playerIcon.gameObject, playerIcon.position +(Vector3.up * -playerListingMargin * playerRows.Count), Quaternion.identity) as GameObject;;
-        GameObject name = Instantiate(playerName.gameObject, playerName.position + (Vector3.up * -playerListingMargin * playerRows.Count), Quaternion.identity) as GameObject;;
+        GameObject icon = Instantiate(playerIcon.gameObject, playerIcon.position +(Vector3.up * -playerListingMargin * playerRows.Count), Quaternion.identity) as GameObject;
+        GameObject name = Instantiate(playerName.gameObject, playerName.position + (Vector3.up * -playerListingMargin * playerRows.Count), Quaternion.identity) as GameObject;
 
         Transform iconTrans = icon.transform;
         Transform nameTrans = name.transform;
