@@ -101,7 +101,7 @@ public class HUDScreen : GUIScreen {
     public int lives;
     public float tmpLives = 3.0f;
 
-    private int lastSpeed = 0, lastTargetSpeed = 0, num, lastPickups = -1, lastShields = -1;
+    private int lastSpeed = 0, lastTargetSpeed = 0, wholeSpeed, lastPickups = -1, lastShields = -1;
     public float lastTime = float.PositiveInfinity;
 	#endregion
 
@@ -454,9 +454,9 @@ public class HUDScreen : GUIScreen {
 				float distFromArchi = 0f;
 				Vector3 pos = Vector3.zero;
                 if (rep.player != null) {
-                    distFromArchi = (float)rep.player.AverageRunnerDist / (float)totalRepresentedLength;
+                    distFromArchi = rep.player.AverageRunnerDist / totalRepresentedLength;
 				} else {
-                    distFromArchi = (float)(GameController.RunnerToArchitectDistance) / (float)totalRepresentedLength;
+                    distFromArchi = GameController.RunnerToArchitectDistance / totalRepresentedLength;
 				}
 				pos = positionBar.GetPositionFromPercent(1-distFromArchi);
 				pos += Vector3.forward*zRepOffset;
@@ -476,11 +476,11 @@ public class HUDScreen : GUIScreen {
         switch (p.type) {
             case PLAYER_TYPE.ARCHITECT:
                 positionBar.maxCap = rep;
-                prepCS = PlayerRepresentationButton.CreateRep(rep, null, architectTexture, p, (runnerGUI) ? true : false);
+                prepCS = PlayerRepresentationButton.CreateRep(rep, null, architectTexture, p, runnerGUI);
                 break;
             // maybe their is no in-game GUI for representing other runners...
             case PLAYER_TYPE.RUNNER:
-                prepCS = PlayerRepresentationButton.CreateRep(rep, null, runnerTexture, p, (runnerGUI) ? true : false);
+                prepCS = PlayerRepresentationButton.CreateRep(rep, null, runnerTexture, p, runnerGUI);
                 break;
         }
 		
@@ -497,11 +497,11 @@ public class HUDScreen : GUIScreen {
         PlayerRepresentationButton prepCS = null;
 
 		if (runner) {
-            prepCS = PlayerRepresentationButton.CreateRep(rep, null, runnerTexture, runner, (runnerGUI) ? true : false);
+            prepCS = PlayerRepresentationButton.CreateRep(rep, null, runnerTexture, runner, runnerGUI);
         }
 		else{
             positionBar.maxCap = rep;
-			prepCS = PlayerRepresentationButton.CreateRep(rep, null, architectTexture, runner, (runnerGUI) ? true : false);
+			prepCS = PlayerRepresentationButton.CreateRep(rep, null, architectTexture, runner, runnerGUI);
 		}
 
         rep.transform.parent = positionBar.transform;
@@ -509,7 +509,7 @@ public class HUDScreen : GUIScreen {
     }
 
 	public static string NameTruncate(string name){
-		if(name.Length > 6)
+		if(name.Length > barNameLength)
             return name.Substring(0,barNameLength-1);
         return name;
 	}
@@ -529,13 +529,13 @@ public class HUDScreen : GUIScreen {
 
     #region outdated neon stuff
     #region neon 
-    private string NumTracksGUI() {
+    private string RunnerReadoutGUI() {
         string ret = string.Empty;
 
         // screen readout with runner info
         if (GameController.MyPlayer.mySC) {
-            SVertex svs = GameController.MyPlayer.mySC.groundNode;
-            if (svs != null) {
+            SVertex groundNode = GameController.MyPlayer.mySC.groundNode;
+            if (groundNode != null) {
                 ret += GameController.RunnerTrackPosition + " / " + GameController.MainPaver.coreSpline.length + "\n";
                 ret += "d: " + GameController.RunnerToArchitectDistance + "\n";
                 ret += "A.ratio: " + GUIController.DecimalChop(GameController.ArchitectPickupRatio) + "\n";
@@ -561,21 +561,21 @@ public class HUDScreen : GUIScreen {
         }
         // current speed speedometer only!
         int truespeed = 0;
-        float f = 0f;
+        float speedupSaved = 0f;
         if (GameController.MyPlayer != null) {
             if (GameController.MyPlayer.mySC != null) {
                 truespeed = (int)GameController.MyPlayer.mySC.horizSpeed;
             }
-            f = runnerChar.speedupSaved;
+            speedupSaved = runnerChar.speedupSaved;
         }
         // speedup bar speedometer level
-        float f2 = f;
-        int i = 0;
-        while (f2 >= speedBarMax) {
-            i++;
-            f2 -= speedBarMax;
+        float speedupInBar = speedupSaved;
+        int barsFilled = 0;
+        while (speedupInBar >= speedBarMax) {
+            barsFilled++;
+            speedupInBar -= speedBarMax;
         }
-        speedBarsFilled = i;
+        speedBarsFilled = barsFilled;
 
         if (barsFilledText == null) {
             if (genericText) {
@@ -586,22 +586,22 @@ public class HUDScreen : GUIScreen {
             barsFilledText.text = "x" + speedBarsFilled;
         }
 
-        speedUpOMeterGO.transform.localScale = new Vector3(speedUpOMeterGO.transform.localScale.x, Mathf.Lerp(speedBarScaleMin, speedBarScaleMax, f2 / speedBarMax), speedUpOMeterGO.transform.localScale.z);
+        speedUpOMeterGO.transform.localScale = new Vector3(speedUpOMeterGO.transform.localScale.x, Mathf.Lerp(speedBarScaleMin, speedBarScaleMax, speedupInBar / speedBarMax), speedUpOMeterGO.transform.localScale.z);
 
-        string s = truespeed + string.Empty;
-        if (s.Length > 2) {
-            float dialRotateAngleFirstD = dialDegreePerN * (s[0] - '0') - dialOffset;
-            float dialRotateAngleSecondD = dialDegreePerN * (s[1] - '0') - dialOffset;
-            float dialRotateAngleThirdD = dialDegreePerN * (s[2] - '0') - dialOffset;
+        string speedDigits = truespeed + string.Empty;
+        if (speedDigits.Length > 2) {
+            float dialRotateAngleFirstD = dialDegreePerN * (speedDigits[0] - '0') - dialOffset;
+            float dialRotateAngleSecondD = dialDegreePerN * (speedDigits[1] - '0') - dialOffset;
+            float dialRotateAngleThirdD = dialDegreePerN * (speedDigits[2] - '0') - dialOffset;
 
             dial1GO.transform.localEulerAngles = Vector3.left * dialRotateAngleFirstD;
             dial2GO.transform.localEulerAngles = Vector3.left * dialRotateAngleSecondD;
             dial3GO.transform.localEulerAngles = Vector3.left * dialRotateAngleThirdD;
         }
-        else if (s.Length > 1) {
+        else if (speedDigits.Length > 1) {
             float dialRotateAngleFirstD = dialDegreePerN * 8 - dialOffset;
-            float dialRotateAngleSecondD = dialDegreePerN * (s[0] - '0') - dialOffset;
-            float dialRotateAngleThirdD = dialDegreePerN * (s[1] - '0') - dialOffset;
+            float dialRotateAngleSecondD = dialDegreePerN * (speedDigits[0] - '0') - dialOffset;
+            float dialRotateAngleThirdD = dialDegreePerN * (speedDigits[1] - '0') - dialOffset;
 
             dial1GO.transform.localEulerAngles = Vector3.left * dialRotateAngleFirstD;
             dial2GO.transform.localEulerAngles = Vector3.left * dialRotateAngleSecondD;
@@ -610,7 +610,7 @@ public class HUDScreen : GUIScreen {
         else {
             float dialRotateAngleFirstD = dialDegreePerN * 8 - dialOffset;
             float dialRotateAngleSecondD = dialDegreePerN * 8 - dialOffset;
-            float dialRotateAngleThirdD = dialDegreePerN * (s[0] - '0') - dialOffset;
+            float dialRotateAngleThirdD = dialDegreePerN * (speedDigits[0] - '0') - dialOffset;
 
             dial1GO.transform.localEulerAngles = Vector3.left * dialRotateAngleFirstD;
             dial2GO.transform.localEulerAngles = Vector3.left * dialRotateAngleSecondD;
@@ -653,15 +653,15 @@ public class HUDScreen : GUIScreen {
 
     private void UpdateSnakeHud()
     {
-        num = (int)ArchitectBall.me.speed;
-        if (num != lastSpeed) {
-            snakeVars.speedText.text = num.ToString();
-            lastSpeed = num;
+        wholeSpeed = (int)ArchitectBall.me.speed;
+        if (wholeSpeed != lastSpeed) {
+            snakeVars.speedText.text = wholeSpeed.ToString();
+            lastSpeed = wholeSpeed;
         }
-        num = (int)ArchitectBall.me.targetSpeed;
-        if (num != lastTargetSpeed) {
-            snakeVars.targetSpeedText.text = num.ToString();
-            lastTargetSpeed = num;
+        wholeSpeed = (int)ArchitectBall.me.targetSpeed;
+        if (wholeSpeed != lastTargetSpeed) {
+            snakeVars.targetSpeedText.text = wholeSpeed.ToString();
+            lastTargetSpeed = wholeSpeed;
         }
         if (lastTime - SnakeJam.TimeRemaining > 0.1f) {
             snakeVars.timeText.text = SnakeJam.TimeRemaining.ToString("f1");
