@@ -108,15 +108,15 @@ public class Motif : MonoBehaviour
         {
             if (subs == null)
             {
-                List<Motif> stubs = new List<Motif>();
+                List<Motif> subList = new List<Motif>();
                 foreach (Motif mo in this.GetComponentsInChildren<Motif>())
                 {
-                    if(mo != this && mo.parent == this) stubs.Add(mo);
+                    if(mo != this && mo.parent == this) subList.Add(mo);
                 }
-                stubs.Sort(delegate(Motif a, Motif b) {
+                subList.Sort(delegate(Motif a, Motif b) {
                     return a.name.CompareTo(b.name);
                 });
-                subs = stubs.ToArray();
+                subs = subList.ToArray();
             }
             return subs;
         }

@@ -170,13 +170,13 @@ public class MotifInstruction
     
     SectionInfo lastInfo = null;
     MESH_PART lastPartInfo;
-    float lastDistanceInfo = float.MinValue;
+    float lastLODLevelInfo = float.MinValue;
     bool lastPhysicsInfo = false;
     public SectionInfo GetSectionInfo(MESH_PART part, bool physics, int LODLevel)
     {
-        if (lastInfo == null || part != lastPartInfo || lastDistanceInfo != LODLevel || physics != lastPhysicsInfo)
+        if (lastInfo == null || part != lastPartInfo || lastLODLevelInfo != LODLevel || physics != lastPhysicsInfo)
         {
-            lastDistanceInfo = LODLevel;
+            lastLODLevelInfo = LODLevel;
             lastPhysicsInfo = physics;
             lastPartInfo = part;
             switch (part)

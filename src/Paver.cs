@@ -489,7 +489,7 @@ public class Paver : MonoBehaviour {
             currentLODSet = newMotif.LODSet;
             //If we need to add/subtract builders to account for LOD changes
             if (addBuilders != 0) {
-                float rand = 0;
+                float meshLength = 0;
                 int n = builders.Count;
 
                 if (addBuilders > 0 && builders.Count > 0) {
@@ -502,7 +502,7 @@ public class Paver : MonoBehaviour {
                 }
                 else {
                     for (int i = 0; i < addBuilders; i++) {
-                        MeshBuilder b = new MeshBuilder(this, junctionVert, rand, n, false, (n++ == 0), i == (addBuilders - 1));
+                        MeshBuilder b = new MeshBuilder(this, junctionVert, meshLength, n, false, (n++ == 0), i == (addBuilders - 1));
                         b.drawMesh = drawMeshes;
                         builders.Add(b);
                     }
@@ -517,10 +517,10 @@ public class Paver : MonoBehaviour {
             if (currentSpout) {
                 //Move CenterLineLoop of all sections back behind core spline so that the first spout section will start at 0
                 for (int i = 0; i < currentSpout.Sections.Count; i++) {
-                    SectionInfo n = currentSpout.Sections[i];
-                    if (n != null) {
-                        for (int j = 0; j < n.loops.Length; j++) {
-                            n.GetLoop(j).position = Vector3.zero;
+                    SectionInfo section = currentSpout.Sections[i];
+                    if (section != null) {
+                        for (int j = 0; j < section.loops.Length; j++) {
+                            section.GetLoop(j).position = Vector3.zero;
                         }
                     }
 
@@ -556,16 +556,16 @@ public class Paver : MonoBehaviour {
         
         if (doTransition && lastInstruction != null && !instruction.Motif.HasSpout(currentSpout)) {
             float dist = 0;
-            int dark = instructionPointer + 1;
-            if (dark >= instructionList.Count) {
+            int index = instructionPointer + 1;
+            if (index >= instructionList.Count) {
                 AddInstruction(instructionList[instructionList.Count - 1].GetNext(), false);
             }
             float warningDist = WarningDistance(instruction);
             while (dist < warningDist) {
-                if (dark >= instructionList.Count) {
+                if (index >= instructionList.Count) {
                     AddInstruction(instructionList[instructionList.Count - 1].GetNext(), false);
                 }
-                dist += instructionList[dark].Length * Vector3.Scale(instructionList[dark++].Motif.Scale, trackScale).z;
+                dist += instructionList[index].Length * Vector3.Scale(instructionList[index++].Motif.Scale, trackScale).z;
             }
 
             //Sets warning light where the new spout will occur.
@@ -617,10 +617,10 @@ public class Paver : MonoBehaviour {
         SLoop grabLoop = GameController.MainPaver.coreSpline.vertices[index].loop;
 
         // now grab the vert that we were referring to
-        SVertex test = grabLoop.vertices[vert];
+        SVertex vertex = grabLoop.vertices[vert];
 
         // return the vertice position
-        return test.position;
+        return vertex.position;
     }
 
     public bool DoesLoopExist(int n)
