@@ -78,8 +78,8 @@ public class NineTile : MonoBehaviour {
     Dictionary<int, Vector3> cornerSizes = set.cornerSizes;
     if (OverridingScale) {
       // Create new corner sizes.
-      foreach (int num in GUIController.corners) {
-        overrideCornerSizes[num] = new Vector3((set.tiles[num].width) * overrideScale, (set.tiles[num].height) * overrideScale, 1);
+      foreach (int corner in GUIController.corners) {
+        overrideCornerSizes[corner] = new Vector3((set.tiles[corner].width) * overrideScale, (set.tiles[corner].height) * overrideScale, 1);
       }
 
       // Set scallar

@@ -94,7 +94,7 @@ public class PilotController : MonoBehaviour {
 		}
 		
 		// ---------------- Position Hydra GO locations
-		bool useMouse = false;
+		bool useGamepad = false;
 
 		if(leftHydraGO) {
 			// Controllers are fetched lazily. The frame that first finds one only stores it, and
@@ -103,7 +103,7 @@ public class PilotController : MonoBehaviour {
 				// Use this in the case the left controller isn't active
 				leftController = SixenseInput.GetController(SixenseHands.LEFT);
 				if(leftController == null){
-					useMouse = true;								
+					useGamepad = true;								
 				}
 			}
 			else {
@@ -120,7 +120,7 @@ public class PilotController : MonoBehaviour {
 				// Use this in the case the right controller isn't active
 				rightController = SixenseInput.GetController(SixenseHands.RIGHT);
 				if(rightController == null){
-					useMouse = true;
+					useGamepad = true;
 				}
 			}
 			else {
@@ -131,7 +131,7 @@ public class PilotController : MonoBehaviour {
 		}
 		
 		// Else, set the default, and use gamepad input.
-		if(useMouse) {	
+		if(useGamepad) {	
 			gamePadGO.SetActive(true);					
 			rightHydraGO.transform.position = rightHandDefault.position;
 			rightHydraGO.transform.rotation = rightHandDefault.rotation;

@@ -78,29 +78,29 @@ public class PlayRecordingScreen : GUIScreen, IListDelegate {
         TimeRecordController.me.TimeSeek(TimeSlider.maxValue);
       }
       if (timeDisplayText != null) {
-        string tt = "";
+        string maxTimeText = "";
         if ((TimeSlider.maxValue + "").Contains(".")) {
           timePieces = (TimeSlider.maxValue + "").Split('.');
 
           if (timePieces[1].Length > 2) {
-            tt = timePieces[0] + "." + timePieces[1].Substring(0, 2);
+            maxTimeText = timePieces[0] + "." + timePieces[1].Substring(0, 2);
           } else {
-            tt = timePieces[0] + "." + timePieces[1];
+            maxTimeText = timePieces[0] + "." + timePieces[1];
           }
         } else {
-          tt = TimeSlider.maxValue + "";
+          maxTimeText = TimeSlider.maxValue + "";
         }
 
         if ((TimeRecordController.me.globalTime + "").Contains(".")) {
           timePieces = (TimeRecordController.me.globalTime + "").Split('.');
           //deal with time split
           if (timePieces[1].Length > 2) {
-            timeDisplayText.text = timePieces[0] + "." + timePieces[1].Substring(0, 2) + " / " + tt + "s";
+            timeDisplayText.text = timePieces[0] + "." + timePieces[1].Substring(0, 2) + " / " + maxTimeText + "s";
           } else {
-            timeDisplayText.text = timePieces[0] + "." + timePieces[1] + " / " + tt + "s";
+            timeDisplayText.text = timePieces[0] + "." + timePieces[1] + " / " + maxTimeText + "s";
           }
         } else {
-          timeDisplayText.text = TimeRecordController.me.globalTime + " / " + tt + "s";
+          timeDisplayText.text = TimeRecordController.me.globalTime + " / " + maxTimeText + "s";
         }
       }
       if (playSpeedDisplay != null) {

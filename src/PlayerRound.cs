@@ -17,14 +17,14 @@ public class PlayerRound
     /// </summary>
     public int NPickupsCollected(Pickup.EffectType effectType)
     { 
-      int NPickupsCollected = 0;
+      int count = 0;
       foreach (PickupRecord pickupRecord in pickupRecords)
       {
          if (pickupRecord.effectType == effectType && pickupRecord.collected)
          {
-            NPickupsCollected ++;
+            count ++;
          }                  
       }
-      return NPickupsCollected;      
+      return count;      
     }
 }
