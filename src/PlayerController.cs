@@ -191,9 +191,7 @@ public class PlayerController : TBController {
 		me = this;
 	}
 	public static PlayerController Create(){
-		PlayerController p = new GameObject(){name="Player Controller"}.AddComponent<PlayerController>();
-		
-		return p;
+		return new GameObject(){name="Player Controller"}.AddComponent<PlayerController>();
 	}
 	
 	public void FlipArchitect(){
