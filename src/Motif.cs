@@ -752,7 +752,7 @@ public class Motif : MonoBehaviour
     
     public void Preview(float length = 500)
     {
-        GameObject found = GameObject.Find("Piece Holder");
+        GameObject found = GameObject.Find(Paver.pieceHolderName);
         if (found)
         {
             if (Application.isPlaying)
@@ -787,7 +787,7 @@ public class Motif : MonoBehaviour
     
     public void PreviewCurve(float length = 500)
     {
-        GameObject found = GameObject.Find("Piece Holder");
+        GameObject found = GameObject.Find(Paver.pieceHolderName);
         if (found)
         {
             if (Application.isPlaying)
