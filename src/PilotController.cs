@@ -63,7 +63,7 @@ public class PilotController : MonoBehaviour {
 			Debug.Log(VRController.me.ovrCamera.rotation);
 			
 			if(Mathf.Abs(VRController.me.ovrCamera.rotation.eulerAngles.y) > 90f)
-				Debug.Log((VRController.me.ovrCamera.rotation * QuaternionExtensions.Inverse(transform.rotation)).eulerAngles);
+				Debug.Log((VRController.me.ovrCamera.rotation * Quaternion.Inverse(transform.rotation)).eulerAngles);
 		}
 		
 		// This is read before the ratchet moves baseGO, so this frame's hands are placed against
