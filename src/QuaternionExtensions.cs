@@ -28,9 +28,4 @@ public static class QuaternionExtensions
 	{
 		return Mathf.Atan2(2 * (q.w * q.y + q.x * q.z), 1 - 2 * (q.x * q.x + q.y * q.y)) * Mathf.Rad2Deg;
 	}
-
-	public static Quaternion Inverse(Quaternion q)
-	{
-		return Quaternion.Inverse(q);
-	}
 }
