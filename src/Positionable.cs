@@ -43,23 +43,23 @@ public class Positionable : MonoBehaviour
 					activeHackForPositioning = true;
 					gameObject.SetActive(true);
 				}
-				Bounds combinedRR = Utility.MetaBounds(transform);
+				Bounds combinedBounds = Utility.MetaBounds(transform);
 				if(activeHackForPositioning)
 					gameObject.SetActive(false);
 
 				//this magic turns the target screen space position into a world space position
 				Vector3 targetWorldSpace = (cam.ScreenToWorldPoint( new Vector3(xTargetScreenSpace, yTargetScreenSpace, transform.position.z - cam.transform.position.z) )
-					+ transform.position - combinedRR.center
-					+ cam.transform.right.normalized * (combinedRR.extents.x * xSign + offsetX)
-					+ cam.transform.up.normalized * (combinedRR.extents.y * ySign + offsetY) );
+					+ transform.position - combinedBounds.center
+					+ cam.transform.right.normalized * (combinedBounds.extents.x * xSign + offsetX)
+					+ cam.transform.up.normalized * (combinedBounds.extents.y * ySign + offsetY) );
 
 				if(VRController.VRMode) {
 					if(cam != null)
 					{
 						targetWorldSpace = new Vector3( ( ( cam.ScreenToWorldPoint( new Vector3(0, 0, 10) ).x - cam.ScreenToWorldPoint( new Vector3(Screen.width, 0, 10))
-							.x) / 2 + combinedRR.extents.x) * xSign + offsetX
+							.x) / 2 + combinedBounds.extents.x) * xSign + offsetX
 							,( ( cam.ScreenToWorldPoint( new Vector3(0, 0, 10) ).y - cam.ScreenToWorldPoint( new Vector3(0, Screen.height, 10))
-							.y) / 2 + combinedRR.extents.y) * ySign + offsetY, transform.localPosition.z);
+							.y) / 2 + combinedBounds.extents.y) * ySign + offsetY, transform.localPosition.z);
 
 						transform.localPosition = targetWorldSpace;
 					}
