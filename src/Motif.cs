@@ -108,15 +108,15 @@ public class Motif : MonoBehaviour
         {
             if (subs == null)
             {
-                List<Motif> stubs = new List<Motif>();
+                List<Motif> subList = new List<Motif>();
                 foreach (Motif mo in this.GetComponentsInChildren<Motif>())
                 {
-                    if(mo != this && mo.parent == this) stubs.Add(mo);
+                    if(mo != this && mo.parent == this) subList.Add(mo);
                 }
-                stubs.Sort(delegate(Motif a, Motif b) {
+                subList.Sort(delegate(Motif a, Motif b) {
                     return a.name.CompareTo(b.name);
                 });
-                subs = stubs.ToArray();
+                subs = subList.ToArray();
             }
             return subs;
         }
@@ -752,7 +752,7 @@ public class Motif : MonoBehaviour
     
     public void Preview(float length = 500)
     {
-        GameObject found = GameObject.Find("Piece Holder");
+        GameObject found = GameObject.Find(Paver.pieceHolderName);
         if (found)
         {
             if (Application.isPlaying)
@@ -787,7 +787,7 @@ public class Motif : MonoBehaviour
     
     public void PreviewCurve(float length = 500)
     {
-        GameObject found = GameObject.Find("Piece Holder");
+        GameObject found = GameObject.Find(Paver.pieceHolderName);
         if (found)
         {
             if (Application.isPlaying)
