@@ -175,15 +175,15 @@ public class SRenderVert {
 	public static System.Collections.Generic.Queue<SRenderVert> releaseQueue = new System.Collections.Generic.Queue<SRenderVert>();
 	public static SRenderVert Create()
 	{
-		SRenderVert obj = null;
-		while(obj == null && releaseQueue.Count > 0)
+		SRenderVert vert = null;
+		while(vert == null && releaseQueue.Count > 0)
 		{		
-			lock (releaseQueue) obj = releaseQueue.Dequeue();	
+			lock (releaseQueue) vert = releaseQueue.Dequeue();	
 		}
 		
-		if(obj != null)
+		if(vert != null)
 		{
-			return obj;
+			return vert;
 		}
 		
 		return new SRenderVert();

@@ -30,15 +30,15 @@ public class STri : SComponent {
 
 	public static STri Create()
 	{
-		STri obj = null;
-		while (obj == null && releaseQueue.Count > 0)
+		STri tri = null;
+		while (tri == null && releaseQueue.Count > 0)
 		{		
-			lock (releaseQueue) obj = releaseQueue.Dequeue();	
+			lock (releaseQueue) tri = releaseQueue.Dequeue();	
 		}
 
-		if (obj != null)
+		if (tri != null)
 		{
-			return obj;
+			return tri;
 		}
 	
 		return new STri();

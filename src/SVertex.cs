@@ -139,15 +139,15 @@ public class SVertex : SComponent {
 
 	public static SVertex Create()
 	{
-		SVertex obj = null;
-		while(obj == null && releaseQueue.Count > 0)
+		SVertex vert = null;
+		while(vert == null && releaseQueue.Count > 0)
 		{		
-			lock (releaseQueue) obj = releaseQueue.Dequeue();	
+			lock (releaseQueue) vert = releaseQueue.Dequeue();	
 		}
 		
-		if(obj != null)
+		if(vert != null)
 		{
-			return obj;
+			return vert;
 		}
 		
 		return new SVertex();
