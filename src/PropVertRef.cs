@@ -15,37 +15,37 @@ public class PropVertRef
 	{
 		this.vertIndex = vert.loopOrder;
 
-		int go = -1;
+		int level = -1;
 		for(int i=0; i<vert.loop.indices.Count; i++)
 		{
 			if(vert.loop.indices[i].motif == motif)
 			{
-				go = i;
+				level = i;
 				break;
 			}
 		}
 
-		if(go < 0)
+		if(level < 0)
 		{
 			Debug.LogError("can't find motif in list");
 		}
 
 		// For example, a motif found at 3 with offset 1 gives 2; a missing motif leaves -1, which
 		// is clamped to 0.
-		go -= levelOffset;
-		if(go < 0)
-			go = 0;
+		level -= levelOffset;
+		if(level < 0)
+			level = 0;
 
-		if(go >= vert.loop.indices.Count)
-			go = vert.loop.indices.Count - 1;
+		if(level >= vert.loop.indices.Count)
+			level = vert.loop.indices.Count - 1;
 
 		if(useLong)
 		{
-			loopIndex = vert.loop.indices[go].longIndex;
+			loopIndex = vert.loop.indices[level].longIndex;
 		}
 		else
 		{
-			loopIndex = vert.loop.indices[go].repeatIndex;
+			loopIndex = vert.loop.indices[level].repeatIndex;
 		}
 
 		origPosition = vert.position;

@@ -41,9 +41,9 @@ public class SMesh : SComponent {
     /// Unlike the overload above, this creates no object of its own; it attaches to the given
     /// transform before building the graph.
     /// </summary>
-    public void SetUp(Mesh geom, Transform position, bool makeObjectsForChildren=false, Material material=null) {
+    public void SetUp(Mesh geom, Transform trans, bool makeObjectsForChildren=false, Material material=null) {
         SetUp(false, makeObjectsForChildren);
-        AttachObject(position, false);
+        AttachObject(trans, false);
         InitMesh(geom, material);
     }
 
@@ -282,10 +282,10 @@ public class SLink {
     {
         if (obj == null)
             return false;
-        SLink vert = (SLink)obj;
-        if ((object)vert == null)
+        SLink link = (SLink)obj;
+        if ((object)link == null)
             return false;
-        return (fromKey == vert.fromKey) && (toKey == vert.toKey) && (triKey == vert.triKey);
+        return (fromKey == link.fromKey) && (toKey == link.toKey) && (triKey == link.triKey);
     }
 
     /// <summary>

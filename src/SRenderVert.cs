@@ -204,9 +204,9 @@ public class SRenderVert {
 		triList.Clear();
 
 		meshVertIndex.Capacity = orig.meshVertIndex.Count;
-		foreach(int mesh in orig.meshVertIndex)
+		foreach(int index in orig.meshVertIndex)
 		{
-			meshVertIndex.Add(mesh);
+			meshVertIndex.Add(index);
 		}
 
 		meshIndexRender.Capacity = orig.meshIndexRender.Count;

@@ -656,14 +656,14 @@ public class SRenderer : MonoBehaviour {
     /// <summary>
     /// These setters only change the CPU uv array; they show up after the next UpdateMesh.
     /// </summary>
-    internal void SetUV(int p, Vector2 vector2)
+    internal void SetUV(int index, Vector2 value)
     {
-        uv[p] = vector2;
+        uv[index] = value;
     }
 
-    internal void SetUVY(int p, float val)
+    internal void SetUVY(int index, float val)
     {
-        uv[p].y = val;
+        uv[index].y = val;
     }
 
     public void ClearBones() {

@@ -170,7 +170,7 @@ public class STri : SComponent {
 	{
 		float best = float.MaxValue;
 		float test = 0f;
-		SRenderVert CVert = null;
+		SRenderVert closest = null;
 
 		SRenderVert cVert;
 		for (int j = 0; j < c.renderVertIndex.Count; j++)
@@ -180,11 +180,11 @@ public class STri : SComponent {
 			if(test < best)
 			{
 				best = test;
-				CVert = cVert;
+				closest = cVert;
 			}
 		}
 
-		return CVert;
+		return closest;
 	}
 
 	public void RemoveSelf()

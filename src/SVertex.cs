@@ -244,13 +244,13 @@ public class SVertex : SComponent {
 
 	public SVertex AddNext(Vector3 position)
 	{
-		var flag = next != null;
+		var hadNext = next != null;
 
 	
 		var newVert = AddNext();
 		newVert.position = position;
 
-		if(!flag)
+		if(!hadNext)
 		{
 			if(loop != null){
 				loop.length += toNext.magnitude;
@@ -293,12 +293,12 @@ public class SVertex : SComponent {
 	
 	public SVertex AddPrevious(Vector3 position)
 	{
-		var flag =	previous != null;
+		var hadPrevious =	previous != null;
 
 		SVertex newVert = AddPrevious();
 		newVert.position = position;
 		
-		if(!flag)
+		if(!hadPrevious)
 		{
 			if(loop != null)
 			{

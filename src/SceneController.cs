@@ -282,7 +282,7 @@ public class SceneController : MonoBehaviour
 		
 		foreach(string key in loadedJSON.keys)
 		{
-			bool															newBool			= false;
+			bool															found			= false;
 			
 			for(int i = 0; i < sceneObjects.Count; i ++)
 			{
@@ -299,11 +299,11 @@ public class SceneController : MonoBehaviour
 							pvr.BeginPaving();
 						}
 					}
-					newBool														= true;
+					found														= true;
 				}
 			}
 			
-			if(!newBool)
+			if(!found)
 			{
 				// Trailing digits are stripped to get the type: runner12 becomes runner, while
 				// architect stays architect. Start is called directly so that the recorder exists
