@@ -234,7 +234,7 @@ public class SLoop : SComponent
 			Debug.LogWarning("Warning, object being added to SLoop that already has object");
 		} else {
 			base.AddObject();
-			behavior = ((GameObject)transform.gameObject).AddComponent<SLoopBehavior>();
+			behavior = transform.gameObject.AddComponent<SLoopBehavior>();
 			behavior.sLoop = this;
 		}
 	}

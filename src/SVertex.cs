@@ -199,7 +199,7 @@ public class SVertex : SComponent {
 
 			newVert.SetUp(vert);
 			this.AddRenderVert(index, newVert);
-			newVert.parent = (SVertex)(object)orig.copyMate;
+			newVert.parent = (SVertex)orig.copyMate;
 		}
 
 		foreach(SLink link in orig.neighbors)

@@ -286,7 +286,7 @@ public class SceneController : MonoBehaviour
 			
 			for(int i = 0; i < sceneObjects.Count; i ++)
 			{
-				SceneObject													O				= (SceneObject)sceneObjects[i];
+				SceneObject													O				= sceneObjects[i];
 				if(O == null || O.saveName != key){}else
 				{
 					O.myORecord.LoadRecording( loadedJSON.GetField(key));
