@@ -133,8 +133,7 @@ public class PropData
 		// the position.
 		newTriMatrix = triTransform * newTriMatrix.inverse;
 		Matrix4x4 newMat = newTriMatrix.inverse * propTransform;
-		GameObject go = null;
-		go = (GameObject)GameObject.Instantiate(prefab);
+		GameObject go = (GameObject)GameObject.Instantiate(prefab);
 		SetLayerRecursively(go, layer);
 		go.transform.parent = SComponent.MiscContainer.transform;
 		go.transform.rotation = oRotation * rotation;

@@ -241,8 +241,7 @@ public class SLoop : SComponent
 
 	public SVertex AddVert()
 	{
-		SVertex newVert = AddVert(Vector3.zero);
-		return newVert;
+		return AddVert(Vector3.zero);
 	}
 
 	public SVertex AddVert(Vector3 position)

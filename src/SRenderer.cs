@@ -296,9 +296,8 @@ public class SRenderer : MonoBehaviour {
     /// (231*3 = 693).
     /// </summary>
     public bool RoomForTris(int numTris) {
-        var _this = this;
         foreach(var subMesh in subMeshes) {
-            if ((subMesh.triCount + numTris) * 3 > _this.maxTris)
+            if ((subMesh.triCount + numTris) * 3 > maxTris)
             {
                 return false;
             }
