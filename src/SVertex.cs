@@ -132,8 +132,8 @@ public class SVertex : SComponent {
 	}
 	
 	public static Queue<SVertex> releaseQueue = new Queue<SVertex>();
-	public static int[] frameHold = new int[15];
-	public static float[] timeHold = new float[15];
+	public static int[] frameHold = new int[numHold];
+	public static float[] timeHold = new float[numHold];
 	public const int numHold = 15;
 	public static int holdPointer;
 
