@@ -127,20 +127,20 @@ public class SMesh : SComponent {
                         for(int n = 0; n < other.neighbors.Count; n++) {
                             var link = other.neighbors[n];
                             link.fromVert = vert;
-                            foreach (var link2 in link.toVert.neighbors) {
-                                if (link2.toVert == other) {
-                                    link2.toVert = vert;
+                            foreach (var toVertLink in link.toVert.neighbors) {
+                                if (toVertLink.toVert == other) {
+                                    toVertLink.toVert = vert;
                                 }
-                                if (link2.triVert == other) {
-                                    link2.triVert = vert;
+                                if (toVertLink.triVert == other) {
+                                    toVertLink.triVert = vert;
                                 }
                             }
-                            foreach (var link3 in link.triVert.neighbors) {
-                                if (link3.toVert == other) {
-                                    link3.toVert = vert;
+                            foreach (var triVertLink in link.triVert.neighbors) {
+                                if (triVertLink.toVert == other) {
+                                    triVertLink.toVert = vert;
                                 }
-                                if (link3.triVert == other) {
-                                    link3.triVert = vert;
+                                if (triVertLink.triVert == other) {
+                                    triVertLink.triVert = vert;
                                 }
                             }
                         }
