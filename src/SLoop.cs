@@ -234,15 +234,14 @@ public class SLoop : SComponent
 			Debug.LogWarning("Warning, object being added to SLoop that already has object");
 		} else {
 			base.AddObject();
-			behavior = ((GameObject)transform.gameObject).AddComponent<SLoopBehavior>();
+			behavior = transform.gameObject.AddComponent<SLoopBehavior>();
 			behavior.sLoop = this;
 		}
 	}
 
 	public SVertex AddVert()
 	{
-		SVertex newVert = AddVert(Vector3.zero);
-		return newVert;
+		return AddVert(Vector3.zero);
 	}
 
 	public SVertex AddVert(Vector3 position)

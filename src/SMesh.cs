@@ -41,9 +41,9 @@ public class SMesh : SComponent {
     /// Unlike the overload above, this creates no object of its own; it attaches to the given
     /// transform before building the graph.
     /// </summary>
-    public void SetUp(Mesh geom, Transform position, bool makeObjectsForChildren=false, Material material=null) {
+    public void SetUp(Mesh geom, Transform trans, bool makeObjectsForChildren=false, Material material=null) {
         SetUp(false, makeObjectsForChildren);
-        AttachObject(position, false);
+        AttachObject(trans, false);
         InitMesh(geom, material);
     }
 
@@ -127,20 +127,20 @@ public class SMesh : SComponent {
                         for(int n = 0; n < other.neighbors.Count; n++) {
                             var link = other.neighbors[n];
                             link.fromVert = vert;
-                            foreach (var link2 in link.toVert.neighbors) {
-                                if (link2.toVert == other) {
-                                    link2.toVert = vert;
+                            foreach (var toVertLink in link.toVert.neighbors) {
+                                if (toVertLink.toVert == other) {
+                                    toVertLink.toVert = vert;
                                 }
-                                if (link2.triVert == other) {
-                                    link2.triVert = vert;
+                                if (toVertLink.triVert == other) {
+                                    toVertLink.triVert = vert;
                                 }
                             }
-                            foreach (var link3 in link.triVert.neighbors) {
-                                if (link3.toVert == other) {
-                                    link3.toVert = vert;
+                            foreach (var triVertLink in link.triVert.neighbors) {
+                                if (triVertLink.toVert == other) {
+                                    triVertLink.toVert = vert;
                                 }
-                                if (link3.triVert == other) {
-                                    link3.triVert = vert;
+                                if (triVertLink.triVert == other) {
+                                    triVertLink.triVert = vert;
                                 }
                             }
                         }
@@ -282,10 +282,10 @@ public class SLink {
     {
         if (obj == null)
             return false;
-        SLink vert = (SLink)obj;
-        if ((object)vert == null)
+        SLink link = (SLink)obj;
+        if ((object)link == null)
             return false;
-        return (fromKey == vert.fromKey) && (toKey == vert.toKey) && (triKey == vert.triKey);
+        return (fromKey == link.fromKey) && (toKey == link.toKey) && (triKey == link.triKey);
     }
 
     /// <summary>

@@ -30,15 +30,15 @@ public class STri : SComponent {
 
 	public static STri Create()
 	{
-		STri obj = null;
-		while (obj == null && releaseQueue.Count > 0)
+		STri tri = null;
+		while (tri == null && releaseQueue.Count > 0)
 		{		
-			lock (releaseQueue) obj = releaseQueue.Dequeue();	
+			lock (releaseQueue) tri = releaseQueue.Dequeue();	
 		}
 
-		if (obj != null)
+		if (tri != null)
 		{
-			return obj;
+			return tri;
 		}
 	
 		return new STri();
@@ -170,7 +170,7 @@ public class STri : SComponent {
 	{
 		float best = float.MaxValue;
 		float test = 0f;
-		SRenderVert CVert = null;
+		SRenderVert closest = null;
 
 		SRenderVert cVert;
 		for (int j = 0; j < c.renderVertIndex.Count; j++)
@@ -180,11 +180,11 @@ public class STri : SComponent {
 			if(test < best)
 			{
 				best = test;
-				CVert = cVert;
+				closest = cVert;
 			}
 		}
 
-		return CVert;
+		return closest;
 	}
 
 	public void RemoveSelf()

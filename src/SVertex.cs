@@ -132,22 +132,22 @@ public class SVertex : SComponent {
 	}
 	
 	public static Queue<SVertex> releaseQueue = new Queue<SVertex>();
-	public static int[] frameHold = new int[15];
-	public static float[] timeHold = new float[15];
+	public static int[] frameHold = new int[numHold];
+	public static float[] timeHold = new float[numHold];
 	public const int numHold = 15;
 	public static int holdPointer;
 
 	public static SVertex Create()
 	{
-		SVertex obj = null;
-		while(obj == null && releaseQueue.Count > 0)
+		SVertex vert = null;
+		while(vert == null && releaseQueue.Count > 0)
 		{		
-			lock (releaseQueue) obj = releaseQueue.Dequeue();	
+			lock (releaseQueue) vert = releaseQueue.Dequeue();	
 		}
 		
-		if(obj != null)
+		if(vert != null)
 		{
-			return obj;
+			return vert;
 		}
 		
 		return new SVertex();
@@ -199,7 +199,7 @@ public class SVertex : SComponent {
 
 			newVert.SetUp(vert);
 			this.AddRenderVert(index, newVert);
-			newVert.parent = (SVertex)(object)orig.copyMate;
+			newVert.parent = (SVertex)orig.copyMate;
 		}
 
 		foreach(SLink link in orig.neighbors)
@@ -244,13 +244,13 @@ public class SVertex : SComponent {
 
 	public SVertex AddNext(Vector3 position)
 	{
-		var flag = next != null;
+		var hadNext = next != null;
 
 	
 		var newVert = AddNext();
 		newVert.position = position;
 
-		if(!flag)
+		if(!hadNext)
 		{
 			if(loop != null){
 				loop.length += toNext.magnitude;
@@ -293,12 +293,12 @@ public class SVertex : SComponent {
 	
 	public SVertex AddPrevious(Vector3 position)
 	{
-		var flag =	previous != null;
+		var hadPrevious =	previous != null;
 
 		SVertex newVert = AddPrevious();
 		newVert.position = position;
 		
-		if(!flag)
+		if(!hadPrevious)
 		{
 			if(loop != null)
 			{
