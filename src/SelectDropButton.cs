@@ -84,7 +84,7 @@ public class SelectDropButton : Button {
 					ray = screen.cam.ScreenPointToRay(new Vector3(clickPosition.x, clickPosition.y, 10));	
 					if (Physics.Raycast (ray, out hit, 50, screen.LayerMask)) 
 					{
-						DropMenuButtonData db = hit.transform.GetComponent<DropMenuButtonData>() as DropMenuButtonData;
+						DropMenuButtonData db = hit.transform.GetComponent<DropMenuButtonData>();
 						if (db != null) 
 						{
 							if (db.drop == null)
@@ -99,7 +99,7 @@ public class SelectDropButton : Button {
 							}
 						}
 						
-						SelectDropButton sDropButt = hit.transform.gameObject.GetComponent<SelectDropButton>() as SelectDropButton;
+						SelectDropButton sDropButt = hit.transform.gameObject.GetComponent<SelectDropButton>();
 						if (sDropButt != null) 
 						{
 							ArchitectGameplay.me.SelectDrop(SelectedDrop); //Select the drop that this button represents

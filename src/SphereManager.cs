@@ -51,11 +51,11 @@ public class SphereManager : MonoBehaviour {
 			case BMStatusEvent.PRIMARY_SWAPPED:
 				if(left.device == device)
 				{
-					((AbstractDevice)device).MessageHandler.Client = left;
+					device.MessageHandler.Client = left;
 				}
 				else if(right.device == device)
 				{
-					((AbstractDevice)device).MessageHandler.Client = right;
+					device.MessageHandler.Client = right;
 				}
 				break;
 			
