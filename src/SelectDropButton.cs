@@ -41,8 +41,8 @@ public class SelectDropButton : Button {
 			
 		menuData = menu.GetComponent<DropMenuData>();
 		if (GameController.MainPaver)
-			for (int i = 0; i < GameController.AllTracksDropsData[(GameController.MainPaver).trackType][dropType].Count; i++){
-				menuData.buttons[i].drop = GameController.AllTracksDropsData[(GameController.MainPaver).trackType][dropType][i];
+			for (int i = 0; i < GameController.AllTracksDropsData[GameController.MainPaver.trackType][dropType].Count; i++){
+				menuData.buttons[i].drop = GameController.AllTracksDropsData[GameController.MainPaver.trackType][dropType][i];
 			}
 		
 		UpdateDropButtons();//Add them to the screens list of GUIControllers
@@ -150,7 +150,7 @@ public class SelectDropButton : Button {
 			
 			#region update menu
 			int j = 0;
-			foreach (Drop d in GameController.AllTracksDropsData[(GameController.MainPaver).trackType][dropType]) 
+			foreach (Drop d in GameController.AllTracksDropsData[GameController.MainPaver.trackType][dropType]) 
 			{
 				if (d != ArchitectGameplay.me.dropSelectedPerType[dropType]) {//dont add current drop to the list, its being used
 					

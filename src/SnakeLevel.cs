@@ -60,7 +60,7 @@ public class SnakeLevel : MonoBehaviour
 		
 	void CountApples() 
 	{
-		applePrefabName = (SnakeJam.me.applePrefab).name;
+		applePrefabName = SnakeJam.me.applePrefab.name;
 		// Searches applesRoot if one is set, otherwise this object's own hierarchy.
 		CountApples_R( (applesRoot == null) ? transform : applesRoot );
 	}
@@ -142,8 +142,7 @@ public class SnakeLevel : MonoBehaviour
 					if ( !knotIndicator.GetComponent<KnotLights>() )
 						Debug.LogError("Knot lights object is missing KnotLights componenent -- gonna break!", knotIndicator );
 					
-					KnotLights knotLights;
-					knotLights = knotIndicator.GetComponent<KnotLights>();
+					KnotLights knotLights = knotIndicator.GetComponent<KnotLights>();
 					appleNodeGroup.knotLights = knotLights;
 					appleToKnotLights.Add( appleNodeGroup, knotLights );
 				}
