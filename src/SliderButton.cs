@@ -102,7 +102,7 @@ public class SliderButton : Button {
 	
 	public override string ToString ()
 	{
-		return string.Format ("[SliderButton]", new object[0]);
+		return "[SliderButton]";
 	}
 	
 }

@@ -850,7 +850,7 @@ public class SnakeJam : GameMode
 								curSnakeKnot.activeNode = nodeGroup;
 								nodeGroup.knotLights.SetReady();
 								if(!VRController.VRMode) {
-									me.ptr.target = nodeGroup.gameObject.gameObject.GetComponentInChildren<Renderer>();
+									me.ptr.target = nodeGroup.gameObject.GetComponentInChildren<Renderer>();
 								}
 								else
 								{

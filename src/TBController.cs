@@ -52,8 +52,6 @@ public class TBController : MonoBehaviour {
 	{
 	  GameObject go = new GameObject();
 	  
-	  TBController TB = go.AddComponent<TBController>();
-	  
-	  return TB;
+	  return go.AddComponent<TBController>();
 	}  
 };
