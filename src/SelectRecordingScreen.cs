@@ -78,9 +78,9 @@ public class SelectRecordingScreen : GUIScreen, IListDelegate {
 
                     maybeError.GetField("hits", delegate(JSONObject hits)
                     {
-                        hits.GetField("hits", delegate(JSONObject hits2)
+                        hits.GetField("hits", delegate(JSONObject hitList)
                         {
-                            foreach (JSONObject hit in hits2.list)
+                            foreach (JSONObject hit in hitList.list)
                             {
                                 GameSession sess = new GameSession();
                                 hit.GetField(ref sess.id, "_id");

@@ -831,22 +831,22 @@ public class SnakeJam : GameMode
 					SnakeLevel.appleToKnotLights[node].SetCollected();
 				}
 				
-				foreach(KeyValuePair<SnakeKnot, KnotNodeInst> curveForNode in node.knotNodes)
+				foreach(KeyValuePair<SnakeKnot, KnotNodeInst> knotEntry in node.knotNodes)
 				{
-					KnotNodeInst eachKnot = curveForNode.Value;
-					SnakeKnot curSnakeKnot = curveForNode.Key;
+					KnotNodeInst knotNode = knotEntry.Value;
+					SnakeKnot curSnakeKnot = knotEntry.Key;
 					curSnakeKnot.nApplesCollected++;
-					if(eachKnot.active)
+					if(knotNode.active)
 					{
 						bool anyNodesAwayCollected = false;
-						for(int i = eachKnot.num + 1; i < curSnakeKnot.appleOrderNodeInstances.Count; i++)
+						for(int i = knotNode.num + 1; i < curSnakeKnot.appleOrderNodeInstances.Count; i++)
 						{
 							if(curSnakeKnot.appleOrderNodeInstances[i].knotNodeGroup != null)
 							{
-								var SON = curSnakeKnot.appleOrderNodeInstances[i];
+								var nextNode = curSnakeKnot.appleOrderNodeInstances[i];
 								anyNodesAwayCollected = true;
-								SON.active = true;
-								var nodeGroup = SON.knotNodeGroup;
+								nextNode.active = true;
+								var nodeGroup = nextNode.knotNodeGroup;
 								curSnakeKnot.activeNode = nodeGroup;
 								nodeGroup.knotLights.SetReady();
 								if(!VRController.VRMode) {
@@ -864,12 +864,12 @@ public class SnakeJam : GameMode
 							curSnakeKnot.activeNode = null;
 							UnlockLevel(curSnakeKnot.levelToLoadData);
 						}
-						if(eachKnot.num == 0)
+						if(knotNode.num == 0)
 						{
 							CreatePlayerTube(curSnakeKnot);
 						}
 						
-						OnActiveKnotNodeInstHit(eachKnot);
+						OnActiveKnotNodeInstHit(knotNode);
 					}
 				}
 			}
@@ -917,9 +917,9 @@ public class SnakeJam : GameMode
 	
 	void UseShieldOn(Transform collided) {
         // Destroy whatever's in front of you.
-		Transform obj = (Instantiate(blockDestroyedEventPrefab, collided.transform.position, Quaternion.identity)as GameObject).transform;
-		obj.parent = eventObjectContainer;
-		LookAtConstraint lac = obj.GetComponent<LookAtConstraint>();
+		Transform destroyedEvent = (Instantiate(blockDestroyedEventPrefab, collided.transform.position, Quaternion.identity)as GameObject).transform;
+		destroyedEvent.parent = eventObjectContainer;
+		LookAtConstraint lac = destroyedEvent.GetComponent<LookAtConstraint>();
 		if(lac)
 			lac.targetCam = Camera.main;
 		
