@@ -41,8 +41,8 @@ public class SelectDropButton : Button {
 			
 		menuData = menu.GetComponent<DropMenuData>();
 		if (GameController.MainPaver)
-			for (int i = 0; i < GameController.AllTracksDropsData[(GameController.MainPaver).trackType][dropType].Count; i++){
-				menuData.buttons[i].drop = GameController.AllTracksDropsData[(GameController.MainPaver).trackType][dropType][i];
+			for (int i = 0; i < GameController.AllTracksDropsData[GameController.MainPaver.trackType][dropType].Count; i++){
+				menuData.buttons[i].drop = GameController.AllTracksDropsData[GameController.MainPaver.trackType][dropType][i];
 			}
 		
 		UpdateDropButtons();//Add them to the screens list of GUIControllers
@@ -84,7 +84,7 @@ public class SelectDropButton : Button {
 					ray = screen.cam.ScreenPointToRay(new Vector3(clickPosition.x, clickPosition.y, 10));	
 					if (Physics.Raycast (ray, out hit, 50, screen.LayerMask)) 
 					{
-						DropMenuButtonData db = hit.transform.GetComponent<DropMenuButtonData>() as DropMenuButtonData;
+						DropMenuButtonData db = hit.transform.GetComponent<DropMenuButtonData>();
 						if (db != null) 
 						{
 							if (db.drop == null)
@@ -99,7 +99,7 @@ public class SelectDropButton : Button {
 							}
 						}
 						
-						SelectDropButton sDropButt = hit.transform.gameObject.GetComponent<SelectDropButton>() as SelectDropButton;
+						SelectDropButton sDropButt = hit.transform.gameObject.GetComponent<SelectDropButton>();
 						if (sDropButt != null) 
 						{
 							ArchitectGameplay.me.SelectDrop(SelectedDrop); //Select the drop that this button represents
@@ -150,7 +150,7 @@ public class SelectDropButton : Button {
 			
 			#region update menu
 			int j = 0;
-			foreach (Drop d in GameController.AllTracksDropsData[(GameController.MainPaver).trackType][dropType]) 
+			foreach (Drop d in GameController.AllTracksDropsData[GameController.MainPaver.trackType][dropType]) 
 			{
 				if (d != ArchitectGameplay.me.dropSelectedPerType[dropType]) {//dont add current drop to the list, its being used
 					
