@@ -260,7 +260,7 @@ public class WinScreen : GUIScreen
             }
         }
 
-		BoxCollider bc = (BoxCollider)newScroll.AddComponent<BoxCollider>();
+		BoxCollider bc = newScroll.AddComponent<BoxCollider>();
 		scrollXform.position = new Vector3(((bottomRightWorld.x + (bc.bounds.max.x - bc.bounds.center.x))), centerScreenWorld.y, 0.0f);
 		AddHudObject(newScroll);
 		scrollStart = Time.time;
@@ -319,7 +319,7 @@ public class WinScreen : GUIScreen
             if (GameController.PlayerType == PLAYER_TYPE.RUNNER)
 			{
 				AddRep(GameController.MyPlayer);
-                var rep = ((PlayerRepresentationButton)playersReps[playersReps.Count - 1]);
+                var rep = playersReps[playersReps.Count - 1];
 
                 rep.gameObject.transform.localPosition = playerPos;
 
@@ -352,7 +352,7 @@ public class WinScreen : GUIScreen
 				{
 				p.name = "AI";
 				AddRep(p,GameController.PlayerType == PLAYER_TYPE.RUNNER);
-					var rep = ((PlayerRepresentationButton)playersReps[playersReps.Count-1]);
+					var rep = playersReps[playersReps.Count-1];
 					rep.gameObject.transform.localPosition = positionBar.GetBarPositionFromValue(p.AverageRunnerDist)+(Vector3.back);
 
 					rep.gameObject.transform.localScale = runnerIconScale;
@@ -409,10 +409,10 @@ public class WinScreen : GUIScreen
 		switch(p.type)
 		{
 		case PLAYER_TYPE.ARCHITECT:
-			prb = PlayerRepresentationButton.CreateRep(repGO,pName, HUDScreen.me.architectTexture,p, runnerGUI?true:false) as PlayerRepresentationButton;
+			prb = PlayerRepresentationButton.CreateRep(repGO,pName, HUDScreen.me.architectTexture,p, runnerGUI?true:false);
 			break;
 		case PLAYER_TYPE.RUNNER:
-			prb = PlayerRepresentationButton.CreateRep(repGO,pName, HUDScreen.me.runnerTexture,p, runnerGUI?true:false) as PlayerRepresentationButton;
+			prb = PlayerRepresentationButton.CreateRep(repGO,pName, HUDScreen.me.runnerTexture,p, runnerGUI?true:false);
 			break;
 		}
 		
@@ -434,13 +434,11 @@ public class WinScreen : GUIScreen
 		PlayerRepresentationButton prb = null;
 		if(runner)
 		{
-			prb = PlayerRepresentationButton.CreateRep(repGO, pName, HUDScreen.me.runnerTexture, runner, runnerGUI?true:false)
-				as PlayerRepresentationButton;
+			prb = PlayerRepresentationButton.CreateRep(repGO, pName, HUDScreen.me.runnerTexture, runner, runnerGUI?true:false);
 		}
 		else
 		{
-			prb = PlayerRepresentationButton.CreateRep(repGO, pName, HUDScreen.me.architectTexture, runner, runnerGUI?true:false)
-				as PlayerRepresentationButton;
+			prb = PlayerRepresentationButton.CreateRep(repGO, pName, HUDScreen.me.architectTexture, runner, runnerGUI?true:false);
 		}
 		
 		repGO.transform.parent = positionBar.transform;

@@ -25,7 +25,7 @@ public class dpadTest : MonoBehaviour
 
   public virtual void OnLayout(object device, object layout)
   {
-    this.UpdateLayout((BMControlLayout)((BMControlLayout)layout));
+    this.UpdateLayout((BMControlLayout)layout);
   }
 
   public virtual void Update()
@@ -60,11 +60,11 @@ public class dpadTest : MonoBehaviour
     TouchDevice device = BMConnection.ControllerDevice;
     // Without a connected device or a built layout nothing is sent; OnLayout applies the settings
     // once the layout appears.
-    if (device != null && BMControlScheme.Instance.HasLayoutForDevice((BMDevice)device))
+    if (device != null && BMControlScheme.Instance.HasLayoutForDevice(device))
     {
-      BMControlLayout layout = BMControlScheme.Instance.GetLayoutForDevice((BMDevice)device);
+      BMControlLayout layout = BMControlScheme.Instance.GetLayoutForDevice(device);
       UpdateLayout(layout);
-      BMConnection.getInstance().UpdateControlScheme((BMDevice)device);
+      BMConnection.getInstance().UpdateControlScheme(device);
     }
 
   }
