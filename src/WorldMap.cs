@@ -283,8 +283,8 @@ public class WorldMap : MonoBehaviour {
 		prevTraveledLevelRep = null;
 		
 		// level curves ---------------
-		foreach(Set level in levelGraph){
-			foreach(SnakeLevelData levelItem in level){
+		foreach(Set slice in levelGraph){
+			foreach(SnakeLevelData levelItem in slice){
 				
 				if(levelItem.traveled){
 					if(prevTraveledLevelRep != null){
