@@ -490,8 +490,7 @@ public class WorldMapLevelRepresentation : MonoBehaviour {
 			nineTile.Do9Tile();
 			
 			if(ultimate){
-				Transform at = nameText.transform;
-				at.position -= Vector3.right * (nameXOffset + boxCol.bounds.size.x + 1);
+				nameText.transform.position -= Vector3.right * (nameXOffset + boxCol.bounds.size.x + 1);
 			}else{
 				nameText.transform.position += Vector3.right * nameXOffset;
 			}
