@@ -51,7 +51,7 @@ public class TrackData : MonoBehaviour
 	
 	void Awake()
 	{
-		PlayerPrefs.HasKey("TrackDataOverride");
+		PlayerPrefs.HasKey(PlayerPrefsKeys.trackDataOverride);
 		if(Application.isPlaying)
 			Init();
 	}
