@@ -283,8 +283,8 @@ public class WorldMap : MonoBehaviour {
 		prevTraveledLevelRep = null;
 		
 		// level curves ---------------
-		foreach(Set level in levelGraph){
-			foreach(SnakeLevelData levelItem in level){
+		foreach(Set slice in levelGraph){
+			foreach(SnakeLevelData levelItem in slice){
 				
 				if(levelItem.traveled){
 					if(prevTraveledLevelRep != null){
@@ -490,8 +490,7 @@ public class WorldMapLevelRepresentation : MonoBehaviour {
 			nineTile.Do9Tile();
 			
 			if(ultimate){
-				Transform at = nameText.transform;
-				at.position -= Vector3.right * (nameXOffset + boxCol.bounds.size.x + 1);
+				nameText.transform.position -= Vector3.right * (nameXOffset + boxCol.bounds.size.x + 1);
 			}else{
 				nameText.transform.position += Vector3.right * nameXOffset;
 			}
