@@ -63,6 +63,6 @@ public class ToggleButton : Button {
 	}
 	
 	public override string ToString () {
-		return string.Format ("[ToggleButton]");
+		return "[ToggleButton]";
 	}
 }

@@ -409,10 +409,10 @@ public class WinScreen : GUIScreen
 		switch(p.type)
 		{
 		case PLAYER_TYPE.ARCHITECT:
-			prb = PlayerRepresentationButton.CreateRep(repGO,pName, HUDScreen.me.architectTexture,p, runnerGUI?true:false);
+			prb = PlayerRepresentationButton.CreateRep(repGO,pName, HUDScreen.me.architectTexture,p, runnerGUI);
 			break;
 		case PLAYER_TYPE.RUNNER:
-			prb = PlayerRepresentationButton.CreateRep(repGO,pName, HUDScreen.me.runnerTexture,p, runnerGUI?true:false);
+			prb = PlayerRepresentationButton.CreateRep(repGO,pName, HUDScreen.me.runnerTexture,p, runnerGUI);
 			break;
 		}
 		
@@ -434,11 +434,11 @@ public class WinScreen : GUIScreen
 		PlayerRepresentationButton prb = null;
 		if(runner)
 		{
-			prb = PlayerRepresentationButton.CreateRep(repGO, pName, HUDScreen.me.runnerTexture, runner, runnerGUI?true:false);
+			prb = PlayerRepresentationButton.CreateRep(repGO, pName, HUDScreen.me.runnerTexture, runner, runnerGUI);
 		}
 		else
 		{
-			prb = PlayerRepresentationButton.CreateRep(repGO, pName, HUDScreen.me.architectTexture, runner, runnerGUI?true:false);
+			prb = PlayerRepresentationButton.CreateRep(repGO, pName, HUDScreen.me.architectTexture, runner, runnerGUI);
 		}
 		
 		repGO.transform.parent = positionBar.transform;
