@@ -7,7 +7,7 @@ public class SnakeGetawayOrb : MonoBehaviour
 {
 	void OnTriggerEnter(Collider other)
 	{
-		if (other.gameObject.layer == LayerMask.NameToLayer("Architect"))
+		if (other.gameObject.layer == LayerNames.ARCHITECT_LAYER_NUM)
 		{
 			SnakeJam.me.EndRound(Conclusion.Success);
 		}

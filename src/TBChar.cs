@@ -239,7 +239,7 @@ public class TBChar : MonoBehaviour
 	void OnCollisionEnter(Collision info)
 	{
 		// This script handles collision with terrain.
-		if(info.collider.gameObject.layer == LayerMask.NameToLayer("Terrain"))
+		if(info.collider.gameObject.layer == LayerNames.TERRAIN_LAYER_NUM)
 		{
 			jumping = false;
 			rawOnGround++;
@@ -249,7 +249,7 @@ public class TBChar : MonoBehaviour
 		}
 		
 		// Arch-e drop collisions.
-		if(!jumping && (info.gameObject.layer == LayerMask.NameToLayer("ArchiDrop")))
+		if(!jumping && (info.gameObject.layer == LayerMask.NameToLayer(LayerNames.ARCHI_DROP_LAYER)))
 		{
 			if(shieldCount <= 0)
 			{
@@ -273,7 +273,7 @@ public class TBChar : MonoBehaviour
 	
 	void OnCollisionExit(Collision info)
 	{
-		if(info.gameObject.layer == LayerMask.NameToLayer("Terrain"))
+		if(info.gameObject.layer == LayerNames.TERRAIN_LAYER_NUM)
 		{
 			rawOnGround--;
 			if(rawOnGround <= 0)
