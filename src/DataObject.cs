@@ -279,12 +279,12 @@ public class DataObject
       {
          return false;
       }
-      DataObject v2 = (DataObject)obj;
-      if ((object)v2 == null)
+      DataObject other = (DataObject)obj;
+      if ((object)other == null)
       {
          return false;
       }
-      return ((localID == v2.localID) && (id == v2.id));
+      return ((localID == other.localID) && (id == other.id));
    }
 
    /// <summary>
