@@ -971,8 +971,8 @@ public class DataManager : MonoBehaviour
             else
             {
                 response.GetField("id", (JSONObject id) => { userID = id.ToString(); }, null);
-                PlayerPrefs.SetString("userID", userID);
-                response.GetField("trackData", (JSONObject trackData) => { PlayerPrefs.SetString("TrackDataOverride", trackData.str); }, null);
+                PlayerPrefs.SetString(PlayerPrefsKeys.userID, userID);
+                response.GetField("trackData", (JSONObject trackData) => { PlayerPrefs.SetString(PlayerPrefsKeys.trackDataOverride, trackData.str); }, null);
             }
         }
 

@@ -242,7 +242,7 @@ public class GUIController : MonoBehaviour {
 		System.Array.Sort(distances, hits);
 		
 		foreach(RaycastHit hit in hits){
-			if(hit.collider.tag == "GUIBlocker"){
+			if(hit.collider.tag == LayerNames.GUI_BLOCKER_TAG){
 				break;
 			}
 			Button button = hit.collider.gameObject.GetComponent<Button>();
@@ -299,7 +299,7 @@ public class GUIController : MonoBehaviour {
 		System.Array.Sort(distances, hits);
 		
 		foreach(RaycastHit hit in hits){
-			if(hit.collider.tag == "GUIBlocker"){
+			if(hit.collider.tag == LayerNames.GUI_BLOCKER_TAG){
 				break;
 			}
 			Button button = hit.collider.gameObject.GetComponent<Button>();
