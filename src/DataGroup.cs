@@ -101,18 +101,18 @@ public class DataGroup
 
     public IEnumerable<bool> CheckFolders(string prefix = "")
     {
-        foreach (bool i in DataManager.CheckFolder(DataManager.GetLocalPath(prefix + pathSuffix, false)))
+        foreach (bool success in DataManager.CheckFolder(DataManager.GetLocalPath(prefix + pathSuffix, false)))
         {
-            if (!i)
+            if (!success)
             {
                 Debug.Log("bah3");
                 yield return false;
             }
             yield return true;
         }
-        foreach(bool i in DataManager.CheckFolder(DataManager.GetLocalPath(prefix + pathSuffix, true)))
+        foreach(bool success in DataManager.CheckFolder(DataManager.GetLocalPath(prefix + pathSuffix, true)))
         {
-            if (!i)
+            if (!success)
             {
                 Debug.Log("bah2");
                 yield return false;
@@ -121,9 +121,9 @@ public class DataGroup
         }
         foreach (DataGroup dg in subGroups)
         {
-            foreach (bool i in dg.CheckFolders(prefix + pathSuffix))
+            foreach (bool success in dg.CheckFolders(prefix + pathSuffix))
             {
-                if (!i)
+                if (!success)
                 {
                     Debug.Log("bah1");
                     yield return false;
@@ -174,11 +174,11 @@ public class DataGroup
         syncCount = 0;
         System.Text.StringBuilder request = new System.Text.StringBuilder();
 
-        foreach (DataObject obj in localList.list)
+        foreach (DataObject dataObject in localList.list)
         {
-            if(obj.localID > 0)
+            if(dataObject.localID > 0)
             {
-                foreach(string str in obj.CreateRequest())
+                foreach(string str in dataObject.CreateRequest())
                 {
                     if(str == null)
                         yield return null;
@@ -196,16 +196,16 @@ public class DataGroup
             }
         }
 
-        foreach (DataObject obj in globalList.list)
+        foreach (DataObject dataObject in globalList.list)
         {
-            foreach (System.Collections.IEnumerable e in obj.GetJSON())
+            foreach (System.Collections.IEnumerable e in dataObject.GetJSON())
                 yield return e;
 
-            if (obj.dataJSON != null)
+            if (dataObject.dataJSON != null)
             {
-                if (obj.dataJSON["local_session_id"] || obj.dataJSON["local_game_session_id"])
+                if (dataObject.dataJSON["local_session_id"] || dataObject.dataJSON["local_game_session_id"])
                 {
-                    foreach(string str in obj.CreateRequest())
+                    foreach(string str in dataObject.CreateRequest())
                     {
                         if(str == null)
                             yield return null;
@@ -248,9 +248,9 @@ public class DataGroup
             },
             "POST"))
                 yield return e;
-            foreach (DataObject obj in uploaded)
-                if (responseString != string.Empty && System.IO.File.Exists(obj.GetPath()))
-                    System.IO.File.Delete(obj.GetPath());
+            foreach (DataObject dataObject in uploaded)
+                if (responseString != string.Empty && System.IO.File.Exists(dataObject.GetPath()))
+                    System.IO.File.Delete(dataObject.GetPath());
             uploaded.Clear();
             switch (type)
             {
@@ -318,17 +318,17 @@ public class DataGroup
                                               {
                                                   if (doc["_id"] && doc["_source"] && doc["_source"]["localID"])
                                                   {
-                                                      foreach (var obj in localList.list)
-                                                          if (obj.localID == (int)doc["_source"]["localID"].n)
+                                                      foreach (var dataObject in localList.list)
+                                                          if (dataObject.localID == (int)doc["_source"]["localID"].n)
                                                           {
-                                                              if (System.IO.File.Exists(obj.GetPath()))
+                                                              if (System.IO.File.Exists(dataObject.GetPath()))
                                                               {
-                                                                  System.IO.File.Delete(obj.GetPath());
+                                                                  System.IO.File.Delete(dataObject.GetPath());
                                                                 deletionCount++;
                                                               }
                                                               else
-                                                                  Debug.LogWarning("Tried to delete " + obj.GetPath() + " but it didn't exist");
-                                                              SaveString(obj.dataJSON.ToString(), doc["_id"].str);
+                                                                  Debug.LogWarning("Tried to delete " + dataObject.GetPath() + " but it didn't exist");
+                                                              SaveString(dataObject.dataJSON.ToString(), doc["_id"].str);
                                                               break;
                                                           }
                                                   }

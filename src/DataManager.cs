@@ -484,7 +484,7 @@ public class DataManager : MonoBehaviour
         int count = 0;
         for (int i = 0; i < IDs.Count; i++)
         {
-            docList.Add(JSONObject.Create(delegate(JSONObject obj) { obj.AddField("_id", IDs[i]); }));
+            docList.Add(JSONObject.Create(delegate(JSONObject doc) { doc.AddField("_id", IDs[i]); }));
             if (count++ > MapIDChunkSize)
             {
                 count = 0;
@@ -1307,17 +1307,17 @@ public class DataManager : MonoBehaviour
             if (r.response != null)
             {
                 response = JSONObject.Create(r.response.Text, -2, false, false);
-                response.GetField("items", (JSONObject o) =>
+                response.GetField("items", (JSONObject items) =>
                                    {
-                                       for (int i = 0; i < o.list.Count; i++)
+                                       for (int i = 0; i < items.list.Count; i++)
                                        {
-                                           o[i].GetField("create", (JSONObject jsonObject) =>
+                                           items[i].GetField("create", (JSONObject create) =>
                                                                    {
-                                                                       jsonObject.GetField("_type", (JSONObject type) =>
+                                                                       create.GetField("_type", (JSONObject type) =>
                                                                                                     {
                                                                                                         if (type.str == replayType)
                                                                                                         {
-                                                                                                            jsonObject.GetField(ref replayID,
+                                                                                                            create.GetField(ref replayID,
                                                                                                                 "_id", null);
                                                                                                         }
                                                                                                     }, null);
