@@ -113,11 +113,11 @@ public class GUIBar : MonoBehaviour
 
 		if(numberOfSections > 0)
 		{
-			float barHeight = BarWidth / numberOfSections;
+			float sectionLength = BarWidth / numberOfSections;
 			
 			for (int i = 0; i < numberOfSections; i ++)
 			{
-				Vector3 fromcenter = GetPositionFromPercent(((float)i + 1)/numberOfSections) - (goVertical ? Vector3.up : Vector3.right) * (barHeight / 2);
+				Vector3 fromcenter = GetPositionFromPercent(((float)i + 1)/numberOfSections) - (goVertical ? Vector3.up : Vector3.right) * (sectionLength / 2);
 				
 				GameObject g = GameObject.CreatePrimitive(PrimitiveType.Quad);
 				if(fillSectionMaterial != null)
