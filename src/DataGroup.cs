@@ -137,8 +137,8 @@ public class DataGroup
 
     public void SaveJSON(JSONObject data, string id = null)
     {
-        if (type == "replay")
-            data.GetField("game_session_id", delegate(JSONObject o) {
+        if (type == DataManager.replayType)
+            data.GetField(DataManager.GAME_SESSION_ID, delegate(JSONObject o) {
                 localPointers.Add(new ReplayDataPointer
                 {
                     parent = this, 
@@ -148,7 +148,7 @@ public class DataGroup
             });
         if (id == null)
         {
-            data.AddField("localID", lastLocalID + 1);
+            data.AddField(DataManager.LOCAL_ID, lastLocalID + 1);
             SaveString(data.ToString());
         }
         else
@@ -203,7 +203,7 @@ public class DataGroup
 
             if (dataObject.dataJSON != null)
             {
-                if (dataObject.dataJSON["local_session_id"] || dataObject.dataJSON["local_game_session_id"])
+                if (dataObject.dataJSON[DataManager.LOCAL_SESSION_ID] || dataObject.dataJSON[DataManager.LOCAL_GAME_SESSION_ID])
                 {
                     foreach(string str in dataObject.CreateRequest())
                     {
@@ -254,7 +254,7 @@ public class DataGroup
             uploaded.Clear();
             switch (type)
             {
-                case "session":
+                case DataManager.sessionType:
                     if (DataManager.sessionIDs != null)
                     {
                         JSONObject response = JSONObject.Create(responseString);
@@ -273,7 +273,7 @@ public class DataGroup
                         });
                     }
                     break;
-                case "game_session":
+                case DataManager.gameSessionType:
                     if (DataManager.gameSessionIDs != null)
                     {
                         JSONObject response = JSONObject.Create(responseString);
@@ -292,7 +292,7 @@ public class DataGroup
                         });
                     }
                     break;
-                case "replay":
+                case DataManager.replayType:
                     List<string> ids = new List<string>();
                     if (DataManager.gameSessionIDs != null)
                     {
@@ -316,10 +316,10 @@ public class DataGroup
                         DataManager.me.MapIDs(ids, type,
                                               delegate(JSONObject doc)
                                               {
-                                                  if (doc["_id"] && doc["_source"] && doc["_source"]["localID"])
+                                                  if (doc["_id"] && doc["_source"] && doc["_source"][DataManager.LOCAL_ID])
                                                   {
                                                       foreach (var dataObject in localList.list)
-                                                          if (dataObject.localID == (int)doc["_source"]["localID"].n)
+                                                          if (dataObject.localID == (int)doc["_source"][DataManager.LOCAL_ID].n)
                                                           {
                                                               if (System.IO.File.Exists(dataObject.GetPath()))
                                                               {

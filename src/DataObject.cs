@@ -192,17 +192,17 @@ public class DataObject
       // server's ids in place of the local ones, and so are replay chunks, by DataGroup.SyncRequest.
       switch(owner.type)
       {
-         case "session":
-         case "frame":
-         case "game_session":
-         case "event":
-         case "error":
-         case "high_score":
+         case DataManager.sessionType:
+         case DataManager.frameType:
+         case DataManager.gameSessionType:
+         case DataManager.eventType:
+         case DataManager.errorType:
+         case DataManager.highScoreType:
             owner.uploaded.Add(this);
             break;
-         case "trackdata":
-         case "settings":
-         case "game_settings":
+         case DataManager.trackDataType:
+         case DataManager.settingsType:
+         case DataManager.gameSettingsType:
             System.IO.File.WriteAllText(GetPath(), dataJSON.ToString()); // with the server's ids
             break;
          default:
@@ -226,12 +226,12 @@ public class DataObject
       bool failure = false;
       if (dataJSON != null)
       {
-         dataJSON.GetField("local_session_id", new JSONObject.GetFieldResponse( localSess => {
+         dataJSON.GetField(DataManager.LOCAL_SESSION_ID, new JSONObject.GetFieldResponse( localSess => {
             // The JSON number is cast to int, so any fraction is dropped before the lookup.
             if (DataManager.sessionIDMap.ContainsKey((int)localSess.n))
             {
-               dataJSON.AddField("session_id", DataManager.sessionIDMap[(int)localSess.n]);
-               dataJSON.RemoveField("local_session_id");
+               dataJSON.AddField(DataManager.SESSION_ID, DataManager.sessionIDMap[(int)localSess.n]);
+               dataJSON.RemoveField(DataManager.LOCAL_SESSION_ID);
             }
             else
             {
@@ -250,11 +250,11 @@ public class DataObject
       {
          return false;
       }
-      dataJSON.GetField("local_game_session_id", new JSONObject.GetFieldResponse( localSess => {
+      dataJSON.GetField(DataManager.LOCAL_GAME_SESSION_ID, new JSONObject.GetFieldResponse( localSess => {
          if (DataManager.gameSessionIDMap.ContainsKey((int)localSess.n))
          {
-            dataJSON.AddField("game_session_id", DataManager.gameSessionIDMap[(int)localSess.n]);
-            dataJSON.RemoveField("local_game_session_id");
+            dataJSON.AddField(DataManager.GAME_SESSION_ID, DataManager.gameSessionIDMap[(int)localSess.n]);
+            dataJSON.RemoveField(DataManager.LOCAL_GAME_SESSION_ID);
          }
          else
          {
