@@ -55,8 +55,7 @@ public class ManipulationPoint : MonoBehaviour {
 	
 	private void DoHold(){
 		// Get mouse position
-		Vector3 holdPosition = startPosition - (clickStartPosition.y - Input.mousePosition.y)*Camera.main.transform.up - (clickStartPosition.x - Input.mousePosition.x) * Camera.main.transform.right;
-		transform.localPosition = holdPosition;
+		transform.localPosition = startPosition - (clickStartPosition.y - Input.mousePosition.y)*Camera.main.transform.up - (clickStartPosition.x - Input.mousePosition.x) * Camera.main.transform.right;
 	}
 	
 	void OnMouseOver(){

@@ -362,8 +362,7 @@ public class MeshBuilder {
 									spoutLoop.offsetInverse = -(nextOffset + spout.offset);
 									spoutLoop.transitionPrevious = true;
 									tmpPrevRend = tmpNextRend = spoutRenderer; 	
-									SLoop connection = capSideLoop;
-									foreach (IEnumerator e in InsertSection(spoutLoop, junctionVert, Vector3.zero, instruction, nextscaleFactor, true, SLoop.Type.SPOUT, connection, newSpoutLoop, spout.materialOVR, trackMesh))
+									foreach (IEnumerator e in InsertSection(spoutLoop, junctionVert, Vector3.zero, instruction, nextscaleFactor, true, SLoop.Type.SPOUT, capSideLoop, newSpoutLoop, spout.materialOVR, trackMesh))
 										yield return e;
 									newSpoutLoop = tmpLoop;
 									
