@@ -170,8 +170,7 @@ public class MM_MainScreen : GUIScreen {
 
             case "joinServer":
                 DataManager.me.LogEvent("JoinServer");
-                NetworkConnectionError error;
-                error = UDPConnection.ConnectToServer(button.args);
+                NetworkConnectionError error = UDPConnection.ConnectToServer(button.args);
                 
                 if(error == NetworkConnectionError.NoError)
                 {
