@@ -462,7 +462,7 @@ public class HUDScreen : GUIScreen {
 				pos += Vector3.forward*zRepOffset;
 				rep.transform.localPosition = pos;
 			} else {
-                rep.transform.localPosition = (positionBar.maxPosition) + (Vector3.forward * zRepOffset) + archiRepAdjust;
+                rep.transform.localPosition = positionBar.maxPosition + (Vector3.forward * zRepOffset) + archiRepAdjust;
 			}
 		}		
 	}

@@ -111,12 +111,12 @@ public class MeshBuilder {
 
 				if (owner.animateSpoutUV) {
 					float tmpLength = spoutLoops.Count > 1 ? (spoutRenderer.GetBone(spoutLoops.Count-1).position - spoutRenderer.GetBone(spoutLoops.Count-2).position).magnitude : 0;
-					float splineOffset = (capLength + meshLength) * owner.UVcoeff / (spoutScale.z);
+					float splineOffset = (capLength + meshLength) * owner.UVcoeff / spoutScale.z;
 					for(int j = 0; j < spoutRenderer.verts.Count; j++) {
 						spoutRenderer.SetUVY(j, splineOffset);
 					}
 					for(int i = spoutLoops.Count-2; i >= 0; i--) {
-						spoutLoops[i].SetUVY((capLength + meshLength + tmpLength) * owner.UVcoeff / (spoutScale.z),true);
+						spoutLoops[i].SetUVY((capLength + meshLength + tmpLength) * owner.UVcoeff / spoutScale.z,true);
 						tmpLength += spoutLoops[i].toPrevious;
 					}
 				}
@@ -430,7 +430,7 @@ public class MeshBuilder {
 
 				spoutScale = scaleFactor;
 				if(instruction.Motif.adjustUVs) {
-					secLoop.SetUVY((capLength + meshLength)*owner.UVcoeff / (scaleFactor.z), false);
+					secLoop.SetUVY((capLength + meshLength)*owner.UVcoeff / scaleFactor.z, false);
 				}
 				
 				secLoop.transitionNext = true;
