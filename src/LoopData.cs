@@ -19,10 +19,10 @@ public class LoopData
 
 	public LoopData(){}
 
-	public LoopData(JSONObject obj)
+	public LoopData(JSONObject data)
 	{
-		obj.GetField(ref loopPointer, "loop");
-		obj.GetField(ref kernelMeshOVRPath, "kernelOVR");
+		data.GetField(ref loopPointer, "loop");
+		data.GetField(ref kernelMeshOVRPath, "kernelOVR");
 		if(!string.IsNullOrEmpty(kernelMeshOVRPath))
 		{
 			kernelMeshOVR = TrackData.GetMesh(kernelMeshOVRPath);
@@ -30,7 +30,7 @@ public class LoopData
 				Debug.LogWarning("couldn't load kernel " + kernelMeshOVRPath);
 		}
 
-		obj.GetField(ref sectionWidthOVR, "widthOVR");
+		data.GetField(ref sectionWidthOVR, "widthOVR");
 	}
 
 	public JSONObject JSON() {

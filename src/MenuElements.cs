@@ -147,10 +147,10 @@ public class BMSlider:SelectableElement
 /// </summary>
 public class BMTextField:SelectableElement
 {
-	public BMTextField(DemoMenu form, string str, Rect sizing)
+	public BMTextField(DemoMenu form, string label, Rect sizing)
 	{
 		this.form = form;
-		label = str;
+		this.label = label;
 		rect = sizing;
 	}
 	
