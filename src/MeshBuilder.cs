@@ -110,14 +110,14 @@ public class MeshBuilder {
 				}
 
 				if (owner.animateSpoutUV) {
-					float tmpLength = spoutLoops.Count > 1 ? (spoutRenderer.GetBone(spoutLoops.Count-1).position - spoutRenderer.GetBone(spoutLoops.Count-2).position).magnitude : 0;
+					float spoutLengthSoFar = spoutLoops.Count > 1 ? (spoutRenderer.GetBone(spoutLoops.Count-1).position - spoutRenderer.GetBone(spoutLoops.Count-2).position).magnitude : 0;
 					float splineOffset = (capLength + meshLength) * owner.UVcoeff / spoutScale.z;
 					for(int j = 0; j < spoutRenderer.verts.Count; j++) {
 						spoutRenderer.SetUVY(j, splineOffset);
 					}
 					for(int i = spoutLoops.Count-2; i >= 0; i--) {
-						spoutLoops[i].SetUVY((capLength + meshLength + tmpLength) * owner.UVcoeff / spoutScale.z,true);
-						tmpLength += spoutLoops[i].toPrevious;
+						spoutLoops[i].SetUVY((capLength + meshLength + spoutLengthSoFar) * owner.UVcoeff / spoutScale.z,true);
+						spoutLengthSoFar += spoutLoops[i].toPrevious;
 					}
 				}
 			}
