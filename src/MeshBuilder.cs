@@ -110,14 +110,14 @@ public class MeshBuilder {
 				}
 
 				if (owner.animateSpoutUV) {
-					float tmpLength = spoutLoops.Count > 1 ? (spoutRenderer.GetBone(spoutLoops.Count-1).position - spoutRenderer.GetBone(spoutLoops.Count-2).position).magnitude : 0;
-					float splineOffset = (capLength + meshLength) * owner.UVcoeff / (spoutScale.z);
+					float spoutLengthSoFar = spoutLoops.Count > 1 ? (spoutRenderer.GetBone(spoutLoops.Count-1).position - spoutRenderer.GetBone(spoutLoops.Count-2).position).magnitude : 0;
+					float splineOffset = (capLength + meshLength) * owner.UVcoeff / spoutScale.z;
 					for(int j = 0; j < spoutRenderer.verts.Count; j++) {
 						spoutRenderer.SetUVY(j, splineOffset);
 					}
 					for(int i = spoutLoops.Count-2; i >= 0; i--) {
-						spoutLoops[i].SetUVY((capLength + meshLength + tmpLength) * owner.UVcoeff / (spoutScale.z),true);
-						tmpLength += spoutLoops[i].toPrevious;
+						spoutLoops[i].SetUVY((capLength + meshLength + spoutLengthSoFar) * owner.UVcoeff / spoutScale.z,true);
+						spoutLengthSoFar += spoutLoops[i].toPrevious;
 					}
 				}
 			}
@@ -362,8 +362,7 @@ public class MeshBuilder {
 									spoutLoop.offsetInverse = -(nextOffset + spout.offset);
 									spoutLoop.transitionPrevious = true;
 									tmpPrevRend = tmpNextRend = spoutRenderer; 	
-									SLoop connection = capSideLoop;
-									foreach (IEnumerator e in InsertSection(spoutLoop, junctionVert, Vector3.zero, instruction, nextscaleFactor, true, SLoop.Type.SPOUT, connection, newSpoutLoop, spout.materialOVR, trackMesh))
+									foreach (IEnumerator e in InsertSection(spoutLoop, junctionVert, Vector3.zero, instruction, nextscaleFactor, true, SLoop.Type.SPOUT, capSideLoop, newSpoutLoop, spout.materialOVR, trackMesh))
 										yield return e;
 									newSpoutLoop = tmpLoop;
 									
@@ -431,7 +430,7 @@ public class MeshBuilder {
 
 				spoutScale = scaleFactor;
 				if(instruction.Motif.adjustUVs) {
-					secLoop.SetUVY((capLength + meshLength)*owner.UVcoeff / (scaleFactor.z), false);
+					secLoop.SetUVY((capLength + meshLength)*owner.UVcoeff / scaleFactor.z, false);
 				}
 				
 				secLoop.transitionNext = true;
