@@ -47,18 +47,18 @@ public class NineTile : MonoBehaviour {
       Texture2D tile = set.tiles[i];
 
       // instantiate
-      GameObject became = Instantiate(set.ULPivotPlane) as GameObject;
+      GameObject tileGO = Instantiate(set.ULPivotPlane) as GameObject;
 
       if (i == TL) {
-        became.transform.parent = transform;
-        became.transform.localPosition = bBox.center + new Vector3(-bBox.size.x, bBox.size.y, 0);
+        tileGO.transform.parent = transform;
+        tileGO.transform.localPosition = bBox.center + new Vector3(-bBox.size.x, bBox.size.y, 0);
       }
 
       // set texture.
-      became.renderer.material.mainTexture = tile;
-      became.name = tile.name;
+      tileGO.renderer.material.mainTexture = tile;
+      tileGO.name = tile.name;
 
-      tileGOs.Add(became);
+      tileGOs.Add(tileGO);
     } // End foreach tile in set.
 
     // Make sure all are positioned correctly. 

@@ -59,23 +59,23 @@ public class OrientationRecorder : MonoBehaviour {
         if(!attrs.Contains(data.str)){
             attrs.Add(data.str);
             DataStore start;
-            CurveAnimData temp = new CurveAnimData();
+            CurveAnimData attrData = new CurveAnimData();
             switch(data.str){
                 case "rot":
                     start = GetStartAttrData(data.str);
-                    temp.x = new AnimationCurve(new Keyframe(startTime,start.q.x),new Keyframe(time,data.q.x));
-                    temp.y = new AnimationCurve(new Keyframe(startTime,start.q.y),new Keyframe(time,data.q.y));
-                    temp.z = new AnimationCurve(new Keyframe(startTime,start.q.z),new Keyframe(time,data.q.z));
-                    temp.n = new AnimationCurve(new Keyframe(startTime,start.q.w), new Keyframe(time,data.q.w));
+                    attrData.x = new AnimationCurve(new Keyframe(startTime,start.q.x),new Keyframe(time,data.q.x));
+                    attrData.y = new AnimationCurve(new Keyframe(startTime,start.q.y),new Keyframe(time,data.q.y));
+                    attrData.z = new AnimationCurve(new Keyframe(startTime,start.q.z),new Keyframe(time,data.q.z));
+                    attrData.n = new AnimationCurve(new Keyframe(startTime,start.q.w), new Keyframe(time,data.q.w));
                     break;
                 case "pos":
                     start = GetStartAttrData(data.str);
-                    temp.x = new AnimationCurve(new Keyframe(startTime,start.v3.x),new Keyframe(time,data.v3.x));
-                    temp.y = new AnimationCurve(new Keyframe(startTime,start.v3.y),new Keyframe(time,data.v3.y));
-                    temp.z = new AnimationCurve(new Keyframe(startTime,start.v3.z),new Keyframe(time,data.v3.z));
+                    attrData.x = new AnimationCurve(new Keyframe(startTime,start.v3.x),new Keyframe(time,data.v3.x));
+                    attrData.y = new AnimationCurve(new Keyframe(startTime,start.v3.y),new Keyframe(time,data.v3.y));
+                    attrData.z = new AnimationCurve(new Keyframe(startTime,start.v3.z),new Keyframe(time,data.v3.z));
                     break;
             }
-            attrDatas.Add(temp);
+            attrDatas.Add(attrData);
         }else{
             int index = 0;
             for(int i = 0; i < attrs.Count; i++){
@@ -312,21 +312,21 @@ public class OrientationRecorder : MonoBehaviour {
         record = false;
         if(data.HasField("attrs")
             && data.HasField("attrDatas")){
-            JSONObject atrs = data.GetField("attrs");
-            JSONObject ads = data.GetField("attrDatas");
-            if(atrs.type == JSONObject.Type.ARRAY){
-                for(int i = 0; i < atrs.list.Count; i++){
-                    if(!attrs.Contains(atrs.list[i].str)){
-                        attrs.Add(atrs.list[i].str);
-                        attrDatas.Add(CurveAnimData.Create(ads.list[i]));
+            JSONObject attrNames = data.GetField("attrs");
+            JSONObject animCurves = data.GetField("attrDatas");
+            if(attrNames.type == JSONObject.Type.ARRAY){
+                for(int i = 0; i < attrNames.list.Count; i++){
+                    if(!attrs.Contains(attrNames.list[i].str)){
+                        attrs.Add(attrNames.list[i].str);
+                        attrDatas.Add(CurveAnimData.Create(animCurves.list[i]));
                     }else{
                         int index = 0;
                         for(int j = 0; j < attrs.Count; j++){
-                            if(attrs[j] == atrs.list[i].str){
+                            if(attrs[j] == attrNames.list[i].str){
                                 index = j;
                             }
                         }
-                        attrDatas[index].Load(ads.list[i]);
+                        attrDatas[index].Load(animCurves.list[i]);
                     }
                 }
             }

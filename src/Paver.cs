@@ -428,34 +428,34 @@ public class Paver : MonoBehaviour {
         {
             HashSet<SRenderer> updateRenders = new HashSet<SRenderer>();
             removedMiddle = true;
-            float margin = radius;
-            float margin2 = radius;
-            SVertex prevVert = centerVert;
-            SVertex nextVert = centerVert;
-            while (margin > 0 || margin2 > 0)
+            float forwardMargin = radius;
+            float backwardMargin = radius;
+            SVertex forwardVert = centerVert;
+            SVertex backwardVert = centerVert;
+            while (forwardMargin > 0 || backwardMargin > 0)
             {
-                if (prevVert.next != null)
+                if (forwardVert.next != null)
                 {
-                    if (margin > 0)
+                    if (forwardMargin > 0)
                     {
-                        prevVert.RemoveLoops(updateRenders);
-                        prevVert = prevVert.next;
+                        forwardVert.RemoveLoops(updateRenders);
+                        forwardVert = forwardVert.next;
                     }
-                    margin -= (prevVert.position - prevVert.previous.position).magnitude;
+                    forwardMargin -= (forwardVert.position - forwardVert.previous.position).magnitude;
                 }
                 else
-                { margin = 0; }
-                if (nextVert.previous != null)
+                { forwardMargin = 0; }
+                if (backwardVert.previous != null)
                 {
-                    if (margin2 > 0)
+                    if (backwardMargin > 0)
                     {
-                        nextVert.RemoveLoops(updateRenders);
-                        nextVert = nextVert.previous;
+                        backwardVert.RemoveLoops(updateRenders);
+                        backwardVert = backwardVert.previous;
                     }
-                    margin2 -= (nextVert.position - nextVert.next.position).magnitude;
+                    backwardMargin -= (backwardVert.position - backwardVert.next.position).magnitude;
                 }
                 else
-                { margin2 = 0; }
+                { backwardMargin = 0; }
             }
             foreach (SRenderer r in updateRenders)
             {

@@ -357,8 +357,8 @@ public class PlayRecordingScreen : GUIScreen, IListDelegate {
     }
   }
 
-  private void switchSceneObjectsViewed(string str) {
-    if (str == "null") {
+  private void switchSceneObjectsViewed(string saveName) {
+    if (saveName == "null") {
       if (SceneObjectViewer.me.currentSceneObject != null) // none viewed already: the offset is the camera's place
         SceneObjectViewer.me.tOffset += SceneObjectViewer.me.currentSceneObject.transform.position;
       SceneObjectViewer.me.currentSceneObject = null;
@@ -366,7 +366,7 @@ public class PlayRecordingScreen : GUIScreen, IListDelegate {
       foreach (SceneObject so in SceneController.sceneObjects) {
         if (so == null)
           continue;
-        if (so.saveName == str) {
+        if (so.saveName == saveName) {
           SceneObjectViewer.me.currentSceneObject = so;
           MouseOrbit.Setup(so.transform, null, VRController.VRMode).distance = defaultOrbitDistance;
           break;
