@@ -161,7 +161,7 @@ public class PlayerController : TBController {
 	public static void SetInvertY(bool value){
 		
 		invertVerticalMovement = value;
-		PlayerPrefs.SetInt("InvertY", invertVerticalMovement ?1:0);
+		PlayerPrefs.SetInt(PlayerPrefsKeys.invertY, invertVerticalMovement ?1:0);
 		PlayerPrefs.Save();
 	}
 	public bool lastHoriz;
