@@ -817,8 +817,7 @@ public class Motif : MonoBehaviour
             controls.Add(new Vector3(length / 2f, 0, length / 2f));
             controls.Add(new Vector3(length / 2f, 0, length));
             controls.Add(new Vector3(0, 0, length));
-            List<Vector3> vels;
-            vels = Curves.GetQuadraticCurveVelocity(5, controls);
+            List<Vector3> vels = Curves.GetQuadraticCurveVelocity(5, controls);
             for (int i = 0; i < vels.Count; i++)
             {
                 Debug.Log(vels[i]);

@@ -301,8 +301,7 @@ public class OrientationRecorder : MonoBehaviour {
         result.AddField("attrs",attrNames);
         result.AddField("attrDatas",animCurves);
         if(eventTimes.Count > 0){
-            JSONObject eventJson = SaveEventData();
-            result.AddField("events",eventJson);
+            result.AddField("events",SaveEventData());
         }
         result.AddField("Version#",versionNumber);
         return result;
