@@ -19,11 +19,11 @@ public class MotifInstruction
         path = motif.path;
         SetUp(paver);
         distance = Length;
-        InstructionID = IDAI++;
+        InstructionID = nextInstructionID++;
         color = new Color(Random.value, Random.value, Random.value, .5f);
     }
     
-    public static int IDAI;
+    public static int nextInstructionID;
     
     public int InstructionID;
     
