@@ -27,28 +27,28 @@ public class SceneCreator : MonoBehaviour
 	public virtual SceneObject CreateSceneObject(string name, string objectType)
 	{
 		SceneObject				O					= null;
-		GameObject				ret					= null;
+		GameObject				go					= null;
 		
 		// An empty type makes the name serve as the type, through one recursive call.
 		switch(objectType)
 		{
 			case "camera":
-				ret							= (GameObject)Instantiate(camPrefab);
-				O							= ret.AddComponent<SceneObject>();
+				go							= (GameObject)Instantiate(camPrefab);
+				O							= go.AddComponent<SceneObject>();
 				
 				break;
 			case "runner":
-				ret							= (GameObject)Instantiate(runnerModel);
-				O							= ret.AddComponent<SceneObject>();
+				go							= (GameObject)Instantiate(runnerModel);
+				O							= go.AddComponent<SceneObject>();
 				
 				break;
 			case "architect":
-				ret 						= (GameObject)Instantiate(architectPrefab);
-				O							= ret.AddComponent<SceneObject>();
+				go							= (GameObject)Instantiate(architectPrefab);
+				O							= go.AddComponent<SceneObject>();
 
 				// Needs SceneController.me to be set already, so SceneController must have run
 				// Awake first.
-				SceneController.me.ThePaver			= ret.GetComponent<ArchitectParts>().paver;
+				SceneController.me.ThePaver			= go.GetComponent<ArchitectParts>().paver;
 				if(GameMode.TheOneMe != null)
 				{
 					SceneController.me.ThePaver.trackScale	= GameMode.TheOneMe.trackScale;
