@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class SComponent
 { 
-	public static int SCOMPONENT_AI = 0;
+	public static int NEXT_UNIQUE_ID = 0;
 	public static bool ShouldUseObjects
 	{
 		get { return Application.isEditor; }
@@ -337,7 +337,7 @@ public class SComponent
 
 	public virtual void SetUp(bool withObject = false, bool makeObjectsForChildren = false)
 	{
-		UNIQUE_ID = SCOMPONENT_AI++;
+		UNIQUE_ID = NEXT_UNIQUE_ID++;
 		this.makeObjectsForChildren = makeObjectsForChildren;
 		if (withObject || MakeObjectsAlways)
 		{
@@ -347,7 +347,7 @@ public class SComponent
 
 	public virtual void SetUp(Transform trans, bool makeObjectsForChildren = false)
 	{
-		UNIQUE_ID = SCOMPONENT_AI++;
+		UNIQUE_ID = NEXT_UNIQUE_ID++;
 		this.makeObjectsForChildren = makeObjectsForChildren;
 		AttachObject(trans);
 	}
