@@ -44,20 +44,20 @@ public class SettingsScreen : GUIScreen
         base.Start();
         me = this;
 
-        if (PlayerPrefs.HasKey("MouseSensitivity"))
+        if (PlayerPrefs.HasKey(PlayerPrefsKeys.mouseSensitivity))
         {
-            PlayerController.mouseSensitivity = PlayerPrefs.GetFloat("MouseSensitivity");
+            PlayerController.mouseSensitivity = PlayerPrefs.GetFloat(PlayerPrefsKeys.mouseSensitivity);
         }
         mouseSensitivitySlider.value = ActualMouseSensitivityToSliderPercent;
 
-        if (PlayerPrefs.HasKey("showMouseEmulatedJoystick"))
+        if (PlayerPrefs.HasKey(PlayerPrefsKeys.showMouseEmulatedJoystick))
         {
-            showMouseAsJoystickToggle.value = PlayerPrefs.GetInt("showMouseEmulatedJoystick") == 1;
+            showMouseAsJoystickToggle.value = PlayerPrefs.GetInt(PlayerPrefsKeys.showMouseEmulatedJoystick) == 1;
         }
 
-        if (PlayerPrefs.HasKey("InvertRoll"))
+        if (PlayerPrefs.HasKey(PlayerPrefsKeys.invertRoll))
         {
-            SetInvertRoll(PlayerPrefs.GetInt("InvertRoll") == 1);
+            SetInvertRoll(PlayerPrefs.GetInt(PlayerPrefsKeys.invertRoll) == 1);
         }
     }
 
@@ -115,7 +115,7 @@ public class SettingsScreen : GUIScreen
 
         if (changedMouseSensitivity)
         {
-            PlayerPrefs.SetFloat("MouseSensitivity", PlayerController.mouseSensitivity);
+            PlayerPrefs.SetFloat(PlayerPrefsKeys.mouseSensitivity, PlayerController.mouseSensitivity);
             PlayerPrefs.Save();
             SnakeJam.UpdateMouseSensitivity();
         }
@@ -132,13 +132,13 @@ public class SettingsScreen : GUIScreen
     {
         PlayerController.invertRoll = invert;
         controllerSettings.invertRollText.text = invertRollTextBase + (invert ? "On" : "Off");
-        PlayerPrefs.SetInt("InvertRoll", PlayerController.invertRoll ? 1 : 0);
+        PlayerPrefs.SetInt(PlayerPrefsKeys.invertRoll, PlayerController.invertRoll ? 1 : 0);
         PlayerPrefs.Save();
     }
 
     public void SetShowMouseAsJoystick()
     {
-        PlayerPrefs.SetInt("showMouseEmulatedJoystick", UIToggle.current.value ? 1 : 0);
+        PlayerPrefs.SetInt(PlayerPrefsKeys.showMouseEmulatedJoystick, UIToggle.current.value ? 1 : 0);
         PlayerPrefs.Save();
         HUDScreen.me.snakeVars.ratchetedEmulatedJoystick.SetActive(UIToggle.current.value);
     }

@@ -241,10 +241,10 @@ public class SnakeJam : GameMode
 		eventObjectContainer.gameObject.SetActive(false);
 		
 		PlayerController.archiRotationMax = archiRotationMax;
-		if (PlayerPrefs.HasKey("HighScore"))
-			highScore = PlayerPrefs.GetFloat("HighScore");
-		if (PlayerPrefs.HasKey("HighPickupsScore"))
-			highPickupsScore = PlayerPrefs.GetInt("HighPickupsScore");
+		if (PlayerPrefs.HasKey(PlayerPrefsKeys.highScore))
+			highScore = PlayerPrefs.GetFloat(PlayerPrefsKeys.highScore);
+		if (PlayerPrefs.HasKey(PlayerPrefsKeys.highPickupsScore))
+			highPickupsScore = PlayerPrefs.GetInt(PlayerPrefsKeys.highPickupsScore);
 		ptr = ((GameObject)GameObject.Instantiate(appleArrowPrefab)).GetComponent<PositionIndicator>();
 		if(shouldReset)
 		{
@@ -1046,7 +1046,7 @@ public class SnakeJam : GameMode
 				if(pickupsGot > GameController.applesCollectedHighScore)
 				{
 					GameController.applesCollectedHighScore = pickupsGot;
-					PlayerPrefs.SetInt("HighPickupsScore", pickupsGot);
+					PlayerPrefs.SetInt(PlayerPrefsKeys.highPickupsScore, pickupsGot);
 					PlayerPrefs.Save();
 				}
 				
@@ -1091,8 +1091,8 @@ public class SnakeJam : GameMode
 				archiOrbit.zSpeed *= 0.5f;
 				GameController.MainPaver.enabled = false;
 			}
-			PlayerPrefs.SetFloat("HighScore", highScore);
-			PlayerPrefs.SetInt("HighPickupsScore", highPickupsScore);
+			PlayerPrefs.SetFloat(PlayerPrefsKeys.highScore, highScore);
+			PlayerPrefs.SetInt(PlayerPrefsKeys.highPickupsScore, highPickupsScore);
 			PlayerPrefs.Save();
 			DataManager.me.EndGameSession(JSONObject.Create(delegate(JSONObject highScoreData) {
 				highScoreData.AddField("score", score);

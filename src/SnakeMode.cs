@@ -134,12 +134,12 @@ public partial class SnakeMode : Mode {
         eventObjectContainer.gameObject.SetActive(false);
         PlayerController.archiRotationMax = archiRotationMax;
 
-        if (PlayerPrefs.HasKey("HighScore")) {
-            HighScore = PlayerPrefs.GetFloat("HighScore");
+        if (PlayerPrefs.HasKey(PlayerPrefsKeys.highScore)) {
+            HighScore = PlayerPrefs.GetFloat(PlayerPrefsKeys.highScore);
         }
 
-        if ( PlayerPrefs.HasKey("HighPickupsScore") ) {
-            highPickupsScore = PlayerPrefs.GetInt("HighPickupsScore");
+        if ( PlayerPrefs.HasKey(PlayerPrefsKeys.highPickupsScore) ) {
+            highPickupsScore = PlayerPrefs.GetInt(PlayerPrefsKeys.highPickupsScore);
         }
     }
 
@@ -380,8 +380,8 @@ public partial class SnakeMode : Mode {
                 HighScore = score;
             }
 
-            PlayerPrefs.SetFloat("HighScore", HighScore);
-            PlayerPrefs.SetInt("HighPickupsScore", highPickupsScore);
+            PlayerPrefs.SetFloat(PlayerPrefsKeys.highScore, HighScore);
+            PlayerPrefs.SetInt(PlayerPrefsKeys.highPickupsScore, highPickupsScore);
             PlayerPrefs.Save();
         }
     }
