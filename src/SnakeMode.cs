@@ -224,7 +224,7 @@ public partial class SnakeMode : Mode {
         CreateApple();
         CreatePowerup();
 
-        GameController.MainPaver.startType = 0;
+        GameController.MainPaver.startType = Paver.START.NONE;
         GameController.MainPaver.createDummy = false;
 
         Utility.ClearAllPools();
