@@ -1027,7 +1027,7 @@ public class SnakeJam : GameMode
 				else
 				{
 					HUDScreen.me.snakeVars.continueButton.SetActive(true);
-					HUDScreen.me.snakeVars.continueButton.tag = "Untagged";
+					HUDScreen.me.snakeVars.continueButton.tag = LayerNames.UNTAGGED;
 					if(scorebar != null)
 					{
 						if(scorebar.lastCam != null)

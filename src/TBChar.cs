@@ -145,7 +145,7 @@ public class TBChar : MonoBehaviour
 		if(!jumping)
 		switch(info.tag)
 		{
-		case "Obstacle":
+		case LayerNames.OBSTACLE_TAG:
 			StartCoroutine(Flash());
 			RunnerSpeed -= obstacleSpeedLoss;
 			FlashPlane.me.DoFlashPlane(true, PLAYER_TYPE.RUNNER);
@@ -156,7 +156,7 @@ public class TBChar : MonoBehaviour
 				AudioContainer.HitSound.Play();
 			}
 			break;
-		case "Pickup":
+		case LayerNames.PICKUP_TAG:
 			Pickup pScript = info.GetComponent<Pickup>();
 			
 			if(pScript != null)
@@ -180,7 +180,7 @@ public class TBChar : MonoBehaviour
 			else
 				Debug.LogError("Pickup doesn't have Pickup script!", info);
 			break;
-		case "Coin":
+		case LayerNames.COIN_TAG:
 			if(isHuman)
 			{
 				Coin cScript = info.GetComponent<Coin>();
@@ -195,7 +195,7 @@ public class TBChar : MonoBehaviour
 			}
 			Destroy(info.gameObject);
 			break;
-		case "Bullet":
+		case LayerNames.BULLET_TAG:
 			if(info.transform.parent)
 			{
 				RunnerBulletSplineController rbsc = info.transform.parent.GetComponent<RunnerBulletSplineController>();
