@@ -95,9 +95,9 @@ public class SelectRecordingScreen : GUIScreen, IListDelegate {
 
                                 hit.GetField("fields", delegate(JSONObject o)
                                 {
-                                    o.GetField("_timestamp", delegate(JSONObject jsonObject)
+                                    o.GetField("_timestamp", delegate(JSONObject timestamp)
                                     {
-                                        sess.timeStamp = Utility.JavaTimeStampToDateTime(jsonObject.n);
+                                        sess.timeStamp = Utility.JavaTimeStampToDateTime(timestamp.n);
                                     });
                                 });
 
