@@ -14,7 +14,7 @@ public class TBKernel : Nullable {
 	/// <summary>
 	/// Shared counter that gives each loop built by any kernel a distinct LoopID.
 	/// </summary>
-	static int LoopIDAI;
+	static int nextLoopID;
 	public string name;
 
     public SLoop lastLoop;
@@ -156,7 +156,7 @@ public class TBKernel : Nullable {
 				newloop.kernel = this;
 				if(newloop.gameObject)
 					newloop.gameObject.name = name + " Loop " + meshOrder;
-				newloop.LoopID = LoopIDAI++;
+				newloop.LoopID = nextLoopID++;
 				newloop.bullshitUVS = bullshitUVs;
 				newloop.reverseUV = reverseUV;
 				newloop.mesh = template;
