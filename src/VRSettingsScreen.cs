@@ -138,17 +138,17 @@ public class VRSettingsScreen : GUIScreen
         //IPD changed
         if (ipd != null && ovrCam)
         {
-			float f = 0;
-            ovrCam.GetIPD(ref f);
-			Debug.Log(f);
+			float current = 0;
+            ovrCam.GetIPD(ref current);
+			Debug.Log(current);
             if(ipd.GetAbstractValue() > 0)
             {
                 ovrCam.SetIPD(ipd.GetAbstractValue());
             }
 
 
-			ovrCam.GetIPD(ref f);
-			Debug.Log(f);
+			ovrCam.GetIPD(ref current);
+			Debug.Log(current);
         }
     }
 	

@@ -103,13 +103,13 @@ public class WordWrap {
 		return WrapText(input, textMesh, fitWithin, false, false, null); //indentFirstLines = false because that doesn't really work
 	}
 	
-	public static int WrapTextExact(string input, TextMesh tM, Collider fitWithin, TextMesh test = null)
+	public static int WrapTextExact(string input, TextMesh textMesh, Collider fitWithin, TextMesh testText = null)
 	{
-		if(test == null)
-			test = GUIController.me.wrapTestText;
+		if(testText == null)
+			testText = GUIController.me.wrapTestText;
 
-		test.text = input;
-		test.text = tM.text = string.Empty;
+		testText.text = input;
+		testText.text = textMesh.text = string.Empty;
 
 		int numLines = 0;
 
@@ -118,32 +118,32 @@ public class WordWrap {
 
 		foreach(string word in words)
 		{
-			string lastTxt = test.text;
+			string lastTxt = testText.text;
 			if(!first)
-				test.text += " ";
-			test.text += word;
+				testText.text += " ";
+			testText.text += word;
 			first = false;
 
-			if(test.renderer.bounds.size.x > fitWithin.bounds.size.x)
+			if(testText.renderer.bounds.size.x > fitWithin.bounds.size.x)
 			{
-				if(tM.text.Length > 0)
+				if(textMesh.text.Length > 0)
 				{
 					numLines++;
-					tM.text += "\n";
+					textMesh.text += "\n";
 				}
-				tM.text += lastTxt;
-				test.text = word;
+				textMesh.text += lastTxt;
+				testText.text = word;
 			}
 		}
 
-		if(test.text.Length > 0)
+		if(testText.text.Length > 0)
 		{
-			if(tM.text.Length > 0)
+			if(textMesh.text.Length > 0)
 			{
 				numLines++;
-				tM.text += "\n";
+				textMesh.text += "\n";
 			}
-			tM.text += test.text;
+			textMesh.text += testText.text;
 		}
 		return numLines;
 	}

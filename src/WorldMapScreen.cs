@@ -152,15 +152,15 @@ public class WorldMapScreen : GUIScreen
 		if(Mathf.Abs(prevHorizontalInput) < gamepadThreshhold && Mathf.Abs(PlayerController.Gamepad_L_XAxis_P1) > gamepadThreshhold)
 		{
 			//store previous level
-			int tempSlice = gamepadSelectedSlice,
-			tempLevel = gamepadSelectedLevel;
+			int prevSlice = gamepadSelectedSlice,
+			prevLevel = gamepadSelectedLevel;
 			//check x first
 			gamepadSelectedSlice = Mathf.Clamp(gamepadSelectedSlice + (PlayerController.Gamepad_L_XAxis_P1 > 0? 1 : -1), 0, WorldMap.levelGraph.Count-1);
 			//then tether y (should snap to x)
 			gamepadSelectedLevel = Mathf.Clamp(gamepadTargetSelectedLevel,0,
 				WorldMap.levelGraph[gamepadSelectedSlice].Count-1);
 			
-			if(gamepadSelectedSlice != tempSlice || gamepadSelectedLevel != tempLevel )
+			if(gamepadSelectedSlice != prevSlice || gamepadSelectedLevel != prevLevel )
 				WorldMap.SetSelectedLevel((SnakeLevelData)WorldMap.levelGraph[gamepadSelectedSlice][gamepadSelectedLevel], null, false, false);
 
 		}		
@@ -168,8 +168,8 @@ public class WorldMapScreen : GUIScreen
 		
 		if(Mathf.Abs(prevVertialInput) < gamepadThreshhold && Mathf.Abs(PlayerController.Gamepad_L_YAxis_P1) > gamepadThreshhold)
 		{
-			int tempSlice = gamepadSelectedSlice,
-			tempLevel = gamepadSelectedLevel;
+			int prevSlice = gamepadSelectedSlice,
+			prevLevel = gamepadSelectedLevel;
 			
 			//just some boundary checks here
 
@@ -182,7 +182,7 @@ public class WorldMapScreen : GUIScreen
 					Mathf.Clamp(gamepadTargetSelectedLevel + (PlayerController.Gamepad_L_YAxis_P1 < 0? 1 : -1), 0, 
 				            WorldMap.levelGraph[gamepadSelectedSlice].Count-1); 
 			
-			if(gamepadSelectedSlice != tempSlice || gamepadSelectedLevel != tempLevel )
+			if(gamepadSelectedSlice != prevSlice || gamepadSelectedLevel != prevLevel )
 				WorldMap.SetSelectedLevel((SnakeLevelData)WorldMap.levelGraph[gamepadSelectedSlice][gamepadSelectedLevel], null, false, false);
 
 		}
