@@ -335,7 +335,7 @@ public class TunnelJam : Mode
 
 	protected override void OnRunnerTriggerEnter(object sender, GameobjectTriggerEventArgs args)
 	{
-		if (args.gameObject.tag == "Pickup")
+		if (args.gameObject.tag == LayerNames.PICKUP_TAG)
 		{
 			Pickup pickup = args.gameObject.GetComponent<Pickup>();
 			if (pickup && !pickup.collected && pickup.pickupNameStr == "Bullet")

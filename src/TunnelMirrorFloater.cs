@@ -23,7 +23,7 @@ public class TunnelMirrorFloater : MonoBehaviour
 		if (distance < 0) // hack
 		{
 			mirroredFloater.SendMessage("OnArrivedAtArchi", SendMessageOptions.DontRequireReceiver);
-			if (mirroredFloater.tag == "Pickup" || mirroredFloater.GetComponent<ArchiGetawayTrigger>())
+			if (mirroredFloater.tag == LayerNames.PICKUP_TAG || mirroredFloater.GetComponent<ArchiGetawayTrigger>())
 				mirroredFloater.gameObject.AddComponent<ShrinkPickup>();
 			Destroy(gameObject);
 		}

@@ -170,7 +170,7 @@ public class WorldMap : MonoBehaviour {
 		
 		Transform levelRepContainer = new GameObject("Level representations").transform;
 		levelRepContainer.parent = mapDisplayRoot;
-		levelRepContainer.gameObject.tag = "ExcludeFromMetaBounds";
+		levelRepContainer.gameObject.tag = LayerNames.EXLUDE_FROM_METABOUNDS_TAG;
 		
 		for(int i = 0; i < levelGraph.Count; i++){
 			Set curSlice = levelGraph[i];
@@ -278,7 +278,7 @@ public class WorldMap : MonoBehaviour {
 		traveledPathCurvesContainer = new GameObject("Traveled path curves").transform;
 		traveledPathCurvesContainer.parent = me.mapDisplayRoot;
 		traveledPathCurvesContainer.localPosition = Vector3.zero;
-		traveledPathCurvesContainer.tag = "ExcludeFromMetaBounds";
+		traveledPathCurvesContainer.tag = LayerNames.EXLUDE_FROM_METABOUNDS_TAG;
 		
 		prevTraveledLevelRep = null;
 		
