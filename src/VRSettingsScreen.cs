@@ -154,6 +154,6 @@ public class VRSettingsScreen : GUIScreen
 	
 	public override string ToString ()
 	{
-		return string.Format ("[VRSettingsScreen]");
+		return "[VRSettingsScreen]";
 	}
 }
