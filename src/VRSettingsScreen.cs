@@ -138,22 +138,22 @@ public class VRSettingsScreen : GUIScreen
         //IPD changed
         if (ipd != null && ovrCam)
         {
-			float f = 0;
-            ovrCam.GetIPD(ref f);
-			Debug.Log(f);
+			float current = 0;
+            ovrCam.GetIPD(ref current);
+			Debug.Log(current);
             if(ipd.GetAbstractValue() > 0)
             {
                 ovrCam.SetIPD(ipd.GetAbstractValue());
             }
 
 
-			ovrCam.GetIPD(ref f);
-			Debug.Log(f);
+			ovrCam.GetIPD(ref current);
+			Debug.Log(current);
         }
     }
 	
 	public override string ToString ()
 	{
-		return string.Format ("[VRSettingsScreen]");
+		return "[VRSettingsScreen]";
 	}
 }
