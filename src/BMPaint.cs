@@ -91,7 +91,7 @@ public class BMPaint : MonoBehaviour
 		switch(status)
 		{
 			case BMStatusEvent.PRIMARY_SWAPPED:
-				((AbstractDevice)device).MessageHandler.Client = this;
+				device.MessageHandler.Client = this;
 				break;
 		}
 	}
