@@ -23,6 +23,6 @@ public class ArenaVolumeToggle : ToggleButton
 	}
 	public override string ToString()
 	{
-		return string.Format("[ArenaVolumeToggle]");
+		return "[ArenaVolumeToggle]";
 	}
 }

@@ -119,6 +119,6 @@ public class CharacterModelSelectScreen : GUIScreen, GridDelegate
 	
 	public override string ToString()
 	{
-		return string.Format("[CharacterModelSelectScreen]");
+		return "[CharacterModelSelectScreen]";
 	}
 }
