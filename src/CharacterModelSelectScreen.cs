@@ -90,9 +90,9 @@ public class CharacterModelSelectScreen : GUIScreen, GridDelegate
 			cellTextMesh.text = modelListItems[index];
 			cell.buttonNameString = modelListItems[index]; //use this for events...!
 			
-			GameObject temp = (GameObject)Instantiate(characterModels[index]);
-			temp.transform.parent = cell.transform;
-			temp.transform.localPosition = Vector3.zero;
+			GameObject cellModel = (GameObject)Instantiate(characterModels[index]);
+			cellModel.transform.parent = cell.transform;
+			cellModel.transform.localPosition = Vector3.zero;
 			
 			if(cellTextMesh.text.Length > maxTextLength)//clamp text MUST MUST MUST MUST MUST MUST DO THIS!!!!!!!!!!!
 			{

@@ -103,9 +103,9 @@ public class CurveCollection : MonoBehaviour {
 			co.UpdateCurve();
 	}
 	
-	public void SetCollectionUpdate(bool display)
+	public void SetCollectionUpdate(bool update)
 	{
-		DoThingToCurves(SetCurveUpdate, display);
+		DoThingToCurves(SetCurveUpdate, update);
 	}
 	
 	public void SetCollectionMeshDisplay(bool display)
