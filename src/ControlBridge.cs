@@ -40,7 +40,7 @@ public class ControlBridge<DataType> {
         if (!active && axis.Valid()) {
             active = true;
         }
-        return (ProcessInput(oldVal, axis));
+        return ProcessInput(oldVal, axis);
     }
 
     protected virtual DataType ProcessInput(DataType oldVal, AxisAdapter<DataType> axis) {
