@@ -130,14 +130,14 @@ public class AudioContainer : MonoBehaviour {
 	
 	void Awake(){
 		_me = this;
-		if(PlayerPrefs.HasKey("Muted")){
-			Muted = PlayerPrefs.GetInt("Muted") == 1;
+		if(PlayerPrefs.HasKey(PlayerPrefsKeys.audioMuted)){
+			Muted = PlayerPrefs.GetInt(PlayerPrefsKeys.audioMuted) == 1;
 		}
 		DontDestroyOnLoad(this);
 	}
 	
 	void OnApplicationQuit(){
-		PlayerPrefs.SetInt("Muted", Muted ? 1 : 0);
+		PlayerPrefs.SetInt(PlayerPrefsKeys.audioMuted, Muted ? 1 : 0);
 		PlayerPrefs.Save();
 	}
 	

@@ -216,7 +216,7 @@ public class HUDScreen : GUIScreen {
                     case GAME_MODE.SNAKE:
                     case GAME_MODE.SNAKE_JAM:
                         snakeVars.snakeGUI.SetActive(true);
-                        if (PlayerPrefs.HasKey("showMouseEmulatedJoystick") && PlayerPrefs.GetInt("showMouseEmulatedJoystick") == 1)
+                        if (PlayerPrefs.HasKey(PlayerPrefsKeys.showMouseEmulatedJoystick) && PlayerPrefs.GetInt(PlayerPrefsKeys.showMouseEmulatedJoystick) == 1)
                             snakeVars.ratchetedEmulatedJoystick.SetActive(true);
                         break;
 

@@ -28,9 +28,9 @@ public class MM_LoginScreen : GUIScreen
 
         if (remember)
         {
-            if (PlayerPrefs.HasKey("remember"))
+            if (PlayerPrefs.HasKey(PlayerPrefsKeys.remember))
             {
-                remember.state = PlayerPrefs.GetInt("remember") > 0;
+                remember.state = PlayerPrefs.GetInt(PlayerPrefsKeys.remember) > 0;
             }
         }
         else
@@ -40,9 +40,9 @@ public class MM_LoginScreen : GUIScreen
 
         if (email)
         {
-            if (PlayerPrefs.HasKey("email"))
+            if (PlayerPrefs.HasKey(PlayerPrefsKeys.email))
             {
-                email.Text = PlayerPrefs.GetString("email");
+                email.Text = PlayerPrefs.GetString(PlayerPrefsKeys.email);
             }
         }
         else
@@ -52,11 +52,11 @@ public class MM_LoginScreen : GUIScreen
 
         if (pass)
         {
-            if (PlayerPrefs.HasKey("pass") && PlayerPrefs.HasKey("passLength"))
+            if (PlayerPrefs.HasKey(PlayerPrefsKeys.pass) && PlayerPrefs.HasKey(PlayerPrefsKeys.passLength))
             {
                 passIsHashed = true;
-                hPass = PlayerPrefs.GetString("pass");
-                pass.Text = pass.defaultText = string.Empty.PadLeft(PlayerPrefs.GetInt("passLength"));
+                hPass = PlayerPrefs.GetString(PlayerPrefsKeys.pass);
+                pass.Text = pass.defaultText = string.Empty.PadLeft(PlayerPrefs.GetInt(PlayerPrefsKeys.passLength));
             }
         }
         else
@@ -88,7 +88,7 @@ public class MM_LoginScreen : GUIScreen
                 {
                     if (UserInfo.remember)
                     {
-                        PlayerPrefs.SetString("email", email.Text);
+                        PlayerPrefs.SetString(PlayerPrefsKeys.email, email.Text);
                     }
 
                     UserInfo.email = email.Text;
@@ -114,8 +114,8 @@ public class MM_LoginScreen : GUIScreen
                         // if we're supposed to, save the hashed password and its length
                         if (UserInfo.remember)
                         {
-                            PlayerPrefs.SetString("pass", hPass);
-                            PlayerPrefs.SetInt("passLength", pass.Text.Length);
+                            PlayerPrefs.SetString(PlayerPrefsKeys.pass, hPass);
+                            PlayerPrefs.SetInt(PlayerPrefsKeys.passLength, pass.Text.Length);
                         }
                     }
 
@@ -132,8 +132,8 @@ public class MM_LoginScreen : GUIScreen
                 {
                     if (!remember.state)
                     {
-                        PlayerPrefs.DeleteKey("email");
-                        PlayerPrefs.DeleteKey("pass");
+                        PlayerPrefs.DeleteKey(PlayerPrefsKeys.email);
+                        PlayerPrefs.DeleteKey(PlayerPrefsKeys.pass);
                     }
                 }
 
