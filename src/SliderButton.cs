@@ -41,8 +41,8 @@ public class SliderButton : Button {
 			invRot.SetTRS(Vector3.zero, Quaternion.FromToRotation(Vector3.back, slider.transform.eulerAngles), Vector3.one);
 
 			var newPos = slider.goVertical
-					? startPosition - (startClick.y - Input.mousePosition.y) * UnityEngine.Vector3.up / (ratio*transform.lossyScale.y)
-					: startPosition - (startClick.x - Input.mousePosition.x) * UnityEngine.Vector3.right / (ratio*transform.lossyScale.x);
+					? startPosition - (startClick.y - Input.mousePosition.y) * Vector3.up / (ratio*transform.lossyScale.y)
+					: startPosition - (startClick.x - Input.mousePosition.x) * Vector3.right / (ratio*transform.lossyScale.x);
 
 			if(!slider.goVertical)
 			{
