@@ -36,7 +36,7 @@ public class easyMove : MonoBehaviour
 			for (int i = 0; i < device.touches.Length; ++i)
 			{
 				// Each box is 10 pixels square and labelled with the touch id.
-				GUI.Box(new Rect((device.touches[i].NormalisedPosition.x * Screen.height), (device.touches[i].NormalisedPosition.y * Screen.height), 10, 10), System.Convert.ToString(device.touches[i].touchID));
+				GUI.Box(new Rect((device.touches[i].NormalisedPosition.x * Screen.height), (device.touches[i].NormalisedPosition.y * Screen.height), 10, 10), Convert.ToString(device.touches[i].touchID));
 				
 				// Each line lists the touch phase and its normalised y position.
 				str += device.touches[i].phase + " "+device.touches[i].NormalisedPosition.y +" \n";
